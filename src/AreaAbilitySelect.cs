@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PRIROVEL.Engine;
-using UIExt.Button;
 public class AreaAbilitySelect : MonoBehaviour
 {
 	private const string resourceTag = "AreaAbility";

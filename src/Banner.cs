@@ -4,8 +4,6 @@ using System;
 using PRIROVEL;
 using PRIROVEL.Engine;
 using PRIROVEL.Utility;
-using PF.Sound;
-
 /// <summary>
 /// Two-slot carousel: two image objects are reused for every banner, one shown and one sliding in
 /// beside it, each pointed at an entry of the sorted data list.

@@ -1,8 +1,5 @@
 using UnityEngine;
 using PRIROVEL.Engine;
-using PRIROVEL.Modules.Action;
-using PRIROVEL.Modules.Movie;
-using PRIROVEL.Kernel.SceneGame;
 using System.Collections.Generic;
 
 public class BattleActor : MonoBehaviour {

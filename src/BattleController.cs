@@ -3,13 +3,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using PokoCard;
-using PokoCard.Address;
-using PokoCard.ReqRes;
-using PokoCard.ReqRes.Elfin;
-using PokoCard.Enum;
-using PokoCard.Json;
-using PokoCard.Spine;
 using PRIROVEL.Engine;
 
 public class BattleController : PFScene {

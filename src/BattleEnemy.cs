@@ -1,5 +1,4 @@
 using UnityEngine;
-using XPartyGame;
 using PRIROVEL.Engine;
 
 /// <summary>

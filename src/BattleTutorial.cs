@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Battle;
-
 public class BattleTutorial : MonoBehaviour
 {
 	const int t1YasuOrder = 3;

@@ -5,9 +5,6 @@ using PRIROVEL.Engine;
 using System;
 using MiniJSON;
 using PRIROVEL.Utility;
-using PRIROVEL.Core;
-
-
 /// <summary>
 /// カードキャッシュ.
 /// </summary>

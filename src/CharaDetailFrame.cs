@@ -147,7 +147,7 @@ public class CharaDetailFrame : PFScene
 	{
 		// Outside taps are turned off first so a second tap during the close animation cannot
 		// start OnClose again.
-		CharaDetail.OnClose();
+		PRIROVEL.CharaDetail.CharaDetail.OnClose();
 
 		this.enableOutsideFrameTap = false;
 		playSe();
@@ -163,7 +163,7 @@ public class CharaDetailFrame : PFScene
 	/// </summary>
 	public void OnCloseNow()
 	{
-		CharaDetail.OnClose();
+		PRIROVEL.CharaDetail.CharaDetail.OnClose();
 
 		playSe();
 		GameObject.Destroy( ButtonBackPrefab );
@@ -197,7 +197,7 @@ public class CharaDetailFrame : PFScene
 			return;
 		}
 
-		CharaDetail.OpenDialog( serial );
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog( serial );
 	}
 	
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SmartLocalization;
-
+using PRIROVEL.Engine;
 /// <summary>
 /// Popup shown when the character box is full, offering enhance, sell, expand or back; state is
 /// static, so only one instance is supported.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SmartLocalization;
-
+using PRIROVEL.Engine;
 /// <summary>
 /// Popup that shows the total, paid and free gem counts; isShowing lets callers see that it is
 /// open.

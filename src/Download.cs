@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameObjectExtensions;
 using System.Collections;
 using System;
 using System.Collections.Generic;
@@ -8,7 +9,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using MiniJSON;
 using LightJson = MiniJSON.Json;
-using Photon;
 public class Download : PFScene
 {
 	/// <summary>

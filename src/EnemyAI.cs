@@ -2,8 +2,6 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
-
-using PRIROVEL.Data;
 using PRIROVEL.Engine;
 
 /// <summary>

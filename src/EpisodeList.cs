@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PRIROVEL.Engine;
 using PRIROVEL.Utility;
-using PRIROVEL.Collection;
 using PRIROVEL.CharaDetail;
 using Text = UnityEngine.UI.Text;
 
@@ -2858,7 +2857,7 @@ public partial class EpisodeList : PFScene
 					if (PFSceneManager.Instance.GetScene("Demo")) {
 						return;
 					}
-					if (CharaDetail.CheckEnable()) {
+					if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable()) {
 						return;
 					}
 					if (CommonAlert.CheckEnable()) {
@@ -3167,7 +3166,7 @@ public partial class EpisodeList : PFScene
 			if (m_isTutorial && m_step != EPISODE_STEP.EPISODE_SELECT_QUESTINFO_UPDATE){
 				return ;
 			}
-			if(_info.TouchType == TouchEventType.None || CharaDetail.CheckEnable() || m_questInfoImage.GetComponent<QuestInfo>().IsInfo()){
+			if(_info.TouchType == TouchEventType.None || PRIROVEL.CharaDetail.CharaDetail.CheckEnable() || m_questInfoImage.GetComponent<QuestInfo>().IsInfo()){
 				//何も触っていない場合
 				if (m_isTouchBegan) {
 					if(m_step > EPISODE_STEP.EPISODE_SELECT_UPDATE){

@@ -724,7 +724,7 @@ public class Evolution : PFScene
 
 		// 進化キャラ選択ページでキャラ詳細OKを押された場合の処理(保存のタイミングはOKを押された直後)
 		if (mEvolutionPageState == EvolutionPageState.DestSelect) {
-			if(CharaDetail.CheckEnable()){
+			if(PRIROVEL.CharaDetail.CharaDetail.CheckEnable()){
 				ShowSelectEvolutionWayViewSpriteStudioObjects( false );
 			} else {
 				ShowSelectEvolutionWayViewSpriteStudioObjects( true );
@@ -1131,7 +1131,7 @@ public class Evolution : PFScene
         tmp.GetComponent<CharaFrame>().onLongPress.AddListener(()=>{
             long selectedChara = CardCache.GetSerial(numberInCache);
             isButtonActive = false;
-            CharaDetail.OpenDialog(selectedChara, false, false, true, ()=>{
+            PRIROVEL.CharaDetail.CharaDetail.OpenDialog(selectedChara, false, false, true, ()=>{
                 // モードが変わってたら何もしないで終了
                 if(mEvolutionPageState != EvolutionPageState.SrcSelect){
                     return;
@@ -1562,7 +1562,7 @@ public class Evolution : PFScene
 		CharaFrameCopy.GetComponent<CharaFrame>().onLongPress.AddListener( ()=>{
 			long selectedChara = serial;
 			isButtonActive = false;
-			CharaDetail.OpenDialog( selectedChara, false, false, false, ()=>
+			PRIROVEL.CharaDetail.CharaDetail.OpenDialog( selectedChara, false, false, false, ()=>
 			{
 				this.isButtonActive = true;
 				return;
@@ -1691,7 +1691,7 @@ public class Evolution : PFScene
 			int hp2 = mCard.LimitBreakHp;
 			int ack2 = mCard.LimitBreakAtk;
 			int rec2 = mCard.LimitBreakRecover;
-			CharaDetail.OpenDialog( ci, evo, style2, stId1, stLv1, stId2, stLv2, hp1, ack1, rec1, hp2, ack2, rec2, true, false, false, ()=>
+			PRIROVEL.CharaDetail.CharaDetail.OpenDialog( ci, evo, style2, stId1, stLv1, stId2, stLv2, hp1, ack1, rec1, hp2, ack2, rec2, true, false, false, ()=>
 			{
 				this.isButtonActive = true;
 				return;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BattleParamData;
 using UnityEngine.Events;
 using PRIROVEL.CharaDetail;
 using PRIROVEL.Engine;

@@ -630,7 +630,7 @@ public class FriendParameter : PFScene {
                     
 
                     // キャラ詳細
-                    if (CharaDetail.CheckEnable())
+                    if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
                     {
                         return;
                     }
@@ -725,7 +725,7 @@ public class FriendParameter : PFScene {
     private void openCharaDetail()
     {
         // 多重押し防止
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
             return;
         }
@@ -747,7 +747,7 @@ public class FriendParameter : PFScene {
         int _limitHp = deck.LimitbreakHp;
         int _limitAtk = deck.LimitbreakAttack;
         int _limitRec = deck.LimitbreakRecover;
-        CharaDetail.OpenDialog(_cardNo, _level, _skillLevel, _style1No, _style1Lv, _style2No, _style2Lv, _hp, _atk, _rec, _limitHp, _limitAtk, _limitRec, true, false, true, null, true);
+        PRIROVEL.CharaDetail.CharaDetail.OpenDialog(_cardNo, _level, _skillLevel, _style1No, _style1Lv, _style2No, _style2Lv, _hp, _atk, _rec, _limitHp, _limitAtk, _limitRec, true, false, true, null, true);
 
     }
 
@@ -1119,7 +1119,7 @@ public class FriendParameter : PFScene {
         detabase.GetComponent<Button>().onClick.AddListener(delegate ()
         {
             // 多重押し防止
-            if (CharaDetail.CheckEnable())
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
             {
                 return;
             }
@@ -1141,7 +1141,7 @@ public class FriendParameter : PFScene {
             int _limitHp = deck.LimitbreakHp;
             int _limitAtk = deck.LimitbreakAttack;
             int _limitRec = deck.LimitbreakRecover;
-            CharaDetail.OpenDialog(_cardNo, _level, _skillLevel, _style1No, _style1Lv, _style2No, _style2Lv, _hp, _atk, _rec, _limitHp, _limitAtk, _limitRec, true, false, true, null, true);
+            PRIROVEL.CharaDetail.CharaDetail.OpenDialog(_cardNo, _level, _skillLevel, _style1No, _style1Lv, _style2No, _style2Lv, _hp, _atk, _rec, _limitHp, _limitAtk, _limitRec, true, false, true, null, true);
 
         });
 

@@ -329,7 +329,7 @@ public class Gacha : PFScene
             Vector2 pos = m_pickUpImage.GetComponent<RectTransform>().anchoredPosition;
             // The character is shown only while its page is within 10 units of rest and no detail
             // or window covers it.
-            if (pos.x > changeTime || pos.x < -10f || CharaDetail.CheckEnable() || m_isWindow)
+            if (pos.x > changeTime || pos.x < -10f || PRIROVEL.CharaDetail.CharaDetail.CheckEnable() || m_isWindow)
             {
                 m_pickUpCharaImage.SetActive(false);
             }
@@ -1098,7 +1098,7 @@ public class Gacha : PFScene
         {
             // The close button is ignored while a character detail or window is open, so those are
             // closed first. The sound plays only on the first press.
-            if (CharaDetail.CheckEnable() || m_isWindow)
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable() || m_isWindow)
             {
                 m_isBack = false;
                 return;
@@ -1117,7 +1117,7 @@ public class Gacha : PFScene
         GameObject detailButton1 = m_windowImage.transform.FindChild("ImageBg/ButtonGo").gameObject;
         detailButton1.GetComponent<Button>().onClick.AddListener(() =>
         {
-            if (CharaDetail.CheckEnable())
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
             {
                 m_isBack = false;
                 return;
@@ -1132,7 +1132,7 @@ public class Gacha : PFScene
         GameObject detailButton2 = m_windowImage2.transform.FindChild("ImageBg/ButtonGo").gameObject;
         detailButton2.GetComponent<Button>().onClick.AddListener(() =>
         {
-            if (CharaDetail.CheckEnable())
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
             {
                 m_isBack = false;
                 return;
@@ -1748,7 +1748,7 @@ public class Gacha : PFScene
                         {
                             arrowBottomImage.SetActive(true);
                         }
-                        if (CharaDetail.CheckEnable())
+                        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
                         {
                             m_step = GACHA_STEP.GACHA_DO_RESULT_WAIT_ONE;
                         }
@@ -1767,7 +1767,7 @@ public class Gacha : PFScene
                     if (m_isDecide)
                     {
                         Menu.SetInvalidTouchBlack(true);
-                        if (CharaDetail.CheckEnable())
+                        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
                         {
                             m_charaDetail.GetComponent<CharaDetailFrame>().OnClose();
                             m_window.SetActive(true);
@@ -2021,7 +2021,7 @@ public class Gacha : PFScene
                         m_step = GACHA_STEP.GACHA_DO_ONCE_MORE_INIT;
                         return;
                     }
-                    if (CharaDetail.CheckEnable() == false)
+                    if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable() == false)
                     {
                         m_step = GACHA_STEP.GACHA_RESET;
                         return;
@@ -2393,7 +2393,7 @@ public class Gacha : PFScene
             {
                 return;
             }
-            if (CharaDetail.CheckEnable())
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
             {
                 return;
             }
@@ -3341,7 +3341,7 @@ public class Gacha : PFScene
 
     private void openCharaDetail(gachaChara gachaChara)
     {
-        CharaDetail.OpenDialog(gachaChara.ItemNo, gachaChara.CardLevel, gachaChara.SpecialAttackLevel
+        PRIROVEL.CharaDetail.CharaDetail.OpenDialog(gachaChara.ItemNo, gachaChara.CardLevel, gachaChara.SpecialAttackLevel
             , gachaChara.Style1No, gachaChara.Style1Lv, gachaChara.Style2No, gachaChara.Style2Lv
             , gachaChara.Hp, gachaChara.Attack, gachaChara.Recover, gachaChara.LimitbreakHp, gachaChara.LimitbreakAttack, gachaChara.LimitbreakRecover
             , false, false, true, null, true);
@@ -3834,7 +3834,7 @@ public class Gacha : PFScene
         }
         // Releasing the finger, or any alert, character detail or window being open, ends every
         // drag so the pages snap back in updateScroll.
-        if (_info.TouchType == TouchEventType.Up || CommonAlert.CheckEnable() || CharaDetail.CheckEnable() || m_isWindow)
+        if (_info.TouchType == TouchEventType.Up || CommonAlert.CheckEnable() || PRIROVEL.CharaDetail.CharaDetail.CheckEnable() || m_isWindow)
         {
             m_isTouchGacha = false;
             m_isTouchPickUp = false;

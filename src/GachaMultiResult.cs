@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using PRIROVEL;
 using PRIROVEL.Engine;
-using PRIROVEL.CommonData;
 using PRIROVEL.CharaDetail;
 
 /// <summary>
@@ -119,7 +118,7 @@ public class GachaMultiResult : MonoBehaviour
 			int upAtk = gachaChara.LimitbreakAttack;
 			int upRkv = gachaChara.LimitbreakRecover;
 			
-			CharaDetail.OpenDialog(gachaChara.ItemNo, gachaChara.CardLevel, gachaChara.SpecialAttackLevel,
+			PRIROVEL.CharaDetail.CharaDetail.OpenDialog(gachaChara.ItemNo, gachaChara.CardLevel, gachaChara.SpecialAttackLevel,
 				gachaChara.Style1No, gachaChara.Style1Lv, gachaChara.Style2No, gachaChara.Style2Lv,
 				hp, atk, rkv, upHp, upAtk, upRkv, false, false, false, (UnityAction)null, true);
 		}
@@ -708,7 +707,7 @@ public class GachaMultiResult : MonoBehaviour
 		}
 		// The battle animation is hidden while the detail dialog is open, presumably so it does
 		// not draw over the dialog, and shown again once the dialog closes.
-		if (CharaDetail.CheckEnable())
+		if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
 		{
 			m_battleCharaView.SetActive(false);
 		}

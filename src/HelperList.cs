@@ -951,7 +951,7 @@ public class HelperList : MonoBehaviour
 		// Detail and selection requests are held while a detail dialog is open. Only the first
 		// flagged detail request is handled per frame, and the early return leaves the other flags
 		// for later frames.
-		if (!CharaDetail.CheckEnable())
+		if (!PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
 		{
 			foreach (HelperList.helperObject current in this.m_helperList)
 			{
@@ -974,7 +974,7 @@ public class HelperList : MonoBehaviour
 					int limitbreakHp = leaderCard.LimitbreakHp;
 					int limitbreakAttack = leaderCard.LimitbreakAttack;
 					int limitbreakRecover = leaderCard.LimitbreakRecover;
-					CharaDetail.OpenDialog(itemNo, cardLevel, specialAttackLevel, style1No, style1Lv, style2No, style2Lv, hp, attack, recover, limitbreakHp, limitbreakAttack, limitbreakRecover, true, false, true, null, true);
+					PRIROVEL.CharaDetail.CharaDetail.OpenDialog(itemNo, cardLevel, specialAttackLevel, style1No, style1Lv, style2No, style2Lv, hp, attack, recover, limitbreakHp, limitbreakAttack, limitbreakRecover, true, false, true, null, true);
 					return;
 				}
 				if (current.IsSelect)
@@ -999,7 +999,7 @@ public class HelperList : MonoBehaviour
 					{
 						if (!(SingletonBehaviour<PFSceneManager>.Instance.GetScene("Demo")))
 						{
-							if (!CharaDetail.CheckEnable())
+							if (!PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
 							{
 								if (!CommonAlert.CheckEnable())
 								{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using BattleParamData;
 using PRIROVEL.CharaDetail;
 using PRIROVEL.Engine;
 using GameRequest;
@@ -169,7 +168,7 @@ public class InviteFriendAlert : PFScene
 		int breakPoint_HP = currentLeaderCard.LimitbreakHp;
 		int breakPoint_ATK = currentLeaderCard.LimitbreakAttack;
 		int breakPoint_Recover = currentLeaderCard.LimitbreakRecover;
-		CharaDetail.OpenDialog(itemno, cardLevel, special_Rank, style1_No,
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog(itemno, cardLevel, special_Rank, style1_No,
 			style1_Lv, style2_No, style2_Lv, friend_HP, friend_ATK,
 			friend_Recover, breakPoint_HP, breakPoint_ATK, breakPoint_Recover, true, false, true, null, true);
 	}

@@ -369,7 +369,7 @@ public class LibCard : MonoBehaviour
 		
 		// Opens the detail view with max-level and limit-break values, not the player's own card
 		// values.
-		CharaDetail.OpenDialog(
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog(
 							   cardDetail.ItemNo,	// itemNo;
 							   cardDetail.CardLevelMax,	// card level max;
 							   specialAttackMax,	// specialAttackLevelMax;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameObjectExtensions;
 using System.Collections.Generic;
 
 /// <summary>

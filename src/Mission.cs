@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PRIROVEL.Engine;
-using TownPartsList;
 using UnityEngine;
 using UnityEngine.UI;
 

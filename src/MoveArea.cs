@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using PRIROVEL.Engine;
-using PRIROVEL.ChipSDK;
 using PRIROVEL.CharaDetail;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -848,7 +847,7 @@ public class MoveArea : PFScene
         if( SingletonBehaviour<PFSceneManager>.Instance.GetScene("UmehoshiPopup") ) return;
         if( SingletonBehaviour<PFSceneManager>.Instance.GetScene("Demo") ) return;//デモシーンがある場合はバックキー無効
         // キャラ詳細画面があれば、バックキー無効
-        if( CharaDetail.CheckEnable() ) return;
+        if( PRIROVEL.CharaDetail.CharaDetail.CheckEnable() ) return;
         //CommonAlert がある場合は、バックキー無効
         if( CommonAlert.CheckEnable() ) return;
 

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using PRIROVEL.Engine;
 using PRIROVEL.Utility;
+using Text = UnityEngine.UI.Text;
 
 public class News : MonoBehaviour
 {

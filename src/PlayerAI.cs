@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-
-using PRIROVEL.Data;
-
 public class PlayerAI : MonoBehaviour
 {
     private BattleController bc;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Read-only master record for one asynchronous PvP event. Fields are private and exposed only
 /// through getters, so values change only through Set or Clone.

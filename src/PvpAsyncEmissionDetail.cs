@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Point-emission row linking a point value to an emission group and a PvP reward group.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Grade row pairing a grade number with a long point value.
 /// </summary>

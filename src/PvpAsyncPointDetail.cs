@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Point row for a PvP type: a base star count, a bonus range and a subtraction rate.
 /// </summary>

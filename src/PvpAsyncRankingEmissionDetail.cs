@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Ranking-emission row mapping a rank within a ranking emission to a PvP reward group.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Star-rate row pairing a rate number with a float rate value.
 /// </summary>

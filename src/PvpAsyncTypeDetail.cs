@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// PvP type row with display name, description, force number and banner image name.
 /// </summary>

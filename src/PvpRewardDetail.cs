@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Reward row: one item and count inside a PvP reward group, so a group can span several rows.
 /// </summary>

@@ -106,7 +106,7 @@ public class PvpSetFrame : MonoBehaviour {
     //// ----------------------------------------------
     private void openCharaDetail( long serial ) {
 
-		CharaDetail.OpenDialog( serial, false, false, true, null, true );
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog( serial, false, false, true, null, true );
         
 	}
     //// ----------------------------------------------

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Challenge row: a condition type and value, a text and the quest reward group granted.
 /// </summary>

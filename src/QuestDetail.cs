@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Quest master row. The challenge slots are fixed at four, and the first-clear, normal and
 /// no-continue rewards are held as separate group numbers.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Extreme-quest unlock row with exactly five condition slots, each a type, a value and an item
 /// number.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Location-unlock row: quest, location and an info text.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Quest reward row: one item and drop count inside a quest reward group.
 /// </summary>

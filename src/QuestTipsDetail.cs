@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Row linking a quest to an emission item number.
 /// </summary>

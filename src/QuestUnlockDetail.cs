@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Quest unlock row: quest, unlock number and info text.
 /// </summary>

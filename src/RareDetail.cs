@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Rarity row with name, info and a float mergeZeni value.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Resist row: a float rate for one buff type within a resist group.
 /// </summary>

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System;
 using PRIROVEL.Engine;
 using PRIROVEL.CharaDetail;
-using PRIROVEL.Logging;
-using DeviceKit;
-
 public class Room : PFScene
 {
 	/// <summary>
@@ -913,7 +910,7 @@ public class Room : PFScene
 
 	private void openCharaDetail(long serial)
 	{
-		CharaDetail.OpenDialog(serial, false, false, false, null, true);
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog(serial, false, false, false, null, true);
 	}
 	
 	//-------------------------------------------------

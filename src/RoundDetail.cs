@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Round row with exactly six enemy slots, each an enemy number paired with a dead type.
 /// </summary>

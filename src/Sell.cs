@@ -526,7 +526,7 @@ public class Sell : PFScene
 	private void openCharaDetail(long serial)
 	{
 		detailSerial = serial;
-		CharaDetail.OpenDialog(serial, false, false, true, onCloseAction, true);
+		PRIROVEL.CharaDetail.CharaDetail.OpenDialog(serial, false, false, true, onCloseAction, true);
 	}
 
 	private void onCloseAction()

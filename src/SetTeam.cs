@@ -1036,7 +1036,7 @@ public class SetTeam : PFScene
       GameObject nameButtonObject = m_teamBase.transform.FindChild("TeamStatusBase/NameButtonBase/Button").gameObject;
       nameButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
         {
-          if (CharaDetail.CheckEnable())
+          if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
           {
             m_isNameChangeFlg = false;
             return;
@@ -1063,7 +1063,7 @@ public class SetTeam : PFScene
       GameObject addBrank = m_teamObject.transform.FindChild("TeamBrank/AddObject/AddButton").gameObject;
       addBrank.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
       {
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           IsGoBrank = false;
           return;
@@ -1681,7 +1681,7 @@ public class SetTeam : PFScene
     m_buttonClose  = gameObject.transform.FindChild("ButtonClose").gameObject;
     m_buttonClose.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => 
       {
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           m_isBack = false;
           return;
@@ -1768,7 +1768,7 @@ public class SetTeam : PFScene
 
     CardCache.SetIsNew(CardCache.GetNum(serial), (int)DataMng.NEWOLD_INFO.OLD);
 
-    CharaDetail.OpenDialog(serial,false,false,true);
+    PRIROVEL.CharaDetail.CharaDetail.OpenDialog(serial,false,false,true);
   }
 
   /// <summary>
@@ -2012,7 +2012,7 @@ public class SetTeam : PFScene
         m_tutorialStep = TUTORIAL_STEP.POPUP;
       }
 
-      if (CharaDetail.CheckEnable())
+      if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
       {
         m_isDecide = false;
         return;
@@ -2029,7 +2029,7 @@ public class SetTeam : PFScene
     GameObject infoButtonObject = m_bgBase1.transform.FindChild("PlateBase2/InfoButtonBase/Button").gameObject;
     infoButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
       {
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           return;
         }
@@ -2043,7 +2043,7 @@ public class SetTeam : PFScene
     GameObject allSetButtonObject = m_bgBase1.transform.FindChild("PlateBase2/AllSetButtonBase/Button").gameObject;
     allSetButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
       {
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           return;
         }
@@ -2147,7 +2147,7 @@ public class SetTeam : PFScene
   }
   private void pushFormationButton()
   {
-    if(CharaDetail.CheckEnable())
+    if(PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
     {
       return;
     }
@@ -2339,7 +2339,7 @@ public class SetTeam : PFScene
         {
           m_styleChanger.SetVisible(false);
         }
-        else if (CharaDetail.CheckEnable())
+        else if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           m_styleChanger.SetVisible(false);
         }
@@ -2352,7 +2352,7 @@ public class SetTeam : PFScene
         int index = 0;
         foreach (GameObject i in m_flinkObjectList)
         {
-          if (CharaDetail.CheckEnable())
+          if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
           {
             i.transform.localScale = new Vector3(0.0f,0.0f,1.0f);
           }
@@ -2820,7 +2820,7 @@ public class SetTeam : PFScene
         return;
       }
       // CharaDetail表示中は戻れない
-      if (CharaDetail.CheckEnable())
+      if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
       {
         return;
       }
@@ -3229,7 +3229,7 @@ public class SetTeam : PFScene
       }
     }
 
-    if(CharaDetail.CheckEnable())
+    if(PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
     {
       return;
     }
@@ -3355,7 +3355,7 @@ public class SetTeam : PFScene
           return;
         }
         // CharaDetail表示中は戻れない
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
           return;
         }

@@ -1,5 +1,4 @@
 using PRIROVEL.Engine;
-using PRIROVEL.Text;
 using PRIROVEL.Utility;
 using PRIROVEL.CharaDetail;
 using UnityEngine;
@@ -9,6 +8,7 @@ using GameObjectExtensions;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using Text = UnityEngine.UI.Text;
 
 public class SetTeamMember : MonoBehaviour
 {
@@ -1494,7 +1494,7 @@ public class SetTeamMember : MonoBehaviour
 			
 			CardCache.SetIsNew(CardCache.GetNum(serial), 0);
 			
-			CharaDetail.OpenDialog(serial, false, false, true, onCloseAction, true);
+			PRIROVEL.CharaDetail.CharaDetail.OpenDialog(serial, false, false, true, onCloseAction, true);
 		}
 		
 		// キャラクター詳細を開いてアクションが発生したら

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Shop row for adding a team: name, cost, info and a cond value.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Zeni exchange shop row with cost, charge and info.
 /// </summary>

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Shop item row whose cost is consumed GP, per the field note.
 /// </summary>

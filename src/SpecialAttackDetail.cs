@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Special attack row: level turn range, maximum level, flags, buff group, damage rate and tension
 /// raise.

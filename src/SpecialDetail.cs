@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Special event row: episode, area, location range, display settings, a date window, demo, event
 /// type, user group, view type and day of week.

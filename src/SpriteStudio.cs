@@ -8,8 +8,6 @@ using System.Linq;
 
 using PRIROVEL.Engine;
 using PRIROVEL.DSS;
-using PRIROVEL.Native;
-
 public class SpriteStudio : MonoBehaviour
 {
     public delegate void DSSEventHandler(SpriteStudio ss, object param);

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Master;
-
 /// <summary>
 /// Store product row holding IAP and IAB product ids, each with a sandbox or test id and its own
 /// price, plus base and free points.

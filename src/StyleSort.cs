@@ -4,11 +4,7 @@ using UnityEngine.Events;
 
 using System;
 using System.Collections.Generic;
-using PRIROVEL.Common;
 using PRIROVEL.Engine;
-using PRIROVEL.LevelEdit;
-using PRIROVEL.Character;
-
 using PRIROVEL.CharaDetail;
 public class StyleSort : MonoBehaviour {
 

@@ -884,7 +884,7 @@ public class TeamSelect : MonoBehaviour
                     {
                         return;
                     }
-                    CharaDetail.OpenDialog(charaSerial, false, false, true, null, true);
+                    PRIROVEL.CharaDetail.CharaDetail.OpenDialog(charaSerial, false, false, true, null, true);
                 }
                 else if (charaSerial < 0)
                 {
@@ -909,7 +909,7 @@ public class TeamSelect : MonoBehaviour
                     int limitbreakRecover = data.LimitbreakRecover;
 
 
-                    CharaDetail.OpenDialog(itemNo, cardLevel, specialAttackLevel, style1No, style1Lv, style2No, style2Lv, hp, attack, recover, limitbreakHp, limitbreakAttack, limitbreakRecover, true, false, true, null, true);
+                    PRIROVEL.CharaDetail.CharaDetail.OpenDialog(itemNo, cardLevel, specialAttackLevel, style1No, style1Lv, style2No, style2Lv, hp, attack, recover, limitbreakHp, limitbreakAttack, limitbreakRecover, true, false, true, null, true);
                     return;
                 }
             }
@@ -961,7 +961,7 @@ public class TeamSelect : MonoBehaviour
                 break;
             }
 
-            if (CharaDetail.CheckEnable())
+            if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
             {
                 break;
             }
@@ -1015,7 +1015,7 @@ public class TeamSelect : MonoBehaviour
             m_isScrollMove = false;
             Menu.SetInvalidTouch(false);
         }
-        if (CharaDetail.CheckEnable())
+        if (PRIROVEL.CharaDetail.CharaDetail.CheckEnable())
         {
             return;
         }

@@ -3,8 +3,6 @@ using System.Collections.Generic;     //List<>を使う場合はこちらを使�
 using PRIROVEL.Engine;
 using System;
 using UnityEngine.UI;
-using PRIROVEL.Engine.ObjectPool;
-
 /// <summary>
 /// Premium shop screen listing purchasable services as a scroll list.
 /// </summary>

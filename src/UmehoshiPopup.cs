@@ -4,8 +4,6 @@ using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using PRIROVEL.Engine;
-using PRIROVEL.Engine.GameEvent;
-
 public class UmehoshiPopup : PFScene
 {
 	/// <summary>

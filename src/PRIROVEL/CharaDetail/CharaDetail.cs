@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine.UI;
-using SpriteStudioSupport;
 using PRIROVEL.Utility;
 using PRIROVEL.Engine;
 using Text = UnityEngine.UI.Text;
