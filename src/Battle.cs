@@ -1085,12 +1085,12 @@ public class Battle : PFScene {
 			bool waitChara = fxFinish != null;
 			foreach (BattlePlayer player in playerList) {
 				if (player != null) {
-					if (player.state != BattleActor.State.Stand) {
+					if (player.state != BattleActor.State.Idle) {
 						waitChara = true;
 					}
-					// A player in an SP demo state or above is not waited for. The state enum's
+					// A player in the AttackSP state or above is not waited for. The state enum's
 					// order matters for this check.
-					if (player.state >= BattleActor.State.SpDemo) {
+					if (player.state >= BattleActor.State.AttackSP) {
 						waitChara = false;
 					}
 				}
@@ -1193,7 +1193,7 @@ public class Battle : PFScene {
 				List<BattleEnemy> eList = bc.GetEnemyList();
 				bool flag = false;
 				foreach (BattleEnemy e in eList) {
-					if (! e.IsActEnd() && e.state != BattleActor.State.Stand) {
+					if (! e.IsActEnd() && e.state != BattleActor.State.Idle) {
 						flag = true;
 					}
 				}
@@ -1479,7 +1479,7 @@ public class Battle : PFScene {
 		case 3:
 			// PVPの敵が自己紹介を終えるのまったり待つ
 			foreach (BattleEnemy e in bc.GetEnemyList()) {
-				if (e.state != BattleActor.State.Stand) {
+				if (e.state != BattleActor.State.Idle) {
 					return false;
 				}
 			}

@@ -893,7 +893,7 @@ public void setPosDebug() {
     shownDamage += dam;
   }
 
-  public void ShowDamage(int dam, BattleActor tgt, bool isFinal, bool isCritical) {
+  public void ShowDamage(int dam, BattleActor tgt, bool isFinal = false, bool isCritical = false) {
     if (tgt == null) {
       if (isFinal) {
         shownDamage = 0;

@@ -549,7 +549,7 @@ public class BattleController : PFScene {
 		}
 
 		if (effectNo == 1 || effectNo == 2) {
-			weather = Weather.Create(this, effectNo==1 ? Weather.Type.RainS : Weather.Type.Rain);
+			weather = Weather.Create(this, effectNo==1 ? Weather.Type.RainLight : Weather.Type.Rain);
 			switch (bgNo) {
 				case 2:
 					bg.ReplaceAllTexture("battle_bg02_backyard", "battle_bg02_backyard_r");
@@ -943,14 +943,14 @@ public class BattleController : PFScene {
 	public List<BattleActor> GetLiveActorList(bool enemy) {
 		List<BattleActor> list = new List<BattleActor>();
 		if (enemy) {
-			foreach (BattleActor actor in battle.enemyList) {
+			foreach (BattleEnemy actor in battle.enemyList) {
 				if (actor.IsLive()) {
 					list.Add(actor);
 				}
 			}
 		}
 		else {
-			foreach (BattleActor actor in battle.playerList) {
+			foreach (BattlePlayer actor in battle.playerList) {
 				if (actor.IsLive()) {
 					list.Add(actor);
 				}
@@ -961,14 +961,14 @@ public class BattleController : PFScene {
 	public int GetLiveActorNum(bool enemy) {
 		int num = 0;
 		if (enemy) {
-			foreach (BattleActor actor in battle.enemyList) {
+			foreach (BattleEnemy actor in battle.enemyList) {
 				if (actor.IsLive()) {
 					num ++;
 				}
 			}
 		}
 		else {
-			foreach (BattleActor actor in battle.playerList) {
+			foreach (BattlePlayer actor in battle.playerList) {
 				if (actor.IsLive()) {
 					num ++;
 				}
@@ -1097,6 +1097,11 @@ public class BattleController : PFScene {
 	}
 	public void EraseLockon(int no) {
 		battle.lockon.EraseLockon(this, no);
+	}
+
+	// Values of getDeadType; 2 is the SP finish, the slow motion kill in BattleEnemy.Damage.
+	public static class DeadType {
+		public const int SP = 2;
 	}
 
 	public int getDeadType(int no) {

@@ -231,9 +231,9 @@ public class BattleTutorial : MonoBehaviour
 		{
 			var yasuho = bc.GetPlayerAtOrder(t1YasuOrder);
 			var haruka = bc.GetPlayerAtOrder(t1HaruOrder);
-			// Both members must have left Ready before the drag hint stops; IsWaitCoop holds the
-			// battle while either one is still Ready.
-			if( yasuho.state != Player.STATE.Ready && haruka.state != Player.STATE.Ready )
+			// Both members must have left Idle before the drag hint stops; IsWaitCoop holds the
+			// battle while either one is still Idle.
+			if( yasuho.state != BattleActor.State.Idle && haruka.state != BattleActor.State.Idle )
 			{
 				waitCoop = false;
 				step++;
@@ -312,7 +312,7 @@ public class BattleTutorial : MonoBehaviour
 		else
 		{
 			var player = bc.GetPlayerAtOrder(t1HaruOrder);
-			if(player.state == Player.STATE.Ready) return 1;
+			if(player.state == BattleActor.State.Idle) return 1;
 		}
 		return 0;
 	}
@@ -776,7 +776,7 @@ public class BattleTutorial : MonoBehaviour
 		var yasuho = bc.GetPlayerAtOrder(t1YasuOrder);
 		var haruka = bc.GetPlayerAtOrder(t1HaruOrder);
 
-		if( yasuho.state == Player.STATE.Ready || haruka.state == Player.STATE.Ready )
+		if( yasuho.state == BattleActor.State.Idle || haruka.state == BattleActor.State.Idle )
 		{
 			return true;
 		}

@@ -140,9 +140,9 @@ public class BuffIcon : MonoBehaviour {
 	
 	void Update () {
 		time += Time.deltaTime;
-		// Icons are hidden while the actor is in any state other than None, Stun or Damage. Active
+		// Icons are hidden while the actor is in any state other than Idle, Stun or Damage. Active
 		// state toggles only on change, so no SetActive call is made each frame.
-		if(actor.state != BattleActor.State.None && actor.state != BattleActor.State.Stun && actor.state != BattleActor.State.Damage){
+		if(actor.state != BattleActor.State.Idle && actor.state != BattleActor.State.Stun && actor.state != BattleActor.State.Damage){
 			if(root.activeSelf){
 				root.SetActive(false);
 			}

@@ -870,7 +870,7 @@ public class CharaFrame : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
   }
 
   // シリアルから取得
-  public void SetStatusFromSerial(long serial, int subNum)
+  public void SetStatusFromSerial(long serial, int subNum = 0)
   {
     // テキスト領域の初期化
     if (m_textLabel == null)
@@ -1214,25 +1214,25 @@ public class CharaFrame : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
           // Only the four stat-up types set text, and the first match wins. Campaigns of other
           // types keep searching.
-          if (lItem.CampaignType == CampaignUtil.CampaignType.ATTACK_UP)
+          if (lItem.CampaignType == CampaignType.QuestAttackUp)
           {
             // 攻撃力
             lComment = LocalizedString.Get("campaignQuestAttackUp");
             break;
           }
-          else if (lItem.CampaignType == CampaignUtil.CampaignType.HP_UP)
+          else if (lItem.CampaignType == CampaignType.QuestHpUP)
           {
             // HP
             lComment = LocalizedString.Get("campaignQuestHpUP");
             break;
           }
-          else if (lItem.CampaignType == CampaignUtil.CampaignType.RECOVER_UP)
+          else if (lItem.CampaignType == CampaignType.QuestRecoverUP)
           {
             // 回復力
             lComment = LocalizedString.Get("campaignQuestRecoverUP");
             break;
           }
-          else if (lItem.CampaignType == CampaignUtil.CampaignType.ALL_PARAM_UP)
+          else if (lItem.CampaignType == CampaignType.QuestAllParamUP)
           {
             // 全ステータス
             lComment = LocalizedString.Get("campaignQuestAllParamUP");

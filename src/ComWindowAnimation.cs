@@ -61,7 +61,7 @@ public class ComWindowAnimation : MonoBehaviour {
 	}
 
 	// インアニメーション
-	public void StartInAnimation(UnityEngine.Events.UnityAction _callBack)
+	public void StartInAnimation(UnityEngine.Events.UnityAction _callBack = null)
 	{
 		awake();
 

@@ -363,7 +363,7 @@ public class ContinueReconfirmationPopup : PFScene {
 								{
 									// Find is assumed to return a card for every number below
 									// 2000000; RareNo is read with no null check.
-									CardEntity.Param cardParam = master.FindEntity<CardEntity>().Find(itemNo);
+									CardDetail cardParam = master.FindEntity<CardEntity>().Find(itemNo);
 
 									// Rarity 1, 2 and any unlisted rarity fall into the first
 									// group, 3 and 4 into the second, 5 into the third; each card

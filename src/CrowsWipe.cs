@@ -31,6 +31,10 @@ public class CrowsWipe : MonoBehaviour
 	// 3:開示終了
 	private int step;
 
+	// GetStep と比べる step の名前
+	public enum WipeStep { WAIT = 1, END = 3 }
+	public static class Step { public const int FadeOut = 1; }
+
 	private bool battle;
 
 	private bool autoDestroy;

@@ -53,6 +53,14 @@ public static class Debug
     }
 
     /*
+     * デバッグビルドかどうか.
+     */
+    public static bool isDebugBuild
+    {
+        get { return UnityEngine.Debug.isDebugBuild; }
+    }
+
+    /*
      * デバッグかどうかの判断.
      */
     static bool IsEnable()

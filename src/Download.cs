@@ -586,7 +586,7 @@ public class Download : PFScene
 	{
 		string filePath = string.Empty;
 		string fileData = string.Empty;
-		PlayerSave.CheckRawManifestFile(out fileData,out filePath);
+		PlayerSave.CheckRawManifestFile(ref fileData,ref filePath);
 		
 		Debug.Log("SoundUpdate");
 

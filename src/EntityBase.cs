@@ -436,7 +436,7 @@ public class EntityBase
 		// unit counts as false.
 		SplitWord(_unit, ref findOperator, ref lhsWord, ref rhsWord);
 
-		FieldInfo field = _detail.GetType().GetField(lhsWord, BindingFlags.Public | BindingFlags.Instance);
+		FieldInfo field = _detail.GetType().GetField(lhsWord, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 		if( field == null )
 		{
 			Debug.LogWarning("MasterDetail not found member:" + lhsWord);

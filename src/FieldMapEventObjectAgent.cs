@@ -709,10 +709,10 @@ public class FieldMapEventObjectAgent : PRIROVEL.Engine.SingletonBehaviour<Field
 			HelperClass 	helper = helperAry[ i ];
 			if( helper.IsCampaignFriend() )
 				continue;
-			int	locationNo = helper.LocationNo;
+			int	helperLocationNo = helper.LocationNo;
 			
 			//　位置は表示エリアIDで探さない
-			LocationDetail	locationDetail = locationEntity.Find( locationNo );
+			LocationDetail	locationDetail = locationEntity.Find( helperLocationNo );
 			if(locationDetail == null)
 				continue;
 			if( locationDetail.AreaNo != areaNo )

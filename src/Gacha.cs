@@ -463,10 +463,10 @@ public class Gacha : PFScene
 
 
             List<SpriteStudio> sortedList = new List<SpriteStudio>();
-            // Orders the animations by motion, from Idle to Loss, by name prefix, with a missing
+            // Orders the animations by motion, from Idle to Lose, by name prefix, with a missing
             // motion stored as null. The first entry is then expected to be idle and is the one
             // shown.
-            for (BattleActor.Motion n = BattleActor.Motion.Idle; n <= BattleActor.Motion.Loss; n++)
+            for (BattleActor.Motion n = BattleActor.Motion.Idle; n <= BattleActor.Motion.Lose; n++)
             {
                 string key = n.ToString("G").ToLower();
                 bool found = false;

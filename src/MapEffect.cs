@@ -1,5 +1,6 @@
 using UnityEngine;
 using GameObjectExtensions;
+using PRIROVEL.Engine;
 using System.Collections.Generic;
 
 /// <summary>

@@ -79,7 +79,7 @@ public class Master : SingletonBehaviour<Master>
 	object data;
 
 	// マスターデータ追加
-	public void AddAsync(ref string _json, AddCallback _func, object _data)
+	public void AddAsync(ref string _json, AddCallback _func, object _data = null)
 	{
 		// Stopping by name works only because the coroutine is started by name. A second call
 		// cancels a parse in progress and replaces the callback and data.

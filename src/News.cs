@@ -87,11 +87,11 @@ public class News : MonoBehaviour
 		{
 			BackImage = ((Component)val).GetComponent<Image>();
 		}
-		HeaderText = ((Component)((Component)((Component)this).transform).FindChild("HeaderBase/HeaderBase/TextHeader")).GetComponent<Text>();
+		HeaderText = ((Component)((Component)this).transform.FindChild("HeaderBase/HeaderBase/TextHeader")).GetComponent<Text>();
 		NewsScrollView = ((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
-		ScrollViewCoverImage = ((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<Image>();
-		NextButton = ((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton")).GetComponent<PrirovelButton>();
-		((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton/Text")).GetComponent<Text>().text = LocalizedString.Get("close");
+		ScrollViewCoverImage = ((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<Image>();
+		NextButton = ((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton")).GetComponent<PrirovelButton>();
+		((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton/Text")).GetComponent<Text>().text = LocalizedString.Get("close");
 		((UnityEvent)((Component)NextButton).gameObject.GetComponent<Button>().onClick).RemoveAllListeners();
 		((UnityEvent)((Component)NextButton).gameObject.GetComponent<Button>().onClick).AddListener((UnityAction)delegate
 		{
@@ -185,12 +185,12 @@ public class News : MonoBehaviour
 				{
 					((Graphic)BackImage).color = Color.black;
 				}
-				((Component)((Component)((Component)this).NextButton).transform.parent).gameObject.SetActive(true);
+				((Component)((Component)this.NextButton).transform.parent).gameObject.SetActive(true);
 				((Component)((Component)this).transform).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)((Component)this).transform).FindChild("ImageBgMask")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2/BgBase1")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)((Component)this).transform).FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				((Component)((Component)this).transform.FindChild("ImageBgMask")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
 				break;
 			}
 			NeedUpdate = false;

@@ -77,7 +77,7 @@ public class Player : FieldMapCharaBase
     /// <summary>
     /// 移動リクエスト.
     /// </summary>
-    public override void MoveRequest( int _nowLocationNo, Vector3 _targetPosition, bool _isNow, MoveEndDelegate _func, object _data )
+    public override void MoveRequest( int _nowLocationNo, Vector3 _targetPosition, bool _isNow, MoveEndDelegate _func, object _data = null )
     {
         base.MoveRequest( _nowLocationNo, _targetPosition, _isNow, _func, _data ) ;
         if( _isNow && scroller != null )

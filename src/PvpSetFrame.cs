@@ -52,7 +52,7 @@ public class PvpSetFrame : MonoBehaviour {
     //// ----------------------------------------------
     //// パラメータ設定
     //// ----------------------------------------------
-    public void SetParam( int teamNo, int index, long serial, int gray ) {
+    public void SetParam( int teamNo, int index, long serial, int gray = 0 ) {
 		
 		awake();
 

@@ -61,7 +61,7 @@ public class PvpSetRivalIcon : MonoBehaviour {
     //// ----------------------------------------------
     //// パラメータ設定
     //// ----------------------------------------------
-    public void SetParam(Dictionary<string, object> data, int _index, bool isPressed = false) {
+    public void SetParam(Dictionary<string, object> data, int index, bool isDecide = false) {
 		if( !PvpTopScript ) {
 			var topScriptObj = GameObject.Find( "PvpTop(Clone)");
 			if( topScriptObj ) {
@@ -81,7 +81,7 @@ public class PvpSetRivalIcon : MonoBehaviour {
         itemNo = JsonUtil.getIntValue(data, "itemNo");
         cardLevel = JsonUtil.getIntValue(data, "cardLevel");
         
-		index = _index;
+		this.index = index;
 
 		if( charaFrameObj ) {
 			CardDetail cardDetail = Master.Instance.FindEntity<CardEntity>().Find(itemNo);
@@ -101,7 +101,7 @@ public class PvpSetRivalIcon : MonoBehaviour {
 		setCharaStatus( titleNo, level, playerName, comment, gradeNo, getPoint, getBonus );
 
         // 対戦場へ送るパラメータ設定
-        if( isPressed && itemNo != 0 ) {
+        if( isDecide && itemNo != 0 ) {
 			var button = gameObject.transform.Find("Button").gameObject;
 			if( button && PvpTopScript ) {
 				button.GetComponent<Button>().onClick.AddListener(() => {

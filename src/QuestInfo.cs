@@ -418,14 +418,14 @@ public class QuestInfo : MonoBehaviour {
                 int questRewardGroupNo = questChallengeDetail.QuestRewardGroupNo;
                 QuestRewardDetail questRewardDetail = Master.Instance.FindEntity<QuestRewardEntity>().Find(questRewardGroupNo);
                 GameObject presentBase = challengeImageObj.transform.FindChild("PresentItemBase").gameObject;
-                int childCnt = presentBase.transform.childCount;
+                childCnt = presentBase.transform.childCount;
                 if (childCnt == 0)
                 {
                     GameObject itemObject = GameObject.Instantiate(ResourceManager.Instance.Load("RewardItemObject", typeof(GameObject), "Quest")) as GameObject;
                     itemObject.transform.SetParent(presentBase.transform);
                     itemObject.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
                 }
-                GameObject rewardObject = presentBase.transform.FindChild("RewardItemObject(Clone)").gameObject;
+                rewardObject = presentBase.transform.FindChild("RewardItemObject(Clone)").gameObject;
                 if (rewardObject != null && questRewardDetail != null)
                 {
                     int emissionItemNo = questRewardDetail.EmissionItemNo;

@@ -740,7 +740,7 @@ public class SoundManager : DNSound
 	/// <param name="instanceId">停止インスタンスの  ユニークＩＤ	</param>
 	/// <param name="fadeTime">フェード時間(ms)	</param>
 	/// <returns> Successの場合は 0</returns>
-	public static int Stop(int instanceId,int fadeTime)
+	public static int Stop(int instanceId,int fadeTime = -1)
 	{
 		int ret = DNSound.Stop (instanceId, fadeTime);
 		return ret;
@@ -798,7 +798,7 @@ public class SoundManager : DNSound
 	/// <param name="categoryName">停止インスタンスのカテゴリ名</param>
 	/// <param name="fadeTime">	フェード時間(ms)	</param>
 	/// <returns> Successの場合は 0</returns>
-	public static int StopCategoryWithName(string categoryName,int fadeTime)
+	public static int StopCategoryWithName(string categoryName,int fadeTime = -1)
 	{
 		int ret = DNSound.StopCategoryWithName(categoryName,fadeTime);
 		return ret;
@@ -1177,7 +1177,7 @@ public class SoundManager : DNSound
 	/// <param name="volume">ボリューム(0～100)	</param>
 	/// <param name="moveTime">移動時間	</param>
 	/// <returns> Successの場合は 0</returns>
-	public static int SetMasterVolume(int masterId,int volume,int moveTime)
+	public static int SetMasterVolume(int masterId,int volume,int moveTime = 0)
 	{
 		int ret = DNSound.SetMasterVolume (masterId, volume, moveTime);
 		return ret;
@@ -1194,6 +1194,34 @@ public class SoundManager : DNSound
 	{
 		int ret = DNSound.SetMasterVolumeWithName(masterName,volume,moveTime);
 		return ret;
+	}
+
+	/// <summary>
+	/// タップ音のラベルID((int)で渡す)
+	/// </summary>
+	public enum SE
+	{
+		TAP_DECIDE = 275,	// 決定
+		TAP_CLOSE = 278,	// 閉じる
+	}
+
+	/// <summary>
+	/// SEのラベルID(そのままPlayに渡す)
+	/// </summary>
+	public static class SEID
+	{
+		public const int SE_OK = 275;
+		public const int SE_CANCEL = 278;
+		public const int SE_AREA_ABILITY_UNLOCKING_DECISION = 282;
+		public const int SE_AREA_ABILITY_UNLOCK_NORMAL = 286;
+	}
+
+	/// <summary>
+	/// SE再生時の既定値(フェード時間の位置に渡される: -1 = 既定のまま)
+	/// </summary>
+	public static class SeVolMod
+	{
+		public const int ACB_VOLUME_DEFAULT = -1;
 	}
 
 	/// <summary>

@@ -3305,7 +3305,7 @@ public class SpriteStudio : MonoBehaviour
         return 0;
     }
 
-    public int ReplaceTextureNoUV(string partsName, Texture2D tex, Texture2D mask, short texw = 0, short texh = 0)
+    public int ReplaceTextureNoUV(string partsName, Texture2D tex, Texture2D mask = null, short texw = 0, short texh = 0)
     {
         return ReplaceTextureNoUV(partsIndex(partsName), tex, mask, texw, texh);
     }

@@ -143,7 +143,7 @@ public class StyleSort : MonoBehaviour {
 	}
 
 	//SetRectとかで設定したかったけど、なぜか効かないので長さのみ受け取り用の値は採用しない
-	public void SetRect(int Right, int Bottom, int Left, int Top){
+	public void SetRect(int Right, int Bottom, int Left = 0, int Top = 0){
 		RectTransform myRect = this.gameObject.GetComponent<RectTransform> ();
 		Vector2 myMin = myRect.offsetMin;
 		myMin.x = Right;

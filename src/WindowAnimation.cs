@@ -56,7 +56,7 @@ public class WindowAnimation : MonoBehaviour
 	}
 
 	// 画面位置移動（開く）
-	public void PosStartAnimation(UnityAction action, int mode = 0)
+	public void PosStartAnimation(UnityAction action = null, int mode = 0)
 	{
 		// A mode of 0 animates world position; any other value animates localPosition.
 		animMode = mode;
@@ -81,7 +81,7 @@ public class WindowAnimation : MonoBehaviour
 	}
 
 	// 画面拡大縮小（開く）
-	public void ScaleStartAnimation(UnityAction action)
+	public void ScaleStartAnimation(UnityAction action = null)
 	{
 		scaleStartCallBack = action;
 		transform.localScale = StartScale;

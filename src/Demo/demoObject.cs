@@ -229,7 +229,7 @@ namespace Demo
             Vector2 pos,
             int defoPos,
             List<Action> action_list,
-            int tap_no)
+            int tap_no = 0)
         {
             m_Position = pos;
 

@@ -1455,9 +1455,9 @@ namespace PRIROVEL.CharaDetail
 
 				List<SpriteStudio> list = new List<SpriteStudio>();
 				
-				// Collects one animation per motion from Idle to Atk5 by name prefix, and adds
+				// Collects one animation per motion from Idle to Walk by name prefix, and adds
 				// null where a motion has none so that positions keep the motion order.
-				for( BattleActor.Motion i = BattleActor.Motion.Idle; i <= BattleActor.Motion.Atk5; ++i )
+				for( BattleActor.Motion i = BattleActor.Motion.Idle; i <= BattleActor.Motion.Walk; ++i )
 				{
 					string search = i.ToString("G").ToLower();
 					

@@ -779,7 +779,7 @@ namespace PRIROVEL.Engine
         /// <param name="_fileType">ファイルタイプ</param>
         /// <param name="_tag">タグ</param>
         /// <returns>成功時：<see cref="Object"/> / 失敗時：<see langword="null"/></returns>
-        public Object Load(string _fileName, System.Type _fileType, string _tag)
+        public Object Load(string _fileName, System.Type _fileType, string _tag = null)
 		{
 			return this.load(_fileName, _fileType, _tag, true, LoadType.Default);
 		}
@@ -895,7 +895,7 @@ namespace PRIROVEL.Engine
         /// <param name="_delegate">終了デリゲート</param>
         /// <param name="_data">付属データ</param>
         /// <returns>成功時：<see cref="LoadParameter"/> / 失敗時：<see langword="null"/></returns>
-        public LoadParameter LoadAsync(string _fileName, System.Type _fileType, string _tag, LoadEndDelegate _delegate, object _data)
+        public LoadParameter LoadAsync(string _fileName, System.Type _fileType, string _tag, LoadEndDelegate _delegate, object _data = null)
 		{
 			return this.loadAsync(_fileName, _fileType, _tag, true, LoadType.Default, _delegate, _data);
 		}
@@ -1108,7 +1108,7 @@ namespace PRIROVEL.Engine
 		/// <param name="_delegate">終了デリゲート</param>
 		/// <param name="_data">付属データ</param>
 		/// <returns>成功時：<see cref="LoadParameter"/> / 失敗時：<see langword="null"/></returns>
-		public LoadParameter LoadAllAsync(string _path, System.Type _fileType, string _tag, LoadEndDelegate _delegate, object _data)
+		public LoadParameter LoadAllAsync(string _path, System.Type _fileType, string _tag, LoadEndDelegate _delegate, object _data = null)
 		{
 			return this.loadAllAsync(_path, string.Empty, _fileType, _tag, true, LoadType.Default, _delegate, _data);
 		}

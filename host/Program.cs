@@ -1,0 +1,135 @@
+// The start: does the engine's part and nothing more. Starts the server stand-in on 127.0.0.1, points the game's server
+// setting at it, creates the root objects the first Unity scene would hold, loads "Title" through the game's own
+// PFSceneManager and steps frames. Prints each change of the loaded scenes, and takes commands from standard input
+// (or the file given as argument), one a line: tap PATH | type PATH TEXT | frames N | scenes [PATH] | quit
+// Only "frames N" advances time.
+// A PATH may start with a scene name ("Title/...") in place of the scene root's own path.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+
+static class Program
+{
+	// the roots the first scene holds, which the game finds by name
+	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "OverUICanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
+
+	static string shown = string.Empty;
+
+	static int Main(string[] _args)
+	{
+		string resources = findResources();
+		EngineHost.ResourcesPath = resources;
+		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_host");
+		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
+
+		GameServer.Server server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
+		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
+
+		foreach (string name in SceneRoots)
+		{
+			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+			root.name = name;
+		}
+		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("Title");
+		step(1);
+
+		TextReader input = _args.Length > 0 ? new StreamReader(_args[0]) : Console.In;
+		string line;
+		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
+		{
+			string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			Console.WriteLine("> " + line.Trim());
+			if (words[0] == "quit") break;
+			else if (words[0] == "frames" && words.Length > 1) step(int.Parse(words[1]));
+			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(fullPath(words[1])), words[1]);
+			else if (words[0] == "type" && words.Length > 2) report(EngineHost.Type(fullPath(words[1]), words[2]), words[1]);
+			else if (words[0] == "scenes") listScenes(words.Length > 1 ? words[1] : null);
+			else Console.WriteLine("unknown command: " + line.Trim());
+		}
+		server.Stop();
+		return 0;
+	}
+
+	// src/Resources, looked for upwards from the working folder and from the program's folder
+	static string findResources()
+	{
+		foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+		{
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+			{
+				string path = Path.Combine(dir.FullName, "src", "Resources");
+				if (Directory.Exists(path)) return path;
+			}
+		}
+		return Path.Combine(Directory.GetCurrentDirectory(), "src", "Resources");
+	}
+
+	static void step(int _frames)
+	{
+		for (int i = 0; i < _frames; i++)
+		{
+			EngineHost.Step(1);
+			string now = string.Join(", ", loadedScenes());
+			if (now != shown) Console.WriteLine("[scenes] " + now);
+			shown = now;
+		}
+	}
+
+	// the root objects, and the scene roots under the canvases
+	static List<string> loadedScenes()
+	{
+		List<string> names = new List<string>();
+		foreach (GameObject root in EngineHost.Roots())
+		{
+			if (!root.activeSelf) continue;
+			names.Add(root.name);
+			if (!root.name.EndsWith("Canvas")) continue;
+			foreach (Transform child in root.transform) names.Add(root.name + "/" + child.name);
+		}
+		return names;
+	}
+
+	static string pathOf(Transform _t)
+	{
+		return _t.parent == null ? _t.name : pathOf(_t.parent) + "/" + _t.name;
+	}
+
+	// "Title/a/b" -> "Canvas/Title(Clone)/a/b" when Title is a loaded scene
+	static string fullPath(string _path)
+	{
+		int slash = _path.IndexOf('/');
+		string first = slash < 0 ? _path : _path.Substring(0, slash);
+		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene(first);
+		if (scene == null) return _path;
+		return pathOf(scene.transform) + (slash < 0 ? string.Empty : _path.Substring(slash));
+	}
+
+	static void report(bool _done, string _path)
+	{
+		if (!_done) Console.WriteLine("not found or inactive: " + _path);
+	}
+
+	static void listScenes(string _path)
+	{
+		if (_path == null)
+		{
+			Console.WriteLine("[scenes] " + string.Join(", ", loadedScenes()));
+			return;
+		}
+		GameObject target = EngineHost.FindPath(fullPath(_path));
+		if (target == null)
+		{
+			Console.WriteLine("not found: " + _path);
+			return;
+		}
+		string basePath = pathOf(target.transform);
+		foreach (Text text in target.GetComponentsInChildren<Text>(true))
+		{
+			Console.WriteLine("  " + pathOf(text.transform).Substring(basePath.Length).TrimStart('/') + ": " + text.text);
+		}
+	}
+}

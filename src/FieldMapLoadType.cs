@@ -1,0 +1,7 @@
+/// <summary>
+/// フィールドマップのオーバーレイを開くときの読み込み方.
+/// </summary>
+public enum FieldMapLoadType
+{
+	Default,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// ガチャのプレイ回数
+/// </summary>
+public class GachaInfo
+{
+	public int GachaDoNo;
+	public int GachaPlayCnt;
+}

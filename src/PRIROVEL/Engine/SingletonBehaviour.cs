@@ -1,0 +1,65 @@
+using UnityEngine;
+
+namespace PRIROVEL.Engine
+{
+	/// <summary>
+	/// シングルトンなコンポーネントの基底クラス。
+	/// 最初に Instance を参照したときに、T を持つ GameObject を作成する。
+	/// </summary>
+	public class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+	{
+		// インスタンス。
+		private static T instance;
+
+		// 初期化済みフラグ。
+		private bool isInitialized = false;
+
+		/// <summary>
+		/// インスタンスを返す。無ければシーン上から探し、それでも無ければ作成する。
+		/// </summary>
+		public static T Instance
+		{
+			get
+			{
+				if( instance == null )
+				{
+					instance = Object.FindObjectOfType< T >();
+				}
+
+				if( instance == null )
+				{
+					GameObject obj = new GameObject( typeof( T ).Name );
+					Object.DontDestroyOnLoad( obj );
+					instance = obj.AddComponent< T >();
+				}
+
+				SingletonBehaviour< T > singleton = instance as SingletonBehaviour< T >;
+				if( singleton != null && singleton.isInitialized == false )
+				{// 作成時に一度だけ初期化する。
+					singleton.isInitialized = true;
+					singleton.initialize();
+				}
+
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// 初期化処理。作成時に一度だけ呼ばれる。
+		/// </summary>
+		protected virtual void initialize()
+		{
+		}
+
+		/// <summary>
+		/// 破棄時にインスタンスを手放す。
+		/// </summary>
+		protected virtual void OnDestroy()
+		{
+			if( instance == this )
+			{
+				instance = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// ポップアイコンが押されたときの通知.
+/// </summary>
+public delegate void PopDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// リクエスト完了通知
+/// </summary>
+public delegate void RequestDelegate(PRIROVEL.Engine.RequestParameter p);

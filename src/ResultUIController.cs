@@ -1,0 +1,213 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System.Collections.Generic;
+using PRIROVEL.Engine;
+using GameRequest;
+
+/// <summary>
+/// 戦闘結果画面("ResultCanvas4")の進行.
+/// QuestEndCall/PVPEndCall で戦闘の結果をサーバーに送り(endQuest/endPvp)、返ってきたら
+/// 経験値・報酬・初回クリア・ミッションの画面を順に出し、最後にフィールドマップへ戻る.
+/// 結果を送ったら中断用の保存は消す.
+/// </summary>
+public class ResultUIController : MonoBehaviour
+{
+	/// <summary>
+	/// 対人戦の相手の情報(PvpTop が戦闘の前に入れる).
+	/// </summary>
+	public static class PvpEnemyPlayerInfo
+	{
+		public static int TitleNo = 0;
+		public static int Rank = 0;
+		public static string Comment = string.Empty;
+		public static int LeaderCardLevel = 0;
+	}
+
+	public ExpViewer expViewer;									// 経験値
+	public ClearRewardViewer clearRewardViewer;					// 報酬
+	public FirstClearRewardViewer firstClearRewardViewer;		// 初回クリア
+	public BattleMissionResultViewer missionResultViewer;		// ミッション
+
+	private BattleWork work = null;
+	private List<GameObject> viewerList = new List<GameObject>();
+	private int viewerIndex = -1;
+	private bool isSend = false;
+	private bool isFinish = false;
+
+	/// <summary>
+	/// 戦闘の状態.
+	/// </summary>
+	public BattleWork Work
+	{
+		get { return work; }
+		set { work = value; }
+	}
+
+	/// <summary>
+	/// 戦闘の成績(PlayStats.GetParametersHashtable).
+	/// </summary>
+	private Hashtable getStats()
+	{
+		return (work != null && work.Stats != null) ? work.Stats.GetParametersHashtable() : new Hashtable();
+	}
+
+	private static bool isSuccess(Hashtable _stats)
+	{
+		return _stats.ContainsKey("success") && (bool)_stats["success"];
+	}
+
+	/// <summary>
+	/// クエストの結果を送る.
+	/// </summary>
+	public void QuestEndCall()
+	{
+		if (isSend || work == null)
+		{
+			return;
+		}
+		isSend = true;
+
+		Hashtable stats = getStats();
+		Hashtable param = new Hashtable();
+		param["questNo"] = work.GetQuestNo();
+		param["battleNo"] = work.GetBattleNo();
+		param["result"] = isSuccess(stats) ? 1 : 0;
+		param["zeni"] = work.Zeni;
+		param["stats"] = stats;
+
+		int beforeLevel = PlayerParameterCache.GetLevel();
+		int beforeExp = PlayerParameterCache.GetExpTotal();
+		AppRequest.Send("endQuest", param, User.ApplyResult, new RequestDelegate((RequestParameter _parameter) =>
+		{
+			questEndResponse(_parameter, beforeLevel, beforeExp, isSuccess(stats));
+		}), null, false);
+	}
+
+	/// <summary>
+	/// 対人戦の結果を送る.
+	/// </summary>
+	public void PVPEndCall()
+	{
+		if (isSend || work == null)
+		{
+			return;
+		}
+		isSend = true;
+
+		Hashtable stats = getStats();
+		Hashtable param = new Hashtable();
+		param["eventNo"] = work.GetQuestNo();
+		param["battleNo"] = work.GetBattleNo();
+		param["result"] = isSuccess(stats) ? 1 : 0;
+		param["stats"] = stats;
+
+		AppRequest.Send("endPvp", param, User.ApplyResult, new RequestDelegate((RequestParameter _parameter) =>
+		{
+			if (AppRequestHandling.IsForceMoving(_parameter))
+			{
+				return;
+			}
+			BattleWork.RemoveSaveData();
+			finish();
+		}), null, false);
+	}
+
+	private void questEndResponse(RequestParameter _parameter, int _beforeLevel, int _beforeExp, bool _isSuccess)
+	{
+		if (AppRequestHandling.IsForceMoving(_parameter))
+		{
+			return;
+		}
+		BattleWork.RemoveSaveData();
+
+		if (_parameter.IsFailed || !_isSuccess)
+		{
+			finish();
+			return;
+		}
+
+		Dictionary<string, object> result = AppRequest.GetResult(_parameter);
+		bool isFirstClear = (result != null && result.ContainsKey("firstClear") && JsonUtil.getIntValue(result, "firstClear") != 0);
+
+		viewerList.Clear();
+		if (expViewer != null)
+		{
+			expViewer.SetPlayerGrowInfo(_beforeLevel, _beforeExp, PlayerParameterCache.GetLevel(), PlayerParameterCache.GetExpTotal());
+			addViewer(expViewer.gameObject, expViewer.EventEnd);
+		}
+		if (clearRewardViewer != null)
+		{
+			clearRewardViewer.ZeniCnt = work.Zeni;
+			addViewer(clearRewardViewer.gameObject, clearRewardViewer.EventEnd);
+		}
+		if (firstClearRewardViewer != null && isFirstClear)
+		{
+			addViewer(firstClearRewardViewer.gameObject, firstClearRewardViewer.EventEnd);
+		}
+		if (missionResultViewer != null)
+		{
+			addViewer(missionResultViewer.gameObject, missionResultViewer.EventEnd);
+		}
+		next();
+	}
+
+	private void addViewer(GameObject _viewer, UnityEngine.Events.UnityEvent _eventEnd)
+	{
+		_viewer.SetActive(false);
+		if (_eventEnd != null)
+		{
+			_eventEnd.AddListener(next);
+		}
+		viewerList.Add(_viewer);
+	}
+
+	/// <summary>
+	/// 次の画面へ. 最後ならフィールドマップへ戻る.
+	/// </summary>
+	private void next()
+	{
+		if (viewerIndex >= 0 && viewerIndex < viewerList.Count)
+		{
+			viewerList[viewerIndex].SetActive(false);
+		}
+		viewerIndex++;
+		if (viewerIndex >= viewerList.Count)
+		{
+			finish();
+			return;
+		}
+		viewerList[viewerIndex].SetActive(true);
+	}
+
+	/// <summary>
+	/// フィールドマップへ戻る.
+	/// </summary>
+	private void finish()
+	{
+		if (isFinish)
+		{
+			return;
+		}
+		isFinish = true;
+
+		PFSceneManager sceneManager = SingletonBehaviour<PFSceneManager>.Instance;
+		GameObject root = sceneManager.LoadScene("FieldMap");
+		if (root != null)
+		{
+			FieldMap fieldMap = root.GetComponent<FieldMap>();
+			if (fieldMap != null)
+			{
+				fieldMap.MoveRequestStartArea();
+			}
+		}
+		if (sceneManager.GetScene("BattleController") != null)
+		{
+			sceneManager.UnloadScene("BattleController");
+		}
+		if (sceneManager.GetScene("ResultCanvas4") != null)
+		{
+			sceneManager.UnloadScene("ResultCanvas4");
+		}
+	}
+}

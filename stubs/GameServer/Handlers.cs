@@ -1,0 +1,801 @@
+// Stand-in for the game's server (not part of the game): the dispatch table command -> handler. Each handler
+// computes its answer from the request and the in-memory player, and returns the "result" payload;
+// a refused request throws ApiError (an error status with its text).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public static class Handlers
+	{
+		private const int BAD = Server.STATUS_BAD_REQUEST;
+		private const int NOT_FOUND = Server.STATUS_NOT_FOUND;
+		private const int GEM_COST = 5;			// ショップ・コンティニューのジェム
+		private const int ZENI_PER_GEM = 1000;
+		private static readonly Random random = new Random( 1 );
+
+		public static readonly Dictionary< string, Handler > Table = new Dictionary< string, Handler > {
+			// ログイン
+			{ "start", c => new Dictionary< string, object >() },
+			{ "isReview", c => new Dictionary< string, object > { { "inReview", 0 } } },
+			{ "confirmName", ConfirmName },
+			{ "signup", Signup },
+			{ "authorize", Authorize },
+			{ "inheritance", Inheritance },
+			// ユーザー
+			{ "getUserData", c => { if( c.Int( "deleteData" ) == 1 ) { c.Player.BattleNo = 0; } return c.Player.UserDataJson(); } },
+			{ "setStep", c => { c.Player.Step = c.Int( "step" ); return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } }; } },
+			{ "setPlayerName", SetPlayerName },
+			{ "setComment", SetComment },
+			{ "setPassword", SetPassword },
+			{ "setPushStatus", c => { c.Player.PushStatus = c.Int( "pushStatus" ); return new Dictionary< string, object > { { "pushStatus", c.Player.PushStatus } }; } },
+			// カード
+			{ "getCardList", c => new Dictionary< string, object > { { "cards", c.Player.Cards.Select( x => ( object )x.ToJson() ).ToList() } } },
+			{ "sellCard", SellCard },
+			{ "lockCard", LockCard },
+			{ "setTeam", SetTeam },
+			{ "mergeCard", MergeCard },
+			{ "evolutionCard", EvolutionCard },
+			{ "getAlbum", c => new Dictionary< string, object > { { "cards", c.Player.Cards.Select( x => x.ItemNo ).Distinct().Select( n => ( object )new Dictionary< string, object > { { "itemNo", n } } ).ToList() } } },
+			{ "setTemporary", c => { c.Player.Temporary = c.List( "cardSerials" ).Select( s => Convert.ToInt64( s ) ).Where( s => c.Player.FindCard( s ) != null ).ToList(); return Temporary( c ); } },
+			{ "getTemporary", Temporary },
+			// クエスト
+			{ "startQuest", StartQuest },
+			{ "endQuest", EndQuest },
+			{ "roundContinue", c => { c.Player.PayGem( GEM_COST ); return new Dictionary< string, object > { { "numContinue", c.Int( "continueCnt" ) + 1 }, { "player", c.Player.PlayerJson() } }; } },
+			// ガチャ
+			{ "doGacha", DoGacha },
+			{ "getGachaCardList", GachaCardList },
+			// プレゼント
+			{ "getGiftList", c => new Dictionary< string, object > { { "gift", c.Player.Gifts.Select( g => ( object )g.ToJson() ).ToList() } } },
+			{ "getLostList", c => new Dictionary< string, object > { { "gift", c.Player.ReceivedGifts.Select( g => ( object )g.ToJson() ).ToList() } } },
+			{ "setGift", SetGift },
+			// ミッション
+			{ "getMissionList", c => new Dictionary< string, object > { { "missions", c.Player.MissionsJson() } } },
+			{ "setMissionReward", SetMissionReward },
+			// フレンド
+			{ "searchFriend", c => Other( c ).ToHelperJson( Player.Date( Player.Now() ) ) },
+			{ "sendFriendRequest", c => FriendStatus( c, new[] { 0 }, 3 ) },
+			{ "cancelFriendRequest", c => FriendStatus( c, new[] { 3 }, 0 ) },
+			{ "acceptFriendRequest", c => FriendStatus( c, new[] { 2 }, 1 ) },
+			{ "denyFriendRequest", c => FriendStatus( c, new[] { 2 }, 0 ) },
+			{ "removeFriend", c => FriendStatus( c, new[] { 1 }, 0 ) },
+			{ "invite", Invite },
+			{ "getInviteCnt", c => new Dictionary< string, object > { { "inviteCnt", c.Player.InviteCnt }, { "inviteFlag", c.Player.InviteCnt > 0 ? 1 : 0 } } },
+			// 対人戦
+			{ "getPvpData", PvpData },
+			{ "getPvpRivalList", c => c.Player.Others.Select( o => ( object )Rival( o ) ).ToList() },
+			{ "startPvp", StartPvp },
+			{ "endPvp", EndPvp },
+			{ "getPvpRankingMonth", Ranking },
+			{ "getPvpRankingEvent", Ranking },
+			// ショップ
+			{ "buy", Buy },
+			{ "buyZeni", c => { int gem = c.Int( "gem" ); if( gem <= 0 ) { throw new ApiError( BAD, "ジェムの数が正しくありません。" ); } c.Player.PayGem( gem ); c.Player.Zeni += ( long )gem * ZENI_PER_GEM; return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } }; } },
+			// 地区ボーナス・マップ
+			{ "setAreaAbility", SetAreaAbility },
+			{ "unlockAreaAbility", UnlockAreaAbility },
+			{ "getMapItem", c => { c.Player.Give( Player.ZENI, 100 ); return new Dictionary< string, object > { { "itemGet", true }, { "emissionItemNo", Player.ZENI }, { "emissionItemCnt", 100 }, { "player", c.Player.PlayerJson() } }; } },
+			// お知らせ・サポート
+			{ "getInfoList", c => new List< object >() },
+			{ "getSupport", c => new Dictionary< string, object > { { "key", c.Player.UserloginId + "-" + c.Str( "applicationVersion" ) } } },
+			// ストア: 商品は無く、購入は受け付けない。
+			{ "getItemInfo", c => new Dictionary< string, object > { { "items", new List< object >() } } },
+			{ "acceptReceipt", c => { throw new ApiError( BAD, "購入できませんでした。" ); } },
+			{ "acceptSignature", c => { throw new ApiError( BAD, "購入できませんでした。" ); } },
+			{ "checkIabFlow", c => new Dictionary< string, object > { { "result", 0 } } },
+			{ "checkOverLimit", c => new Dictionary< string, object > { { "result", 0 } } },
+			{ "setAgeGrade", c => new Dictionary< string, object > { { "result", 0 }, { "age", c.Int( "age" ) } } },
+			{ "setIabAgeGrade", c => new Dictionary< string, object > { { "result", 0 }, { "age", c.Int( "age" ) } } },
+		};
+
+		// ---- ログイン -------------------------------------------------------------
+
+		/// <summary>The name as the server keeps it (trimmed), or null when it is refused.</summary>
+		private static string checkName( string _name, out string _error )
+		{
+			string name = ( _name ?? string.Empty ).Trim();
+			_error = null;
+			if( name.Length <= 0 )
+			{
+				_error = "名前を入力してください。";
+			}
+			else if( name.Length > 10 )
+			{
+				_error = "名前は10文字以内で入力してください。";
+			}
+			return _error == null ? name : null;
+		}
+
+		private static object ConfirmName( Call c )
+		{
+			string error;
+			string name = checkName( c.Str( "playerName" ), out error );
+			if( name == null )
+			{
+				c.Response[ "errorMessage" ] = error;
+				return new Dictionary< string, object > { { "result", 0 }, { "playerName", c.Str( "playerName" ).Trim() } };
+			}
+			return new Dictionary< string, object > { { "result", 1 }, { "playerName", name } };
+		}
+
+		private static object Signup( Call c )
+		{
+			string error;
+			string name = checkName( c.Str( "playerName" ), out error );
+			if( name == null )
+			{
+				throw new ApiError( BAD, error );
+			}
+			Player p = c.Player;
+			p.Name = name;
+			p.UserloginId = ( 100000000 + random.Next( 900000000 ) ).ToString();
+			p.FriendCode = ( 10000000 + random.Next( 90000000 ) ).ToString();
+			p.Password = Guid.NewGuid().ToString( "N" );
+			p.RegistTime = Player.Now();
+			return new Dictionary< string, object > { { "userloginId", p.UserloginId }, { "friendCode", p.FriendCode }, { "password", p.Password } };
+		}
+
+		private static object Authorize( Call c )
+		{
+			Player p = c.Player;
+			if( p.UserloginId.Length <= 0 || c.Str( "userloginId" ) != p.UserloginId || c.Str( "password" ) != p.Password )
+			{
+				throw new ApiError( NOT_FOUND, "ユーザー情報が見つかりません。" );
+			}
+			c.Response[ "masterNo" ] = c.Server.MasterNo;
+			c.Response[ "masterUrl" ] = c.Server.BaseUrl + "master";
+			c.Server.addManifests( c.Response );
+			return new Dictionary< string, object > { { "userloginId", p.UserloginId }, { "friendCode", p.FriendCode } };
+		}
+
+		/// <summary>引き継ぎ: フレンドコードと設定済みの引き継ぎパスワードが合えば、この端末用の認証キーを出す。</summary>
+		private static object Inheritance( Call c )
+		{
+			Player p = c.Player;
+			if( p.InheritPassword.Length <= 0 || c.Str( "friendCode" ) != p.FriendCode || c.Str( "password" ) != p.InheritPassword )
+			{
+				throw new ApiError( NOT_FOUND, "引き継ぎ情報が正しくありません。" );
+			}
+			p.Password = Guid.NewGuid().ToString( "N" );
+			return new Dictionary< string, object > { { "userloginId", p.UserloginId }, { "friendCode", p.FriendCode }, { "password", p.Password } };
+		}
+
+		// ---- ユーザー -------------------------------------------------------------
+
+		private static object SetPlayerName( Call c )
+		{
+			string error;
+			string name = checkName( c.Str( "playerName" ), out error );
+			if( name == null )
+			{
+				c.Response[ "errorMessage" ] = error;
+				return new Dictionary< string, object > { { "result", 0 }, { "playerName", c.Player.Name } };
+			}
+			c.Player.Name = name;
+			return new Dictionary< string, object > { { "result", 1 }, { "playerName", name } };
+		}
+
+		private static object SetComment( Call c )
+		{
+			string comment = c.Str( "comment" ).Trim();
+			if( comment.Length > 30 )
+			{
+				c.Response[ "errorMessage" ] = "コメントは30文字以内で入力してください。";
+				return new Dictionary< string, object > { { "result", 0 }, { "comment", c.Player.Comment } };
+			}
+			c.Player.Comment = comment;
+			return new Dictionary< string, object > { { "result", 1 }, { "comment", comment } };
+		}
+
+		private static object SetPassword( Call c )
+		{
+			string password = c.Str( "inheritPassword" );
+			if( password.Length < 4 )
+			{
+				throw new ApiError( BAD, "パスワードは4文字以上で入力してください。" );
+			}
+			c.Player.InheritPassword = password;
+			return new Dictionary< string, object > { { "result", 1 }, { "transCode", c.Player.UserloginId } };
+		}
+
+		// ---- カード ---------------------------------------------------------------
+
+		private static ServerCard ownCard( Call c, long _serial )
+		{
+			ServerCard card = c.Player.FindCard( _serial );
+			if( card == null )
+			{
+				throw new ApiError( NOT_FOUND, "キャラが見つかりません。" );
+			}
+			return card;
+		}
+
+		/// <summary>Cards that may be given up (sold or used as material): owned, not locked, not in a team.</summary>
+		private static List< ServerCard > materials( Call c, string _key )
+		{
+			List< long > team = c.Player.TeamSerials();
+			List< ServerCard > list = new List< ServerCard >();
+			foreach( object serial in c.List( _key ) )
+			{
+				ServerCard card = ownCard( c, Convert.ToInt64( serial ) );
+				if( card.IsLock == 1 || team.Contains( card.Serial ) )
+				{
+					throw new ApiError( BAD, "ロック中またはチームのキャラは選べません。" );
+				}
+				list.Add( card );
+			}
+			if( list.Count == 0 )
+			{
+				throw new ApiError( BAD, "キャラが選ばれていません。" );
+			}
+			return list;
+		}
+
+		private static Dictionary< string, object > zeni( long _before, long _after )
+		{
+			return new Dictionary< string, object > { { "before", _before.ToString() }, { "after", _after.ToString() } };
+		}
+
+		private static object SellCard( Call c )
+		{
+			List< ServerCard > cards = materials( c, "cardSerials" );
+			long before = c.Player.Zeni;
+			int total = cards.Sum( x => x.Price );
+			cards.ForEach( x => c.Player.Cards.Remove( x ) );
+			c.Player.Zeni += total;
+			return new Dictionary< string, object > {
+				{ "cardDel", new Dictionary< string, object > { { "cardSerial", cards.Select( x => ( object )x.Serial.ToString() ).ToList() } } },
+				{ "totalPrice", total }, { "zeni", zeni( before, c.Player.Zeni ) },
+			};
+		}
+
+		private static object LockCard( Call c )
+		{
+			ServerCard card = ownCard( c, c.Long( "cardSerial" ) );
+			card.IsLock = c.Int( "isLock" ) == 1 ? 1 : 0;
+			return new Dictionary< string, object > { { "cardSerial", card.Serial }, { "isLock", card.IsLock } };
+		}
+
+		private static object SetTeam( Call c )
+		{
+			Dictionary< string, object > team = c.Dict( "team" );
+			List< object > teams = team != null ? team.GetValueOrDefault( "teams" ) as List< object > : null;
+			if( teams == null )
+			{
+				throw new ApiError( BAD, "チームが正しくありません。" );
+			}
+			List< object > ngTeams = new List< object >();
+			foreach( Dictionary< string, object > t in teams )
+			{
+				foreach( Dictionary< string, object > member in ( t.GetValueOrDefault( "cards" ) as List< object > ) ?? new List< object >() )
+				{
+					ownCard( c, Json.Long( member, "cardSerial" ) );
+				}
+				if( Json.Str( t, "name" ).Trim().Length == 0 )
+				{
+					ngTeams.Add( new Dictionary< string, object > { { "teamNo", Json.Long( t, "teamNo" ) }, { "name", "チーム" + Json.Long( t, "teamNo" ) } } );
+				}
+			}
+			Dictionary< string, object > result = new Dictionary< string, object >();
+			if( ngTeams.Count > 0 )
+			{
+				result[ "ngTeams" ] = ngTeams;
+				return result;
+			}
+			c.Player.Team = team;
+			result[ "team" ] = team;
+			return result;
+		}
+
+		private static Dictionary< string, object > cardRow( Call c, int _itemNo )
+		{
+			return c.Player.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == _itemNo ) ?? new Dictionary< string, object >();
+		}
+
+		/// <summary>合成: 素材1枚につき経験値100、100ごとにレベルが上がり、能力は最小から最大へレベルに比例。費用は100ゼニー×素材×レベル。</summary>
+		private static object MergeCard( Call c )
+		{
+			ServerCard target = ownCard( c, c.Long( "cardSerial" ) );
+			List< ServerCard > list = materials( c, "materialSerials" );
+			if( list.Contains( target ) )
+			{
+				throw new ApiError( BAD, "強化するキャラは素材にできません。" );
+			}
+			long cost = 100L * list.Count * target.Level;
+			if( c.Player.Zeni < cost )
+			{
+				throw new ApiError( BAD, "ゼニーが足りません。" );
+			}
+			long before = c.Player.Zeni;
+			c.Player.Zeni -= cost;
+			list.ForEach( x => c.Player.Cards.Remove( x ) );
+
+			Dictionary< string, object > row = cardRow( c, target.ItemNo );
+			int levelMax = Math.Max( 1, ( int )Json.Long( row, "card_level_max" ) );
+			target.Exp += 100 * list.Count;
+			target.Level = Math.Min( levelMax, 1 + target.Exp / 100 );
+			Func< string, int > grow = name => {
+				int min = ( int )Json.Long( row, name + "_min" ), max = ( int )Json.Long( row, name + "_max" );
+				return levelMax <= 1 ? min : min + ( max - min ) * ( target.Level - 1 ) / ( levelMax - 1 );
+			};
+			target.Attack = grow( "attack" );
+			target.Hp = grow( "hp" );
+			target.Recover = grow( "recover" );
+			return new Dictionary< string, object > {
+				{ "cardAdd", target.ToJson() },
+				{ "cardDel", new Dictionary< string, object > { { "cardSerial", list.Select( x => ( object )x.Serial.ToString() ).ToList() } } },
+				{ "zeni", zeni( before, c.Player.Zeni ) }, { "bonusNo", 0 }, { "team", c.Player.Team },
+			};
+		}
+
+		/// <summary>進化: マスターの進化表の素材とゼニーを払い、次のキャラを得る(元のキャラは無くなる)。</summary>
+		private static object EvolutionCard( Call c )
+		{
+			ServerCard card = ownCard( c, c.Long( "cardSerial" ) );
+			Dictionary< string, object > evolution = c.Player.Master.Rows( "evolution" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == card.ItemNo );
+			if( evolution == null )
+			{
+				throw new ApiError( BAD, "このキャラは進化できません。" );
+			}
+			Dictionary< string, object > emission = c.Player.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == Json.Long( evolution, "next_emission_item_no" ) );
+			if( emission == null )
+			{
+				throw new ApiError( BAD, "このキャラは進化できません。" );
+			}
+			long cost = Json.Long( evolution, "zeni" );
+			for( int i = 1; i <= 5; i++ )
+			{
+				int itemNo = ( int )Json.Long( evolution, "evolution_item_no" + i ), cnt = ( int )Json.Long( evolution, "evolution_item_cnt" + i );
+				if( itemNo > 0 && ( !c.Player.Items.ContainsKey( itemNo ) || c.Player.Items[ itemNo ] < cnt ) )
+				{
+					throw new ApiError( BAD, "素材が足りません。" );
+				}
+			}
+			if( c.Player.Zeni < cost )
+			{
+				throw new ApiError( BAD, "ゼニーが足りません。" );
+			}
+			for( int i = 1; i <= 5; i++ )
+			{
+				int itemNo = ( int )Json.Long( evolution, "evolution_item_no" + i );
+				if( itemNo > 0 )
+				{
+					c.Player.Items[ itemNo ] -= ( int )Json.Long( evolution, "evolution_item_cnt" + i );
+				}
+			}
+			long before = c.Player.Zeni;
+			c.Player.Zeni -= cost;
+			c.Player.Cards.Remove( card );
+			List< object > cards = c.Player.Give( ( int )Json.Long( emission, "item_no" ), 1 );
+			return new Dictionary< string, object > { { "zeni", zeni( before, c.Player.Zeni ) }, { "card", cards }, { "items", c.Player.ItemsJson() } };
+		}
+
+		private static object Temporary( Call c )
+		{
+			List< object > room = c.Player.Temporary.Select( s => c.Player.FindCard( s ) ).Where( x => x != null ).Select( x => ( object )x.ToJson() ).ToList();
+			return new Dictionary< string, object > { { "pager", new Dictionary< string, object > { { "room", room }, { "page", 1 }, { "totalPage", room.Count > 0 ? 1 : 0 } } } };
+		}
+
+		// ---- クエスト -------------------------------------------------------------
+
+		/// <summary>クエスト開始: スタミナを払い、ラウンドと敵をマスターのラウンド表から、チームは選んだチームから。</summary>
+		private static object StartQuest( Call c )
+		{
+			int questNo = c.Int( "questNo" );
+			if( !c.Player.Quests.ContainsKey( questNo ) )
+			{
+				throw new ApiError( BAD, "このクエストはまだ解放されていません。" );
+			}
+			Dictionary< string, object > quest = c.Player.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ) ?? new Dictionary< string, object >();
+			int vit = ( int )Json.Long( quest, "vit" );
+			if( c.Player.Stamina < vit )
+			{
+				throw new ApiError( BAD, "スタミナが足りません。" );
+			}
+			Dictionary< string, object > team = ( ( List< object > )c.Player.Team[ "teams" ] ).Cast< Dictionary< string, object > >().FirstOrDefault( t => Json.Long( t, "teamNo" ) == c.Long( "teamNo" ) );
+			if( team == null )
+			{
+				throw new ApiError( BAD, "チームが見つかりません。" );
+			}
+			c.Player.Stamina -= vit;
+			c.Player.BattleNo++;
+
+			List< object > rounds = new List< object >();
+			foreach( Dictionary< string, object > round in c.Player.Master.Rows( "round" ).Where( r => Json.Long( r, "quest_no" ) == questNo ).OrderBy( r => Json.Long( r, "round_no" ) ) )
+			{
+				List< object > enemies = new List< object >();
+				for( int i = 1; i <= 6; i++ )
+				{
+					long enemyNo = Json.Long( round, "enemy_no" + i );
+					if( enemyNo > 0 )
+					{
+						enemies.Add( new Dictionary< string, object > { { "enemyNo", enemyNo }, { "dropList", new List< object >() } } );
+					}
+				}
+				rounds.Add( new Dictionary< string, object > { { "enemyData", enemies } } );
+			}
+			List< object > members = new List< object >();
+			foreach( Dictionary< string, object > member in ( List< object > )team[ "cards" ] )
+			{
+				ServerCard card = c.Player.FindCard( Json.Long( member, "cardSerial" ) );
+				if( card != null )
+				{
+					members.Add( card.ToBattleJson() );
+				}
+			}
+			return new Dictionary< string, object > {
+				{ "battleNo", c.Player.BattleNo }, { "roundData", rounds }, { "teamParam", new Dictionary< string, object > { { "cards", members } } }, { "player", c.Player.PlayerJson() },
+			};
+		}
+
+		/// <summary>
+		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てばゼニーと経験値を得てクエストをクリアにし、次のクエストを解放する。
+		/// </summary>
+		private static object EndQuest( Call c )
+		{
+			Player p = c.Player;
+			if( c.Int( "battleNo" ) != p.BattleNo || !p.Quests.ContainsKey( c.Int( "questNo" ) ) )
+			{
+				throw new ApiError( BAD, "バトル情報が正しくありません。" );
+			}
+			int questNo = c.Int( "questNo" );
+			bool firstClear = false;
+			if( c.Int( "result" ) == 1 )
+			{
+				firstClear = p.Quests[ questNo ] == 0;
+				p.Quests[ questNo ] = 1;
+				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
+				Dictionary< string, object > quest = p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ) ?? new Dictionary< string, object >();
+				p.Exp += ( int )Json.Long( quest, "player_exp" );
+				while( p.Exp >= p.NeedExp )
+				{
+					p.Level++;
+					p.NeedExp += 100 * p.Level;
+				}
+				Dictionary< string, object > next = p.Master.Rows( "quest" ).Where( r => Json.Long( r, "quest_no" ) > questNo ).OrderBy( r => Json.Long( r, "quest_no" ) ).FirstOrDefault();
+				if( next != null && !p.Quests.ContainsKey( ( int )Json.Long( next, "quest_no" ) ) )
+				{
+					p.Quests[ ( int )Json.Long( next, "quest_no" ) ] = 0;
+				}
+			}
+			p.BattleNo++;
+			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() } };
+		}
+
+		// ---- ガチャ ---------------------------------------------------------------
+
+		/// <summary>ガチャ: 引き方(1回/まとめて)の消費アイテムを払い、その枚数のキャラを得る。</summary>
+		private static object DoGacha( Call c )
+		{
+			Dictionary< string, object > detail = c.Player.Master.Rows( "gacha_detail" ).FirstOrDefault( r => Json.Long( r, "gacha_detail_no" ) == c.Long( "gachaDetailNo" ) );
+			int doNo = c.Int( "gachaDoNo" );
+			string prefix = detail == null ? null : Json.Long( detail, "gacha_do1_no" ) == doNo ? "gacha_do1_" : Json.Long( detail, "gacha_do2_no" ) == doNo ? "gacha_do2_" : null;
+			if( prefix == null )
+			{
+				throw new ApiError( BAD, "このガチャは引けません。" );
+			}
+			int count = Math.Max( 1, ( int )Json.Long( detail, prefix + "cnt" ) );
+			int useItemNo = ( int )Json.Long( detail, prefix + "useitem_no" ), useCnt = ( int )Json.Long( detail, prefix + "useitem_cnt" );
+			if( useItemNo == Player.GEM )
+			{
+				c.Player.PayGem( useCnt );
+			}
+			else if( useItemNo > 0 )
+			{
+				if( !c.Player.Items.ContainsKey( useItemNo ) || c.Player.Items[ useItemNo ] < useCnt )
+				{
+					throw new ApiError( BAD, "チケットが足りません。" );
+				}
+				c.Player.Items[ useItemNo ] -= useCnt;
+			}
+			List< int > pool = gachaPool( c, detail );
+			List< object > cards = new List< object >();
+			HashSet< int > owned = new HashSet< int >( c.Player.Cards.Select( x => x.ItemNo ) );
+			for( int i = 0; i < count && pool.Count > 0; i++ )
+			{
+				int itemNo = pool[ random.Next( pool.Count ) ];
+				bool isNew = !owned.Contains( itemNo );
+				owned.Add( itemNo );
+				Dictionary< string, object > card = ( Dictionary< string, object > )c.Player.Give( itemNo, 1 )[ 0 ];
+				card[ "isNewAlbum" ] = isNew ? 1 : 0;
+				cards.Add( card );
+			}
+			c.Player.GachaPlayCnt[ doNo ] = ( c.Player.GachaPlayCnt.ContainsKey( doNo ) ? c.Player.GachaPlayCnt[ doNo ] : 0 ) + 1;
+			return new Dictionary< string, object > {
+				{ "card", cards }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() },
+				{ "gacha", new List< object > { new Dictionary< string, object > { { "gachaDoNo", doNo }, { "gachaPlayCnt", c.Player.GachaPlayCnt[ doNo ] } } } },
+			};
+		}
+
+		/// <summary>The cards a gacha gives: its pickups, or else every card of the master.</summary>
+		private static List< int > gachaPool( Call c, Dictionary< string, object > _detail )
+		{
+			List< int > pool = new List< int >();
+			for( int i = 1; _detail != null && i <= 4; i++ )
+			{
+				int no = ( int )Json.Long( _detail, "pickup" + i + "_cardno" );
+				if( no > 0 && no < 2000000 )
+				{
+					pool.Add( no );
+				}
+			}
+			if( pool.Count == 0 )
+			{
+				pool = c.Player.Master.Rows( "card" ).Select( r => ( int )Json.Long( r, "item_no" ) ).Where( n => n > 0 && n < 2000000 ).ToList();
+			}
+			return pool;
+		}
+
+		/// <summary>排出表: レア度ごと("1".."8")に重みと排出キャラ。</summary>
+		private static object GachaCardList( Call c )
+		{
+			Dictionary< string, object > detail = c.Player.Master.Rows( "gacha_detail" ).FirstOrDefault( r => Json.Long( r, "gacha_do1_no" ) == c.Long( "gachaDoNo" ) || Json.Long( r, "gacha_do2_no" ) == c.Long( "gachaDoNo" ) );
+			Dictionary< string, object > result = new Dictionary< string, object >();
+			foreach( IGrouping< long, int > rare in gachaPool( c, detail ).GroupBy( n => Json.Long( cardRow( c, n ), "rare_no" ) ) )
+			{
+				result[ Math.Min( 8, Math.Max( 1, rare.Key ) ).ToString() ] = new Dictionary< string, object > { { "weight", rare.Count() }, { "output_cards", rare.Distinct().Select( n => ( object )n ).ToList() } };
+			}
+			return result;
+		}
+
+		// ---- プレゼント・ミッション ------------------------------------------------
+
+		private static object SetGift( Call c )
+		{
+			List< object > received = new List< object >();
+			List< object > cards = new List< object >();
+			foreach( object no in c.List( "giftNos" ) )
+			{
+				ServerGift gift = c.Player.Gifts.FirstOrDefault( g => g.GiftNo == Convert.ToInt32( no ) );
+				if( gift == null )
+				{
+					throw new ApiError( NOT_FOUND, "プレゼントが見つかりません。" );
+				}
+				cards.AddRange( c.Player.Give( gift.ItemNo, gift.ItemCnt ) );
+				c.Player.Gifts.Remove( gift );
+				c.Player.ReceivedGifts.Add( gift );
+				received.Add( gift.GiftNo );
+			}
+			return new Dictionary< string, object > { { "gift", received }, { "card", cards }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() }, { "giftNum", c.Player.Gifts.Count } };
+		}
+
+		private static object SetMissionReward( Call c )
+		{
+			List< ServerMission > targets = new List< ServerMission >();
+			Func< string, long, ServerMission > find = ( kind, no ) => c.Player.Missions.FirstOrDefault( m => m.Kind == kind && m.MissionNo == no );
+			targets.AddRange( c.List( "normal" ).Select( n => find( "normal", Convert.ToInt64( n ) ) ) );
+			targets.AddRange( c.List( "daily" ).Select( d => find( "daily", Json.Long( d as Dictionary< string, object >, "missionNo" ) ) ) );
+			targets.AddRange( c.List( "event" ).Select( n => find( "event", Convert.ToInt64( n ) ) ) );
+			if( targets.Count == 0 || targets.Any( m => m == null || m.State != 1 ) )
+			{
+				throw new ApiError( BAD, "受け取れるミッションではありません。" );
+			}
+			List< object > cards = new List< object >();
+			foreach( ServerMission mission in targets )
+			{
+				Dictionary< string, object > row = c.Player.Master.Rows( "mission_" + mission.Kind ).FirstOrDefault( r => Json.Long( r, "mission_no" ) == mission.MissionNo ) ?? new Dictionary< string, object >();
+				Dictionary< string, object > emission = c.Player.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == mission.EmissionItemNo );
+				if( emission != null )
+				{
+					cards.AddRange( c.Player.Give( ( int )Json.Long( emission, "item_no" ), Math.Max( 1, ( int )Json.Long( row, "emission_item_cnt" ) ) ) );
+				}
+				mission.State = 2;
+				mission.ReceivedDate = Player.Date( Player.Now() );
+			}
+			return new Dictionary< string, object > { { "card", cards }, { "missions", c.Player.MissionsJson() }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() } };
+		}
+
+		// ---- フレンド・招待 --------------------------------------------------------
+
+		private static ServerOther Other( Call c )
+		{
+			ServerOther other = c.Player.FindOther( c.Str( "friendCode" ) );
+			if( other == null )
+			{
+				throw new ApiError( NOT_FOUND, "プレイヤーが見つかりません。" );
+			}
+			return other;
+		}
+
+		/// <summary>Moves a friend status (0 none, 1 friend, 2 request received, 3 request sent) from one of _from to _to.</summary>
+		private static object FriendStatus( Call c, int[] _from, int _to )
+		{
+			ServerOther other = Other( c );
+			if( !_from.Contains( other.FriendStatus ) )
+			{
+				throw new ApiError( BAD, "この操作はできません。" );
+			}
+			other.FriendStatus = _to;
+			return new Dictionary< string, object > { { "helpers", c.Player.HelpersJson() } };
+		}
+
+		private static object Invite( Call c )
+		{
+			if( c.Str( "friendCode" ) == c.Player.FriendCode )
+			{
+				throw new ApiError( BAD, "自分の招待コードは入力できません。" );
+			}
+			Other( c );
+			c.Player.InviteCnt++;
+			c.Player.Give( Player.GEM, 10 );
+			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
+		}
+
+		// ---- 対人戦 ---------------------------------------------------------------
+
+		private static object PvpData( Call c )
+		{
+			DateTime now = Player.Now();
+			List< object > list = new List< object > { new Dictionary< string, object > { { "eventNo", 1 }, { "typeNo", 1 }, { "rankingEmissionNo", 0 } } };
+			foreach( Dictionary< string, object > row in c.Player.Master.Rows( "pvp_async" ).Where( r => Json.Long( r, "event_no" ) > 1 ) )
+			{
+				DateTime start, end;
+				if( DateTime.TryParse( Json.Str( row, "start_date" ), out start ) && DateTime.TryParse( Json.Str( row, "end_date" ), out end ) && start <= now && now <= end )
+				{
+					list.Add( new Dictionary< string, object > { { "eventNo", Json.Long( row, "event_no" ) }, { "typeNo", Json.Long( row, "type_no" ) }, { "rankingEmissionNo", Json.Long( row, "ranking_emission_no" ) } } );
+				}
+			}
+			return new Dictionary< string, object > {
+				{ "pvpList", list }, { "pvpEvent", new List< object >() },
+				{ "pvpUser", new Dictionary< string, object > { { "gradeNo", c.Player.GradeNo }, { "starPt", c.Player.StarPt } } },
+				{ "nextStar", ( c.Player.StarPt / 10 + 1 ) * 10 },
+			};
+		}
+
+		private static Dictionary< string, object > Rival( ServerOther _other )
+		{
+			return new Dictionary< string, object > {
+				{ "friendCode", _other.FriendCode }, { "playerName", _other.Name }, { "comment", _other.Comment }, { "level", _other.Level }, { "titleNo", _other.TitleNo },
+				{ "gradeNo", _other.GradeNo }, { "starPt", _other.StarPt }, { "getBonus", 0 }, { "getPoint", 1 + _other.GradeNo },
+				{ "itemNo", _other.Team[ 0 ].ItemNo }, { "cardLevel", _other.Team[ 0 ].Level },
+			};
+		}
+
+		private static object StartPvp( Call c )
+		{
+			ServerOther rival = Other( c );
+			if( c.Player.BattlePnt <= 0 )
+			{
+				throw new ApiError( BAD, "バトルポイントが足りません。" );
+			}
+			c.Player.BattlePnt--;
+			c.Player.BattleNo++;
+			Dictionary< string, object > team = new Dictionary< string, object > { { "leaderSerial", rival.Team[ 0 ].Serial }, { "name", rival.Name + "のチーム" } };
+			Dictionary< string, object > param = new Dictionary< string, object >();
+			for( int i = 0; i < rival.Team.Count; i++ )
+			{
+				team[ "cardSerial" + ( i + 1 ) ] = rival.Team[ i ].Serial;
+				param[ "cardSerial" + ( i + 1 ) ] = rival.Team[ i ].ToBattleJson();
+			}
+			team[ "cardParam" ] = param;
+			return new Dictionary< string, object > {
+				{ "battleNo", c.Player.BattleNo },
+				{ "enemyData", new Dictionary< string, object > { { "playerName", rival.Name }, { "titleNo", rival.TitleNo }, { "level", rival.Level }, { "comment", rival.Comment }, { "team", team } } },
+				{ "player", c.Player.PlayerJson() },
+			};
+		}
+
+		/// <summary>対戦終了: 今のバトルの結果だけ受け付け、勝てばスターポイント3。</summary>
+		private static object EndPvp( Call c )
+		{
+			if( c.Int( "battleNo" ) != c.Player.BattleNo )
+			{
+				throw new ApiError( BAD, "バトル情報が正しくありません。" );
+			}
+			if( c.Int( "result" ) == 1 )
+			{
+				c.Player.StarPt += 3;
+			}
+			c.Player.BattleNo++;
+			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
+		}
+
+		/// <summary>ランキング: 自分と他のプレイヤー(フレンドだけも可)をスターポイント順に。</summary>
+		private static object Ranking( Call c )
+		{
+			Player p = c.Player;
+			var entries = p.Others.Where( o => c.Int( "isFriend" ) == 0 || o.FriendStatus == 1 )
+				.Select( o => new { Name = o.Name, o.TitleNo, Point = o.StarPt, Own = 0, Team = o.Team } ).ToList();
+			entries.Add( new { Name = p.Name, TitleNo = p.TitleNo, Point = p.StarPt, Own = 1, Team = p.Cards.Take( 3 ).ToList() } );
+			List< object > list = new List< object >();
+			int rank = 0, myRank = 0;
+			foreach( var e in entries.OrderByDescending( e => e.Point ) )
+			{
+				rank++;
+				if( e.Own == 1 )
+				{
+					myRank = rank;
+				}
+				Dictionary< string, object > team = new Dictionary< string, object >();
+				for( int i = 0; i < e.Team.Count; i++ )
+				{
+					team[ "item_no" + ( i + 1 ) ] = e.Team[ i ].ItemNo;
+				}
+				list.Add( new Dictionary< string, object > { { "rank", rank }, { "playerName", e.Name }, { "titleNo", e.TitleNo }, { "isOwn", e.Own }, { "point", e.Point }, { "winCnt", 0 }, { "maxWinSerial", 0 }, { "maxDamage", 0 }, { "team", team } } );
+			}
+			return new Dictionary< string, object > { { "rank_list", list }, { "my_data", new Dictionary< string, object > { { "rank", myRank }, { "page", 1 } } }, { "total_page", 1 } };
+		}
+
+		// ---- ショップ・地区ボーナス -------------------------------------------------
+
+		private static object Buy( Call c )
+		{
+			Player p = c.Player;
+			int shopNo = c.Int( "shopNo" );
+			if( shopNo < 1 || shopNo > 4 )
+			{
+				throw new ApiError( BAD, "この商品はありません。" );
+			}
+			p.PayGem( GEM_COST );
+			switch( shopNo )
+			{
+			case 1: p.Stamina = Math.Max( p.Stamina, p.StaminaMax ); break;
+			case 2: p.BattlePnt = Math.Max( p.BattlePnt, p.BattleMax ); break;
+			case 3: p.CharaMax += 5; break;
+			case 4: p.TeamMax += 1; break;
+			}
+			return new Dictionary< string, object > { { "player", p.PlayerJson() } };
+		}
+
+		private static object SetAreaAbility( Call c )
+		{
+			int areaNo = c.Int( "areaNo" );
+			List< object > unlock = c.Player.AreaAbilityUnlock.ContainsKey( areaNo ) ? c.Player.AreaAbilityUnlock[ areaNo ] : new List< object >();
+			List< object > setting = c.List( "setting" );
+			if( setting.Any( s => !unlock.Any( u => Convert.ToInt64( u ) == Convert.ToInt64( s ) ) ) )
+			{
+				throw new ApiError( BAD, "解放されていない地区ボーナスです。" );
+			}
+			c.Player.AreaAbilitySetting[ areaNo ] = setting.Select( s => ( object )Convert.ToInt64( s ) ).ToList();
+			return new Dictionary< string, object > { { "areaAbility", c.Player.AreaAbilityJson() }, { "setting", c.Player.AreaAbilitySetting[ areaNo ] }, { "unlock", unlock } };
+		}
+
+		/// <summary>地区ボーナスの解放: マスターの解放素材とゼニーを払う。</summary>
+		private static object UnlockAreaAbility( Call c )
+		{
+			Dictionary< string, object > row = c.Player.Master.Rows( "area_ability" ).FirstOrDefault( r => Json.Long( r, "area_ability_no" ) == c.Long( "areaAbilityNo" ) );
+			if( row == null )
+			{
+				throw new ApiError( NOT_FOUND, "地区ボーナスが見つかりません。" );
+			}
+			int areaNo = ( int )Json.Long( row, "area_no" );
+			if( !c.Player.AreaAbilityUnlock.ContainsKey( areaNo ) )
+			{
+				c.Player.AreaAbilityUnlock[ areaNo ] = new List< object >();
+			}
+			List< object > unlock = c.Player.AreaAbilityUnlock[ areaNo ];
+			if( unlock.Any( u => Convert.ToInt64( u ) == c.Long( "areaAbilityNo" ) ) )
+			{
+				throw new ApiError( BAD, "既に解放されています。" );
+			}
+			for( int i = 1; i <= 3; i++ )
+			{
+				int itemNo = ( int )Json.Long( row, "unlock_item" + i + "_no" ), cnt = ( int )Json.Long( row, "unlock_item" + i + "_cnt" );
+				if( itemNo > 0 && ( !c.Player.Items.ContainsKey( itemNo ) || c.Player.Items[ itemNo ] < cnt ) )
+				{
+					throw new ApiError( BAD, "素材が足りません。" );
+				}
+			}
+			if( c.Player.Zeni < Json.Long( row, "unlock_zeni" ) )
+			{
+				throw new ApiError( BAD, "ゼニーが足りません。" );
+			}
+			for( int i = 1; i <= 3; i++ )
+			{
+				int itemNo = ( int )Json.Long( row, "unlock_item" + i + "_no" );
+				if( itemNo > 0 )
+				{
+					c.Player.Items[ itemNo ] -= ( int )Json.Long( row, "unlock_item" + i + "_cnt" );
+				}
+			}
+			c.Player.Zeni -= Json.Long( row, "unlock_zeni" );
+			unlock.Add( c.Long( "areaAbilityNo" ) );
+			return new Dictionary< string, object > {
+				{ "areaAbility", c.Player.AreaAbilityJson() }, { "items", c.Player.ItemsJson() }, { "player", c.Player.PlayerJson() },
+				{ "setting", c.Player.AreaAbilitySetting.ContainsKey( areaNo ) ? c.Player.AreaAbilitySetting[ areaNo ] : new List< object >() }, { "unlock", unlock },
+			};
+		}
+	}
+}

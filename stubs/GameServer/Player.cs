@@ -1,0 +1,353 @@
+// Stand-in for the game's server (not part of the game): the one in-memory player that the stand-in serves,
+// seeded from the shipped master data (cards and items that the master lists), in the JSON shapes the client reads.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public class ServerCard
+	{
+		public long Serial;
+		public int ItemNo, RareNo, Level = 1, Exp, IsLock, Attack, Hp, Recover, LbAttack, LbHp, LbRecover, SpecialAttackLevel = 1, Price;
+		public int Style1No, Style1Lv = 1, Style1Exp, Style2No, Style2Lv = 1, Style2Exp;
+		public string CreateDate;
+
+		public Dictionary< string, object > ToJson()
+		{
+			return new Dictionary< string, object > {
+				{ "cardSerial", Serial }, { "itemNo", ItemNo }, { "cardLevel", Level }, { "exp", Exp }, { "isLock", IsLock },
+				{ "attack", Attack }, { "hp", Hp }, { "recover", Recover },
+				{ "limitbreakAttack", LbAttack }, { "limitbreakHp", LbHp }, { "limitbreakRecover", LbRecover },
+				{ "specialAttackLevel", SpecialAttackLevel }, { "createDate", CreateDate }, { "price", Price }, { "isNew", 0 },
+				{ "style1", new Dictionary< string, object > { { "charaStyleNo", Style1No }, { "styleLevel", Style1Lv }, { "exp", Style1Exp } } },
+				{ "style2", new Dictionary< string, object > { { "charaStyleNo", Style2No }, { "styleLevel", Style2Lv }, { "exp", Style2Exp } } },
+			};
+		}
+
+		/// <summary>The form a battle reads (team members, PvP enemies).</summary>
+		public Dictionary< string, object > ToBattleJson()
+		{
+			return new Dictionary< string, object > {
+				{ "cardSerial", Serial }, { "itemNo", ItemNo }, { "cardLevel", Level }, { "attack", Attack + LbAttack }, { "hp", Hp + LbHp }, { "recover", Recover + LbRecover },
+				{ "styleNo1", Style1No }, { "styleLevel1", Style1Lv }, { "styleNo2", Style2No }, { "styleLevel2", Style2Lv },
+				{ "specialAttackLevel", SpecialAttackLevel }, { "dropPoint", 10 },
+			};
+		}
+	}
+
+	public class ServerGift
+	{
+		public int GiftNo, ItemNo, ItemCnt;
+		public string Title, Body, CreateDate, PeriodEnd;
+
+		public Dictionary< string, object > ToJson()
+		{
+			return new Dictionary< string, object > { { "giftNo", GiftNo }, { "itemNo", ItemNo }, { "itemCnt", ItemCnt }, { "title", Title }, { "body", Body }, { "createDate", CreateDate }, { "periodEnd", PeriodEnd } };
+		}
+	}
+
+	public class ServerMission
+	{
+		public string Kind;		// normal / daily / event
+		public int MissionNo, Progress, CompValue, State;	// State 0 in progress, 1 completed, 2 received
+		public string CompleteDate = string.Empty, ReceivedDate = string.Empty, DailyLimit = string.Empty;
+		public int EmissionItemNo;
+
+		public Dictionary< string, object > ToJson()
+		{
+			return new Dictionary< string, object > { { "missionNo", MissionNo }, { "progress", Progress }, { "state", State }, { "completeDate", CompleteDate }, { "receivedDate", ReceivedDate }, { "dailyLimit", DailyLimit } };
+		}
+	}
+
+	/// <summary>Another player: a friend, a friend request, or a PvP rival.</summary>
+	public class ServerOther
+	{
+		public string FriendCode, Name, Comment;
+		public int Level, TitleNo, GradeNo, StarPt, FriendStatus, LocationNo;
+		public List< ServerCard > Team = new List< ServerCard >();
+
+		public Dictionary< string, object > ToHelperJson( string _now )
+		{
+			ServerCard leader = Team[ 0 ];
+			return new Dictionary< string, object > {
+				{ "friendCode", FriendCode }, { "playerName", Name }, { "comment", Comment }, { "level", Level }, { "gradeNo", GradeNo }, { "titleNo", TitleNo },
+				{ "friendStatus", FriendStatus }, { "isHelper", 1 }, { "locationNo", LocationNo }, { "updateDate", _now }, { "endDate", string.Empty },
+				{ "leaderCard", new Dictionary< string, object > {
+					{ "cardSerial", leader.Serial }, { "itemNo", leader.ItemNo }, { "rareNo", leader.RareNo }, { "cardLevel", leader.Level }, { "status", 0 },
+					{ "attack", leader.Attack }, { "hp", leader.Hp }, { "recover", leader.Recover },
+					{ "limitbreakAttack", leader.LbAttack }, { "limitbreakHp", leader.LbHp }, { "limitbreakRecover", leader.LbRecover },
+					{ "specialAttackLevel", leader.SpecialAttackLevel }, { "style1No", leader.Style1No }, { "style1Lv", leader.Style1Lv }, { "style2No", leader.Style2No }, { "style2Lv", leader.Style2Lv },
+				} },
+			};
+		}
+	}
+
+	public class Player
+	{
+		public const int ZENI = 2000001;
+		public const int GEM = 2000003;
+
+		public string UserloginId = string.Empty, Password = string.Empty, FriendCode = string.Empty, InheritPassword = string.Empty;
+		public string Name = string.Empty, Comment = string.Empty;
+		public int Step, Level = 1, Exp, NeedExp = 100, Stamina = 30, StaminaMax = 30, BattlePnt = 5, BattleMax = 5;
+		public int CharaMax = 100, TeamMax = 2, TitleNo, GradeNo = 1, StarPt, PushStatus = 1, InviteCnt;
+		public long Zeni = 10000, FreeGem = 100, PaidGem;
+		public DateTime RegistTime = Now();
+		public List< ServerCard > Cards = new List< ServerCard >();
+		public Dictionary< string, object > Team;		// { selectTeamNo, teams:[{teamNo, name, leaderSerial, cards:[{cardSerial, slotNo}]}] } as set
+		public SortedDictionary< int, int > Items = new SortedDictionary< int, int >();
+		public SortedDictionary< int, int > Quests = new SortedDictionary< int, int >();	// questNo -> complete flag
+		public List< ServerGift > Gifts = new List< ServerGift >();
+		public List< ServerGift > ReceivedGifts = new List< ServerGift >();
+		public List< ServerMission > Missions = new List< ServerMission >();
+		public List< ServerOther > Others = new List< ServerOther >();
+		public Dictionary< int, List< object > > AreaAbilitySetting = new Dictionary< int, List< object > >();
+		public Dictionary< int, List< object > > AreaAbilityUnlock = new Dictionary< int, List< object > >();
+		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
+		public List< long > Temporary = new List< long >();
+		public int BattleNo;
+
+		private long nextSerial = 100000000000000001;
+		private int nextGiftNo = 1;
+		public readonly MasterData Master;
+
+		public static DateTime Now() { return DateTime.Now; }
+		public static string Date( DateTime _time ) { return _time.ToString( "yyyy-MM-dd HH:mm:ss" ); }
+
+		public Player( MasterData _master )
+		{
+			this.Master = _master;
+			List< Dictionary< string, object > > cards = _master.Rows( "card" ).Where( r => Json.Long( r, "item_no" ) > 0 && Json.Long( r, "item_no" ) < 2000000 ).ToList();
+			List< Dictionary< string, object > > styles = _master.Rows( "chara_style" );
+			int style1 = styles.Count > 0 ? ( int )Json.Long( styles[ 0 ], "chara_style_no" ) : 0;
+			int style2 = styles.Count > 1 ? ( int )Json.Long( styles[ 1 ], "chara_style_no" ) : 0;
+
+			// カード4枚、チーム2つ。
+			for( int i = 0; i < 4 && cards.Count > 0; i++ )
+			{
+				this.Cards.Add( this.NewCard( ( int )Json.Long( cards[ i % cards.Count ], "item_no" ), style1, style2 ) );
+			}
+			List< object > team1 = new List< object >();
+			for( int i = 0; i < 3 && i < this.Cards.Count; i++ )
+			{
+				team1.Add( new Dictionary< string, object > { { "cardSerial", this.Cards[ i ].Serial }, { "slotNo", i + 1 } } );
+			}
+			List< object > team2 = new List< object >();
+			if( this.Cards.Count > 3 )
+			{
+				team2.Add( new Dictionary< string, object > { { "cardSerial", this.Cards[ 3 ].Serial }, { "slotNo", 1 } } );
+			}
+			this.Team = new Dictionary< string, object > {
+				{ "selectTeamNo", 1 },
+				{ "teams", new List< object > {
+					new Dictionary< string, object > { { "teamNo", 1 }, { "name", "チーム1" }, { "leaderSerial", this.Cards.Count > 0 ? this.Cards[ 0 ].Serial : 0 }, { "cards", team1 } },
+					new Dictionary< string, object > { { "teamNo", 2 }, { "name", "チーム2" }, { "leaderSerial", this.Cards.Count > 3 ? this.Cards[ 3 ].Serial : 0 }, { "cards", team2 } },
+				} },
+			};
+
+			// アイテム(ゼニーとジェム以外)を少し。
+			foreach( Dictionary< string, object > item in _master.Rows( "item" ).Where( r => Json.Long( r, "item_no" ) >= 2000000 && Json.Long( r, "item_no" ) != ZENI && Json.Long( r, "item_no" ) != GEM ).Take( 3 ) )
+			{
+				this.Items[ ( int )Json.Long( item, "item_no" ) ] = 5;
+			}
+
+			// 最初のクエストを解放。
+			List< Dictionary< string, object > > quests = _master.Rows( "quest" ).OrderBy( r => Json.Long( r, "quest_no" ) ).ToList();
+			if( quests.Count > 0 )
+			{
+				this.Quests[ ( int )Json.Long( quests[ 0 ], "quest_no" ) ] = 0;
+			}
+
+			// プレゼント: ジェムとカード。
+			this.AddGift( GEM, 10, "ログインボーナス", "ジェムをプレゼント！" );
+			if( cards.Count > 0 )
+			{
+				this.AddGift( ( int )Json.Long( cards[ cards.Count - 1 ], "item_no" ), 1, "キャラプレゼント", "キャラをプレゼント！" );
+			}
+
+			// ミッション: 1件目は達成済み。
+			foreach( string kind in new[] { "normal", "daily", "event" } )
+			{
+				foreach( Dictionary< string, object > row in _master.Rows( "mission_" + kind ).Take( 2 ) )
+				{
+					ServerMission mission = new ServerMission { Kind = kind, MissionNo = ( int )Json.Long( row, "mission_no" ), CompValue = ( int )Json.Long( row, "comp_value" ), EmissionItemNo = ( int )Json.Long( row, "emission_item_no" ) };
+					if( kind == "daily" )
+					{
+						mission.DailyLimit = Date( Now().Date.AddDays( 1 ).AddSeconds( -1 ) );
+					}
+					if( this.Missions.Count == 0 )
+					{
+						mission.State = 1;
+						mission.Progress = mission.CompValue;
+						mission.CompleteDate = Date( Now() );
+					}
+					this.Missions.Add( mission );
+				}
+			}
+
+			// フレンド2人、申請1人、対戦相手3人。
+			string[] names = { "たけし", "ひろし", "まさお", "ゆうき", "さとる", "けんじ" };
+			for( int i = 0; i < names.Length && cards.Count > 0; i++ )
+			{
+				ServerOther other = new ServerOther { FriendCode = ( 11111110 + i ).ToString(), Name = names[ i ], Comment = "よろしく！", Level = 10 + i * 5, TitleNo = 0, GradeNo = 1 + i % 3, StarPt = i * 10 };
+				other.FriendStatus = i < 2 ? 1 : i == 2 ? 2 : 0;
+				for( int c = 0; c < 3; c++ )
+				{
+					ServerCard card = this.NewCard( ( int )Json.Long( cards[ ( i + c ) % cards.Count ], "item_no" ), style1, style2 );
+					card.Level = 5 + i;
+					other.Team.Add( card );
+				}
+				this.Others.Add( other );
+			}
+		}
+
+		public ServerCard NewCard( int _itemNo, int _style1, int _style2 )
+		{
+			Dictionary< string, object > row = this.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == _itemNo ) ?? new Dictionary< string, object >();
+			return new ServerCard {
+				Serial = this.nextSerial++, ItemNo = _itemNo, RareNo = ( int )Json.Long( row, "rare_no" ), CreateDate = Date( Now() ),
+				Attack = ( int )Json.Long( row, "attack_min" ), Hp = ( int )Json.Long( row, "hp_min" ), Recover = ( int )Json.Long( row, "recover_min" ),
+				Price = Math.Max( 100, ( int )Json.Long( row, "base_price" ) ), Style1No = _style1, Style2No = _style2,
+			};
+		}
+
+		public void AddGift( int _itemNo, int _itemCnt, string _title, string _body )
+		{
+			this.Gifts.Add( new ServerGift { GiftNo = this.nextGiftNo++, ItemNo = _itemNo, ItemCnt = _itemCnt, Title = _title, Body = _body, CreateDate = Date( Now() ), PeriodEnd = Date( Now().AddDays( 30 ) ) } );
+		}
+
+		public ServerCard FindCard( long _serial )
+		{
+			return this.Cards.FirstOrDefault( c => c.Serial == _serial );
+		}
+
+		public ServerOther FindOther( string _friendCode )
+		{
+			return this.Others.FirstOrDefault( o => o.FriendCode == _friendCode );
+		}
+
+		public List< long > TeamSerials()
+		{
+			List< long > serials = new List< long >();
+			foreach( Dictionary< string, object > team in ( List< object > )this.Team[ "teams" ] )
+			{
+				foreach( Dictionary< string, object > card in ( List< object > )team[ "cards" ] )
+				{
+					serials.Add( Json.Long( card, "cardSerial" ) );
+				}
+			}
+			return serials;
+		}
+
+		/// <summary>Adds what an item number stands for: a card below 2000000, zeni, gems, or an item. New cards are returned.</summary>
+		public List< object > Give( int _itemNo, int _count )
+		{
+			List< object > cards = new List< object >();
+			if( _itemNo < 2000000 )
+			{
+				for( int i = 0; i < _count; i++ )
+				{
+					ServerCard card = this.NewCard( _itemNo, 0, 0 );
+					this.Cards.Add( card );
+					cards.Add( card.ToJson() );
+				}
+			}
+			else if( _itemNo == ZENI )
+			{
+				this.Zeni += _count;
+			}
+			else if( _itemNo == GEM )
+			{
+				this.FreeGem += _count;
+			}
+			else
+			{
+				this.Items[ _itemNo ] = ( this.Items.ContainsKey( _itemNo ) ? this.Items[ _itemNo ] : 0 ) + _count;
+			}
+			return cards;
+		}
+
+		/// <summary>Pays gems, free ones first.</summary>
+		public void PayGem( long _gem )
+		{
+			if( this.FreeGem + this.PaidGem < _gem )
+			{
+				throw new ApiError( Server.STATUS_BAD_REQUEST, "ジェムが足りません。" );
+			}
+			long free = Math.Min( this.FreeGem, _gem );
+			this.FreeGem -= free;
+			this.PaidGem -= _gem - free;
+		}
+
+		public Dictionary< string, object > PlayerJson()
+		{
+			return new Dictionary< string, object > {
+				{ "playerName", Name }, { "comment", Comment }, { "stamina", Stamina }, { "staminaMax", StaminaMax },
+				{ "remainSecStamina", 0 }, { "remainSecStaminaMax", 0 }, { "remainSecBattle", 0 }, { "remainSecBattleMax", 0 },
+				{ "level", Level }, { "exp", Exp }, { "needExp", NeedExp }, { "expTotal", Exp }, { "zeni", Zeni },
+				{ "charaMax", CharaMax }, { "teamMax", TeamMax }, { "step", Step }, { "battlePnt", BattlePnt }, { "battleMax", BattleMax },
+				{ "totalGem", FreeGem + PaidGem }, { "paidGem", PaidGem }, { "freeGem", FreeGem }, { "starPt", StarPt }, { "gradeNo", GradeNo },
+				{ "charaSysLimit", 500 }, { "teamSysLimit", 10 }, { "leaderSerial", Json.Long( ( Dictionary< string, object > )( ( List< object > )Team[ "teams" ] )[ 0 ], "leaderSerial" ) },
+				{ "titleNo", TitleNo }, { "registTime", Date( RegistTime ) },
+			};
+		}
+
+		public List< object > ItemsJson()
+		{
+			return this.Items.Select( p => ( object )new Dictionary< string, object > { { "itemNo", p.Key }, { "itemCnt", p.Value } } ).ToList();
+		}
+
+		public Dictionary< string, object > MissionsJson()
+		{
+			Dictionary< string, object > json = new Dictionary< string, object >();
+			foreach( string kind in new[] { "normal", "daily", "event" } )
+			{
+				json[ kind ] = this.Missions.Where( m => m.Kind == kind ).Select( m => ( object )m.ToJson() ).ToList();
+			}
+			return json;
+		}
+
+		public List< object > HelpersJson()
+		{
+			string now = Date( Now() );
+			return this.Others.Where( o => o.FriendStatus != 0 ).Select( o => ( object )o.ToHelperJson( now ) ).ToList();
+		}
+
+		/// <summary>Everything getUserData answers.</summary>
+		public Dictionary< string, object > UserDataJson()
+		{
+			return new Dictionary< string, object > {
+				{ "player", PlayerJson() },
+				{ "cards", this.Cards.Select( c => ( object )c.ToJson() ).ToList() },
+				{ "team", this.Team },
+				{ "items", ItemsJson() },
+				{ "quests", QuestsJson() },
+				{ "spQuests", new List< object >() },
+				{ "areaAbility", AreaAbilityJson() },
+				{ "area", new List< object >() },
+				{ "gacha", this.GachaPlayCnt.Select( g => ( object )new Dictionary< string, object > { { "gachaDoNo", g.Key }, { "gachaPlayCnt", g.Value } } ).ToList() },
+				{ "helpers", HelpersJson() },
+				{ "missions", MissionsJson() },
+				{ "giftNum", this.Gifts.Count },
+				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", 1 }, { "battleNo", this.BattleNo } } },
+				{ "eventItems", new List< object >() },
+				{ "eventBattles", new List< object >() },
+			};
+		}
+
+		public List< object > QuestsJson()
+		{
+			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", 0 } } ).ToList();
+		}
+
+		public List< object > AreaAbilityJson()
+		{
+			return this.AreaAbilitySetting.Keys.Union( this.AreaAbilityUnlock.Keys ).Select( areaNo => ( object )new Dictionary< string, object > {
+				{ "areaNo", areaNo },
+				{ "setting", this.AreaAbilitySetting.ContainsKey( areaNo ) ? this.AreaAbilitySetting[ areaNo ] : new List< object >() },
+				{ "unlock", this.AreaAbilityUnlock.ContainsKey( areaNo ) ? this.AreaAbilityUnlock[ areaNo ] : new List< object >() },
+			} ).ToList();
+		}
+	}
+}

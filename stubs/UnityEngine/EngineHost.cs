@@ -1,0 +1,725 @@
+// The engine stand-in (not Unity): EngineHost is the engine's own loop, which host/ and the tests drive (see /work/notes/engine_api.md).
+// It keeps the scene (every GameObject, in creation order), runs the MonoBehaviour life cycle, the coroutines, Invoke timers and
+// delayed destruction, and acts as the input system (Tap, Type). Time advances by a fixed 1/30 s per frame, so runs repeat exactly.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		public const float FrameTime = 1f / 30f;
+
+		public static string DataPath = Path.Combine(Path.GetTempPath(), "engine_data");
+		public static string ResourcesPath = "Resources";
+
+		public static event Action<string> Log;
+
+		/// <summary>Set by Application.Quit.</summary>
+		public static bool QuitRequested;
+
+		// user layers by name (8..31), in the order first asked for
+		private static List<string> s_userLayers = new List<string>();
+
+		internal static int UserLayer(string _name)
+		{
+			int i = s_userLayers.IndexOf(_name);
+			if (i < 0)
+			{
+				if (s_userLayers.Count >= 24) return -1;
+				s_userLayers.Add(_name);
+				i = s_userLayers.Count - 1;
+			}
+			return 8 + i;
+		}
+
+		private static List<GameObject> s_objects = new List<GameObject>();
+		private static long s_nextOrder = 0;
+		private static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+		private static List<Coroutine> s_coroutines = new List<Coroutine>();
+		private static List<InvokeEntry> s_invokes = new List<InvokeEntry>();
+		private static List<Object> s_pendingDestroy = new List<Object>();
+		private static List<KeyValuePair<float, Object>> s_timedDestroy = new List<KeyValuePair<float, Object>>();
+		private static bool s_inEndOfFrame = false;
+
+		private const int WaitNextFrame = 0;
+		private const int WaitSeconds = 1;
+		private const int WaitEndOfFrame = 2;
+		private const int WaitChild = 3;
+		private const int WaitCustom = 4;
+
+		private class InvokeEntry
+		{
+			public MonoBehaviour Owner;
+			public string Method;
+			public float Time;
+			public float Repeat;
+		}
+
+		internal static void WriteLog(string _line)
+		{
+			Console.WriteLine(_line);
+			Action<string> log = Log;
+			if (log != null) log(_line);
+		}
+
+		// ---- the scene ----
+
+		internal static void Register(GameObject _go)
+		{
+			_go.m_order = ++s_nextOrder;
+			s_objects.Add(_go);
+		}
+
+		internal static List<GameObject> AllObjects()
+		{
+			List<GameObject> result = new List<GameObject>(s_objects.Count);
+			foreach (GameObject go in s_objects)
+			{
+				if (!go.m_destroyed) result.Add(go);
+			}
+			return result;
+		}
+
+		public static GameObject[] Roots()
+		{
+			List<GameObject> result = new List<GameObject>();
+			foreach (GameObject go in s_objects)
+			{
+				if (!go.m_destroyed && go.m_transform.m_parent == null) result.Add(go);
+			}
+			return result.ToArray();
+		}
+
+		internal static int RootIndex(GameObject _go)
+		{
+			return Array.IndexOf(Roots(), _go);
+		}
+
+		/// <summary>"Root/child/grandchild" from the roots (active roots first); under a placeholder, missing children are made as Find does.</summary>
+		public static GameObject FindPath(string _path)
+		{
+			if (string.IsNullOrEmpty(_path)) return null;
+			string path = _path.Trim().TrimStart('/');
+			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
+			string rest = slash < 0 ? null : path.Substring(slash + 1);
+			GameObject[] roots = Roots();
+			for (int pass = 0; pass < 2; pass++)
+			{
+				foreach (GameObject root in roots)
+				{
+					if (root.name != first || root.activeSelf != (pass == 0)) continue;
+					if (rest == null) return root;
+					Transform t = root.transform.Find(rest);
+					if (t != null) return t.gameObject;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>A fresh start: every object destroyed, no coroutines or timers, time and frame count 0, PlayerPrefs in memory cleared.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in Roots())
+			{
+				try { DestroyNow(go); }
+				catch (Exception e) { LogException(e); }
+			}
+			s_objects.Clear();
+			s_behaviours.Clear();
+			s_coroutines.Clear();
+			s_invokes.Clear();
+			s_pendingDestroy.Clear();
+			s_timedDestroy.Clear();
+			s_inEndOfFrame = false;
+			Time.reset();
+			PlayerPrefs.reset();
+			Resources.reset();
+			Random.InitState(0);
+		}
+
+		// ---- life cycle ----
+
+		private class Messages
+		{
+			public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy;
+		}
+
+		private static Dictionary<Type, Messages> s_messages = new Dictionary<Type, Messages>();
+		private static Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+
+		// a method of the script by name (any visibility, declared on the type or a base of it below MonoBehaviour)
+		internal static MethodInfo FindMethod(Type _type, string _name, int _argCount)
+		{
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(_type, _name + "/" + _argCount);
+			MethodInfo found;
+			if (s_methods.TryGetValue(key, out found)) return found;
+			for (Type t = _type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name != _name || m.IsGenericMethodDefinition) continue;
+					int n = m.GetParameters().Length;
+					if (n == _argCount || (_argCount < 0 && n <= 1))
+					{
+						found = m;
+						break;
+					}
+				}
+				if (found != null) break;
+			}
+			s_methods[key] = found;
+			return found;
+		}
+
+		private static Messages messagesOf(Type _type)
+		{
+			Messages m;
+			if (s_messages.TryGetValue(_type, out m)) return m;
+			m = new Messages();
+			m.Awake = FindMethod(_type, "Awake", 0);
+			m.OnEnable = FindMethod(_type, "OnEnable", 0);
+			m.Start = FindMethod(_type, "Start", 0);
+			m.Update = FindMethod(_type, "Update", 0);
+			m.LateUpdate = FindMethod(_type, "LateUpdate", 0);
+			m.OnDisable = FindMethod(_type, "OnDisable", 0);
+			m.OnDestroy = FindMethod(_type, "OnDestroy", 0);
+			s_messages[_type] = m;
+			return m;
+		}
+
+		internal static void LogException(Exception _e)
+		{
+			while (_e is TargetInvocationException && _e.InnerException != null) _e = _e.InnerException;
+			string where = "";
+			if (_e.StackTrace != null)
+			{
+				string[] lines = _e.StackTrace.Split('\n');
+				for (int i = 0; i < lines.Length && i < 3; i++) where += " | " + lines[i].Trim();
+			}
+			WriteLog("[Exception] " + _e.GetType().Name + ": " + _e.Message + where);
+		}
+
+		private static object call(MonoBehaviour _mb, MethodInfo _m, object[] _args)
+		{
+			if (_m == null) return null;
+			try
+			{
+				return _m.Invoke(_mb, _args);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+				return null;
+			}
+		}
+
+		// SendMessage / Invoke: the method by name with no argument, or with the one argument given
+		internal static bool CallMessage(MonoBehaviour _mb, string _name, object _arg)
+		{
+			MethodInfo m = FindMethod(_mb.GetType(), _name, 0);
+			object[] args = null;
+			if (m == null || _arg != null)
+			{
+				MethodInfo m1 = FindMethod(_mb.GetType(), _name, 1);
+				if (m1 != null) { m = m1; args = new object[] { _arg }; }
+			}
+			if (m == null) return false;
+			object result = call(_mb, m, args);
+			IEnumerator routine = result as IEnumerator;
+			if (routine != null) StartCoroutine(_mb, routine, _name);
+			return true;
+		}
+
+		internal static IEnumerator CallForEnumerator(MonoBehaviour _mb, string _name, object _arg)
+		{
+			MethodInfo m = _arg != null ? FindMethod(_mb.GetType(), _name, 1) : null;
+			object[] args = null;
+			if (m != null) args = new object[] { _arg };
+			else
+			{
+				m = FindMethod(_mb.GetType(), _name, 0);
+				if (m == null)
+				{
+					m = FindMethod(_mb.GetType(), _name, 1);
+					if (m != null) args = new object[] { _arg };
+				}
+			}
+			if (m == null)
+			{
+				Debug.LogError("Coroutine '" + _name + "' couldn't be started!");
+				return null;
+			}
+			return call(_mb, m, args) as IEnumerator;
+		}
+
+		internal static void OnComponentAdded(Component _c)
+		{
+			MonoBehaviour mb = _c as MonoBehaviour;
+			if (mb == null || _c.m_gameObject.m_asset) return;
+			registerBehaviour(mb);
+			refreshBehaviour(mb);
+		}
+
+		// a component of a new clone: it joins the scene; RefreshActive on the clone runs Awake/OnEnable afterwards
+		internal static void OnComponentCloned(Component _c)
+		{
+			MonoBehaviour mb = _c as MonoBehaviour;
+			if (mb != null) registerBehaviour(mb);
+		}
+
+		private static void registerBehaviour(MonoBehaviour _mb)
+		{
+			if (_mb.m_registered) return;
+			_mb.m_registered = true;
+			s_behaviours.Add(_mb);
+		}
+
+		internal static void RefreshBehaviour(Behaviour _b)
+		{
+			MonoBehaviour mb = _b as MonoBehaviour;
+			if (mb != null && mb.m_registered) refreshBehaviour(mb);
+		}
+
+		// Awake when the object is first active, OnEnable/OnDisable when (enabled and active) changes
+		private static void refreshBehaviour(MonoBehaviour _mb)
+		{
+			if (_mb.m_destroyed || _mb.m_gameObject == null) return;
+			bool active = _mb.m_gameObject.activeInHierarchy;
+			Messages msg = messagesOf(_mb.GetType());
+			if (active && !_mb.m_awoken)
+			{
+				_mb.m_awoken = true;
+				call(_mb, msg.Awake, null);
+				if (_mb.m_destroyed) return;
+				active = _mb.m_gameObject.activeInHierarchy;
+			}
+			bool should = active && _mb.m_enabled && _mb.m_awoken;
+			if (should != _mb.m_enabledNotified)
+			{
+				_mb.m_enabledNotified = should;
+				call(_mb, should ? msg.OnEnable : msg.OnDisable, null);
+			}
+			if (!active) StopCoroutines(_mb, (Coroutine c) => true);
+		}
+
+		internal static void RefreshActive(GameObject _go)
+		{
+			if (_go == null || _go.m_destroyed || _go.m_asset) return;
+			foreach (Component c in _go.m_components.ToArray())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb != null && mb.m_registered) refreshBehaviour(mb);
+			}
+			foreach (Transform child in _go.m_transform.m_children.ToArray())
+			{
+				RefreshActive(child.m_gameObject);
+			}
+		}
+
+		// ---- destruction ----
+
+		internal static void ScheduleDestroy(Object _obj, float _t)
+		{
+			if (_t > 0f) s_timedDestroy.Add(new KeyValuePair<float, Object>(Time.time + _t, _obj));
+			else if (!s_pendingDestroy.Contains(_obj)) s_pendingDestroy.Add(_obj);
+		}
+
+		private static void processDestroy()
+		{
+			for (int i = 0; i < s_timedDestroy.Count; i++)
+			{
+				if (s_timedDestroy[i].Key <= Time.time)
+				{
+					if (!s_pendingDestroy.Contains(s_timedDestroy[i].Value)) s_pendingDestroy.Add(s_timedDestroy[i].Value);
+					s_timedDestroy.RemoveAt(i);
+					i--;
+				}
+			}
+			while (s_pendingDestroy.Count > 0)
+			{
+				Object o = s_pendingDestroy[0];
+				s_pendingDestroy.RemoveAt(0);
+				DestroyNow(o);
+			}
+		}
+
+		internal static void DestroyNow(Object _obj)
+		{
+			if (ReferenceEquals(_obj, null) || _obj.m_destroyed) return;
+			GameObject go = _obj as GameObject;
+			if (go != null)
+			{
+				List<GameObject> tree = new List<GameObject>();
+				collect(go, tree);
+				foreach (GameObject g in tree)
+				{
+					foreach (Component c in g.m_components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						if (mb != null && mb.m_enabledNotified && !mb.m_destroyed)
+						{
+							mb.m_enabledNotified = false;
+							call(mb, messagesOf(mb.GetType()).OnDisable, null);
+						}
+					}
+				}
+				foreach (GameObject g in tree)
+				{
+					foreach (Component c in g.m_components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						if (mb != null && mb.m_awoken && !mb.m_destroyed)
+						{
+							call(mb, messagesOf(mb.GetType()).OnDestroy, null);
+						}
+					}
+				}
+				if (go.m_transform.m_parent != null) go.m_transform.m_parent.m_children.Remove(go.m_transform);
+				go.m_transform.m_parent = null;
+				foreach (GameObject g in tree)
+				{
+					g.m_destroyed = true;
+					foreach (Component c in g.m_components) forget(c);
+					s_objects.Remove(g);
+				}
+				return;
+			}
+			Component comp = _obj as Component;
+			if (comp != null)
+			{
+				if (comp is Transform)
+				{
+					Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+					return;
+				}
+				MonoBehaviour mb = comp as MonoBehaviour;
+				if (mb != null)
+				{
+					if (mb.m_enabledNotified)
+					{
+						mb.m_enabledNotified = false;
+						call(mb, messagesOf(mb.GetType()).OnDisable, null);
+					}
+					if (mb.m_awoken) call(mb, messagesOf(mb.GetType()).OnDestroy, null);
+				}
+				if (comp.m_gameObject != null) comp.m_gameObject.m_components.Remove(comp);
+				forget(comp);
+				return;
+			}
+			_obj.m_destroyed = true;
+		}
+
+		private static void collect(GameObject _go, List<GameObject> _list)
+		{
+			_list.Add(_go);
+			foreach (Transform c in _go.m_transform.m_children) collect(c.m_gameObject, _list);
+		}
+
+		private static void forget(Component _c)
+		{
+			_c.m_destroyed = true;
+			MonoBehaviour mb = _c as MonoBehaviour;
+			if (mb == null) return;
+			if (mb.m_registered) s_behaviours.Remove(mb);
+			mb.m_registered = false;
+			StopCoroutines(mb, (Coroutine c) => true);
+			s_invokes.RemoveAll((InvokeEntry e) => e.Owner == mb);
+		}
+
+		// ---- coroutines ----
+
+		internal static Coroutine StartCoroutine(MonoBehaviour _owner, IEnumerator _routine, string _name)
+		{
+			if (_routine == null)
+			{
+				Debug.LogError("StartCoroutine: routine is null");
+				return null;
+			}
+			if (_owner.m_destroyed || _owner.m_gameObject == null || !_owner.m_gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + _owner.name + "' is inactive!");
+				return null;
+			}
+			Coroutine c = new Coroutine();
+			c.m_owner = _owner;
+			c.m_routine = _routine;
+			c.m_methodName = _name;
+			s_coroutines.Add(c);
+			advance(c);
+			return c;
+		}
+
+		internal static void StopCoroutines(MonoBehaviour _owner, Predicate<Coroutine> _match)
+		{
+			foreach (Coroutine c in s_coroutines.ToArray())
+			{
+				if (c.m_owner == (object)_owner && _match(c))
+				{
+					c.m_done = true;
+					s_coroutines.Remove(c);
+				}
+			}
+		}
+
+		private static void advance(Coroutine _c)
+		{
+			while (!_c.m_done)
+			{
+				bool moved;
+				try
+				{
+					moved = _c.m_routine.MoveNext();
+				}
+				catch (Exception e)
+				{
+					LogException(e);
+					_c.m_done = true;
+					s_coroutines.Remove(_c);
+					return;
+				}
+				if (_c.m_done) return;   // stopped from inside
+				if (!moved)
+				{
+					finish(_c);
+					return;
+				}
+				object y = _c.m_routine.Current;
+				_c.m_child = null;
+				_c.m_ready = null;
+				if (y == null)
+				{
+					_c.m_kind = WaitNextFrame;
+					_c.m_resumeFrame = Time.frameCount + 1;
+				}
+				else if (y is WaitForSeconds)
+				{
+					_c.m_kind = WaitSeconds;
+					_c.m_until = Time.time + ((WaitForSeconds)y).m_seconds;
+					_c.m_resumeFrame = Time.frameCount + 1;
+				}
+				else if (y is WaitForEndOfFrame)
+				{
+					_c.m_kind = WaitEndOfFrame;
+					_c.m_resumeFrame = s_inEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
+				}
+				else if (y is Coroutine || y is IEnumerator && !(y is CustomYieldInstruction))
+				{
+					Coroutine child = y as Coroutine;
+					if (child == null)
+					{
+						child = new Coroutine();
+						child.m_owner = _c.m_owner;
+						child.m_routine = (IEnumerator)y;
+						s_coroutines.Add(child);
+						advance(child);
+					}
+					if (child.m_done) continue;
+					_c.m_kind = WaitChild;
+					_c.m_child = child;
+					if (child.m_waiters == null) child.m_waiters = new List<Coroutine>();
+					child.m_waiters.Add(_c);
+				}
+				else if (y is CustomYieldInstruction)
+				{
+					CustomYieldInstruction cy = (CustomYieldInstruction)y;
+					if (!cy.keepWaiting) { _c.m_kind = WaitNextFrame; _c.m_resumeFrame = Time.frameCount + 1; }
+					else { _c.m_kind = WaitCustom; _c.m_ready = () => !cy.keepWaiting; }
+				}
+				else if (y is AsyncOperation)
+				{
+					AsyncOperation op = (AsyncOperation)y;
+					_c.m_kind = WaitCustom;
+					_c.m_ready = () => op.isDone;
+					_c.m_resumeFrame = Time.frameCount + 1;
+				}
+				else
+				{
+					_c.m_kind = WaitNextFrame;
+					_c.m_resumeFrame = Time.frameCount + 1;
+				}
+				return;
+			}
+		}
+
+		private static void finish(Coroutine _c)
+		{
+			_c.m_done = true;
+			s_coroutines.Remove(_c);
+			if (_c.m_waiters == null) return;
+			foreach (Coroutine w in _c.m_waiters.ToArray())
+			{
+				if (!w.m_done && w.m_kind == WaitChild && w.m_child == _c) advance(w);
+			}
+		}
+
+		private static void runCoroutines(bool _endOfFrame)
+		{
+			foreach (Coroutine c in s_coroutines.ToArray())
+			{
+				if (c.m_done) continue;
+				bool ready;
+				switch (c.m_kind)
+				{
+					case WaitNextFrame: ready = !_endOfFrame && Time.frameCount >= c.m_resumeFrame; break;
+					case WaitSeconds: ready = !_endOfFrame && Time.frameCount >= c.m_resumeFrame && Time.time >= c.m_until; break;
+					case WaitEndOfFrame: ready = _endOfFrame && Time.frameCount >= c.m_resumeFrame; break;
+					case WaitCustom:
+						ready = false;
+						if (!_endOfFrame && Time.frameCount >= c.m_resumeFrame)
+						{
+							try { ready = c.m_ready(); }
+							catch (Exception e) { LogException(e); c.m_done = true; s_coroutines.Remove(c); }
+						}
+						break;
+					default: ready = false; break;
+				}
+				if (ready) advance(c);
+			}
+		}
+
+		// ---- Invoke ----
+
+		internal static void AddInvoke(MonoBehaviour _owner, string _method, float _time, float _repeat)
+		{
+			InvokeEntry e = new InvokeEntry();
+			e.Owner = _owner;
+			e.Method = _method;
+			e.Time = Time.time + Math.Max(0f, _time);
+			e.Repeat = _repeat;
+			s_invokes.Add(e);
+		}
+
+		internal static void CancelInvoke(MonoBehaviour _owner, string _method)
+		{
+			s_invokes.RemoveAll((InvokeEntry e) => e.Owner == _owner && (_method == null || e.Method == _method));
+		}
+
+		internal static bool IsInvoking(MonoBehaviour _owner, string _method)
+		{
+			return s_invokes.Exists((InvokeEntry e) => e.Owner == _owner && (_method == null || e.Method == _method));
+		}
+
+		private static void runInvokes()
+		{
+			foreach (InvokeEntry e in s_invokes.ToArray())
+			{
+				if (!s_invokes.Contains(e) || e.Time > Time.time) continue;
+				if (e.Repeat > 0f) e.Time += e.Repeat;
+				else s_invokes.Remove(e);
+				if (e.Owner.m_destroyed) { s_invokes.Remove(e); continue; }
+				if (!CallMessage(e.Owner, e.Method, null)) Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
+			}
+		}
+
+		// ---- the frame ----
+
+		/// <summary>Runs frames: Start for new scripts, Update, Invoke timers, coroutines, LateUpdate, end-of-frame coroutines, destruction.</summary>
+		public static void Step(int _frames = 1)
+		{
+			for (int i = 0; i < _frames; i++) frame();
+		}
+
+		private static void frame()
+		{
+			Time.advance(FrameTime);
+			for (int pass = 0; pass < 8; pass++)
+			{
+				bool any = false;
+				foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				{
+					if (mb.m_started || mb.m_destroyed || !mb.m_awoken || !mb.isActiveAndEnabled) continue;
+					mb.m_started = true;
+					any = true;
+					object r = call(mb, messagesOf(mb.GetType()).Start, null);
+					if (r is IEnumerator && !mb.m_destroyed) StartCoroutine(mb, (IEnumerator)r, "Start");
+				}
+				if (!any) break;
+			}
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (!mb.m_started || mb.m_destroyed || !mb.isActiveAndEnabled) continue;
+				MethodInfo m = messagesOf(mb.GetType()).Update;
+				if (m != null) call(mb, m, null);
+			}
+			runInvokes();
+			runCoroutines(false);
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (!mb.m_started || mb.m_destroyed || !mb.isActiveAndEnabled) continue;
+				MethodInfo m = messagesOf(mb.GetType()).LateUpdate;
+				if (m != null) call(mb, m, null);
+			}
+			processDestroy();
+			s_inEndOfFrame = true;
+			runCoroutines(true);
+			s_inEndOfFrame = false;
+			processDestroy();
+		}
+
+		// ---- input ----
+
+		private static PointerEventData pointerAt(GameObject _go)
+		{
+			PointerEventData data = new PointerEventData(EventSystem.current);
+			Vector3 p = _go.transform.position;
+			data.position = new Vector2(p.x, p.y);
+			data.pressPosition = data.position;
+			data.pointerPressRaycast = new RaycastResult();
+			data.pointerCurrentRaycast = data.pointerPressRaycast;
+			data.pointerEnter = _go;
+			data.clickCount = 1;
+			return data;
+		}
+
+		/// <summary>As the input system does for a tap on the object: pointer down, up and click, each to the nearest handler up the hierarchy
+		/// (Button.onClick and the Toggle flip come from their click handlers). False when the object is missing or inactive.</summary>
+		public static bool Tap(string _path)
+		{
+			GameObject go = FindPath(_path);
+			if (go == null || !go.activeInHierarchy) return false;
+			PointerEventData data = pointerAt(go);
+			try
+			{
+				GameObject down = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, data, ExecuteEvents.pointerDownHandler);
+				data.pointerPress = down != null ? down : ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+				data.rawPointerPress = go;
+				data.eligibleForClick = true;
+				ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, ExecuteEvents.pointerUpHandler);
+				GameObject clickTarget = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+				if (clickTarget != null && clickTarget.activeInHierarchy) ExecuteEvents.Execute<IPointerClickHandler>(clickTarget, data, ExecuteEvents.pointerClickHandler);
+				data.eligibleForClick = false;
+				data.pointerPress = null;
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
+			return true;
+		}
+
+		/// <summary>InputField.text = text, then its onEndEdit. False when there is no InputField at the path.</summary>
+		public static bool Type(string _path, string _text)
+		{
+			GameObject go = FindPath(_path);
+			if (go == null || !go.activeInHierarchy) return false;
+			UI.InputField field = go.GetComponent<UI.InputField>();
+			if (field == null) return false;
+			try
+			{
+				field.text = _text;
+				field.onEndEdit.Invoke(field.text);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
+			return true;
+		}
+	}
+}

@@ -1,0 +1,120 @@
+// The engine stand-in (not Unity): MonoBehaviour (coroutines, Invoke) and the yield instructions.
+// The life cycle itself (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) is driven by EngineHost.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_seconds;
+		public WaitForSeconds(float _seconds) { m_seconds = _seconds; }
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		private float m_until;
+		public WaitForSecondsRealtime(float _seconds) { m_until = Time.realtimeSinceStartup + _seconds; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction
+	{
+	}
+
+	public sealed class WaitForFixedUpdate : YieldInstruction
+	{
+	}
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public virtual void Reset() { }
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		private Func<bool> m_predicate;
+		public WaitUntil(Func<bool> _predicate) { m_predicate = _predicate; }
+		public override bool keepWaiting { get { return !m_predicate(); } }
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		private Func<bool> m_predicate;
+		public WaitWhile(Func<bool> _predicate) { m_predicate = _predicate; }
+		public override bool keepWaiting { get { return m_predicate(); } }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool allowSceneActivation = true;
+		public int priority;
+
+		// every load here completes at once
+		public bool isDone { get { return true; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour m_owner;
+		internal IEnumerator m_routine;
+		internal string m_methodName;
+		internal bool m_done;
+		internal int m_kind;             // see EngineHost: what the routine waits for
+		internal int m_resumeFrame;
+		internal float m_until;
+		internal Coroutine m_child;
+		internal Func<bool> m_ready;
+		internal System.Collections.Generic.List<Coroutine> m_waiters;
+
+		internal Coroutine() { }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		[NonSerialized] internal bool m_awoken;
+		[NonSerialized] internal bool m_started;
+		[NonSerialized] internal bool m_enabledNotified;
+		[NonSerialized] internal bool m_registered;
+
+		public bool useGUILayout = true;
+
+		public Coroutine StartCoroutine(IEnumerator _routine)
+		{
+			return EngineHost.StartCoroutine(this, _routine, null);
+		}
+
+		public Coroutine StartCoroutine_Auto(IEnumerator _routine) { return StartCoroutine(_routine); }
+
+		public Coroutine StartCoroutine(string _methodName) { return StartCoroutine(_methodName, null); }
+
+		public Coroutine StartCoroutine(string _methodName, object _value)
+		{
+			IEnumerator routine = EngineHost.CallForEnumerator(this, _methodName, _value);
+			if (routine == null) return null;
+			return EngineHost.StartCoroutine(this, routine, _methodName);
+		}
+
+		public void StopCoroutine(string _methodName) { EngineHost.StopCoroutines(this, (Coroutine c) => c.m_methodName == _methodName); }
+		public void StopCoroutine(IEnumerator _routine) { EngineHost.StopCoroutines(this, (Coroutine c) => c.m_routine == _routine); }
+		public void StopCoroutine(Coroutine _routine) { EngineHost.StopCoroutines(this, (Coroutine c) => c == _routine); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, (Coroutine c) => true); }
+
+		public void Invoke(string _methodName, float _time) { EngineHost.AddInvoke(this, _methodName, _time, -1f); }
+		public void InvokeRepeating(string _methodName, float _time, float _repeatRate) { EngineHost.AddInvoke(this, _methodName, _time, _repeatRate); }
+		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
+		public void CancelInvoke(string _methodName) { EngineHost.CancelInvoke(this, _methodName); }
+		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
+		public bool IsInvoking(string _methodName) { return EngineHost.IsInvoking(this, _methodName); }
+
+		public static void print(object _message) { Debug.Log(_message); }
+	}
+}

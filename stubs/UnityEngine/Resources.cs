@@ -1,0 +1,503 @@
+// The engine stand-in (not Unity): Resources, TextAsset, AssetBundle and WWW.
+//
+// Assets. The art and prefabs of the game do not exist here. Resources.Load(path, type):
+//  - a text asset that the project ships is read from EngineHost.ResourcesPath/<path>.<any extension but .view> (TextAsset.text/bytes);
+//  - a GameObject (or untyped) request for anything else gives a placeholder prefab: an asset GameObject named after the last part of
+//    the path, outside the scene (its scripts do not run until it is instantiated), with GameObject.IsPlaceholder true;
+//  - Sprite/Texture2D/Material/Font/AudioClip/... give a blank asset named after the last part of the path; TextAsset that is not shipped
+//    gives null. The same path and type give the same asset each time.
+// A placeholder and its clones: Find/FindChild of a missing path makes placeholder children, GetComponent<T> adds T on first ask,
+// and each component added gets blank placeholders in its serialized reference fields (see Placeholders in GameObject.cs).
+//
+// The .view file. What a prefab's scripts search recursively or index cannot be made on demand, so the plainest view of such a prefab
+// ships as EngineHost.ResourcesPath/<prefab path>.view, a text file read when the placeholder prefab is made. One entry a line:
+//     # a comment (blank lines are skipped too)
+//     Panel/List/Item                 make this child path (each part a placeholder child, in file order)
+//     Panel/List/Item <Button, Text>  ... and add these components to its last part (C# type names, namespace optional)
+//     . <CharaFrame>                  components for the prefab root itself
+//     icons[3]                        an array or List field named `icons` of the root's scripts gets 3 elements
+//     Panel/List.items[5]             the same for the scripts on the child Panel/List
+// Array elements of UnityEngine.Object types are placeholder children named <field><index> (or blank assets); other element
+// types are default values. Only names and counts: no layout, art or values.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		private byte[] m_bytes;
+		private string m_text;
+
+		public TextAsset() { m_text = ""; m_bytes = new byte[0]; }
+
+		internal TextAsset(string _name, byte[] _bytes)
+		{
+			name = _name;
+			m_bytes = _bytes;
+		}
+
+		public string text
+		{
+			get
+			{
+				if (m_text == null)
+				{
+					int start = (m_bytes.Length >= 3 && m_bytes[0] == 0xEF && m_bytes[1] == 0xBB && m_bytes[2] == 0xBF) ? 3 : 0;
+					m_text = Encoding.UTF8.GetString(m_bytes, start, m_bytes.Length - start);
+				}
+				return m_text;
+			}
+		}
+
+		public byte[] bytes { get { return m_bytes; } }
+
+		public override string ToString() { return text; }
+	}
+
+	public sealed class ResourceRequest : AsyncOperation
+	{
+		internal Object m_asset;
+		public Object asset { get { return m_asset; } }
+	}
+
+	public static class Resources
+	{
+		private static Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+		internal static void reset() { s_cache.Clear(); }
+
+		// the shipped file for a resource path (any extension except .view/.meta), or null
+		private static string findFile(string _path)
+		{
+			if (string.IsNullOrEmpty(_path) || string.IsNullOrEmpty(EngineHost.ResourcesPath)) return null;
+			string full = Path.Combine(EngineHost.ResourcesPath, _path.Replace('\\', '/'));
+			string dir = Path.GetDirectoryName(full);
+			string name = Path.GetFileName(full);
+			if (!Directory.Exists(dir)) return null;
+			foreach (string f in Directory.GetFiles(dir))
+			{
+				string ext = Path.GetExtension(f);
+				if (ext == ".view" || ext == ".meta") continue;
+				if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) return f;
+			}
+			return null;
+		}
+
+		private static string lastPart(string _path)
+		{
+			string p = _path.Replace('\\', '/').TrimEnd('/');
+			int i = p.LastIndexOf('/');
+			return i < 0 ? p : p.Substring(i + 1);
+		}
+
+		public static Object Load(string _path) { return Load(_path, typeof(Object)); }
+
+		public static T Load<T>(string _path) where T : Object { return Load(_path, typeof(T)) as T; }
+
+		public static Object Load(string _path, Type _type)
+		{
+			if (_path == null) return null;
+			if (_type == null) _type = typeof(Object);
+			string key = _path + "|" + _type.FullName;
+			Object cached;
+			if (s_cache.TryGetValue(key, out cached) && cached != null) return cached;
+			Object result = null;
+			string file = findFile(_path);
+			if (file != null && (_type == typeof(Object) || _type == typeof(TextAsset)))
+			{
+				result = new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+			}
+			else if (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))
+			{
+				GameObject prefab = PlaceholderPrefab(lastPart(_path), _path);
+				result = prefab;
+				if (typeof(Component).IsAssignableFrom(_type)) result = prefab.GetComponent(_type);
+			}
+			else
+			{
+				result = BlankAsset(_type, lastPart(_path));
+			}
+			if (result != null) s_cache[key] = result;
+			return result;
+		}
+
+		public static T[] LoadAll<T>(string _path) where T : Object
+		{
+			Object[] all = LoadAll(_path, typeof(T));
+			T[] result = new T[all.Length];
+			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
+			return result;
+		}
+
+		public static Object[] LoadAll(string _path) { return LoadAll(_path, typeof(Object)); }
+
+		// the shipped text assets in the folder at the path; art is never there, so other types give an empty array
+		public static Object[] LoadAll(string _path, Type _type)
+		{
+			List<Object> result = new List<Object>();
+			if (_type != typeof(Object) && _type != typeof(TextAsset)) return result.ToArray();
+			string dir = Path.Combine(EngineHost.ResourcesPath ?? "", _path ?? "");
+			if (Directory.Exists(dir))
+			{
+				foreach (string f in Directory.GetFiles(dir))
+				{
+					string ext = Path.GetExtension(f);
+					if (ext == ".view" || ext == ".meta") continue;
+					string rel = string.IsNullOrEmpty(_path) ? Path.GetFileNameWithoutExtension(f) : _path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f);
+					Object o = Load(rel, typeof(TextAsset));
+					if (o != null) result.Add(o);
+				}
+			}
+			return result.ToArray();
+		}
+
+		public static ResourceRequest LoadAsync(string _path) { return LoadAsync(_path, typeof(Object)); }
+
+		public static ResourceRequest LoadAsync<T>(string _path) where T : Object { return LoadAsync(_path, typeof(T)); }
+
+		public static ResourceRequest LoadAsync(string _path, Type _type)
+		{
+			ResourceRequest r = new ResourceRequest();
+			r.m_asset = Load(_path, _type);
+			return r;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+
+		public static void UnloadAsset(Object _asset) { }
+
+		// ---- placeholders ----
+
+		internal static GameObject PlaceholderPrefab(string _name, string _viewPath)
+		{
+			GameObject prefab = new GameObject(_name, true);
+			prefab.m_placeholder = true;
+			if (_viewPath != null && !string.IsNullOrEmpty(EngineHost.ResourcesPath))
+			{
+				string view = Path.Combine(EngineHost.ResourcesPath, _viewPath.Replace('\\', '/') + ".view");
+				if (File.Exists(view)) ApplyView(prefab, File.ReadAllLines(view), view);
+			}
+			return prefab;
+		}
+
+		private static readonly Regex s_arrayLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_][A-Za-z0-9_]*)\[(\d+)\]$");
+		private static readonly Regex s_pathLine = new Regex(@"^(.*?)\s*(?:<([^>]*)>)?$");
+
+		internal static void ApplyView(GameObject _prefab, string[] _lines, string _file)
+		{
+			List<KeyValuePair<GameObject, string>> components = new List<KeyValuePair<GameObject, string>>();
+			foreach (string raw in _lines)
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Match m = s_arrayLine.Match(line);
+				if (m.Success)
+				{
+					GameObject target = viewPath(_prefab, m.Groups[1].Success ? m.Groups[1].Value : ".");
+					if (target.m_viewArrays == null) target.m_viewArrays = new Dictionary<string, int>();
+					target.m_viewArrays[m.Groups[2].Value] = int.Parse(m.Groups[3].Value);
+					continue;
+				}
+				m = s_pathLine.Match(line);
+				GameObject go = viewPath(_prefab, m.Groups[1].Value);
+				if (m.Groups[2].Success)
+				{
+					foreach (string t in m.Groups[2].Value.Split(','))
+					{
+						if (t.Trim().Length > 0) components.Add(new KeyValuePair<GameObject, string>(go, t.Trim()));
+					}
+				}
+			}
+			foreach (KeyValuePair<GameObject, string> c in components)
+			{
+				Type type = findType(c.Value);
+				if (type == null) Debug.LogWarning(_file + ": no component type " + c.Value);
+				else if (c.Key.findComponent(type) == null) c.Key.AddComponent(type);
+			}
+		}
+
+		private static GameObject viewPath(GameObject _root, string _path)
+		{
+			if (_path == "." || _path.Length == 0) return _root;
+			return _root.transform.Find(_path).gameObject;
+		}
+
+		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+
+		internal static Type findType(string _name)
+		{
+			Type found;
+			if (s_types.TryGetValue(_name, out found)) return found;
+			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(_name, false);
+				if (t != null && typeof(Component).IsAssignableFrom(t)) { found = t; break; }
+				if (found != null) break;
+				try
+				{
+					foreach (Type c in a.GetTypes())
+					{
+						if (c.Name == _name && typeof(Component).IsAssignableFrom(c)) { found = c; break; }
+					}
+				}
+				catch (System.Reflection.ReflectionTypeLoadException) { }
+				if (found != null) break;
+			}
+			s_types[_name] = found;
+			return found;
+		}
+
+		/// <summary>A blank asset of the type (no art), or null for types that stay missing (TextAsset).</summary>
+		internal static Object BlankAsset(Type _type, string _name)
+		{
+			Object o = null;
+			if (_type == typeof(TextAsset)) return null;
+			if (_type == typeof(Sprite))
+			{
+				Texture2D tex = new Texture2D(4, 4);
+				tex.name = _name;
+				o = Sprite.Create(tex, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+			}
+			else if (_type == typeof(Texture2D) || _type == typeof(Texture)) o = new Texture2D(4, 4);
+			else if (_type == typeof(Material)) o = new Material(Shader.Find("Default"));
+			else if (_type == typeof(GameObject)) o = PlaceholderPrefab(_name, null);
+			else if (typeof(ScriptableObject).IsAssignableFrom(_type) && !_type.IsAbstract) o = ScriptableObject.CreateInstance(_type);
+			else if (!_type.IsAbstract && typeof(Object).IsAssignableFrom(_type) && !typeof(Component).IsAssignableFrom(_type))
+			{
+				System.Reflection.ConstructorInfo ctor = _type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor != null) o = (Object)ctor.Invoke(null);
+			}
+			if (o != null) o.name = _name;
+			return o;
+		}
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		internal Object m_asset;
+		public Object asset { get { return m_asset; } }
+		public Object[] allAssets { get { return m_asset == null ? new Object[0] : new Object[] { m_asset }; } }
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle m_bundle;
+		public AssetBundle assetBundle { get { return m_bundle; } }
+	}
+
+	// Unity's bundle format cannot be read here: a bundle file that exists opens as a bundle of placeholders
+	// (every name is there and loads as Resources would load a missing asset of that name); a missing file gives null.
+	public sealed class AssetBundle : Object
+	{
+		private Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
+
+		public Object mainAsset { get { return null; } }
+
+		public static AssetBundle CreateFromFile(string _path)
+		{
+			if (string.IsNullOrEmpty(_path) || !File.Exists(_path)) return null;
+			AssetBundle b = new AssetBundle();
+			b.name = Path.GetFileName(_path);
+			return b;
+		}
+
+		public static AssetBundle LoadFromFile(string _path) { return CreateFromFile(_path); }
+
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] _binary)
+		{
+			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
+			if (_binary != null && _binary.Length > 0) r.m_bundle = new AssetBundle();
+			return r;
+		}
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] _binary)
+		{
+			return (_binary != null && _binary.Length > 0) ? new AssetBundle() : null;
+		}
+
+		public bool Contains(string _name) { return !m_destroyed && !string.IsNullOrEmpty(_name); }
+
+		public Object Load(string _name) { return Load(_name, typeof(Object)); }
+
+		public Object Load(string _name, Type _type)
+		{
+			if (m_destroyed) return null;
+			string key = _name + "|" + _type.FullName;
+			Object o;
+			if (m_assets.TryGetValue(key, out o)) return o;
+			if (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))
+			{
+				GameObject prefab = Resources.PlaceholderPrefab(_name, _name);
+				o = typeof(Component).IsAssignableFrom(_type) ? (Object)prefab.GetComponent(_type) : prefab;
+			}
+			else
+			{
+				o = Resources.BlankAsset(_type, _name);
+			}
+			m_assets[key] = o;
+			return o;
+		}
+
+		public T LoadAsset<T>(string _name) where T : Object { return Load(_name, typeof(T)) as T; }
+		public Object LoadAsset(string _name, Type _type) { return Load(_name, _type); }
+
+		public AssetBundleRequest LoadAsync(string _name, Type _type)
+		{
+			AssetBundleRequest r = new AssetBundleRequest();
+			r.m_asset = Load(_name, _type);
+			return r;
+		}
+
+		public AssetBundleRequest LoadAssetAsync(string _name, Type _type) { return LoadAsync(_name, _type); }
+
+		public Object[] LoadAll() { return new Object[0]; }
+		public Object[] LoadAll(Type _type) { return new Object[0]; }
+		public Object[] LoadAllAssets(Type _type) { return new Object[0]; }
+
+		public void Unload(bool _unloadAllLoadedObjects)
+		{
+			m_assets.Clear();
+			m_destroyed = true;
+		}
+	}
+
+	public sealed class WWWForm
+	{
+		private List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
+
+		public void AddField(string _name, string _value) { m_fields.Add(new KeyValuePair<string, string>(_name, _value)); }
+		public void AddField(string _name, int _value) { AddField(_name, _value.ToString()); }
+
+		public Dictionary<string, string> headers
+		{
+			get
+			{
+				Dictionary<string, string> h = new Dictionary<string, string>();
+				h["Content-Type"] = "application/x-www-form-urlencoded";
+				return h;
+			}
+		}
+
+		public byte[] data
+		{
+			get
+			{
+				StringBuilder sb = new StringBuilder();
+				foreach (KeyValuePair<string, string> f in m_fields)
+				{
+					if (sb.Length > 0) sb.Append('&');
+					sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value ?? ""));
+				}
+				return Encoding.UTF8.GetBytes(sb.ToString());
+			}
+		}
+	}
+
+	// A request over HttpClient (file:// URLs and plain paths read the file). isDone turns true when the answer is in;
+	// `yield return www` waits for it.
+	public sealed class WWW : CustomYieldInstruction, IDisposable
+	{
+		private static readonly HttpClient s_client = new HttpClient();
+
+		private readonly string m_url;
+		private Task m_task;
+		private byte[] m_bytes;
+		private string m_error;
+		private Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
+		private Texture2D m_texture;
+
+		public WWW(string _url) : this(_url, (byte[])null, null) { }
+
+		public WWW(string _url, WWWForm _form) : this(_url, _form.data, _form.headers) { }
+
+		public WWW(string _url, byte[] _postData) : this(_url, _postData, null) { }
+
+		public WWW(string _url, byte[] _postData, Dictionary<string, string> _headers)
+		{
+			m_url = _url;
+			if (_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !_url.Contains("://"))
+			{
+				string path = _url;
+				if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) path = path.Substring(7);
+				while (path.StartsWith("//")) path = path.Substring(1);
+				try { m_bytes = File.ReadAllBytes(path); }
+				catch (Exception e) { m_error = "Couldn't open file " + path + ": " + e.Message; m_bytes = new byte[0]; }
+				m_task = Task.CompletedTask;
+				return;
+			}
+			m_task = send(_url, _postData, _headers);
+		}
+
+		private async Task send(string _url, byte[] _postData, Dictionary<string, string> _headers)
+		{
+			try
+			{
+				HttpRequestMessage req = new HttpRequestMessage(_postData != null ? HttpMethod.Post : HttpMethod.Get, _url);
+				string contentType = null;
+				if (_postData != null) req.Content = new ByteArrayContent(_postData);
+				if (_headers != null)
+				{
+					foreach (KeyValuePair<string, string> h in _headers)
+					{
+						if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) { contentType = h.Value; continue; }
+						req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					}
+				}
+				if (req.Content != null) req.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
+				HttpResponseMessage res = await s_client.SendAsync(req).ConfigureAwait(false);
+				byte[] body = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+				Dictionary<string, string> headers = new Dictionary<string, string>();
+				foreach (KeyValuePair<string, IEnumerable<string>> h in res.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+				foreach (KeyValuePair<string, IEnumerable<string>> h in res.Content.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+				headers["STATUS"] = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase;
+				m_responseHeaders = headers;
+				if (!res.IsSuccessStatusCode) m_error = (int)res.StatusCode + " " + res.ReasonPhrase;
+				m_bytes = body;
+			}
+			catch (Exception e)
+			{
+				m_error = e.Message;
+				m_bytes = new byte[0];
+			}
+		}
+
+		public string url { get { return m_url; } }
+		public bool isDone { get { return m_task.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+		public override bool keepWaiting { get { return !isDone; } }
+		public string error { get { return isDone ? m_error : null; } }
+		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
+		public string text { get { return isDone && m_bytes != null ? Encoding.UTF8.GetString(m_bytes) : ""; } }
+		public Dictionary<string, string> responseHeaders { get { return m_responseHeaders; } }
+
+		public Texture2D texture
+		{
+			get
+			{
+				if (m_texture == null)
+				{
+					m_texture = new Texture2D(4, 4);
+					if (isDone && m_bytes != null) m_texture.LoadImage(m_bytes);
+				}
+				return m_texture;
+			}
+		}
+
+		public AssetBundle assetBundle { get { return isDone && m_error == null ? new AssetBundle() : null; } }
+
+		public void LoadImageIntoTexture(Texture2D _tex) { if (isDone && m_bytes != null) _tex.LoadImage(m_bytes); }
+
+		public static string EscapeURL(string _s) { return Uri.EscapeDataString(_s); }
+		public static string UnEscapeURL(string _s) { return Uri.UnescapeDataString(_s); }
+
+		public void Dispose() { }
+	}
+}
