@@ -88,7 +88,7 @@ static class Program
 			if (!root.activeSelf) continue;
 			names.Add(root.name);
 			if (!root.name.EndsWith("Canvas")) continue;
-			foreach (Transform child in root.transform) names.Add(root.name + "/" + child.name);
+			foreach (Transform child in root.transform) if (child.gameObject.activeSelf) names.Add(root.name + "/" + child.name);
 		}
 		return names;
 	}

@@ -242,6 +242,14 @@ public class CrowsWipe : MonoBehaviour
 	}
 
 //==============================================================================
+	// 隠蔽済みの状態に戻す（Open で開示できるように）
+	public void SetParameters()
+	{
+		initWipe(true);
+		step = 1;
+	}
+
+//==============================================================================
 	public void SetAutoDestroy(bool f)
 	{
 		autoDestroy = f;

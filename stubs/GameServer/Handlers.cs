@@ -43,7 +43,7 @@ namespace GameServer
 			// クエスト
 			{ "startQuest", StartQuest },
 			{ "endQuest", EndQuest },
-			{ "roundContinue", c => { c.Player.PayGem( GEM_COST ); return new Dictionary< string, object > { { "numContinue", c.Int( "continueCnt" ) + 1 }, { "player", c.Player.PlayerJson() } }; } },
+			{ "roundContinue", c => { c.Player.PayGem( Json.Long( c.Player.Master.Rows( "shop_item_list" ).FirstOrDefault( r => Json.Long( r, "shop_item_no" ) == 5 ), "cost" ) ); return new Dictionary< string, object > { { "numContinue", c.Int( "continueCnt" ) + 1 }, { "player", c.Player.PlayerJson() } }; } },
 			// ガチャ
 			{ "doGacha", DoGacha },
 			{ "getGachaCardList", GachaCardList },
@@ -72,7 +72,7 @@ namespace GameServer
 			{ "getPvpRankingEvent", Ranking },
 			// ショップ
 			{ "buy", Buy },
-			{ "buyZeni", c => { int gem = c.Int( "gem" ); if( gem <= 0 ) { throw new ApiError( BAD, "ジェムの数が正しくありません。" ); } c.Player.PayGem( gem ); c.Player.Zeni += ( long )gem * ZENI_PER_GEM; return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } }; } },
+			{ "buyZeni", BuyZeni },
 			// 地区ボーナス・マップ
 			{ "setAreaAbility", SetAreaAbility },
 			{ "unlockAreaAbility", UnlockAreaAbility },
@@ -80,14 +80,14 @@ namespace GameServer
 			// お知らせ・サポート
 			{ "getInfoList", c => new List< object >() },
 			{ "getSupport", c => new Dictionary< string, object > { { "key", c.Player.UserloginId + "-" + c.Str( "applicationVersion" ) } } },
-			// ストア: 商品は無く、購入は受け付けない。
-			{ "getItemInfo", c => new Dictionary< string, object > { { "items", new List< object >() } } },
-			{ "acceptReceipt", c => { throw new ApiError( BAD, "購入できませんでした。" ); } },
-			{ "acceptSignature", c => { throw new ApiError( BAD, "購入できませんでした。" ); } },
-			{ "checkIabFlow", c => new Dictionary< string, object > { { "result", 0 } } },
-			{ "checkOverLimit", c => new Dictionary< string, object > { { "result", 0 } } },
-			{ "setAgeGrade", c => new Dictionary< string, object > { { "result", 0 }, { "age", c.Int( "age" ) } } },
-			{ "setIabAgeGrade", c => new Dictionary< string, object > { { "result", 0 }, { "age", c.Int( "age" ) } } },
+			// ストア(課金)
+			{ "getItemInfo", c => new Dictionary< string, object > { { "items", Products.Select( x => ( object )new Dictionary< string, object >( x ) ).ToList() } } },
+			{ "acceptReceipt", AcceptSignature },
+			{ "acceptSignature", AcceptSignature },
+			{ "checkIabFlow", c => IabFlow( c, true ) },
+			{ "checkOverLimit", c => IabFlow( c, false ) },
+			{ "setAgeGrade", c => { c.Player.AgeGrade = AgeGrade( c ); return IabFlow( c, false ); } },
+			{ "setIabAgeGrade", c => { c.Player.AgeGrade = AgeGrade( c ); return IabFlow( c, true ); } },
 		};
 
 		// ---- ログイン -------------------------------------------------------------
@@ -718,6 +718,61 @@ namespace GameServer
 			return new Dictionary< string, object > { { "rank_list", list }, { "my_data", new Dictionary< string, object > { { "rank", myRank }, { "page", 1 } } }, { "total_page", 1 } };
 		}
 
+		// ---- ストア(課金) ---------------------------------------------------------
+
+		/// <summary>課金商品: 価格(円)、有償ジェム、無償ジェム。</summary>
+		private static readonly List< Dictionary< string, object > > Products = new List< Dictionary< string, object > > {
+			new Dictionary< string, object > { { "iab_product_id", "gem_010" }, { "iab_price", "120" }, { "name", "ジェム10個" }, { "amounts", 10 }, { "free_amounts", 0 } },
+			new Dictionary< string, object > { { "iab_product_id", "gem_055" }, { "iab_price", "600" }, { "name", "ジェム55個" }, { "amounts", 50 }, { "free_amounts", 5 } },
+			new Dictionary< string, object > { { "iab_product_id", "gem_120" }, { "iab_price", "1200" }, { "name", "ジェム120個" }, { "amounts", 100 }, { "free_amounts", 20 } },
+		};
+
+		private static int AgeGrade( Call c )
+		{
+			int age = c.Int( "age" );
+			if( age < 1 || age > 3 )
+			{
+				throw new ApiError( BAD, "年齢区分が正しくありません。" );
+			}
+			return age;
+		}
+
+		/// <summary>
+		/// 購入前の確認: result 2 年齢区分が未設定, 3 今月の上限(15歳未満 5000円, 15〜17歳 10000円)を超える, 1 購入できる(_nonce なら nonce を出す)。
+		/// </summary>
+		private static object IabFlow( Call c, bool _nonce )
+		{
+			Player p = c.Player;
+			long limit = p.AgeGrade == 3 ? 5000 : p.AgeGrade == 2 ? 10000 : long.MaxValue;
+			int result = p.AgeGrade == 0 ? 2 : p.MonthPaid + c.Long( "price" ) > limit ? 3 : 1;
+			Dictionary< string, object > answer = new Dictionary< string, object > { { "result", result }, { "age", p.AgeGrade } };
+			if( result == 1 && _nonce )
+			{
+				string nonce = Guid.NewGuid().ToString( "N" );
+				p.Nonces.Add( nonce );
+				answer[ "nonce" ] = nonce;
+			}
+			return answer;
+		}
+
+		/// <summary>
+		/// レシート検証: 購入データが、このサーバーが出した未使用の nonce を持ち、送られた商品のものなら受け付け、ジェムを渡す。
+		/// </summary>
+		private static object AcceptSignature( Call c )
+		{
+			Player p = c.Player;
+			Dictionary< string, object > data = Json.Parse( c.Str( "resultJson" ).Length > 0 ? c.Str( "resultJson" ) : c.Str( "receipt" ) ) as Dictionary< string, object >;
+			Dictionary< string, object > product = Products.FirstOrDefault( x => Json.Str( x, "iab_product_id" ) == c.Str( "itemCode" ) );
+			if( data == null || product == null || Json.Str( data, "productId" ) != c.Str( "itemCode" ) || !p.Nonces.Remove( Json.Str( data, "developerPayload" ) ) )
+			{
+				throw new ApiError( BAD, "購入を確認できませんでした。" );
+			}
+			p.PaidGem += Json.Long( product, "amounts" );
+			p.FreeGem += Json.Long( product, "free_amounts" );
+			p.MonthPaid += Json.Long( product, "iab_price" );
+			return new Dictionary< string, object > { { "itemCode", c.Str( "itemCode" ) }, { "player", p.PlayerJson() } };
+		}
+
 		// ---- ショップ・地区ボーナス -------------------------------------------------
 
 		private static object Buy( Call c )
@@ -728,15 +783,41 @@ namespace GameServer
 			{
 				throw new ApiError( BAD, "この商品はありません。" );
 			}
-			p.PayGem( GEM_COST );
+			// 既に最大なら何もしない(ジェムも払わない)。費用はマスターのショップ表(チーム枠は今のチーム数の行)から。
+			if( ( shopNo == 1 && p.Stamina >= p.StaminaMax ) || ( shopNo == 2 && p.BattlePnt >= p.BattleMax ) )
+			{
+				return new Dictionary< string, object > { { "player", p.PlayerJson() } };
+			}
+			Dictionary< string, object > row = shopNo == 4
+				? p.Master.Rows( "shop_add_team" ).FirstOrDefault( r => Json.Long( r, "cond" ) == ( ( List< object > )p.Team[ "teams" ] ).Count )
+				: p.Master.Rows( "shop_item_list" ).FirstOrDefault( r => Json.Long( r, "shop_item_no" ) == shopNo );
+			if( row == null )
+			{
+				throw new ApiError( BAD, "これ以上増やせません。" );
+			}
+			p.PayGem( Json.Long( row, "cost" ) );
 			switch( shopNo )
 			{
-			case 1: p.Stamina = Math.Max( p.Stamina, p.StaminaMax ); break;
-			case 2: p.BattlePnt = Math.Max( p.BattlePnt, p.BattleMax ); break;
+			case 1: p.Stamina += p.StaminaMax; break;
+			case 2: p.BattlePnt = p.BattleMax; break;
 			case 3: p.CharaMax += 5; break;
 			case 4: p.TeamMax += 1; break;
 			}
 			return new Dictionary< string, object > { { "player", p.PlayerJson() } };
+		}
+
+		/// <summary>ジェムをゼニーに: 1ジェムあたりマスターのゼニー交換表(1行目)の charge。</summary>
+		private static object BuyZeni( Call c )
+		{
+			int gem = c.Int( "gem" );
+			if( gem <= 0 )
+			{
+				throw new ApiError( BAD, "ジェムの数が正しくありません。" );
+			}
+			Dictionary< string, object > row = c.Player.Master.Rows( "shop_exchange_zeni" ).FirstOrDefault( r => Json.Long( r, "no" ) == 1 );
+			c.Player.PayGem( gem );
+			c.Player.Zeni += gem * ( row != null ? Json.Long( row, "charge" ) : ZENI_PER_GEM );
+			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 
 		private static object SetAreaAbility( Call c )

@@ -107,6 +107,9 @@ namespace GameServer
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
 		public List< long > Temporary = new List< long >();
 		public int BattleNo;
+		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
+		public long MonthPaid;			// 今月の課金額(円)
+		public HashSet< string > Nonces = new HashSet< string >();	// 課金前に出した、まだ使われていないnonce
 
 		private long nextSerial = 100000000000000001;
 		private int nextGiftNo = 1;
@@ -284,7 +287,9 @@ namespace GameServer
 		{
 			return new Dictionary< string, object > {
 				{ "playerName", Name }, { "comment", Comment }, { "stamina", Stamina }, { "staminaMax", StaminaMax },
-				{ "remainSecStamina", 0 }, { "remainSecStaminaMax", 0 }, { "remainSecBattle", 0 }, { "remainSecBattleMax", 0 },
+				// 回復までの秒数(スタミナ1につき180秒、バトルポイント1につき3600秒。最大なら0)
+				{ "remainSecStamina", Stamina < StaminaMax ? 180 : 0 }, { "remainSecStaminaMax", Math.Max( 0, StaminaMax - Stamina ) * 180 },
+				{ "remainSecBattle", BattlePnt < BattleMax ? 3600 : 0 }, { "remainSecBattleMax", Math.Max( 0, BattleMax - BattlePnt ) * 3600 },
 				{ "level", Level }, { "exp", Exp }, { "needExp", NeedExp }, { "expTotal", Exp }, { "zeni", Zeni },
 				{ "charaMax", CharaMax }, { "teamMax", TeamMax }, { "step", Step }, { "battlePnt", BattlePnt }, { "battleMax", BattleMax },
 				{ "totalGem", FreeGem + PaidGem }, { "paidGem", PaidGem }, { "freeGem", FreeGem }, { "starPt", StarPt }, { "gradeNo", GradeNo },

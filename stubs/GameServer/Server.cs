@@ -54,6 +54,8 @@ namespace GameServer
 		public MasterData Master { get; private set; }
 		/// <summary>While set, every API call answers maintenance (503) with this text.</summary>
 		public string Maintenance { get; set; }
+		/// <summary>The commands answered so far, in order (tests read it to see what was sent).</summary>
+		public readonly List< string > Commands = new List< string >();
 
 		public static Server Start( string _masterDataPath )
 		{
@@ -223,6 +225,10 @@ namespace GameServer
 				_context.Response.SetCookie( session );
 			}
 			Console.WriteLine( "[server] " + command + " -> " + status + ( message.Length > 0 ? " " + message : string.Empty ) );
+			lock( this.Commands )
+			{
+				this.Commands.Add( command );
+			}
 			write( _context.Response, Json.Write( response ) );
 		}
 

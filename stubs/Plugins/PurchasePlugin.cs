@@ -2,7 +2,8 @@
 // It answers through the callback given to Init, one JSON message a frame as the native side would
 // ({"function":..., "return":..., "result":...}, read by StoreManager.CallBack). The product list is the one
 // the server sent (SetItemList), every item not owned. BuyItem answers "cancelled" (return 1): a purchase
-// never succeeds unless a test's own call to SetPaid gives the item a receipt first.
+// never succeeds unless a test's own call to SetPaid gives the item a receipt first; then BuyItem answers the
+// purchase data ({"encode": {"productId", "developerPayload": the server's nonce, "purchaseToken": receipt}, "signature", "productId"}).
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -91,9 +92,18 @@ public class PurchasePlugin : SingletonBehaviour<PurchasePlugin>
 		string receipt;
 		if (this.paidReceipts.TryGetValue(_itemCode, out receipt))
 		{
+			// 購入データ: 署名された内容(商品とサーバーのnonce)と署名、商品ID
+			Dictionary<string, object> data = new Dictionary<string, object>();
+			data["productId"] = _itemCode;
+			data["developerPayload"] = _nonce;
+			data["purchaseToken"] = receipt;
+			Dictionary<string, object> purchase = new Dictionary<string, object>();
+			purchase["encode"] = Json.Serialize(data);
+			purchase["signature"] = receipt;
+			purchase["productId"] = _itemCode;
 			this.paidReceipts.Remove(_itemCode);
-			this.owned[_itemCode] = receipt;
-			this.send("BuyItem", 0, receipt);
+			this.owned[_itemCode] = Json.Serialize(purchase);
+			this.send("BuyItem", 0, this.owned[_itemCode]);
 			return;
 		}
 		// 未払い: ユーザーキャンセル扱い

@@ -38,7 +38,6 @@ namespace UnityEngine
 		}
 
 		private static List<GameObject> s_objects = new List<GameObject>();
-		private static long s_nextOrder = 0;
 		private static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static List<InvokeEntry> s_invokes = new List<InvokeEntry>();
@@ -57,7 +56,6 @@ namespace UnityEngine
 			public MonoBehaviour Owner;
 			public string Method;
 			public float Time;
-			public float Repeat;
 		}
 
 		internal static void WriteLog(string _line)
@@ -71,7 +69,6 @@ namespace UnityEngine
 
 		internal static void Register(GameObject _go)
 		{
-			_go.m_order = ++s_nextOrder;
 			s_objects.Add(_go);
 		}
 
@@ -93,11 +90,6 @@ namespace UnityEngine
 				if (!go.m_destroyed && go.m_transform.m_parent == null) result.Add(go);
 			}
 			return result.ToArray();
-		}
-
-		internal static int RootIndex(GameObject _go)
-		{
-			return Array.IndexOf(Roots(), _go);
 		}
 
 		/// <summary>"Root/child/grandchild" from the roots (active roots first); under a placeholder, missing children are made as Find does.</summary>
@@ -137,6 +129,7 @@ namespace UnityEngine
 			s_pendingDestroy.Clear();
 			s_timedDestroy.Clear();
 			s_inEndOfFrame = false;
+			QuitRequested = false;
 			Time.reset();
 			PlayerPrefs.reset();
 			Resources.reset();
@@ -165,7 +158,7 @@ namespace UnityEngine
 				{
 					if (m.Name != _name || m.IsGenericMethodDefinition) continue;
 					int n = m.GetParameters().Length;
-					if (n == _argCount || (_argCount < 0 && n <= 1))
+					if (n == _argCount)
 					{
 						found = m;
 						break;
@@ -196,11 +189,15 @@ namespace UnityEngine
 		internal static void LogException(Exception _e)
 		{
 			while (_e is TargetInvocationException && _e.InnerException != null) _e = _e.InnerException;
+			// the first three frames of the game's own code (the engine's reflection calls left out)
 			string where = "";
-			if (_e.StackTrace != null)
+			int shown = 0;
+			foreach (string raw in (_e.StackTrace ?? "").Split('\n'))
 			{
-				string[] lines = _e.StackTrace.Split('\n');
-				for (int i = 0; i < lines.Length && i < 3; i++) where += " | " + lines[i].Trim();
+				string frame = raw.Trim();
+				if (frame.Length == 0 || frame.StartsWith("at System.Reflection.") || frame.StartsWith("at UnityEngine.EngineHost.")) continue;
+				where += " | " + frame;
+				if (++shown == 3) break;
 			}
 			WriteLog("[Exception] " + _e.GetType().Name + ": " + _e.Message + where);
 		}
@@ -219,20 +216,12 @@ namespace UnityEngine
 			}
 		}
 
-		// SendMessage / Invoke: the method by name with no argument, or with the one argument given
-		internal static bool CallMessage(MonoBehaviour _mb, string _name, object _arg)
+		// Invoke: the method by name, without arguments
+		private static bool callByName(MonoBehaviour _mb, string _name)
 		{
 			MethodInfo m = FindMethod(_mb.GetType(), _name, 0);
-			object[] args = null;
-			if (m == null || _arg != null)
-			{
-				MethodInfo m1 = FindMethod(_mb.GetType(), _name, 1);
-				if (m1 != null) { m = m1; args = new object[] { _arg }; }
-			}
 			if (m == null) return false;
-			object result = call(_mb, m, args);
-			IEnumerator routine = result as IEnumerator;
-			if (routine != null) StartCoroutine(_mb, routine, _name);
+			call(_mb, m, null);
 			return true;
 		}
 
@@ -585,13 +574,12 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour _owner, string _method, float _time, float _repeat)
+		internal static void AddInvoke(MonoBehaviour _owner, string _method, float _time)
 		{
 			InvokeEntry e = new InvokeEntry();
 			e.Owner = _owner;
 			e.Method = _method;
 			e.Time = Time.time + Math.Max(0f, _time);
-			e.Repeat = _repeat;
 			s_invokes.Add(e);
 		}
 
@@ -610,10 +598,9 @@ namespace UnityEngine
 			foreach (InvokeEntry e in s_invokes.ToArray())
 			{
 				if (!s_invokes.Contains(e) || e.Time > Time.time) continue;
-				if (e.Repeat > 0f) e.Time += e.Repeat;
-				else s_invokes.Remove(e);
-				if (e.Owner.m_destroyed) { s_invokes.Remove(e); continue; }
-				if (!CallMessage(e.Owner, e.Method, null)) Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
+				s_invokes.Remove(e);
+				if (e.Owner.m_destroyed) continue;
+				if (!callByName(e.Owner, e.Method)) Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
 			}
 		}
 
@@ -664,42 +651,18 @@ namespace UnityEngine
 
 		// ---- input ----
 
-		private static PointerEventData pointerAt(GameObject _go)
-		{
-			PointerEventData data = new PointerEventData(EventSystem.current);
-			Vector3 p = _go.transform.position;
-			data.position = new Vector2(p.x, p.y);
-			data.pressPosition = data.position;
-			data.pointerPressRaycast = new RaycastResult();
-			data.pointerCurrentRaycast = data.pointerPressRaycast;
-			data.pointerEnter = _go;
-			data.clickCount = 1;
-			return data;
-		}
-
 		/// <summary>As the input system does for a tap on the object: pointer down, up and click, each to the nearest handler up the hierarchy
 		/// (Button.onClick and the Toggle flip come from their click handlers). False when the object is missing or inactive.</summary>
 		public static bool Tap(string _path)
 		{
 			GameObject go = FindPath(_path);
 			if (go == null || !go.activeInHierarchy) return false;
-			PointerEventData data = pointerAt(go);
-			try
-			{
-				GameObject down = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, data, ExecuteEvents.pointerDownHandler);
-				data.pointerPress = down != null ? down : ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-				data.rawPointerPress = go;
-				data.eligibleForClick = true;
-				ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, ExecuteEvents.pointerUpHandler);
-				GameObject clickTarget = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-				if (clickTarget != null && clickTarget.activeInHierarchy) ExecuteEvents.Execute<IPointerClickHandler>(clickTarget, data, ExecuteEvents.pointerClickHandler);
-				data.eligibleForClick = false;
-				data.pointerPress = null;
-			}
-			catch (Exception e)
-			{
-				LogException(e);
-			}
+			PointerEventData data = new PointerEventData(EventSystem.current);
+			Vector3 p = go.transform.position;
+			data.position = new Vector2(p.x, p.y);
+			ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, (IPointerDownHandler h) => h.OnPointerDown(data));
+			ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, (IPointerUpHandler h) => h.OnPointerUp(data));
+			if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, (IPointerClickHandler h) => h.OnPointerClick(data));
 			return true;
 		}
 

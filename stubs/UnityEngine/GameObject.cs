@@ -8,22 +8,6 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions
-	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1,
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5,
-	}
-
 	public sealed class GameObject : Object
 	{
 		[NonSerialized] internal List<Component> m_components = new List<Component>();
@@ -34,18 +18,12 @@ namespace UnityEngine
 		[NonSerialized] internal int m_placeholderDepth;
 		[NonSerialized] internal Dictionary<string, int> m_viewArrays;  // array sizes from a .view file
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
-		[NonSerialized] internal long m_order;              // creation order
 		[NonSerialized] private int m_layer;
 		[NonSerialized] private string m_tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string _name) : this(_name, false) { }
-
-		public GameObject(string _name, params Type[] _components) : this(_name, false)
-		{
-			foreach (Type t in _components) AddComponent(t);
-		}
 
 		internal GameObject(string _name, bool _asset)
 		{
@@ -62,7 +40,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
-		public bool isStatic { get; set; }
 
 		public int layer
 		{
@@ -75,8 +52,6 @@ namespace UnityEngine
 			get { return m_tag; }
 			set { m_tag = value; }
 		}
-
-		public bool CompareTag(string _tag) { return m_tag == _tag; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -96,13 +71,6 @@ namespace UnityEngine
 			}
 		}
 
-		[Obsolete]
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool _value)
 		{
 			if (m_activeSelf == _value) return;
@@ -111,8 +79,6 @@ namespace UnityEngine
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		// ---- components ----
 
@@ -187,25 +153,9 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
-			GetComponents<T>(result);
-			return result.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> _result)
-		{
-			_result.Clear();
 			foreach (Component c in m_components)
 			{
-				if (!c.m_destroyed && c is T) _result.Add((T)(object)c);
-			}
-		}
-
-		public Component[] GetComponents(Type _type)
-		{
-			List<Component> result = new List<Component>();
-			foreach (Component c in m_components)
-			{
-				if (!c.m_destroyed && _type.IsInstanceOfType(c)) result.Add(c);
+				if (!c.m_destroyed && c is T) result.Add((T)(object)c);
 			}
 			return result.ToArray();
 		}
@@ -218,9 +168,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponentInChildren(Type _type) { return GetComponentInChildren(_type, false); }
-
-		public Component GetComponentInChildren(Type _type, bool _includeInactive)
+		internal Component GetComponentInChildren(Type _type, bool _includeInactive)
 		{
 			Component found = searchChildren(this, _type, _includeInactive);
 			if (found == null && m_placeholder && (_includeInactive || activeInHierarchy || m_asset)) found = GetComponent(_type);
@@ -250,21 +198,12 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> _result) { GetComponentsInChildren<T>(false, _result); }
-
 		public void GetComponentsInChildren<T>(bool _includeInactive, List<T> _result)
 		{
 			_result.Clear();
 			List<Component> found = new List<Component>();
 			collectChildren(this, typeof(T), _includeInactive, found);
 			foreach (Component c in found) _result.Add((T)(object)c);
-		}
-
-		public Component[] GetComponentsInChildren(Type _type, bool _includeInactive = false)
-		{
-			List<Component> found = new List<Component>();
-			collectChildren(this, _type, _includeInactive, found);
-			return found.ToArray();
 		}
 
 		private static void collectChildren(GameObject _go, Type _type, bool _includeInactive, List<Component> _result)
@@ -286,7 +225,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponentInParent(Type _type)
+		internal Component GetComponentInParent(Type _type)
 		{
 			Transform t = m_transform;
 			while (t != null)
@@ -304,54 +243,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T>(bool _includeInactive = false)
-		{
-			List<T> result = new List<T>();
-			Transform t = m_transform;
-			while (t != null)
-			{
-				GameObject go = t.m_gameObject;
-				if (_includeInactive || go.activeInHierarchy)
-				{
-					foreach (Component c in go.m_components)
-					{
-						if (!c.m_destroyed && c is T) result.Add((T)(object)c);
-					}
-				}
-				t = t.m_parent;
-			}
-			return result.ToArray();
-		}
 
-		// ---- messages ----
-
-		public void SendMessage(string _methodName) { SendMessage(_methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string _methodName, object _value) { SendMessage(_methodName, _value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string _methodName, SendMessageOptions _options) { SendMessage(_methodName, null, _options); }
-
-		public void SendMessage(string _methodName, object _value, SendMessageOptions _options)
-		{
-			bool received = false;
-			foreach (Component c in m_components.ToArray())
-			{
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null || mb.m_destroyed) continue;
-				if (EngineHost.CallMessage(mb, _methodName, _value)) received = true;
-			}
-			if (!received && _options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + _methodName + " has no receiver!");
-			}
-		}
-
-		public void BroadcastMessage(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in m_transform.m_children.ToArray())
-			{
-				if (child.m_gameObject.activeInHierarchy) child.m_gameObject.BroadcastMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
-			}
-		}
 
 		// ---- search ----
 
@@ -390,26 +282,6 @@ namespace UnityEngine
 				if (go.m_tag == _tag && go.activeInHierarchy) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string _tag) { return FindWithTag(_tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string _tag)
-		{
-			List<GameObject> result = new List<GameObject>();
-			foreach (GameObject go in EngineHost.AllObjects())
-			{
-				if (go.m_tag == _tag && go.activeInHierarchy) result.Add(go);
-			}
-			return result.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType _type)
-		{
-			GameObject go = new GameObject(_type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			return go;
 		}
 	}
 

@@ -11,58 +11,28 @@ namespace UnityEngine
 
 		public Vector2(float _x, float _y) { x = _x; y = _y; }
 
-		public float this[int _i]
-		{
-			get { return _i == 0 ? x : y; }
-			set { if (_i == 0) x = value; else y = value; }
-		}
-
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
-		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
-
-		public void Set(float _x, float _y) { x = _x; y = _y; }
 		public void Normalize()
 		{
 			float m = magnitude;
 			if (m > 1e-5f) { x /= m; y /= m; } else { x = 0f; y = 0f; }
 		}
-		public void Scale(Vector2 _s) { x *= _s.x; y *= _s.y; }
 
 		public static float Distance(Vector2 _a, Vector2 _b) { return (_a - _b).magnitude; }
 		public static float Dot(Vector2 _a, Vector2 _b) { return _a.x * _b.x + _a.y * _b.y; }
 		public static Vector2 Lerp(Vector2 _a, Vector2 _b, float _t) { _t = Mathf.Clamp01(_t); return new Vector2(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t); }
-		public static Vector2 LerpUnclamped(Vector2 _a, Vector2 _b, float _t) { return new Vector2(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t); }
-		public static Vector2 MoveTowards(Vector2 _a, Vector2 _b, float _d)
-		{
-			Vector2 diff = _b - _a;
-			float m = diff.magnitude;
-			if (m <= _d || m == 0f) return _b;
-			return _a + diff / m * _d;
-		}
 		public static Vector2 Scale(Vector2 _a, Vector2 _b) { return new Vector2(_a.x * _b.x, _a.y * _b.y); }
-		public static Vector2 Min(Vector2 _a, Vector2 _b) { return new Vector2(Math.Min(_a.x, _b.x), Math.Min(_a.y, _b.y)); }
-		public static Vector2 Max(Vector2 _a, Vector2 _b) { return new Vector2(Math.Max(_a.x, _b.x), Math.Max(_a.y, _b.y)); }
-		public static float Angle(Vector2 _a, Vector2 _b)
-		{
-			float d = (float)Math.Sqrt(_a.sqrMagnitude * _b.sqrMagnitude);
-			if (d < 1e-15f) return 0f;
-			return (float)Math.Acos(Mathf.Clamp(Dot(_a, _b) / d, -1f, 1f)) * Mathf.Rad2Deg;
-		}
 
 		public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
 		public static Vector2 operator -(Vector2 _a, Vector2 _b) { return new Vector2(_a.x - _b.x, _a.y - _b.y); }
 		public static Vector2 operator -(Vector2 _a) { return new Vector2(-_a.x, -_a.y); }
 		public static Vector2 operator *(Vector2 _a, float _d) { return new Vector2(_a.x * _d, _a.y * _d); }
 		public static Vector2 operator *(float _d, Vector2 _a) { return new Vector2(_a.x * _d, _a.y * _d); }
-		public static Vector2 operator *(Vector2 _a, Vector2 _b) { return new Vector2(_a.x * _b.x, _a.y * _b.y); }
 		public static Vector2 operator /(Vector2 _a, float _d) { return new Vector2(_a.x / _d, _a.y / _d); }
 		public static bool operator ==(Vector2 _a, Vector2 _b) { return (_a - _b).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 _a, Vector2 _b) { return !(_a == _b); }
@@ -102,9 +72,7 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 _s) { x *= _s.x; y *= _s.y; z *= _s.z; }
 
 		public static Vector3 Normalize(Vector3 _v)
 		{
@@ -114,19 +82,8 @@ namespace UnityEngine
 		public static float Distance(Vector3 _a, Vector3 _b) { return (_a - _b).magnitude; }
 		public static float Dot(Vector3 _a, Vector3 _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z; }
 		public static Vector3 Cross(Vector3 _a, Vector3 _b) { return new Vector3(_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x); }
-		public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) { _t = Mathf.Clamp01(_t); return LerpUnclamped(_a, _b, _t); }
-		public static Vector3 LerpUnclamped(Vector3 _a, Vector3 _b, float _t) { return new Vector3(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t, _a.z + (_b.z - _a.z) * _t); }
-		public static Vector3 Slerp(Vector3 _a, Vector3 _b, float _t) { return Lerp(_a, _b, _t); }
-		public static Vector3 MoveTowards(Vector3 _a, Vector3 _b, float _d)
-		{
-			Vector3 diff = _b - _a;
-			float m = diff.magnitude;
-			if (m <= _d || m == 0f) return _b;
-			return _a + diff / m * _d;
-		}
+		public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) { _t = Mathf.Clamp01(_t); return new Vector3(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t, _a.z + (_b.z - _a.z) * _t); }
 		public static Vector3 Scale(Vector3 _a, Vector3 _b) { return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z); }
-		public static Vector3 Min(Vector3 _a, Vector3 _b) { return new Vector3(Math.Min(_a.x, _b.x), Math.Min(_a.y, _b.y), Math.Min(_a.z, _b.z)); }
-		public static Vector3 Max(Vector3 _a, Vector3 _b) { return new Vector3(Math.Max(_a.x, _b.x), Math.Max(_a.y, _b.y), Math.Max(_a.z, _b.z)); }
 		public static float Angle(Vector3 _a, Vector3 _b)
 		{
 			float d = (float)Math.Sqrt(_a.sqrMagnitude * _b.sqrMagnitude);
@@ -156,14 +113,9 @@ namespace UnityEngine
 		public float w;
 
 		public Vector4(float _x, float _y, float _z, float _w) { x = _x; y = _y; z = _z; w = _w; }
-		public Vector4(float _x, float _y, float _z) { x = _x; y = _y; z = _z; w = 0f; }
 
 		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 		public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
-
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z + w * w); } }
-
-		public static Vector4 Lerp(Vector4 _a, Vector4 _b, float _t) { _t = Mathf.Clamp01(_t); return _a + (_b - _a) * _t; }
 
 		public static Vector4 operator +(Vector4 _a, Vector4 _b) { return new Vector4(_a.x + _b.x, _a.y + _b.y, _a.z + _b.z, _a.w + _b.w); }
 		public static Vector4 operator -(Vector4 _a, Vector4 _b) { return new Vector4(_a.x - _b.x, _a.y - _b.y, _a.z - _b.z, _a.w - _b.w); }
@@ -174,8 +126,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector4 _a, Vector4 _b) { return !(_a == _b); }
 		public static implicit operator Vector4(Vector3 _v) { return new Vector4(_v.x, _v.y, _v.z, 0f); }
 		public static implicit operator Vector3(Vector4 _v) { return new Vector3(_v.x, _v.y, _v.z); }
-		public static implicit operator Vector4(Vector2 _v) { return new Vector4(_v.x, _v.y, 0f, 0f); }
-		public static implicit operator Vector2(Vector4 _v) { return new Vector2(_v.x, _v.y); }
 
 		public override bool Equals(object _o) { return _o is Vector4 && this == (Vector4)_o; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
@@ -228,9 +178,39 @@ namespace UnityEngine
 			return Normalize(q);
 		}
 
+		// the rotation whose forward is _forward and whose up is as close to up as possible
 		public static Quaternion LookRotation(Vector3 _forward)
 		{
-			return FromToRotation(Vector3.forward, _forward);
+			Vector3 f = _forward.normalized;
+			if (f.sqrMagnitude < 1e-12f) return identity;
+			Vector3 r = Vector3.Cross(Vector3.up, f);
+			if (r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);
+			r = r.normalized;
+			Vector3 u = Vector3.Cross(f, r);
+			float m00 = r.x, m11 = u.y, m22 = f.z;
+			float trace = m00 + m11 + m22;
+			Quaternion q;
+			if (trace > 0f)
+			{
+				float k = (float)Math.Sqrt(trace + 1f) * 2f;
+				q = new Quaternion((u.z - f.y) / k, (f.x - r.z) / k, (r.y - u.x) / k, 0.25f * k);
+			}
+			else if (m00 > m11 && m00 > m22)
+			{
+				float k = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
+				q = new Quaternion(0.25f * k, (u.x + r.y) / k, (f.x + r.z) / k, (u.z - f.y) / k);
+			}
+			else if (m11 > m22)
+			{
+				float k = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
+				q = new Quaternion((u.x + r.y) / k, 0.25f * k, (f.y + u.z) / k, (f.x - r.z) / k);
+			}
+			else
+			{
+				float k = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
+				q = new Quaternion((f.x + r.z) / k, (f.y + u.z) / k, 0.25f * k, (r.y - u.x) / k);
+			}
+			return Normalize(q);
 		}
 
 		public static Quaternion Inverse(Quaternion _q)
@@ -248,20 +228,6 @@ namespace UnityEngine
 		}
 
 		public static float Dot(Quaternion _a, Quaternion _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z + _a.w * _b.w; }
-
-		public static float Angle(Quaternion _a, Quaternion _b)
-		{
-			float d = Math.Min(Math.Abs(Dot(_a, _b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Lerp(Quaternion _a, Quaternion _b, float _t)
-		{
-			_t = Mathf.Clamp01(_t);
-			if (Dot(_a, _b) < 0f) _b = new Quaternion(-_b.x, -_b.y, -_b.z, -_b.w);
-			return Normalize(new Quaternion(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t, _a.z + (_b.z - _a.z) * _t, _a.w + (_b.w - _a.w) * _t));
-		}
-		public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t) { return Lerp(_a, _b, _t); }
 
 		public Vector3 eulerAngles
 		{
@@ -327,17 +293,10 @@ namespace UnityEngine
 		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
 		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		public float this[int _i]
-		{
-			get { return _i == 0 ? r : (_i == 1 ? g : (_i == 2 ? b : a)); }
-			set { if (_i == 0) r = value; else if (_i == 1) g = value; else if (_i == 2) b = value; else a = value; }
-		}
 
 		public static Color Lerp(Color _a, Color _b, float _t)
 		{
@@ -394,10 +353,7 @@ namespace UnityEngine
 
 		public Rect(float _x, float _y, float _width, float _height) { m_x = _x; m_y = _y; m_width = _width; m_height = _height; }
 		public Rect(Vector2 _position, Vector2 _size) { m_x = _position.x; m_y = _position.y; m_width = _size.x; m_height = _size.y; }
-		public Rect(Rect _source) { m_x = _source.m_x; m_y = _source.m_y; m_width = _source.m_width; m_height = _source.m_height; }
 
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-		public static Rect MinMaxRect(float _xmin, float _ymin, float _xmax, float _ymax) { return new Rect(_xmin, _ymin, _xmax - _xmin, _ymax - _ymin); }
 
 		public float x { get { return m_x; } set { m_x = value; } }
 		public float y { get { return m_y; } set { m_y = value; } }
@@ -405,16 +361,12 @@ namespace UnityEngine
 		public float height { get { return m_height; } set { m_height = value; } }
 		public Vector2 position { get { return new Vector2(m_x, m_y); } set { m_x = value.x; m_y = value.y; } }
 		public Vector2 size { get { return new Vector2(m_width, m_height); } set { m_width = value.x; m_height = value.y; } }
-		public Vector2 center { get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); } set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; } }
-		public Vector2 min { get { return new Vector2(xMin, yMin); } }
-		public Vector2 max { get { return new Vector2(xMax, yMax); } }
 		public float xMin { get { return m_x; } set { float xm = xMax; m_x = value; m_width = xm - m_x; } }
 		public float yMin { get { return m_y; } set { float ym = yMax; m_y = value; m_height = ym - m_y; } }
 		public float xMax { get { return m_x + m_width; } set { m_width = value - m_x; } }
 		public float yMax { get { return m_y + m_height; } set { m_height = value - m_y; } }
 
 		public bool Contains(Vector2 _p) { return _p.x >= xMin && _p.x < xMax && _p.y >= yMin && _p.y < yMax; }
-		public bool Contains(Vector3 _p) { return Contains(new Vector2(_p.x, _p.y)); }
 
 		private static Rect orderMinMax(Rect _r)
 		{
@@ -445,8 +397,6 @@ namespace UnityEngine
 		public Bounds(Vector3 _center, Vector3 _size) { center = _center; extents = _size * 0.5f; }
 
 		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 	}
 
 	public struct Matrix4x4
@@ -455,11 +405,6 @@ namespace UnityEngine
 		public float m10, m11, m12, m13;
 		public float m20, m21, m22, m23;
 		public float m30, m31, m32, m33;
-
-		public static Matrix4x4 identity
-		{
-			get { Matrix4x4 m = new Matrix4x4(); m.m00 = 1f; m.m11 = 1f; m.m22 = 1f; m.m33 = 1f; return m; }
-		}
 
 		public static Matrix4x4 TRS(Vector3 _pos, Quaternion _q, Vector3 _s)
 		{
@@ -482,43 +427,6 @@ namespace UnityEngine
 				m10 * _p.x + m11 * _p.y + m12 * _p.z + m13,
 				m20 * _p.x + m21 * _p.y + m22 * _p.z + m23);
 		}
-
-		public Vector3 MultiplyPoint(Vector3 _p)
-		{
-			Vector3 v = MultiplyPoint3x4(_p);
-			float w = m30 * _p.x + m31 * _p.y + m32 * _p.z + m33;
-			return w != 0f ? v / w : v;
-		}
-
-		public Vector3 MultiplyVector(Vector3 _v)
-		{
-			return new Vector3(m00 * _v.x + m01 * _v.y + m02 * _v.z, m10 * _v.x + m11 * _v.y + m12 * _v.z, m20 * _v.x + m21 * _v.y + m22 * _v.z);
-		}
-
-		public static Matrix4x4 operator *(Matrix4x4 _a, Matrix4x4 _b)
-		{
-			float[,] a = _a.toArray(), b = _b.toArray(), r = new float[4, 4];
-			for (int i = 0; i < 4; i++)
-				for (int j = 0; j < 4; j++)
-					for (int k = 0; k < 4; k++)
-						r[i, j] += a[i, k] * b[k, j];
-			return fromArray(r);
-		}
-
-		private float[,] toArray()
-		{
-			return new float[4, 4] { { m00, m01, m02, m03 }, { m10, m11, m12, m13 }, { m20, m21, m22, m23 }, { m30, m31, m32, m33 } };
-		}
-
-		private static Matrix4x4 fromArray(float[,] _a)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = _a[0, 0]; m.m01 = _a[0, 1]; m.m02 = _a[0, 2]; m.m03 = _a[0, 3];
-			m.m10 = _a[1, 0]; m.m11 = _a[1, 1]; m.m12 = _a[1, 2]; m.m13 = _a[1, 3];
-			m.m20 = _a[2, 0]; m.m21 = _a[2, 1]; m.m22 = _a[2, 2]; m.m23 = _a[2, 3];
-			m.m30 = _a[3, 0]; m.m31 = _a[3, 1]; m.m32 = _a[3, 2]; m.m33 = _a[3, 3];
-			return m;
-		}
 	}
 
 	public static class Mathf
@@ -526,25 +434,15 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
 		public const float Rad2Deg = (float)(180.0 / Math.PI);
-		public const float Epsilon = float.Epsilon;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 
 		public static float Abs(float _f) { return Math.Abs(_f); }
 		public static int Abs(int _i) { return Math.Abs(_i); }
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
-		public static float Tan(float _f) { return (float)Math.Tan(_f); }
-		public static float Asin(float _f) { return (float)Math.Asin(_f); }
 		public static float Acos(float _f) { return (float)Math.Acos(_f); }
-		public static float Atan(float _f) { return (float)Math.Atan(_f); }
 		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
 		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
 		public static float Pow(float _f, float _p) { return (float)Math.Pow(_f, _p); }
-		public static float Exp(float _p) { return (float)Math.Exp(_p); }
-		public static float Log(float _f) { return (float)Math.Log(_f); }
-		public static float Log(float _f, float _p) { return (float)Math.Log(_f, _p); }
-		public static float Log10(float _f) { return (float)Math.Log10(_f); }
 		public static float Sign(float _f) { return _f >= 0f ? 1f : -1f; }
 		public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
 		public static float Min(params float[] _values) { float m = _values[0]; foreach (float v in _values) if (v < m) m = v; return m; }
@@ -554,24 +452,11 @@ namespace UnityEngine
 		public static float Max(params float[] _values) { float m = _values[0]; foreach (float v in _values) if (v > m) m = v; return m; }
 		public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
 		public static int Max(params int[] _values) { int m = _values[0]; foreach (int v in _values) if (v > m) m = v; return m; }
-		public static float Floor(float _f) { return (float)Math.Floor(_f); }
-		public static float Ceil(float _f) { return (float)Math.Ceiling(_f); }
-		public static float Round(float _f) { return (float)Math.Round(_f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
 		public static int CeilToInt(float _f) { return (int)Math.Ceiling(_f); }
-		public static int RoundToInt(float _f) { return (int)Math.Round(_f, MidpointRounding.ToEven); }
 		public static float Clamp(float _v, float _min, float _max) { return _v < _min ? _min : (_v > _max ? _max : _v); }
 		public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : (_v > _max ? _max : _v); }
 		public static float Clamp01(float _v) { return _v < 0f ? 0f : (_v > 1f ? 1f : _v); }
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static float LerpUnclamped(float _a, float _b, float _t) { return _a + (_b - _a) * _t; }
-		public static float InverseLerp(float _a, float _b, float _v) { return _a != _b ? Clamp01((_v - _a) / (_b - _a)) : 0f; }
-		public static float LerpAngle(float _a, float _b, float _t)
-		{
-			float d = Repeat(_b - _a, 360f);
-			if (d > 180f) d -= 360f;
-			return _a + d * Clamp01(_t);
-		}
 		public static float MoveTowards(float _cur, float _target, float _maxDelta)
 		{
 			if (Math.Abs(_target - _cur) <= _maxDelta) return _target;
@@ -589,18 +474,6 @@ namespace UnityEngine
 			_t = Repeat(_t, _length * 2f);
 			return _length - Math.Abs(_t - _length);
 		}
-		public static float DeltaAngle(float _cur, float _target)
-		{
-			float d = Repeat(_target - _cur, 360f);
-			if (d > 180f) d -= 360f;
-			return d;
-		}
-		public static bool Approximately(float _a, float _b)
-		{
-			return Math.Abs(_b - _a) < Math.Max(1E-06f * Math.Max(Math.Abs(_a), Math.Abs(_b)), float.Epsilon * 8f);
-		}
-		public static bool IsPowerOfTwo(int _v) { return _v > 0 && (_v & (_v - 1)) == 0; }
-		public static int NextPowerOfTwo(int _v) { int p = 1; while (p < _v) p <<= 1; return p; }
 
 		// gradient noise on a lattice, values in 0..1
 		public static float PerlinNoise(float _x, float _y)
@@ -657,8 +530,6 @@ namespace UnityEngine
 			s_random = new System.Random(_seed);
 		}
 
-		public static float value { get { return (float)s_random.NextDouble(); } }
-
 		// max exclusive
 		public static int Range(int _min, int _max)
 		{
@@ -681,19 +552,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere { get { return insideUnitSphere.normalized; } }
 	}
 
 	public struct Keyframe
@@ -703,7 +561,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float _time, float _value) { time = _time; value = _value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float _time, float _value, float _inTangent, float _outTangent) { time = _time; value = _value; inTangent = _inTangent; outTangent = _outTangent; }
 	}
 
@@ -713,25 +570,7 @@ namespace UnityEngine
 	{
 		private List<Keyframe> m_keys = new List<Keyframe>();
 
-		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] _keys) { m_keys.AddRange(_keys); m_keys.Sort((a, b) => a.time.CompareTo(b.time)); }
-
-		public Keyframe[] keys
-		{
-			get { return m_keys.ToArray(); }
-			set { m_keys = new List<Keyframe>(value); m_keys.Sort((a, b) => a.time.CompareTo(b.time)); }
-		}
-		public int length { get { return m_keys.Count; } }
-		public Keyframe this[int _i] { get { return m_keys[_i]; } }
-
-		public int AddKey(float _time, float _value) { return AddKey(new Keyframe(_time, _value)); }
-		public int AddKey(Keyframe _key)
-		{
-			int i = 0;
-			while (i < m_keys.Count && m_keys[i].time < _key.time) i++;
-			m_keys.Insert(i, _key);
-			return i;
-		}
 
 		public float Evaluate(float _time)
 		{
@@ -751,12 +590,6 @@ namespace UnityEngine
 				return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
 			}
 			return last.value;
-		}
-
-		public static AnimationCurve Linear(float _timeStart, float _valueStart, float _timeEnd, float _valueEnd)
-		{
-			float tangent = _timeEnd != _timeStart ? (_valueEnd - _valueStart) / (_timeEnd - _timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(_timeStart, _valueStart, 0f, tangent), new Keyframe(_timeEnd, _valueEnd, tangent, 0f));
 		}
 
 		public static AnimationCurve EaseInOut(float _timeStart, float _valueStart, float _timeEnd, float _valueEnd)

@@ -15,18 +15,7 @@ namespace UnityEngine
 		public WaitForSeconds(float _seconds) { m_seconds = _seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		private float m_until;
-		public WaitForSecondsRealtime(float _seconds) { m_until = Time.realtimeSinceStartup + _seconds; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
 
@@ -38,28 +27,10 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private Func<bool> m_predicate;
-		public WaitUntil(Func<bool> _predicate) { m_predicate = _predicate; }
-		public override bool keepWaiting { get { return !m_predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private Func<bool> m_predicate;
-		public WaitWhile(Func<bool> _predicate) { m_predicate = _predicate; }
-		public override bool keepWaiting { get { return m_predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool allowSceneActivation = true;
-		public int priority;
-
 		// every load here completes at once
 		public bool isDone { get { return true; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -85,14 +56,10 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_enabledNotified;
 		[NonSerialized] internal bool m_registered;
 
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator _routine)
 		{
 			return EngineHost.StartCoroutine(this, _routine, null);
 		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator _routine) { return StartCoroutine(_routine); }
 
 		public Coroutine StartCoroutine(string _methodName) { return StartCoroutine(_methodName, null); }
 
@@ -108,13 +75,9 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine _routine) { EngineHost.StopCoroutines(this, (Coroutine c) => c == _routine); }
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, (Coroutine c) => true); }
 
-		public void Invoke(string _methodName, float _time) { EngineHost.AddInvoke(this, _methodName, _time, -1f); }
-		public void InvokeRepeating(string _methodName, float _time, float _repeatRate) { EngineHost.AddInvoke(this, _methodName, _time, _repeatRate); }
+		public void Invoke(string _methodName, float _time) { EngineHost.AddInvoke(this, _methodName, _time); }
 		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
 		public void CancelInvoke(string _methodName) { EngineHost.CancelInvoke(this, _methodName); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
 		public bool IsInvoking(string _methodName) { return EngineHost.IsInvoking(this, _methodName); }
-
-		public static void print(object _message) { Debug.Log(_message); }
 	}
 }

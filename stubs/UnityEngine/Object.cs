@@ -6,19 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61,
-	}
-
 	public class Object
 	{
 		private static int s_nextInstanceId = 0;
@@ -26,7 +13,6 @@ namespace UnityEngine
 		[NonSerialized] internal int m_instanceId;
 		[NonSerialized] internal bool m_destroyed;
 		[NonSerialized] private string m_name = "";
-		[NonSerialized] public HideFlags hideFlags;
 
 		public Object()
 		{
@@ -78,39 +64,14 @@ namespace UnityEngine
 			return clone;
 		}
 
-		public static Object Instantiate(Object _original, Vector3 _position, Quaternion _rotation, Transform _parent)
-		{
-			return Cloner.Instantiate(_original, _parent, true, (Transform t) => { t.position = _position; t.rotation = _rotation; });
-		}
-
 		public static Object Instantiate(Object _original, Transform _parent)
 		{
 			return Cloner.Instantiate(_original, _parent, false, null);
 		}
 
-		public static Object Instantiate(Object _original, Transform _parent, bool _instantiateInWorldSpace)
-		{
-			return Cloner.Instantiate(_original, _parent, _instantiateInWorldSpace, null);
-		}
-
 		public static T Instantiate<T>(T _original) where T : Object
 		{
 			return (T)Cloner.Instantiate(_original, null, false, null);
-		}
-
-		public static T Instantiate<T>(T _original, Transform _parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(_original, _parent, false, null);
-		}
-
-		public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object
-		{
-			return (T)Cloner.Instantiate(_original, _parent, _worldPositionStays, null);
-		}
-
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation) where T : Object
-		{
-			return (T)Instantiate((Object)_original, _position, _rotation);
 		}
 
 		public static void Destroy(Object _obj) { Destroy(_obj, 0f); }
@@ -122,11 +83,8 @@ namespace UnityEngine
 		}
 
 		public static void DestroyObject(Object _obj) { Destroy(_obj, 0f); }
-		public static void DestroyObject(Object _obj, float _t) { Destroy(_obj, _t); }
 
-		public static void DestroyImmediate(Object _obj) { DestroyImmediate(_obj, false); }
-
-		public static void DestroyImmediate(Object _obj, bool _allowDestroyingAssets)
+		public static void DestroyImmediate(Object _obj)
 		{
 			if (!isAlive(_obj)) return;
 			EngineHost.DestroyNow(_obj);

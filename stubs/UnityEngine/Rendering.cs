@@ -62,6 +62,20 @@ namespace UnityEngine
 		LowerRight = 8,
 	}
 
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3,
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap = 0,
+		Overflow = 1,
+	}
+
 	public interface ICanvasRaycastFilter
 	{
 		bool IsRaycastLocationValid(Vector2 _sp, Camera _eventCamera);

@@ -20,7 +20,6 @@
 // Array elements of UnityEngine.Object types are placeholder children named <field><index> (or blank assets); other element
 // types are default values. Only names and counts: no layout, art or values.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
@@ -59,12 +58,6 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_bytes; } }
 
 		public override string ToString() { return text; }
-	}
-
-	public sealed class ResourceRequest : AsyncOperation
-	{
-		internal Object m_asset;
-		public Object asset { get { return m_asset; } }
 	}
 
 	public static class Resources
@@ -128,16 +121,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static T[] LoadAll<T>(string _path) where T : Object
-		{
-			Object[] all = LoadAll(_path, typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
-		}
-
-		public static Object[] LoadAll(string _path) { return LoadAll(_path, typeof(Object)); }
-
 		// the shipped text assets in the folder at the path; art is never there, so other types give an empty array
 		public static Object[] LoadAll(string _path, Type _type)
 		{
@@ -158,20 +141,7 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public static ResourceRequest LoadAsync(string _path) { return LoadAsync(_path, typeof(Object)); }
-
-		public static ResourceRequest LoadAsync<T>(string _path) where T : Object { return LoadAsync(_path, typeof(T)); }
-
-		public static ResourceRequest LoadAsync(string _path, Type _type)
-		{
-			ResourceRequest r = new ResourceRequest();
-			r.m_asset = Load(_path, _type);
-			return r;
-		}
-
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-
-		public static void UnloadAsset(Object _asset) { }
 
 		// ---- placeholders ----
 
@@ -268,7 +238,6 @@ namespace UnityEngine
 			else if (_type == typeof(Texture2D) || _type == typeof(Texture)) o = new Texture2D(4, 4);
 			else if (_type == typeof(Material)) o = new Material(Shader.Find("Default"));
 			else if (_type == typeof(GameObject)) o = PlaceholderPrefab(_name, null);
-			else if (typeof(ScriptableObject).IsAssignableFrom(_type) && !_type.IsAbstract) o = ScriptableObject.CreateInstance(_type);
 			else if (!_type.IsAbstract && typeof(Object).IsAssignableFrom(_type) && !typeof(Component).IsAssignableFrom(_type))
 			{
 				System.Reflection.ConstructorInfo ctor = _type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
@@ -283,13 +252,6 @@ namespace UnityEngine
 	{
 		internal Object m_asset;
 		public Object asset { get { return m_asset; } }
-		public Object[] allAssets { get { return m_asset == null ? new Object[0] : new Object[] { m_asset }; } }
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle m_bundle;
-		public AssetBundle assetBundle { get { return m_bundle; } }
 	}
 
 	// Unity's bundle format cannot be read here: a bundle file that exists opens as a bundle of placeholders
@@ -297,8 +259,6 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		private Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
-
-		public Object mainAsset { get { return null; } }
 
 		public static AssetBundle CreateFromFile(string _path)
 		{
@@ -308,23 +268,7 @@ namespace UnityEngine
 			return b;
 		}
 
-		public static AssetBundle LoadFromFile(string _path) { return CreateFromFile(_path); }
-
-		public static AssetBundleCreateRequest CreateFromMemory(byte[] _binary)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			if (_binary != null && _binary.Length > 0) r.m_bundle = new AssetBundle();
-			return r;
-		}
-
-		public static AssetBundle CreateFromMemoryImmediate(byte[] _binary)
-		{
-			return (_binary != null && _binary.Length > 0) ? new AssetBundle() : null;
-		}
-
 		public bool Contains(string _name) { return !m_destroyed && !string.IsNullOrEmpty(_name); }
-
-		public Object Load(string _name) { return Load(_name, typeof(Object)); }
 
 		public Object Load(string _name, Type _type)
 		{
@@ -345,21 +289,12 @@ namespace UnityEngine
 			return o;
 		}
 
-		public T LoadAsset<T>(string _name) where T : Object { return Load(_name, typeof(T)) as T; }
-		public Object LoadAsset(string _name, Type _type) { return Load(_name, _type); }
-
 		public AssetBundleRequest LoadAsync(string _name, Type _type)
 		{
 			AssetBundleRequest r = new AssetBundleRequest();
 			r.m_asset = Load(_name, _type);
 			return r;
 		}
-
-		public AssetBundleRequest LoadAssetAsync(string _name, Type _type) { return LoadAsync(_name, _type); }
-
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type _type) { return new Object[0]; }
-		public Object[] LoadAllAssets(Type _type) { return new Object[0]; }
 
 		public void Unload(bool _unloadAllLoadedObjects)
 		{
@@ -368,60 +303,19 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WWWForm
-	{
-		private List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
-
-		public void AddField(string _name, string _value) { m_fields.Add(new KeyValuePair<string, string>(_name, _value)); }
-		public void AddField(string _name, int _value) { AddField(_name, _value.ToString()); }
-
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
-			}
-		}
-
-		public byte[] data
-		{
-			get
-			{
-				StringBuilder sb = new StringBuilder();
-				foreach (KeyValuePair<string, string> f in m_fields)
-				{
-					if (sb.Length > 0) sb.Append('&');
-					sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value ?? ""));
-				}
-				return Encoding.UTF8.GetBytes(sb.ToString());
-			}
-		}
-	}
-
-	// A request over HttpClient (file:// URLs and plain paths read the file). isDone turns true when the answer is in;
+	// A GET over HttpClient (file:// URLs and plain paths read the file). isDone turns true when the answer is in;
 	// `yield return www` waits for it.
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
 		private static readonly HttpClient s_client = new HttpClient();
 
-		private readonly string m_url;
 		private Task m_task;
 		private byte[] m_bytes;
 		private string m_error;
-		private Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
 		private Texture2D m_texture;
 
-		public WWW(string _url) : this(_url, (byte[])null, null) { }
-
-		public WWW(string _url, WWWForm _form) : this(_url, _form.data, _form.headers) { }
-
-		public WWW(string _url, byte[] _postData) : this(_url, _postData, null) { }
-
-		public WWW(string _url, byte[] _postData, Dictionary<string, string> _headers)
+		public WWW(string _url)
 		{
-			m_url = _url;
 			if (_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !_url.Contains("://"))
 			{
 				string path = _url;
@@ -432,34 +326,16 @@ namespace UnityEngine
 				m_task = Task.CompletedTask;
 				return;
 			}
-			m_task = send(_url, _postData, _headers);
+			m_task = get(_url);
 		}
 
-		private async Task send(string _url, byte[] _postData, Dictionary<string, string> _headers)
+		private async Task get(string _url)
 		{
 			try
 			{
-				HttpRequestMessage req = new HttpRequestMessage(_postData != null ? HttpMethod.Post : HttpMethod.Get, _url);
-				string contentType = null;
-				if (_postData != null) req.Content = new ByteArrayContent(_postData);
-				if (_headers != null)
-				{
-					foreach (KeyValuePair<string, string> h in _headers)
-					{
-						if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) { contentType = h.Value; continue; }
-						req.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					}
-				}
-				if (req.Content != null) req.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
-				HttpResponseMessage res = await s_client.SendAsync(req).ConfigureAwait(false);
-				byte[] body = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-				Dictionary<string, string> headers = new Dictionary<string, string>();
-				foreach (KeyValuePair<string, IEnumerable<string>> h in res.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-				foreach (KeyValuePair<string, IEnumerable<string>> h in res.Content.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-				headers["STATUS"] = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase;
-				m_responseHeaders = headers;
+				HttpResponseMessage res = await s_client.GetAsync(_url).ConfigureAwait(false);
+				m_bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 				if (!res.IsSuccessStatusCode) m_error = (int)res.StatusCode + " " + res.ReasonPhrase;
-				m_bytes = body;
 			}
 			catch (Exception e)
 			{
@@ -468,16 +344,13 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return m_task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
-		public string text { get { return isDone && m_bytes != null ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return m_responseHeaders; } }
+		public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 
+		// a blank texture of the image's size (PNG)
 		public Texture2D texture
 		{
 			get
@@ -485,18 +358,11 @@ namespace UnityEngine
 				if (m_texture == null)
 				{
 					m_texture = new Texture2D(4, 4);
-					if (isDone && m_bytes != null) m_texture.LoadImage(m_bytes);
+					if (isDone) m_texture.LoadImage(m_bytes);
 				}
 				return m_texture;
 			}
 		}
-
-		public AssetBundle assetBundle { get { return isDone && m_error == null ? new AssetBundle() : null; } }
-
-		public void LoadImageIntoTexture(Texture2D _tex) { if (isDone && m_bytes != null) _tex.LoadImage(m_bytes); }
-
-		public static string EscapeURL(string _s) { return Uri.EscapeDataString(_s); }
-		public static string UnEscapeURL(string _s) { return Uri.UnescapeDataString(_s); }
 
 		public void Dispose() { }
 	}

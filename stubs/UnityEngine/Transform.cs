@@ -120,32 +120,18 @@ namespace UnityEngine
 			return null;
 		}
 
-		public bool IsChildOf(Transform _parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (t == _parent) return true;
-			}
-			return false;
-		}
-
 		public void DetachChildren()
 		{
 			foreach (Transform c in m_children.ToArray()) c.SetParent(null, true);
 		}
 
-		public int GetSiblingIndex() { return m_parent == null ? EngineHost.RootIndex(m_gameObject) : m_parent.m_children.IndexOf(this); }
 
-		public void SetSiblingIndex(int _index)
+		public void SetAsLastSibling()
 		{
 			if (m_parent == null) return;
-			List<Transform> list = m_parent.m_children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(_index, 0, list.Count), this);
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Add(this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { if (m_parent != null) SetSiblingIndex(m_parent.m_children.Count - 1); }
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
@@ -198,26 +184,11 @@ namespace UnityEngine
 			get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
 		}
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-		public Matrix4x4 localToWorldMatrix
-		{
-			get
-			{
-				Matrix4x4 local = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
-				return m_parent == null ? local : m_parent.localToWorldMatrix * local;
-			}
-		}
-
 		public Vector3 TransformPoint(Vector3 _p)
 		{
 			Vector3 v = m_localRotation * Vector3.Scale(m_localScale, _p) + m_localPosition;
 			return m_parent == null ? v : m_parent.TransformPoint(v);
 		}
-
-		public Vector3 TransformPoint(float _x, float _y, float _z) { return TransformPoint(new Vector3(_x, _y, _z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 _p)
 		{
@@ -226,20 +197,16 @@ namespace UnityEngine
 			return new Vector3(div(v.x, m_localScale.x), div(v.y, m_localScale.y), div(v.z, m_localScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 _d) { return rotation * _d; }
-		public Vector3 InverseTransformDirection(Vector3 _d) { return Quaternion.Inverse(rotation) * _d; }
-		public Vector3 TransformVector(Vector3 _v) { return TransformPoint(_v) - TransformPoint(Vector3.zero); }
 
 		public void Translate(Vector3 _translation) { Translate(_translation, Space.Self); }
 
 		public void Translate(Vector3 _translation, Space _relativeTo)
 		{
 			if (_relativeTo == Space.World) position += _translation;
-			else position += TransformDirection(_translation);
+			else position += rotation * _translation;
 		}
 
 		public void Translate(float _x, float _y, float _z) { Translate(new Vector3(_x, _y, _z), Space.Self); }
-		public void Translate(float _x, float _y, float _z, Space _relativeTo) { Translate(new Vector3(_x, _y, _z), _relativeTo); }
 
 		public void Rotate(Vector3 _eulers) { Rotate(_eulers, Space.Self); }
 
@@ -251,7 +218,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float _x, float _y, float _z) { Rotate(new Vector3(_x, _y, _z), Space.Self); }
-		public void Rotate(float _x, float _y, float _z, Space _relativeTo) { Rotate(new Vector3(_x, _y, _z), _relativeTo); }
 
 		public void Rotate(Vector3 _axis, float _angle) { Rotate(_axis, _angle, Space.Self); }
 
@@ -262,39 +228,13 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 
-		public void RotateAround(Vector3 _point, Vector3 _axis, float _angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(_angle, _axis);
-			position = _point + q * (position - _point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Vector3 _worldPosition)
-		{
-			rotation = Quaternion.LookRotation(_worldPosition - position);
-		}
-
-		public void LookAt(Transform _target) { LookAt(_target.position); }
+		public void LookAt(Vector3 _worldPosition) { rotation = Quaternion.LookRotation(_worldPosition - position); }
 	}
 
 	// The UI rectangle. anchoredPosition is kept as the x/y of localPosition (anchors taken at the parent's pivot),
 	// so code that mixes the two reads back what it wrote.
 	public sealed class RectTransform : Transform
 	{
-		public enum Edge
-		{
-			Left = 0,
-			Right = 1,
-			Top = 2,
-			Bottom = 3,
-		}
-
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1,
-		}
-
 		internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_sizeDelta = new Vector2(100f, 100f);
@@ -364,50 +304,6 @@ namespace UnityEngine
 				Vector2 size = m_sizeDelta + Vector2.Scale(parentSize(), m_anchorMax - m_anchorMin);
 				return new Rect(-m_pivot.x * size.x, -m_pivot.y * size.y, size.x, size.y);
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis _axis, float _size)
-		{
-			Vector2 ps = parentSize();
-			int i = (int)_axis;
-			Vector2 sd = m_sizeDelta;
-			sd[i] = _size - ps[i] * (m_anchorMax[i] - m_anchorMin[i]);
-			m_sizeDelta = sd;
-		}
-
-		public void SetInsetAndSizeFromParentEdge(Edge _edge, float _inset, float _size)
-		{
-			int axis = (_edge == Edge.Top || _edge == Edge.Bottom) ? 1 : 0;
-			bool end = _edge == Edge.Top || _edge == Edge.Right;
-			Vector2 amin = m_anchorMin, amax = m_anchorMax;
-			amin[axis] = end ? 1f : 0f;
-			amax[axis] = amin[axis];
-			m_anchorMin = amin;
-			m_anchorMax = amax;
-			Vector2 sd = m_sizeDelta;
-			sd[axis] = _size;
-			m_sizeDelta = sd;
-			Vector2 ap = anchoredPosition;
-			ap[axis] = end ? -_inset - _size * (1f - m_pivot[axis]) : _inset + _size * m_pivot[axis];
-			anchoredPosition = ap;
-		}
-
-		public void GetWorldCorners(Vector3[] _corners)
-		{
-			Rect r = rect;
-			_corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-			_corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-			_corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-			_corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
-		}
-
-		public void GetLocalCorners(Vector3[] _corners)
-		{
-			Rect r = rect;
-			_corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-			_corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-			_corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-			_corners[3] = new Vector3(r.xMax, r.yMin, 0f);
 		}
 	}
 }

@@ -16,7 +16,9 @@ public class ServerTests : IDisposable
 		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
 		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Resources"))) dir = dir.Parent;
 		EngineHost.ResourcesPath = Path.Combine(dir.FullName, "src", "Resources");
-		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_server_tests");
+		string data = Path.Combine(Path.GetTempPath(), "prirovel_server_tests");
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+		EngineHost.DataPath = data;
 		string master = Path.Combine(EngineHost.ResourcesPath, "MasterData", "master.json");
 		SingletonBehaviour<Master>.Instance.Add(File.ReadAllText(master));
 		server = GameServer.Server.Start(master);
