@@ -41,10 +41,11 @@ static class Program
 		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
 		{
 			string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			int frames;
 			if (words.Length == 0) continue;
 			Console.WriteLine("> " + line.Trim());
 			if (words[0] == "quit") break;
-			else if (words[0] == "frames" && words.Length > 1) step(int.Parse(words[1]));
+			else if (words[0] == "frames" && words.Length > 1 && int.TryParse(words[1], out frames)) step(frames);
 			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(fullPath(words[1])), words[1]);
 			else if (words[0] == "type" && words.Length > 2) report(EngineHost.Type(fullPath(words[1]), words[2]), words[1]);
 			else if (words[0] == "scenes") listScenes(words.Length > 1 ? words[1] : null);

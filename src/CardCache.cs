@@ -40,7 +40,7 @@ public class CardCache : MonoBehaviour {
     /// </summary>
     public static void mainUse()
     {
-        if (accessCache != CacheMain)
+        if (accessCache == CacheRoom)
         {
             cardClass = mainClass;
         }

@@ -104,9 +104,8 @@ public class DemoDebug : MonoBehaviour
 			int array_no = 0;
 			foreach( string file in m_demoList )
 			{
-				// Assumes a backslash separator, so on other platforms the folder prefix stays in
-				// the name.
-				string temp = file.Replace (dataFiles_path + "\\" , string.Empty);
+				// Removes the folder prefix with the platform's separator.
+				string temp = file.Replace (dataFiles_path + Path.DirectorySeparatorChar , string.Empty);
 				file_list[array_no] = temp.Replace (".txt" , string.Empty);
 				array_no++;
 			}

@@ -18,9 +18,9 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 		{ "MOUI", "Menu" },
 		{ "MOUI_Header", "MOUIHeader" },
 		{ "NewsFrame", "News:News" },
+		{ "GiftsFrame", "Gifts:Gifts" },
 		{ "ResultCanvas4", "ResultUIController" },
 		{ "BattleStatusUICanvas", "BattleStatusController" },
-		{ "PlayerParameter", "PlayerParameterPopup" },
 		{ "CharaDetail", "PRIROVEL.CharaDetail.CharaDetail" },
 	};
 

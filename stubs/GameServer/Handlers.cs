@@ -62,7 +62,7 @@ namespace GameServer
 			{ "denyFriendRequest", c => FriendStatus( c, new[] { 2 }, 0 ) },
 			{ "removeFriend", c => FriendStatus( c, new[] { 1 }, 0 ) },
 			{ "invite", Invite },
-			{ "getInviteCnt", c => new Dictionary< string, object > { { "inviteCnt", c.Player.InviteCnt }, { "inviteFlag", c.Player.InviteCnt > 0 ? 1 : 0 } } },
+			{ "getInviteCnt", c => new Dictionary< string, object > { { "inviteCnt", c.Player.InviteCnt }, { "inviteFlag", c.Player.InvitedBy.Length > 0 ? 1 : 0 } } },
 			// 対人戦
 			{ "getPvpData", PvpData },
 			{ "getPvpRivalList", c => c.Player.Others.Select( o => ( object )Rival( o ) ).ToList() },
@@ -258,6 +258,9 @@ namespace GameServer
 			return new Dictionary< string, object > { { "cardSerial", card.Serial }, { "isLock", card.IsLock } };
 		}
 
+		/// <summary>チーム名などに使えない語。</summary>
+		private static readonly string[] NgWords = { "ばか", "バカ", "あほ", "アホ", "しね", "死ね" };
+
 		private static object SetTeam( Call c )
 		{
 			Dictionary< string, object > team = c.Dict( "team" );
@@ -271,9 +274,14 @@ namespace GameServer
 			{
 				foreach( Dictionary< string, object > member in ( t.GetValueOrDefault( "cards" ) as List< object > ) ?? new List< object >() )
 				{
-					ownCard( c, Json.Long( member, "cardSerial" ) );
+					if( Json.Long( member, "cardSerial" ) > 0 )
+					{
+						ownCard( c, Json.Long( member, "cardSerial" ) );
+					}
 				}
-				if( Json.Str( t, "name" ).Trim().Length == 0 )
+				// 空の名前、NGワードを含む名前は通さず、チーム番号の名前を返す。
+				string name = Json.Str( t, "name" ).Trim();
+				if( name.Length == 0 || NgWords.Any( w => name.Contains( w ) ) )
 				{
 					ngTeams.Add( new Dictionary< string, object > { { "teamNo", Json.Long( t, "teamNo" ) }, { "name", "チーム" + Json.Long( t, "teamNo" ) } } );
 				}
@@ -294,7 +302,10 @@ namespace GameServer
 			return c.Player.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == _itemNo ) ?? new Dictionary< string, object >();
 		}
 
-		/// <summary>合成: 素材1枚につき経験値100、100ごとにレベルが上がり、能力は最小から最大へレベルに比例。費用は100ゼニー×素材×レベル。</summary>
+		/// <summary>
+		/// 合成: 経験値は素材ごとに base_exp×レベル、レベルはカード成長表(レア度・成長タイプ)の累計経験値から、能力は最小から最大へレベルに比例。
+		/// 費用はレア度の merge_zeni×強化するキャラのレベル×素材数。
+		/// </summary>
 		private static object MergeCard( Call c )
 		{
 			ServerCard target = ownCard( c, c.Long( "cardSerial" ) );
@@ -303,7 +314,9 @@ namespace GameServer
 			{
 				throw new ApiError( BAD, "強化するキャラは素材にできません。" );
 			}
-			long cost = 100L * list.Count * target.Level;
+			Dictionary< string, object > row = cardRow( c, target.ItemNo );
+			Dictionary< string, object > rare = c.Player.Master.Rows( "rare" ).FirstOrDefault( r => Json.Long( r, "rare_no" ) == Json.Long( row, "rare_no" ) ) ?? new Dictionary< string, object >();
+			long cost = Json.Long( rare, "merge_zeni" ) * target.Level * list.Count;
 			if( c.Player.Zeni < cost )
 			{
 				throw new ApiError( BAD, "ゼニーが足りません。" );
@@ -312,17 +325,28 @@ namespace GameServer
 			c.Player.Zeni -= cost;
 			list.ForEach( x => c.Player.Cards.Remove( x ) );
 
-			Dictionary< string, object > row = cardRow( c, target.ItemNo );
 			int levelMax = Math.Max( 1, ( int )Json.Long( row, "card_level_max" ) );
-			target.Exp += 100 * list.Count;
-			target.Level = Math.Min( levelMax, 1 + target.Exp / 100 );
+			target.Exp += list.Sum( x => ( int )Json.Long( cardRow( c, x.ItemNo ), "base_exp" ) * x.Level );
+			List< Dictionary< string, object > > growth = c.Player.Master.Rows( "card_growth" ).Where( r => Json.Long( r, "rare_no" ) == Json.Long( row, "rare_no" ) && Json.Long( r, "growth_no" ) == Json.Long( row, "growth_no" ) ).ToList();
+			Func< int, long > needExp = level => growth.Where( r => Json.Long( r, "card_level" ) < level ).Sum( r => Json.Long( r, "level_exp" ) );
+			while( target.Level < levelMax && target.Exp >= needExp( target.Level + 1 ) )
+			{
+				target.Level++;
+			}
+			// 能力: 最小 + (最大 - 最小) × 成長表のそのレベルの growth_rate。同じキャラの素材1枚ごとに限界突破(上限まで)。
+			Dictionary< string, object > rate = growth.FirstOrDefault( r => Json.Long( r, "card_level" ) == target.Level );
+			double growthRate = rate != null ? Convert.ToDouble( rate[ "growth_rate" ] ) : 0.0;
 			Func< string, int > grow = name => {
 				int min = ( int )Json.Long( row, name + "_min" ), max = ( int )Json.Long( row, name + "_max" );
-				return levelMax <= 1 ? min : min + ( max - min ) * ( target.Level - 1 ) / ( levelMax - 1 );
+				return min + ( int )( ( max - min ) * growthRate );
 			};
 			target.Attack = grow( "attack" );
 			target.Hp = grow( "hp" );
 			target.Recover = grow( "recover" );
+			int same = list.Count( x => Json.Long( cardRow( c, x.ItemNo ), "chara_no" ) == Json.Long( row, "chara_no" ) );
+			target.LbAttack = ( int )Math.Min( Json.Long( row, "limitbreak_attack_max" ), target.LbAttack + same * Json.Long( row, "limitbreak_attack_rise_value" ) );
+			target.LbHp = ( int )Math.Min( Json.Long( row, "limitbreak_hp_max" ), target.LbHp + same * Json.Long( row, "limitbreak_hp_rise_value" ) );
+			target.LbRecover = ( int )Math.Min( Json.Long( row, "limitbreak_recover_max" ), target.LbRecover + same * Json.Long( row, "limitbreak_recover_rise_value" ) );
 			return new Dictionary< string, object > {
 				{ "cardAdd", target.ToJson() },
 				{ "cardDel", new Dictionary< string, object > { { "cardSerial", list.Select( x => ( object )x.Serial.ToString() ).ToList() } } },
@@ -416,15 +440,21 @@ namespace GameServer
 				}
 				rounds.Add( new Dictionary< string, object > { { "enemyData", enemies } } );
 			}
+			// 6枠: チームの1～5番(空きは itemNo 0)と、6番目にヘルパー(シリアルを負にして印にする)。
 			List< object > members = new List< object >();
-			foreach( Dictionary< string, object > member in ( List< object > )team[ "cards" ] )
+			for( int slot = 1; slot <= 5; slot++ )
 			{
-				ServerCard card = c.Player.FindCard( Json.Long( member, "cardSerial" ) );
-				if( card != null )
-				{
-					members.Add( card.ToBattleJson() );
-				}
+				Dictionary< string, object > member = ( ( List< object > )team[ "cards" ] ).Cast< Dictionary< string, object > >().FirstOrDefault( m => Json.Long( m, "slotNo" ) == slot );
+				ServerCard card = member != null ? c.Player.FindCard( Json.Long( member, "cardSerial" ) ) : null;
+				members.Add( card != null ? card.ToBattleJson() : new Dictionary< string, object > { { "cardSerial", 0 }, { "itemNo", 0 } } );
 			}
+			Dictionary< string, object > helper = c.Dict( "helper" ) ?? new Dictionary< string, object >();
+			members.Add( Json.Long( helper, "itemNo" ) <= 0 ? new Dictionary< string, object > { { "cardSerial", 0 }, { "itemNo", 0 } } : new Dictionary< string, object > {
+				{ "cardSerial", -Math.Max( 1, Math.Abs( Json.Long( helper, "cardSerial" ) ) ) }, { "itemNo", Json.Long( helper, "itemNo" ) }, { "cardLevel", Json.Long( helper, "cardLevel" ) },
+				{ "attack", Json.Long( helper, "attack" ) + Json.Long( helper, "limitbreakAttack" ) }, { "hp", Json.Long( helper, "hp" ) + Json.Long( helper, "limitbreakHp" ) }, { "recover", Json.Long( helper, "recover" ) + Json.Long( helper, "limitbreakRecover" ) },
+				{ "styleNo1", Json.Long( helper, "style1No" ) }, { "styleLevel1", Json.Long( helper, "style1Lv" ) }, { "styleNo2", Json.Long( helper, "style2No" ) }, { "styleLevel2", Json.Long( helper, "style2Lv" ) },
+				{ "specialAttackLevel", Json.Long( helper, "specialAttackLevel" ) }, { "dropPoint", 0 },
+			} );
 			return new Dictionary< string, object > {
 				{ "battleNo", c.Player.BattleNo }, { "roundData", rounds }, { "teamParam", new Dictionary< string, object > { { "cards", members } } }, { "player", c.Player.PlayerJson() },
 			};
@@ -617,8 +647,12 @@ namespace GameServer
 			{
 				throw new ApiError( BAD, "自分の招待コードは入力できません。" );
 			}
+			if( c.Player.InvitedBy.Length > 0 )
+			{
+				throw new ApiError( BAD, "招待コードは入力済みです。" );
+			}
 			Other( c );
-			c.Player.InviteCnt++;
+			c.Player.InvitedBy = c.Str( "friendCode" );
 			c.Player.Give( Player.GEM, 10 );
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
@@ -709,9 +743,9 @@ namespace GameServer
 					myRank = rank;
 				}
 				Dictionary< string, object > team = new Dictionary< string, object >();
-				for( int i = 0; i < e.Team.Count; i++ )
+				for( int i = 0; i < 6; i++ )
 				{
-					team[ "item_no" + ( i + 1 ) ] = e.Team[ i ].ItemNo;
+					team[ "item_no" + ( i + 1 ) ] = i < e.Team.Count ? ( object )e.Team[ i ].ItemNo : i < 5 ? ( object )string.Empty : -1;	// 6枠: 空きは ""、表示は5枠まで(6枠目は -1)
 				}
 				list.Add( new Dictionary< string, object > { { "rank", rank }, { "playerName", e.Name }, { "titleNo", e.TitleNo }, { "isOwn", e.Own }, { "point", e.Point }, { "winCnt", 0 }, { "maxWinSerial", 0 }, { "maxDamage", 0 }, { "team", team } } );
 			}

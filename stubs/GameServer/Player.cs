@@ -56,7 +56,9 @@ namespace GameServer
 
 		public Dictionary< string, object > ToJson()
 		{
-			return new Dictionary< string, object > { { "missionNo", MissionNo }, { "progress", Progress }, { "state", State }, { "completeDate", CompleteDate }, { "receivedDate", ReceivedDate }, { "dailyLimit", DailyLimit } };
+			return new Dictionary< string, object > { { "missionNo", MissionNo }, { "progress", Progress }, { "state", State }, { "completeDate", CompleteDate }, { "receivedDate", ReceivedDate }, { "dailyLimit", DailyLimit },
+				// 受取期限: 達成から30日
+				{ "deadLine", CompleteDate.Length > 0 ? DateTime.Parse( CompleteDate ).AddDays( 30 ).ToString( "yyyy-MM-dd HH:mm:ss" ) : string.Empty } };
 		}
 	}
 
@@ -90,6 +92,7 @@ namespace GameServer
 
 		public string UserloginId = string.Empty, Password = string.Empty, FriendCode = string.Empty, InheritPassword = string.Empty;
 		public string Name = string.Empty, Comment = string.Empty;
+		public string InvitedBy = string.Empty;		// 入力した招待コード(入力は1回だけ)
 		public int Step, Level = 1, Exp, NeedExp = 100, Stamina = 30, StaminaMax = 30, BattlePnt = 5, BattleMax = 5;
 		public int CharaMax = 100, TeamMax = 2, TitleNo, GradeNo = 1, StarPt, PushStatus = 1, InviteCnt;
 		public long Zeni = 10000, FreeGem = 100, PaidGem;
@@ -131,16 +134,11 @@ namespace GameServer
 			{
 				this.Cards.Add( this.NewCard( ( int )Json.Long( cards[ i % cards.Count ], "item_no" ), style1, style2 ) );
 			}
-			List< object > team1 = new List< object >();
-			for( int i = 0; i < 3 && i < this.Cards.Count; i++ )
-			{
-				team1.Add( new Dictionary< string, object > { { "cardSerial", this.Cards[ i ].Serial }, { "slotNo", i + 1 } } );
-			}
-			List< object > team2 = new List< object >();
-			if( this.Cards.Count > 3 )
-			{
-				team2.Add( new Dictionary< string, object > { { "cardSerial", this.Cards[ 3 ].Serial }, { "slotNo", 1 } } );
-			}
+			// チームは6枠(slotNo 1〜6、空き枠は cardSerial 0)。6枠目がリーダーの枠。
+			Func< long[], List< object > > slots = serials => serials.Select( ( serial, i ) => ( object )new Dictionary< string, object > { { "cardSerial", serial }, { "slotNo", i + 1 } } ).ToList();
+			Func< int, long > serialAt = i => i < this.Cards.Count ? this.Cards[ i ].Serial : 0;
+			List< object > team1 = slots( new long[] { serialAt( 1 ), serialAt( 2 ), 0, 0, 0, serialAt( 0 ) } );
+			List< object > team2 = slots( new long[] { 0, 0, 0, 0, 0, serialAt( 3 ) } );
 			this.Team = new Dictionary< string, object > {
 				{ "selectTeamNo", 1 },
 				{ "teams", new List< object > {

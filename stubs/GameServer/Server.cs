@@ -8,6 +8,7 @@
 //   server.Maintenance = "text"  -> every API call answers maintenance (503) with that text until set back to null
 //   server.Stop();
 // Files served by GET: BaseUrl + "master" (the master data file), "manifest/asset", "manifest/raw" (no bundles listed).
+//   and BaseUrl + "page/NAME": a plain HTML page titled NAME (terms, help, support... opened in the web view).
 // Every API answer is HTTP 200 with { "statusCode":200|error, "errorMessage":"", "serverTime":"yyyy-MM-dd HH:mm:ss", "result":{...} };
 // an error is a statusCode other than 200 with the text in errorMessage (401 session, 409 data update, 503 maintenance...).
 // One line per request answered is printed to standard output.
@@ -133,6 +134,11 @@ namespace GameServer
 				else if( path == "manifest/asset" || path == "manifest/raw" )
 				{
 					body = "{\"bundles\":{}}";
+				}
+				else if( path.StartsWith( "page/" ) && path.Length > 5 )
+				{// 規約・ヘルプ・サポートなど WebView で開くページ: 名前だけの素の HTML。
+					string name = WebUtility.HtmlEncode( path.Substring( 5 ) );
+					body = "<html><head><title>" + name + "</title></head><body><h1>" + name + "</h1></body></html>";
 				}
 				else
 				{

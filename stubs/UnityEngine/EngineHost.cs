@@ -117,10 +117,14 @@ namespace UnityEngine
 		/// <summary>A fresh start: every object destroyed, no coroutines or timers, time and frame count 0, PlayerPrefs in memory cleared.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Roots())
+			// objects made by OnDestroy handlers during the teardown (e.g. a singleton asked for again) go too
+			for (int pass = 0; pass < 8 && Roots().Length > 0; pass++)
 			{
-				try { DestroyNow(go); }
-				catch (Exception e) { LogException(e); }
+				foreach (GameObject go in Roots())
+				{
+					try { DestroyNow(go); }
+					catch (Exception e) { LogException(e); }
+				}
 			}
 			s_objects.Clear();
 			s_behaviours.Clear();
@@ -131,6 +135,7 @@ namespace UnityEngine
 			s_inEndOfFrame = false;
 			QuitRequested = false;
 			Time.reset();
+			Input.reset();
 			PlayerPrefs.reset();
 			Resources.reset();
 			Random.InitState(0);
@@ -660,6 +665,7 @@ namespace UnityEngine
 			PointerEventData data = new PointerEventData(EventSystem.current);
 			Vector3 p = go.transform.position;
 			data.position = new Vector2(p.x, p.y);
+			Input.press(p);
 			ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, (IPointerDownHandler h) => h.OnPointerDown(data));
 			ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, (IPointerUpHandler h) => h.OnPointerUp(data));
 			if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, (IPointerClickHandler h) => h.OnPointerClick(data));

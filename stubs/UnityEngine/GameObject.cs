@@ -346,6 +346,15 @@ namespace UnityEngine
 						{
 							fillArray(_c, f, go, go.m_viewArrays[f.Name]);
 						}
+						else if (ft == typeof(AnimationCurve) && f.GetValue(_c) == null)
+						{
+							// a serialized curve, array or list is never null in Unity: an empty one
+							f.SetValue(_c, new AnimationCurve());
+						}
+						else if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(_c) == null)
+						{
+							fillArray(_c, f, go, 0);
+						}
 					}
 					catch (Exception e)
 					{

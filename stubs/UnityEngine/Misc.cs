@@ -215,14 +215,21 @@ namespace UnityEngine
 		Escape = 27,
 	}
 
-	// No keyboard, mouse or touch screen here: EngineHost.Tap/Type stand for the player.
+	// No keyboard, mouse or touch screen here: EngineHost.Tap/Type stand for the player. The pointer of a Tap is also seen
+	// here, as Unity's Input sees a touch: pressed on the frame after the tap, released on the frame after that.
 	public static class Input
 	{
+		private static int s_downFrame = -10;
+		private static Vector3 s_position;
+
+		internal static void press(Vector3 _position) { s_downFrame = Time.frameCount + 1; s_position = _position; }
+		internal static void reset() { s_downFrame = -10; s_position = Vector3.zero; }
+
 		public static bool GetKeyDown(KeyCode _key) { return false; }
-		public static bool GetMouseButtonDown(int _button) { return false; }
-		public static bool GetMouseButton(int _button) { return false; }
-		public static bool GetMouseButtonUp(int _button) { return false; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static bool GetMouseButtonDown(int _button) { return _button == 0 && Time.frameCount == s_downFrame; }
+		public static bool GetMouseButton(int _button) { return _button == 0 && Time.frameCount == s_downFrame; }
+		public static bool GetMouseButtonUp(int _button) { return _button == 0 && Time.frameCount == s_downFrame + 1; }
+		public static Vector3 mousePosition { get { return s_position; } }
 	}
 
 	public struct LayerMask

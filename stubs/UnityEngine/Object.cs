@@ -129,7 +129,11 @@ namespace UnityEngine
 					result.Add(c);
 				}
 			}
-			return result.ToArray();
+			// as in Unity, the array is of the type asked for (callers cast it: `as Camera[]`)
+			if (!typeof(Object).IsAssignableFrom(_type)) return result.ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(_type, result.Count);
+			result.CopyTo(typed);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

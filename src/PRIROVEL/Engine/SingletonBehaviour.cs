@@ -45,6 +45,20 @@ namespace PRIROVEL.Engine
 		}
 
 		/// <summary>
+		/// シーンに置かれていたときも、そのものをインスタンスとして一度だけ初期化する。
+		/// </summary>
+		protected virtual void Awake()
+		{
+			// 後から置かれたものが今のインスタンス(破棄中に作られた古いものに代わる)。
+			instance = this as T;
+			if( this.isInitialized == false )
+			{
+				this.isInitialized = true;
+				this.initialize();
+			}
+		}
+
+		/// <summary>
 		/// 初期化処理。作成時に一度だけ呼ばれる。
 		/// </summary>
 		protected virtual void initialize()

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using PRIROVEL.Engine;
@@ -22,10 +24,15 @@ public sealed class GameSession : IDisposable
 		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
 		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Resources"))) dir = dir.Parent;
 		EngineHost.ResourcesPath = Path.Combine(dir.FullName, "src", "Resources");
-		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_tests");
+		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_tests_" + Environment.ProcessId);	// one a process: test runs of others may go on at the same time
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
 		Server = GameServer.Server.Start(MasterPath);
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = Server.BaseUrl;
+		// the web view's pages (terms, help, support...) on the stand-in too
+		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
+		{
+			url.SetValue(SingletonBehaviour<ApplicationInfomation>.Instance.Environment.WebViewUrls, Server.BaseUrl + "page/" + url.Name);
+		}
 		if (!_withRoots) return;
 		foreach (string name in SceneRoots)
 		{
@@ -46,7 +53,11 @@ public sealed class GameSession : IDisposable
 	/// <summary>Steps frames until the condition holds (at most _frames); fails the test when it never does.</summary>
 	public static void Until(Func<bool> _done, int _frames = 600)
 	{
-		for (int i = 0; i < _frames && !_done(); i++) EngineHost.Step(1);
+		for (int i = 0; i < _frames && !_done(); i++)
+		{
+			EngineHost.Step(1);
+			System.Threading.Thread.Sleep(1);	// real time for the stand-in's answers (HTTP) between frames
+		}
 		Assert.True(_done(), "condition not reached");
 	}
 
@@ -67,6 +78,23 @@ public sealed class GameSession : IDisposable
 		Assert.False(Run(cb => Login.Signup(_name, cb)).IsFailed);
 		Assert.False(Run(cb => Login.Authorize(cb, false)).IsFailed);
 		Assert.False(Run(cb => User.GetUserData(cb)).IsFailed);
+	}
+
+	/// <summary>Taps the object as the input system would (pointer events and click; a disabled button does not take it).</summary>
+	public static bool Tap(GameObject _object)
+	{
+		string path = _object.name;
+		for (Transform t = _object.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+		return EngineHost.Tap(path);
+	}
+
+	/// <summary>The field map with its start area, as the game shows it after the title (menus and popups run over it).</summary>
+	public static void OpenFieldMap()
+	{
+		GameObject map = Open("FieldMap");
+		map.GetComponent<FieldMap>().MoveRequestStartArea();
+		Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea") != null);
+		for (int i = 0; i < 30; i++) EngineHost.Step(1);
 	}
 
 	/// <summary>The newest active child of the root object whose name starts with _name (nothing made on demand), or null.</summary>
@@ -106,6 +134,37 @@ public sealed class GameSession : IDisposable
 		GameObject alert = LastAlert();
 		Assert.NotNull(alert);
 		alert.transform.Find(_yes ? "ImageBg/ButtonParent/ImageYesBack/ButtonYes" : "ImageBg/ButtonParent/ImageNoBack/ButtonNo").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+	}
+
+	/// <summary>The field map as the start-up leaves it (FieldMap and its start area): the screens opened from the map run over it.</summary>
+	public static FieldMapArea OpenMap()
+	{
+		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap").GetComponent<FieldMap>().MoveRequestStartArea();
+		Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea") != null);
+		EngineHost.Step(30);
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").GetComponent<FieldMapArea>();
+	}
+
+	/// <summary>Taps the object at _path under _root as the input system does (EngineHost.Tap); an ancestor that shares its name
+	/// with a sibling (a list row) is told apart by a name of its own for the tap. Fails when the object is not there.</summary>
+	public static void Tap(GameObject _root, string _path)
+	{
+		Transform target = _root.transform.Find(_path);
+		Assert.True(target != null, "no " + _path);
+		Dictionary<Transform, string> renamed = new Dictionary<Transform, string>();
+		string path = string.Empty;
+		for (Transform t = target; t != null; t = t.parent)
+		{
+			if (t.parent != null && t.parent.Cast<Transform>().Count(c => c.name == t.name) > 1)
+			{
+				renamed[t] = t.name;
+				t.name = t.name + "#" + renamed.Count;
+			}
+			path = t.name + (path.Length > 0 ? "/" + path : string.Empty);
+		}
+		bool tapped = EngineHost.Tap(path);
+		foreach (KeyValuePair<Transform, string> r in renamed) r.Key.name = r.Value;
+		Assert.True(tapped, "no " + path);
 	}
 
 	/// <summary>Loads a screen the way the game does and lets it start.</summary>

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using Xunit;
+
+public class CharaTests : IDisposable
+{
+	private readonly GameSession session = new GameSession();
+
+	public void Dispose()
+	{
+		session.Dispose();
+	}
+
+	/// <summary>Cards outside any team, added to the stand-in's player before sign-in.</summary>
+	private List<GameServer.ServerCard> spareCards(params int[] _itemNos)
+	{
+		List<GameServer.ServerCard> cards = _itemNos.Select(n => session.Server.Player.NewCard(n, 0, 0)).ToList();
+		session.Server.Player.Cards.AddRange(cards);
+		return cards;
+	}
+
+	/// <summary>The list frame ("imageData.N") of a card in the screen's current order.</summary>
+	private static GameObject frameOf(long _serial)
+	{
+		for (int i = 0; i < CardCache.Count(); i++)
+		{
+			if (CardCache.GetSerial(i) == _serial) return GameObject.Find("imageData." + i);
+		}
+		return null;
+	}
+
+	private static GameObject openOverMap(string _scene)
+	{
+		GameSession.OpenFieldMap();
+		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive(_scene);
+		EngineHost.Step(30);
+		return scene;
+	}
+
+	[Fact]
+	public void SellingTwoCardsRemovesThemAndPaysTheirPrice()
+	{
+		List<GameServer.ServerCard> cards = spareCards(1, 2);
+		session.SignIn();
+		long zeni = session.Server.Player.Zeni;
+
+		GameObject sell = openOverMap("Sell");
+		GameSession.Until(() => frameOf(cards[1].Serial) != null);
+		Assert.True(GameSession.Tap(frameOf(cards[0].Serial)));
+		Assert.True(GameSession.Tap(frameOf(cards[1].Serial)));
+		Assert.Equal(300, Calc.CalcSellCards(cards.Select(c => c.Serial).ToList()));
+		sell.GetComponent<Sell>().PressedSellExecuteCheck();
+		Assert.Equal(string.Format(LocalizedString.Get("sellConfirmation"), "300"), GameSession.AlertText());
+		GameSession.TapAlert();
+		GameSession.Until(() => GameSession.AlertText() == string.Format(LocalizedString.Get("sellResult"), "300"));
+
+		Assert.Equal(zeni + 300, session.Server.Player.Zeni);
+		Assert.Null(session.Server.Player.FindCard(cards[0].Serial));
+		Assert.Null(session.Server.Player.FindCard(cards[1].Serial));
+		Assert.Null(CardCache.Find(cards[0].Serial));
+		Assert.Equal(zeni + 300, PlayerParameterCache.GetZeni());
+	}
+
+	[Fact]
+	public void LockingACardInItsDetailsKeepsItFromBeingSold()
+	{
+		List<GameServer.ServerCard> cards = spareCards(1);
+		session.SignIn();
+		GameObject sell = openOverMap("Sell");
+		GameSession.Until(() => frameOf(cards[0].Serial) != null);
+
+		// a long press on the character opens its details; the lock there goes through Card.LockCard
+		frameOf(cards[0].Serial).GetComponent<CharaFrame>().onLongPress.Invoke();
+		GameSession.Until(() => PRIROVEL.CharaDetail.CharaDetail.CheckEnable());
+		PRIROVEL.CharaDetail.CharaDetail detail = SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame").GetComponent<PRIROVEL.CharaDetail.CharaDetail>();
+		detail.HScrollViewTransform.Find("Containts/Param1/FavoriteLockButton/UnLockImage").GetComponent<Button>().onClick.Invoke();
+		GameSession.Until(() => CardCache.Find(cards[0].Serial).IsLock == 1);
+		Assert.Equal(1, session.Server.Player.FindCard(cards[0].Serial).IsLock);
+		detail.GetComponent<CharaDetailFrame>().OnClose();
+		GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame") == null);
+
+		GameSession.Tap(frameOf(cards[0].Serial));
+		sell.GetComponent<Sell>().PressedSellExecuteCheck();
+		EngineHost.Step(5);
+
+		Assert.Null(GameSession.AlertText());
+		Assert.DoesNotContain("sellCard", session.Server.Commands);
+		Assert.NotNull(session.Server.Player.FindCard(cards[0].Serial));
+	}
+
+	private const string Footer = "ImageBgMask/BgBase2/BgBase1/";
+
+	/// <summary>Opens Merge and taps the base character in its list.</summary>
+	private static Merge openMergeWithBase(long _base)
+	{
+		GameObject merge = openOverMap("Merge");
+		GameSession.Until(() => frameOf(_base) != null);
+		Assert.True(GameSession.Tap(frameOf(_base)));
+		return merge.GetComponent<Merge>();
+	}
+
+	[Fact]
+	public void MergingTwoMaterialsRaisesTheBaseAndRemovesThem()
+	{
+		List<GameServer.ServerCard> cards = spareCards(1, 1, 4);
+		session.SignIn();
+		long zeni = session.Server.Player.Zeni;
+
+		Merge merge = openMergeWithBase(cards[0].Serial);
+		Assert.True(GameSession.Tap(merge.transform.Find(Footer + "Footer0/ButtonMaterialBase/ImageBg/ButtonMaterial").gameObject));
+		EngineHost.Step(2);
+		GameSession.Until(() => frameOf(cards[2].Serial) != null);
+		Assert.True(GameSession.Tap(frameOf(cards[1].Serial)));
+		Assert.True(GameSession.Tap(frameOf(cards[2].Serial)));
+		Assert.True(GameSession.Tap(merge.transform.Find(Footer + "Footer2/ButtonBaseOk/ImageBg/ButtonOk").gameObject));
+		List<long> materials = new List<long> { cards[1].Serial, cards[2].Serial };
+		Assert.Equal(500, Calc.CalcMergeExp(cards[0].Serial, materials));
+		Assert.Equal(200, Calc.CalcMergeZeni(cards[0].Serial, materials));
+		Assert.True(GameSession.Tap(merge.transform.Find(Footer + "Footer0/ButtonBase/ImageBg/ButtonGo").gameObject));
+		// a material of the same character breaks the base's limit: the warning comes first
+		Assert.Equal(LocalizedString.Get("mergeWarnBreak"), GameSession.AlertText());
+		GameSession.TapAlert();
+		GameSession.Until(() => session.Server.Player.Cards.Count == 5);
+
+		Assert.Null(session.Server.Player.FindCard(cards[1].Serial));
+		Assert.Null(session.Server.Player.FindCard(cards[2].Serial));
+		Assert.Equal(500, session.Server.Player.FindCard(cards[0].Serial).Exp);
+		Assert.Equal(Calc.CalcLvupLevel(cards[0].Serial, 1, 0, 500), session.Server.Player.FindCard(cards[0].Serial).Level);
+		Assert.Equal(zeni - 200, session.Server.Player.Zeni);
+		Assert.Equal(Calc.CalcStatus(cards[0].Serial, 1, 3, materials).LbAtk, session.Server.Player.FindCard(cards[0].Serial).LbAttack);
+		GameSession.Until(() => CardCache.Find(cards[0].Serial).Exp == 500);
+	}
+
+	[Fact]
+	public void MergeWithoutMaterialsWarnsAndSendsNothing()
+	{
+		List<GameServer.ServerCard> cards = spareCards(1);
+		session.SignIn();
+
+		Merge merge = openMergeWithBase(cards[0].Serial);
+		Assert.False(GameSession.Tap(merge.transform.Find(Footer + "Footer0/ButtonBase/ImageBg/ButtonGo").gameObject) && GameSession.AlertText() != null);
+		merge.OnMergeExecuteCheck();
+
+		Assert.Equal(LocalizedString.Get("mergeWarnMat"), GameSession.AlertText());
+		EngineHost.Step(5);
+		Assert.DoesNotContain("mergeCard", session.Server.Commands);
+	}
+}

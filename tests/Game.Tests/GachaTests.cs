@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using Xunit;
+
+public class GachaTests : IDisposable
+{
+	private readonly GameSession session = new GameSession();
+
+	public void Dispose()
+	{
+		session.Dispose();
+	}
+
+	/// <summary>Opens Gacha over the field map as Item and News do, and taps the single draw of the first page.</summary>
+	private static GameObject tapSingleDraw()
+	{
+		GameSession.OpenFieldMap();
+		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
+		EngineHost.Step(30);
+		Transform page = gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0);
+		page.Find("DoGachaImage/ImageBg1/ButtonGo").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Step(5);
+		return gacha;
+	}
+
+	[Fact]
+	public void DrawSpendsGemsAndAddsTheDrawnCard()
+	{
+		session.SignIn();
+		long gems = session.Server.Player.FreeGem;
+		int cards = session.Server.Player.Cards.Count;
+
+		tapSingleDraw();
+		Assert.StartsWith("Gem", GameSession.AlertText());
+		GameSession.TapAlert();
+		GameSession.Until(() => session.Server.Player.Cards.Count == cards + 1);
+
+		Assert.Equal(gems - 5, session.Server.Player.FreeGem);
+		GameServer.ServerCard drawn = session.Server.Player.Cards.Last();
+		GameSession.Until(() => CardCache.Find(drawn.Serial) != null);
+		Assert.Equal(drawn.ItemNo, CardCache.Find(drawn.Serial).ItemNo);
+		Assert.Equal(gems - 5, PlayerParameterCache.GetTotalGem());
+		// the reveal plays and ends, then the drawn character's detail opens
+		GameSession.Until(() => PRIROVEL.CharaDetail.CharaDetail.CheckEnable());
+		Assert.NotNull(SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame"));
+	}
+
+	[Fact]
+	public void TooFewGemsShowsTheAlertAndSendsNothing()
+	{
+		session.Server.Player.FreeGem = 2;
+		session.SignIn();
+
+		tapSingleDraw();
+
+		Assert.Equal("Gem" + LocalizedString.Get("doGachaNoJem"), GameSession.AlertText());
+		Assert.DoesNotContain("doGacha", session.Server.Commands);
+		Assert.Equal(2, session.Server.Player.FreeGem);
+	}
+}

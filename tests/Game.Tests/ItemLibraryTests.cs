@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using GameRequest;
+using Xunit;
+
+public class ItemLibraryTests
+{
+	const int GrowthStone = 2000005;
+
+	static GameObject scene(string _name)
+	{
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
+	}
+
+	[Fact]
+	public void ItemListsTheHeldItemsOfTheChosenKindAndLeadsToAreaAbilities()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap();
+			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Item");
+			EngineHost.Step(2);
+			Item item = scene("Item").GetComponent<Item>();
+			ItemSelect select = scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
+			Transform icons = scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
+			GameSession.Until(() => icons.childCount > 0);
+			EngineHost.Step(30);
+
+			// Of the held items only the growth stone (an evolution emblem) is of a kind the list shows.
+			Assert.Equal(1, icons.childCount);
+			Assert.Equal("Growth Stone", icons.GetChild(0).GetComponent<ItemIcon>().itemName.text);
+			Assert.Equal("5", icons.GetChild(0).GetComponent<ItemIcon>().cnt.text);
+			Assert.False(select.NonItemTextImage.activeSelf);
+
+			// "その他" (tickets): none held.
+			select.PressedAnotherBtn();
+			EngineHost.Step(2);
+			Assert.True(select.NonItemTextImage.activeSelf);
+			Assert.Equal("その他", select.itemSelectText.text);
+
+			item.PressedAreaScene();
+			EngineHost.Step(2);
+			Assert.Null(scene("Item"));
+			Assert.NotNull(scene("AreaAbilityTop"));
+		}
+	}
+
+	[Fact]
+	public void AnAreaAbilityIsUnlockedWithItemsAndZeniAndRefusedWhenTheItemsAreShort()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb)).IsFailed);
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb)).IsFailed);
+
+			// 1 + 2 stones and 500 + 1000 zeni spent, on the server and in the caches
+			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
+			Assert.Equal(2, ItemCache.Find(GrowthStone).ItemCnt);
+			Assert.Equal(8500, PlayerParameterCache.GetZeni());
+			Assert.Equal(new List<long> { 1, 2 }, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(Convert.ToInt64));
+
+			// the third needs 3 stones
+			RequestParameter refused = GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(3, cb));
+			Assert.True(refused.IsFailed);
+			Assert.Equal("素材が足りません。", refused.UserError);
+			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
+			Assert.Equal(8500, session.Server.Player.Zeni);
+		}
+	}
+
+	[Fact]
+	public void TheChosenAreaAbilitiesGiveTheAreasForcesTheirShareOfTheBonus()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb));
+			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb));
+
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.SetAreaAbility(1, new List<int> { 1, 2 }, cb)).IsFailed);
+			Assert.False(GameSession.Run(cb => User.GetUserData(cb)).IsFailed);
+
+			// as a battle builds it: attack +5 and +10 in area 1, whose forces 1, 2, 3 get 50%, 30%, 20% (rounded up)
+			global::AreaAbility bonus = global::AreaAbility.Create(AreaAbilityCache.AreaAbilitySetList().ToArray());
+			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
+			Assert.Equal(0, bonus.GetHpUp(1));
+			Assert.Equal(0, bonus.GetAttackUp(0));
+		}
+	}
+}

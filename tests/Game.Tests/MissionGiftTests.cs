@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using GameRequest;
+using Xunit;
+
+public class MissionGiftTests
+{
+	const string MissionList = "ImageBgMask/BgBase2/BgBase1/ShopView/ListBase/ImageScrollView/ScrollRect/PanelBase";
+
+	static GameObject scene(string _name)
+	{
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
+	}
+
+	/// <summary>The titles of the shown items of a list.</summary>
+	static List<string> shown(Transform _list, string _title)
+	{
+		List<string> titles = new List<string>();
+		foreach (Transform item in _list)
+		{
+			if (item.gameObject.activeSelf) titles.Add(item.Find(_title).GetComponent<Text>().text);
+		}
+		return titles;
+	}
+
+	[Fact]
+	public void MissionShowsTheClearedMissionAndReceivingAllAddsItsReward()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap().OnClickMission();
+			GameSession.Until(() => scene("Mission") != null && scene("Mission").transform.Find(MissionList).childCount > 0);
+			GameObject mission = scene("Mission");
+			Transform list = mission.transform.Find(MissionList);
+
+			// A cleared mission waits: the screen opens on the achievements, with it alone.
+			Assert.Equal(new List<string> { "Clear Quest 1" }, shown(list, "Body/Panel/Title/TextBg/Text"));
+			long gem = session.Server.Player.FreeGem;
+			GameSession.Tap(mission, "ImageBgMask/BgBase2/BgBase1/FooterReceiver/ReceiveAll/Button");
+			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("textMissionReceived"));
+
+			Assert.Equal(gem + 5, session.Server.Player.FreeGem);
+			Assert.Equal(2, session.Server.Player.Missions[0].State);
+			Assert.Empty(shown(list, "Body/Panel/Title/TextBg/Text"));
+			Assert.False(MissionCache.HasAchieve());
+		}
+	}
+
+	[Fact]
+	public void GiftsReceivingAllEmptiesTheListAddsTheItemsAndTheHistoryShowsThem()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap().OnClickGiftsButton("Gifts");
+			GameSession.Until(() => scene("GiftsFrame") != null && scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			Gifts gifts = scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			Transform content = gifts.GiftsScrollView.Find("Content");
+			Assert.Equal(new List<string> { "ログインボーナス", "キャラプレゼント" }, shown(content, "Title/Text"));
+			long gem = session.Server.Player.FreeGem;
+			int cards = session.Server.Player.Cards.Count;
+
+			// the "receive all" button's handler (wired in the prefab)
+			gifts.ReceiveAllGift();
+			GameSession.Until(() => GameSession.AlertText() == "プレゼントを2件受け取りました。");
+			GameSession.TapAlert();
+			GameSession.Until(() => !gifts.IsUpdateNow);
+
+			Assert.Empty(session.Server.Player.Gifts);
+			Assert.Equal(gem + 10, session.Server.Player.FreeGem);
+			Assert.Equal(cards + 1, session.Server.Player.Cards.Count);
+			Assert.Empty(gifts.GiftList);
+			Assert.False(gifts.ReceiveGiftAkkBtn.interactable);
+
+			GameSession.Tap(gifts.gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonReceiveLogs");
+			GameSession.Until(() => gifts.ReceiveLogList.Count == 2 && !gifts.IsUpdateNow);
+			Assert.Equal(new List<string> { "ログインボーナス", "キャラプレゼント" }, shown(gifts.ReceiveLogsScrollView.Find("Content"), "Title/Text"));
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using GameRequest;
+using Xunit;
+
+public class PvpTests
+{
+	static GameObject scene(string _name)
+	{
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
+	}
+
+	/// <summary>PvpTop opened from the field map with its modes fetched.</summary>
+	static PvpTop open()
+	{
+		GameSession.OpenMap().OnClickPvPButton("PvP");
+		GameSession.Until(() => scene("PvpTop") != null && scene("PvpTop").GetComponent<PvpTop>().ScenePvpSelect.activeSelf);
+		return scene("PvpTop").GetComponent<PvpTop>();
+	}
+
+	/// <summary>PvpTop on the rival list, a rival chosen.</summary>
+	static PvpTop rivalChosen(GameSession _session)
+	{
+		PvpTop top = open();
+		top.PressedBtnNextRivalSelect();
+		GameSession.Until(() => top.RivalList != null);
+		Assert.Equal(_session.Server.Player.Others.Select(o => o.FriendCode), top.RivalList.Cast<Dictionary<string, object>>().Select(r => (string)r["friendCode"]));
+		// a rival icon's tap: the code, then the decide view with the rival's team
+		top.RivalCode = _session.Server.Player.Others[2].FriendCode;
+		top.ChangeSceneRivalDecide();
+		EngineHost.Step(5);
+		return top;
+	}
+
+	[Fact]
+	public void StartingAgainstAChosenRivalSpendsABattlePointAndLoadsTheBattleInPvpMode()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			PvpTop top = rivalChosen(session);
+			int battleNo = session.Server.Player.BattleNo;
+
+			top.PressedPvpBattleStart();
+			GameSession.Until(() => scene("BattleController") != null);
+
+			Assert.Equal(4, session.Server.Player.BattlePnt);
+			Assert.Equal(battleNo + 1, session.Server.Player.BattleNo);
+			BattleWork work = scene("BattleController").GetComponent<BattleController>().Work;
+			Assert.Equal(BattleParam.BattleMode.AsyncPVP, work.param.battleMode);
+			Assert.Equal(session.Server.Player.Others[2].Name, work.pvpParam.Name);
+			Assert.Equal(session.Server.Player.Others[2].Team[0].ItemNo, (int)work.pvpParam.Enemies[0].CardNo);
+		}
+	}
+
+	[Fact]
+	public void WithNoBattlePointsTheRefillPopupShowsAndNothingIsSent()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Server.Player.BattlePnt = 0;
+			session.SignIn();
+			PvpTop top = rivalChosen(session);
+			int battleNo = session.Server.Player.BattleNo;
+
+			top.PressedPvpBattleStart();
+			EngineHost.Step(30);
+
+			Assert.NotNull(scene("UmehoshiPopup"));
+			Assert.Null(scene("BattleController"));
+			Assert.Equal(battleNo, session.Server.Player.BattleNo);
+		}
+	}
+
+	[Fact]
+	public void TheMonthlyRankingListsThePlayerAmongTheRivalsByPoints()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Server.Player.StarPt = 25;
+			session.SignIn();
+			PvpTop top = open();
+
+			top.ChangeSceneRanking();
+			Transform rows = top.ScenePvpRanking.GetComponent<PvpRanking>().PanelBase.transform;
+			GameSession.Until(() => rows.childCount == 7);
+
+			// たけし 0, ひろし 10, まさお 20, ゆうき 30, さとる 40, けんじ 50 and the player with 25
+			List<string> names = new List<string>();
+			foreach (Transform row in rows) names.Add(row.Find("TitleImage/Rank").GetComponent<Text>().text + " " + row.Find("TitleImage/Title").GetComponent<Text>().text);
+			Assert.Equal(new List<string> { "1 けんじ", "2 さとる", "3 ゆうき", "4 Tester", "5 まさお", "6 ひろし", "7 たけし" }, names);
+		}
+	}
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using PRIROVEL.Engine;
+using GameRequest;
+using Xunit;
+
+public class StartupTests
+{
+	const string NameWindowPath = "Canvas/NameWindow(Clone)";
+
+	static bool Loaded(string _scene)
+	{
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_scene) != null;
+	}
+
+	// steps frames until the condition holds, giving the server stand-in real time to answer between frames
+	static void Until(Func<bool> _done)
+	{
+		for (int i = 0; i < 3000 && !_done(); i++)
+		{
+			EngineHost.Step(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(_done(), "condition not reached");
+	}
+
+	static void Tap(string _path)
+	{
+		Assert.True(EngineHost.Tap(_path), _path);
+	}
+
+	// Title as host loads it, a tap on the start bar, the terms accepted: the name window is open
+	static void OpenNameWindow()
+	{
+		GameSession.Open("Title", 30);
+		Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+		Until(() => AgreementWindow.CheckEnable());
+		Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes");
+		Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable());
+	}
+
+	static void TypeName(string _name)
+	{
+		Assert.True(EngineHost.Type(NameWindowPath + "/Input/InputTitleParent", _name));
+		EngineHost.Step(2);
+		Tap(NameWindowPath + "/Input/ButtonYes");
+	}
+
+	[Fact]
+	public void FirstStartSignsUpThroughTermsAndNameIntoTheFirstBattle()
+	{
+		using (GameSession session = new GameSession())
+		{
+			OpenNameWindow();
+			TypeName("Hero");
+			Until(() => EngineHost.FindPath(NameWindowPath + "/Result").activeSelf);
+			Assert.Equal("Play as Hero?", EngineHost.FindPath(NameWindowPath + "/Result/Message1").GetComponent<Text>().text);
+			EngineHost.Step(1);
+			Tap(NameWindowPath + "/Result/ButtonYes");
+			// a fresh player (step 0) goes from the start-up's requests into the tutorial's first battle
+			Until(() => Loaded("BattleController"));
+
+			Assert.Equal("Hero", session.Server.Player.Name);
+			Assert.Equal("Hero", PlayerParameterCache.GetPlayerName());
+			Assert.Equal(session.Server.Player.UserloginId, SingletonBehaviour<AppRequest>.Instance.UserloginId);
+			Assert.True(Login.AlreadySignup());
+			Assert.False(SingletonBehaviour<NameWindow>.Instance.CheckEnable());
+			Assert.Equal(new string[] { "start", "confirmName", "signup", "authorize", "getUserData", "getItemInfo" },
+				session.Server.Commands.Where(c => c != "isReview").ToArray());
+		}
+	}
+
+	[Fact]
+	public void SignedUpPlayerSignsInThroughNewsToFieldMap()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn("Hero");
+			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
+			session.Server.Commands.Clear();
+
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+			Until(() => Loaded("NewsFrame"));
+			News news = EngineHost.FindPath("Canvas/NewsFrame(Clone)/News").GetComponent<News>();
+			Until(() => session.Server.Commands.Contains("getInfoList") && !news.IsUpdateNow);
+			EngineHost.Step(1);
+			Tap("Canvas/NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton");
+			Until(() => Loaded("FieldMap"));
+
+			Assert.False(Loaded("Title"));
+			Assert.Equal(new string[] { "start", "authorize", "getUserData", "getItemInfo", "getInfoList" },
+				session.Server.Commands.Where(c => c != "isReview").ToArray());
+		}
+	}
+
+	[Fact]
+	public void NameLeftEmptyByCleaningIsNotSent()
+	{
+		using (GameSession session = new GameSession())
+		{
+			OpenNameWindow();
+			TypeName("<b></b>");
+			EngineHost.Step(10);
+			Assert.DoesNotContain("confirmName", session.Server.Commands);
+			Assert.True(EngineHost.FindPath(NameWindowPath + "/Input").activeSelf);
+		}
+	}
+
+	[Fact]
+	public void NameRefusedByServerShowsItsMessage()
+	{
+		using (GameSession session = new GameSession())
+		{
+			OpenNameWindow();
+			TypeName("   ");
+			Until(() => GameSession.AlertText() != null);
+			Assert.Equal("名前を入力してください。", GameSession.AlertText());
+			Assert.False(EngineHost.FindPath(NameWindowPath + "/Result").activeSelf);
+			Assert.DoesNotContain("signup", session.Server.Commands);
+		}
+	}
+	[Fact]
+	public void TakeOverFromTitleSignsInTheOtherDevicesAccount()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// an account made on another device, with its take-over password set and its tutorial done
+			GameServer.Player other = session.Server.Player;
+			other.UserloginId = "100000001";
+			other.Password = "old-device";
+			other.FriendCode = "12345678";
+			other.InheritPassword = "secret";
+			other.Name = "Hero";
+			other.Step = (int)TutorialStep.END;
+
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/TapBar/Left");
+			Until(() => SingletonBehaviour<InheritanceWindow>.Instance.CheckEnable());
+			Assert.True(EngineHost.Type("Canvas/InheritanceWindow(Clone)/ImageBg/IDParent", "12345678"));
+			Assert.True(EngineHost.Type("Canvas/InheritanceWindow(Clone)/ImageBg/PasswordParent", "secret"));
+			Tap("Canvas/InheritanceWindow(Clone)/ImageBg/ButtonYes");
+			Until(() => Loaded("NewsFrame"));
+
+			Assert.Equal("100000001", SingletonBehaviour<AppRequest>.Instance.UserloginId);
+			Assert.NotEqual("old-device", other.Password);
+			Assert.Equal("Hero", PlayerParameterCache.GetPlayerName());
+			Assert.DoesNotContain("signup", session.Server.Commands);
+			Assert.Equal(new string[] { "inheritance", "authorize", "getUserData", "getItemInfo" },
+				session.Server.Commands.Where(c => c != "isReview" && c != "getInfoList").ToArray());
+		}
+	}
+
+	[Fact]
+	public void MaintenanceAnswerBringsTitleBackWithTheServersMessage()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Server.Maintenance = "Back at 10:00.";
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+			Until(() => Maintenance.CheckEnable());
+
+			Assert.True(Loaded("Title"));
+			Assert.Equal("Back at 10:00.", EngineHost.FindPath("AlertCanvas/Maintenance(Clone)/ImageBg/Message").GetComponent<Text>().text);
+			Assert.False(AgreementWindow.CheckEnable());
+		}
+	}
+}
