@@ -33,6 +33,8 @@ static class Program
 			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
 			root.name = name;
 		}
+		// the first scene's sound object (its Awake sets the sound system up)
+		new GameObject("SoundManager").AddComponent<SoundManager>();
 		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("Title");
 		step(1);
 

@@ -22,6 +22,7 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 		{ "ResultCanvas4", "ResultUIController" },
 		{ "BattleStatusUICanvas", "BattleStatusController" },
 		{ "CharaDetail", "PRIROVEL.CharaDetail.CharaDetail" },
+		{ "Demo", "Demo.Demo" },
 	};
 
 	private class SceneInfo

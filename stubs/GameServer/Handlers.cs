@@ -11,7 +11,6 @@ namespace GameServer
 	{
 		private const int BAD = Server.STATUS_BAD_REQUEST;
 		private const int NOT_FOUND = Server.STATUS_NOT_FOUND;
-		private const int GEM_COST = 5;			// ショップ・コンティニューのジェム
 		private const int ZENI_PER_GEM = 1000;
 		private static readonly Random random = new Random( 1 );
 
@@ -38,7 +37,7 @@ namespace GameServer
 			{ "mergeCard", MergeCard },
 			{ "evolutionCard", EvolutionCard },
 			{ "getAlbum", c => new Dictionary< string, object > { { "cards", c.Player.Cards.Select( x => x.ItemNo ).Distinct().Select( n => ( object )new Dictionary< string, object > { { "itemNo", n } } ).ToList() } } },
-			{ "setTemporary", c => { c.Player.Temporary = c.List( "cardSerials" ).Select( s => Convert.ToInt64( s ) ).Where( s => c.Player.FindCard( s ) != null ).ToList(); return Temporary( c ); } },
+			{ "setTemporary", SetTemporary },
 			{ "getTemporary", Temporary },
 			// クエスト
 			{ "startQuest", StartQuest },
@@ -354,7 +353,7 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>進化: マスターの進化表の素材とゼニーを払い、次のキャラを得る(元のキャラは無くなる)。</summary>
+		/// <summary>進化: 最大レベルのキャラが、マスターの進化表の素材とゼニーを払い、次のキャラになる(元のキャラは無くなる)。</summary>
 		private static object EvolutionCard( Call c )
 		{
 			ServerCard card = ownCard( c, c.Long( "cardSerial" ) );
@@ -367,6 +366,10 @@ namespace GameServer
 			if( emission == null )
 			{
 				throw new ApiError( BAD, "このキャラは進化できません。" );
+			}
+			if( card.Level < Json.Long( cardRow( c, card.ItemNo ), "card_level_max" ) )
+			{
+				throw new ApiError( BAD, "レベルが最大ではありません。" );
 			}
 			long cost = Json.Long( evolution, "zeni" );
 			for( int i = 1; i <= 5; i++ )
@@ -396,9 +399,29 @@ namespace GameServer
 			return new Dictionary< string, object > { { "zeni", zeni( before, c.Player.Zeni ) }, { "card", cards }, { "items", c.Player.ItemsJson() } };
 		}
 
+		/// <summary>ルームから受け取る: 選んだキャラを一時保管から所持へ、空き枠まで。</summary>
+		private static object SetTemporary( Call c )
+		{
+			List< ServerCard > taken = c.List( "cardSerials" ).Select( s => c.Player.Temporary.FirstOrDefault( x => x.Serial == Convert.ToInt64( s ) ) ).ToList();
+			if( taken.Count == 0 || taken.Any( x => x == null ) )
+			{
+				throw new ApiError( NOT_FOUND, "キャラが見つかりません。" );
+			}
+			if( c.Player.Cards.Count + taken.Count > c.Player.CharaMax )
+			{
+				throw new ApiError( BAD, "キャラの所持数の上限を超えます。" );
+			}
+			foreach( ServerCard card in taken )
+			{
+				c.Player.Temporary.Remove( card );
+				c.Player.Cards.Add( card );
+			}
+			return Temporary( c );
+		}
+
 		private static object Temporary( Call c )
 		{
-			List< object > room = c.Player.Temporary.Select( s => c.Player.FindCard( s ) ).Where( x => x != null ).Select( x => ( object )x.ToJson() ).ToList();
+			List< object > room = c.Player.Temporary.Select( x => ( object )x.ToJson() ).ToList();
 			return new Dictionary< string, object > { { "pager", new Dictionary< string, object > { { "room", room }, { "page", 1 }, { "totalPage", room.Count > 0 ? 1 : 0 } } } };
 		}
 

@@ -108,7 +108,7 @@ namespace GameServer
 		public Dictionary< int, List< object > > AreaAbilitySetting = new Dictionary< int, List< object > >();
 		public Dictionary< int, List< object > > AreaAbilityUnlock = new Dictionary< int, List< object > >();
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
-		public List< long > Temporary = new List< long >();
+		public List< ServerCard > Temporary = new List< ServerCard >();	// 一時保管(ルーム): 所持数が一杯の時に受け取ったキャラ
 		public int BattleNo;
 		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
 		public long MonthPaid;			// 今月の課金額(円)
@@ -241,7 +241,8 @@ namespace GameServer
 			return serials;
 		}
 
-		/// <summary>Adds what an item number stands for: a card below 2000000, zeni, gems, or an item. New cards are returned.</summary>
+		/// <summary>Adds what an item number stands for: a card below 2000000 (to the temporary box when the main box is full), zeni, gems,
+		/// or an item. The new cards put in the main box are returned.</summary>
 		public List< object > Give( int _itemNo, int _count )
 		{
 			List< object > cards = new List< object >();
@@ -250,6 +251,11 @@ namespace GameServer
 				for( int i = 0; i < _count; i++ )
 				{
 					ServerCard card = this.NewCard( _itemNo, 0, 0 );
+					if( this.Cards.Count >= this.CharaMax )
+					{
+						this.Temporary.Add( card );
+						continue;
+					}
 					this.Cards.Add( card );
 					cards.Add( card.ToJson() );
 				}

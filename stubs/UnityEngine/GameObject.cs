@@ -351,6 +351,11 @@ namespace UnityEngine
 							// a serialized curve, array or list is never null in Unity: an empty one
 							f.SetValue(_c, new AnimationCurve());
 						}
+						else if (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract && f.GetValue(_c) == null)
+						{
+							// nor is a serialized event: one with no listeners
+							f.SetValue(_c, Activator.CreateInstance(ft));
+						}
 						else if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(_c) == null)
 						{
 							fillArray(_c, f, go, 0);
@@ -520,6 +525,10 @@ namespace UnityEngine
 				{
 					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || f.IsLiteral) continue;
 					Type ft = f.FieldType;
+					if (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract && f.GetValue(_src) != null && f.GetValue(_dst) == null)
+					{
+						f.SetValue(_dst, Activator.CreateInstance(ft));	// the clone's serialized event, without the listeners added at run time
+					}
 					if (typeof(Events.UnityEventBase).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft)) continue;
 					if (!engine)
 					{

@@ -10,6 +10,12 @@ public class CharaTests : IDisposable
 {
 	private readonly GameSession session = new GameSession();
 
+	public CharaTests()
+	{
+		// the card cache is static: a test before may have left the library's room list in use
+		CardCache.roomEnd();
+	}
+
 	public void Dispose()
 	{
 		session.Dispose();

@@ -238,4 +238,23 @@ public class FriendTests
 			Assert.Contains("<title>Application</title>", view.Html);
 		}
 	}
+
+	[Fact]
+	public void TheSupportPageOpensWithTheKeyTheServerGives()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap();
+
+			WebViewController.OpenWebView(WebViewController.Mode.SupportFromMenu, null, null);
+			GameSession.Until(() => GameObject.Find("WebViewObject(Clone)") != null);
+			WebView view = GameObject.Find("WebViewObject(Clone)").GetComponent<WebView>();
+			GameSession.Until(() => !view.Loading);
+
+			string key = session.Server.Player.UserloginId + "-" + SingletonBehaviour<ApplicationInfomation>.Instance.ApplicationVersion;
+			Assert.Equal(session.Server.BaseUrl + "page/Support?key=" + key, view.Url);
+			Assert.Contains("<title>Support</title>", view.Html);
+		}
+	}
 }

@@ -21,6 +21,9 @@ public class GachaTests : IDisposable
 		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
 		EngineHost.Step(30);
 		Transform page = gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0);
+		// the page shows the shipped gacha: one draw for 5 gems, ten for 50
+		Assert.Equal("1回", page.Find("DoGachaImage/1UseJemImage/Title").GetComponent<Text>().text);
+		Assert.Equal("<color=#ff6565>×5</color>", page.Find("DoGachaImage/1UseJemImage/Text").GetComponent<Text>().text);
 		page.Find("DoGachaImage/ImageBg1/ButtonGo").GetComponent<Button>().onClick.Invoke();
 		EngineHost.Step(5);
 		return gacha;

@@ -94,4 +94,43 @@ public class ItemLibraryTests
 			Assert.Equal(0, bonus.GetAttackUp(0));
 		}
 	}
+
+	/// <summary>The album's shown frames: the text under each, in order.</summary>
+	static List<string> album(Transform _panel)
+	{
+		List<string> labels = new List<string>();
+		foreach (Transform frame in _panel)
+		{
+			if (frame.gameObject.activeSelf) labels.Add(frame.Find("TextLabel").GetComponent<Text>().text);
+		}
+		return labels;
+	}
+
+	[Fact]
+	public void TheAlbumShowsEveryCharacterWithTheOnesObtainedAndFiltersByForce()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap();
+			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Library");
+			EngineHost.Step(2);
+			Library library = scene("Library").GetComponent<Library>();
+			// the main page's album button
+			library.ChangeCardSelect();
+			LibCard card = library.LibCardObj.GetComponent<LibCard>();
+			Transform panel = library.LibCardObj.transform.Find("PanelBase");
+			GameSession.Until(() => album(panel).Count == 6);
+
+			// the sub-info button: HP (max + limit break) under the characters obtained (cards 1 to 4), nothing under the others
+			card.OnSubSort();
+			Assert.Equal(new List<string> { "3500", "3600", "3700", "3800", "", "" }, album(panel));
+
+			// force 1 (cards 1 and 4) filtered out
+			GameSession.Tap(card.SellSelectScript.gameObject, "Toggle0");
+			card.PressedToggleBtn();
+			EngineHost.Step(1);
+			Assert.Equal(new List<string> { "3600", "3700", "", "" }, album(panel));
+		}
+	}
 }

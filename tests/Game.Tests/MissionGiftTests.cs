@@ -52,6 +52,28 @@ public class MissionGiftTests
 	}
 
 	[Fact]
+	public void AMissionsGoButtonOpensTheScreenItIsAbout()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap().OnClickMission();
+			GameSession.Until(() => scene("Mission") != null && scene("Mission").transform.Find(MissionList).childCount > 0);
+			GameObject mission = scene("Mission");
+			Transform list = mission.transform.Find(MissionList);
+
+			GameSession.Tap(mission, "ImageBgMask/BgBase2/BgBase1/Footer/Mission/Button");
+			Assert.Contains("Merge 3 times", shown(list, "Body/Panel/Title/TextBg/Text"));
+			Transform merge = list.Cast<Transform>().First(item => item.gameObject.activeSelf && item.Find("Body/Panel/Title/TextBg/Text").GetComponent<Text>().text == "Merge 3 times");
+			GameSession.Tap(merge.gameObject, "Body/Panel/Link/Button");
+			EngineHost.Step(2);
+
+			Assert.NotNull(scene("Merge"));
+			Assert.Null(scene("Mission"));
+		}
+	}
+
+	[Fact]
 	public void GiftsReceivingAllEmptiesTheListAddsTheItemsAndTheHistoryShowsThem()
 	{
 		using (GameSession session = new GameSession())
@@ -80,6 +102,34 @@ public class MissionGiftTests
 			GameSession.Tap(gifts.gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonReceiveLogs");
 			GameSession.Until(() => gifts.ReceiveLogList.Count == 2 && !gifts.IsUpdateNow);
 			Assert.Equal(new List<string> { "ログインボーナス", "キャラプレゼント" }, shown(gifts.ReceiveLogsScrollView.Find("Content"), "Title/Text"));
+		}
+	}
+
+	[Fact]
+	public void RoomMovesCharactersIntoTheBoxUpToItsFreeSpace()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// a full box (4 of 4): three characters received go to the temporary box; then two places are freed
+			GameServer.Player player = session.Server.Player;
+			player.CharaMax = player.Cards.Count;
+			player.Give(player.Cards[0].ItemNo, 3);
+			player.CharaMax += 2;
+			session.SignIn();
+			GameSession.OpenMap().OnClickGiftsButton("Gifts");
+			GameSession.Until(() => scene("GiftsFrame") != null && scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			GameSession.Tap(scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
+			GameSession.Until(() => scene("Room") != null && GameObject.Find("imageData.2") != null);
+			GameObject room = scene("Room");
+
+			// three listed; only two can be picked
+			foreach (string frame in new[] { "imageData.0", "imageData.1", "imageData.2" }) GameSession.Tap(GameObject.Find(frame), "");
+			Assert.Equal("<color=red>2/2</color>", room.transform.Find("Footer1/TextFooter1").GetComponent<Text>().text);
+			GameSession.Tap(room, "Footer1/ButtonOk");
+			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("roomGet"));
+
+			Assert.Equal(6, player.Cards.Count);
+			Assert.Single(player.Temporary);
 		}
 	}
 }

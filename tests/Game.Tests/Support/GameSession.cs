@@ -38,6 +38,8 @@ public sealed class GameSession : IDisposable
 		{
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name)).name = name;
 		}
+		// the first scene's sound object (its Awake sets the sound system up)
+		new GameObject("SoundManager").AddComponent<SoundManager>();
 	}
 
 	public static string MasterPath
@@ -146,10 +148,10 @@ public sealed class GameSession : IDisposable
 	}
 
 	/// <summary>Taps the object at _path under _root as the input system does (EngineHost.Tap); an ancestor that shares its name
-	/// with a sibling (a list row) is told apart by a name of its own for the tap. Fails when the object is not there.</summary>
+	/// with a sibling (a list row) is told apart by a name of its own for the tap. An empty _path taps _root. Fails when the object is not there.</summary>
 	public static void Tap(GameObject _root, string _path)
 	{
-		Transform target = _root.transform.Find(_path);
+		Transform target = _path.Length == 0 ? _root.transform : _root.transform.Find(_path);
 		Assert.True(target != null, "no " + _path);
 		Dictionary<Transform, string> renamed = new Dictionary<Transform, string>();
 		string path = string.Empty;
