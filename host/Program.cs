@@ -27,6 +27,11 @@ static class Program
 
 		GameServer.Server server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
+		// the in-app web pages, served by the stand-in too
+		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
+		{
+			url.SetValue(SingletonBehaviour<ApplicationInfomation>.Instance.Environment.WebViewUrls, server.BaseUrl + "page/" + url.Name);
+		}
 
 		foreach (string name in SceneRoots)
 		{

@@ -71,7 +71,7 @@ namespace GameRequest
 		{
 			Hashtable param = new Hashtable();
 			param[ "team" ] = _teams;
-			AppRequest.Send( "setTeam", param, null, AppRequest.ToDelegate( _callback ), _userData, _isRetry );
+			AppRequest.Send( "setTeam", param, User.ApplyResult, AppRequest.ToDelegate( _callback ), _userData, _isRetry );
 		}
 
 		/// <summary>

@@ -86,4 +86,23 @@ public class DemoTutorialTests
 			Assert.DoesNotContain("Hello there.", Shown());
 		}
 	}
+	[Fact]
+	public void TitleMovesAPlayerPastTheDownloadStepOnToTheMissionStepAndTheFieldMap()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn("Hero");
+			Assert.False(GameSession.Run(cb => GameRequest.User.SetStep((int)TutorialStep.ASSETS_DOWNLOAD, cb)).IsFailed);
+			session.Server.Commands.Clear();
+
+			GameSession.Open("Title", 30);
+			Assert.True(EngineHost.Tap("Canvas/Title(Clone)/ButtonRoot/Next"));
+			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap") != null, 3000);
+
+			Assert.Equal((int)TutorialStep.MISSION, session.Server.Player.Step);
+			Assert.Equal((int)TutorialStep.MISSION, PlayerParameterCache.GetStep());
+			Assert.Equal("setStep", session.Server.Commands.Last());
+			Assert.DoesNotContain("getInfoList", session.Server.Commands);
+		}
+	}
 }

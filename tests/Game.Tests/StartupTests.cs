@@ -168,4 +168,28 @@ public class StartupTests
 			Assert.False(AgreementWindow.CheckEnable());
 		}
 	}
+	[Fact]
+	public void DeleteDataAsksFirstThenAuthorizesAgain()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn("Hero");
+			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
+			session.Server.Commands.Clear();
+
+			GameSession.Open("Title", 30);
+			Assert.Equal(LocalizedString.Get("deleteData"), EngineHost.FindPath("Canvas/Title(Clone)/TapBar/Left/Text").GetComponent<Text>().text);
+			Tap("Canvas/Title(Clone)/TapBar/Left");
+			Assert.Equal(LocalizedString.Get("assetBundleDelete"), GameSession.AlertText());
+			GameSession.TapAlert(false);
+			EngineHost.Step(10);
+			Assert.DoesNotContain("authorize", session.Server.Commands);
+
+			Tap("Canvas/Title(Clone)/TapBar/Left");
+			GameSession.TapAlert(true);
+			Until(() => Loaded("NewsFrame"));
+			Assert.Equal(new string[] { "authorize", "getUserData", "getItemInfo" },
+				session.Server.Commands.Where(c => c != "isReview" && c != "getInfoList").ToArray());
+		}
+	}
 }
