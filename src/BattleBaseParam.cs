@@ -59,7 +59,8 @@ public class BattleBaseParam : MonoBehaviour
 			// 最大値に応じた背景の長さ
 			setAnchor(gauge.FindChild("Back"), 0.2f, 0.2f + p.MaxValue / this.GaugeMaxValue);
 
-			// Base, limit break, then the rises, end to end as shares of the maximum.
+			// Base, limit break, then the rises, end to end as shares of the maximum. A rise of 0 leaves its fill
+			// empty but shown: Merge finds the rise fills by path (GameObject.Find) every frame.
 			float max = (p.MaxValue > 0) ? p.MaxValue : 1;
 			int baseRise = p.RiseValue - p.LimitBreakRiseValue;
 			float x0 = 0.0f;
@@ -71,8 +72,6 @@ public class BattleBaseParam : MonoBehaviour
 			setAnchor(gauge.FindChild("Fill2"), x1, x2);
 			setAnchor(gauge.FindChild("Fill3"), x2, x3);
 			setAnchor(gauge.FindChild("Fill4"), x3, x4);
-			gauge.FindChild("Fill3").gameObject.SetActive(x3 > x2);
-			gauge.FindChild("Fill4").gameObject.SetActive(x4 > x3);
 		}
 
 		private static void setAnchor(Transform _fill, float _min, float _max)

@@ -25,6 +25,12 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 		{ "Demo", "Demo.Demo" },
 	};
 
+	/// <summary>
+	/// LoadScene で閉じないシーン。BattleController は自分で Battle を LoadScene した後も GetScene で引かれ、
+	/// 戦闘後は FieldMap を LoadScene してから自分を UnloadScene する。
+	/// </summary>
+	private static readonly List<string> residentScenes = new List<string>() { "BattleController" };
+
 	private class SceneInfo
 	{
 		public string Name;
@@ -48,6 +54,10 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 		this.refresh();
 		for (int i = this.sceneList.Count - 1; i >= 0; --i)
 		{
+			if (residentScenes.Contains(this.sceneList[i].Name))
+			{
+				continue;
+			}
 			this.UnloadScene(this.sceneList[i].Name);
 		}
 

@@ -34,7 +34,13 @@ public static class Platform
 	/// </summary>
 	public static string ResourcesCachePath
 	{
-		get { return Application.temporaryCachePath + "/Bundles"; }
+		get
+		{
+			// 保存の前にフォルダを用意する(バンドルは直下にファイルで保存する)。
+			string path = Application.temporaryCachePath + "/Bundles";
+			System.IO.Directory.CreateDirectory(path);
+			return path;
+		}
 	}
 
 	/// <summary>

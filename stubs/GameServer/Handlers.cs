@@ -143,6 +143,10 @@ namespace GameServer
 			{
 				throw new ApiError( NOT_FOUND, "ユーザー情報が見つかりません。" );
 			}
+			if( p.Banned )
+			{
+				throw new ApiError( Server.STATUS_ACCOUNT_BAN, "このアカウントは利用停止中です。" );
+			}
 			c.Response[ "masterNo" ] = c.Server.MasterNo;
 			c.Response[ "masterUrl" ] = c.Server.BaseUrl + "master";
 			c.Server.addManifests( c.Response );
@@ -455,11 +459,9 @@ namespace GameServer
 				List< object > enemies = new List< object >();
 				for( int i = 1; i <= 6; i++ )
 				{
+					// 6枠とも送る(空き枠は enemyNo 0)。クライアントは6枠を読む。
 					long enemyNo = Json.Long( round, "enemy_no" + i );
-					if( enemyNo > 0 )
-					{
-						enemies.Add( new Dictionary< string, object > { { "enemyNo", enemyNo }, { "dropList", new List< object >() } } );
-					}
+					enemies.Add( enemyNo > 0 ? new Dictionary< string, object > { { "enemyNo", enemyNo }, { "dropList", new List< object >() } } : new Dictionary< string, object > { { "enemyNo", 0 } } );
 				}
 				rounds.Add( new Dictionary< string, object > { { "enemyData", enemies } } );
 			}

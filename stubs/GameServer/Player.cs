@@ -110,6 +110,7 @@ namespace GameServer
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
 		public List< ServerCard > Temporary = new List< ServerCard >();	// 一時保管(ルーム): 所持数が一杯の時に受け取ったキャラ
 		public int BattleNo;
+		public bool Banned;				// 利用停止中のアカウント(認証でアカウント停止を返す)
 		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
 		public long MonthPaid;			// 今月の課金額(円)
 		public HashSet< string > Nonces = new HashSet< string >();	// 課金前に出した、まだ使われていないnonce

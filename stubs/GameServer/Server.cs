@@ -6,8 +6,12 @@
 //   server.BaseUrl   -> "http://127.0.0.1:PORT/"  (the game's request URL; POST a JSON body { "command_name": ..., ... })
 //   server.Player    -> the in-memory player state (read-only use by tests)
 //   server.Maintenance = "text"  -> every API call answers maintenance (503) with that text until set back to null
+//   server.RequiredVersion = "1.2.0" -> a call from an older client (its "ma-app-version" header) answers version up (426)
+//   server.Player.Banned = true  -> the player's account is stopped: its authorize answers account ban (403)
 //   server.Stop();
-// Files served by GET: BaseUrl + "master" (the master data file), "manifest/asset", "manifest/raw" (no bundles listed).
+// Files served by GET: BaseUrl + "master" (the master data file), "manifest/raw" (no raw files listed), "manifest/asset" (one shared
+//   bundle, "common", that the Download screen fetches and loads; its file "bundle/common.unity3d" is a placeholder: its name zlib-compressed,
+//   since the engine stand-in opens any bundle file as blank placeholders; no art),
 //   and BaseUrl + "page/NAME": a plain HTML page titled NAME (terms, help, support... opened in the web view).
 // Every API answer is HTTP 200 with { "statusCode":200|error, "errorMessage":"", "serverTime":"yyyy-MM-dd HH:mm:ss", "result":{...} };
 // an error is a statusCode other than 200 with the text in errorMessage (401 session, 409 data update, 503 maintenance...).
@@ -36,8 +40,10 @@ namespace GameServer
 		public const int STATUS_OK = 200;
 		public const int STATUS_BAD_REQUEST = 400;
 		public const int STATUS_SESSION_ERROR = 401;
+		public const int STATUS_ACCOUNT_BAN = 403;
 		public const int STATUS_NOT_FOUND = 404;
 		public const int STATUS_DATA_UPDATE = 409;
+		public const int STATUS_VERSION_UP = 426;
 		public const int STATUS_MAINTENANCE = 503;
 
 		private const string SessionCookie = "SESSIONID";
@@ -55,6 +61,8 @@ namespace GameServer
 		public MasterData Master { get; private set; }
 		/// <summary>While set, every API call answers maintenance (503) with this text.</summary>
 		public string Maintenance { get; set; }
+		/// <summary>The oldest application version served (null: any); an older client is told to update (426).</summary>
+		public string RequiredVersion { get; set; }
 		/// <summary>The commands answered so far, in order (tests read it to see what was sent).</summary>
 		public readonly List< string > Commands = new List< string >();
 
@@ -131,9 +139,25 @@ namespace GameServer
 				{
 					body = File.ReadAllText( this.MasterDataPath );
 				}
-				else if( path == "manifest/asset" || path == "manifest/raw" )
+				else if( path == "manifest/raw" )
 				{
 					body = "{\"bundles\":{}}";
+				}
+				else if( path == "manifest/asset" )
+				{// 共通バンドル1つ(ダウンロード画面で取得, 優先度1)。p はダウンロード元(このサーバ)。
+					body = Json.Write( new Dictionary< string, object > { { "bundles", new Dictionary< string, object > {
+						{ "common", new Dictionary< string, object > { { "p", this.BaseUrl + "bundle" }, { "t", 1 }, { "size", CommonBundle.Length },
+							{ "asset", "CommonFont" }, { "class", "UnityEngine.Font" }, { "sub", 0 }, { "c", 0 }, { "cp", 1 } } } } } } );
+				}
+				else if( path == "bundle/common.unity3d" )
+				{
+					Console.WriteLine( "[server] GET /" + path + " -> " + CommonBundle.Length + " bytes" );
+					_context.Response.StatusCode = 200;
+					_context.Response.ContentType = "application/octet-stream";
+					_context.Response.ContentLength64 = CommonBundle.Length;
+					_context.Response.OutputStream.Write( CommonBundle, 0, CommonBundle.Length );
+					_context.Response.Close();
+					return;
 				}
 				else if( path.StartsWith( "page/" ) && path.Length > 5 )
 				{// 規約・ヘルプ・サポートなど WebView で開くページ: 名前だけの素の HTML。
@@ -176,6 +200,10 @@ namespace GameServer
 				if( this.Maintenance != null )
 				{
 					throw new ApiError( STATUS_MAINTENANCE, this.Maintenance );
+				}
+				if( this.RequiredVersion != null && olderThan( request.Headers[ "ma-app-version" ], this.RequiredVersion ) )
+				{
+					throw new ApiError( STATUS_VERSION_UP, "新しいバージョンがあります。" );
 				}
 				bool open = command == "start" || command == "isReview" || command == "confirmName" || command == "signup" || command == "authorize" || command == "inheritance";
 				if( command == "start" || ( open && token == null ) )
@@ -245,6 +273,32 @@ namespace GameServer
 			_response[ "assetUrl" ] = this.BaseUrl + "manifest/asset";
 			_response[ "rawFileNo" ] = 1;
 			_response[ "rawFileUrl" ] = this.BaseUrl + "manifest/raw";
+		}
+
+		/// <summary>Whether the client's version (e.g. "1.0.0"; missing or unreadable counts as oldest) is below the required one.</summary>
+		private static bool olderThan( string _version, string _required )
+		{
+			Version version, required;
+			if( !Version.TryParse( _required, out required ) )
+			{
+				return false;
+			}
+			return !Version.TryParse( _version ?? string.Empty, out version ) || version < required;
+		}
+
+		/// <summary>The shared bundle's file: a placeholder, its name zlib-compressed (the client inflates what it downloads).</summary>
+		private static readonly byte[] CommonBundle = zlib( Encoding.UTF8.GetBytes( "common" ) );
+
+		private static byte[] zlib( byte[] _bytes )
+		{
+			using( MemoryStream output = new MemoryStream() )
+			{
+				using( System.IO.Compression.ZLibStream stream = new System.IO.Compression.ZLibStream( output, System.IO.Compression.CompressionMode.Compress ) )
+				{
+					stream.Write( _bytes, 0, _bytes.Length );
+				}
+				return output.ToArray();
+			}
 		}
 
 		private static void write( HttpListenerResponse _response, string _body )

@@ -419,7 +419,7 @@ namespace UnityEngine
 		{
 			_c.m_destroyed = true;
 			MonoBehaviour mb = _c as MonoBehaviour;
-			if (mb == null) return;
+			if (ReferenceEquals(mb, null)) return;   // not ==: the component is already marked destroyed
 			if (mb.m_registered) s_behaviours.Remove(mb);
 			mb.m_registered = false;
 			StopCoroutines(mb, (Coroutine c) => true);

@@ -17,6 +17,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_placeholder;        // stands for missing art: see Placeholders
 		[NonSerialized] internal int m_placeholderDepth;
 		[NonSerialized] internal Dictionary<string, int> m_viewArrays;  // array sizes from a .view file
+		[NonSerialized] internal Dictionary<string, KeyValuePair<int, string>> m_viewRefs;  // fields a .view points at another object: levels up to the prefab root, path from there
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
 		[NonSerialized] private int m_layer;
 		[NonSerialized] private string m_tag = "Untagged";
@@ -338,8 +339,12 @@ namespace UnityEngine
 						if (typeof(Object).IsAssignableFrom(ft))
 						{
 							if ((f.GetValue(_c) as Object) != null) continue;
+							KeyValuePair<int, string> none;
+							if (go.m_viewRefs != null && go.m_viewRefs.TryGetValue(f.Name, out none) && none.Value == "-") continue;	// left empty: the code sets it
+							Object v = viewRef(go, f.Name, ft);
+							if (v != null) { f.SetValue(_c, v); continue; }
 							if (go.m_placeholderDepth >= MaxDepth) continue;
-							Object v = make(ft, fieldChildName(f.Name), go);
+							v = make(ft, fieldChildName(f.Name), go);
 							if (v != null) f.SetValue(_c, v);
 						}
 						else if (go.m_viewArrays != null && go.m_viewArrays.ContainsKey(f.Name))
@@ -367,6 +372,20 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// the object a .view line `Path.field = OtherPath` points the field at (the GameObject, or its component of the field's type), or null
+		private static Object viewRef(GameObject _go, string _field, Type _type)
+		{
+			KeyValuePair<int, string> target;
+			if (_go.m_viewRefs == null || !_go.m_viewRefs.TryGetValue(_field, out target)) return null;
+			Transform t = _go.m_transform;
+			for (int i = 0; i < target.Key && t != null; i++) t = t.m_parent;
+			if (t != null && target.Value != ".") t = t.Find(target.Value);
+			if (t == null) return null;
+			if (_type == typeof(GameObject)) return t.m_gameObject;
+			Type concrete = ConcreteType(_type);
+			return concrete == null ? null : t.m_gameObject.GetComponent(concrete);
 		}
 
 		private static string fieldChildName(string _field)
@@ -486,6 +505,7 @@ namespace UnityEngine
 			go.m_placeholder = _src.m_placeholder;
 			go.m_placeholderDepth = _src.m_placeholderDepth;
 			go.m_viewArrays = _src.m_viewArrays;
+			go.m_viewRefs = _src.m_viewRefs;
 			_map[_src] = go;
 			if (_parent != null) go.m_transform.setParentRaw(_parent, false);
 			go.m_transform.copyLocal(_src.m_transform);

@@ -17,8 +17,14 @@
 //     . <CharaFrame>                  components for the prefab root itself
 //     icons[3]                        an array or List field named `icons` of the root's scripts gets 3 elements
 //     Panel/List.items[5]             the same for the scripts on the child Panel/List
+//     Panel/List.owner = .            the field `owner` of the scripts on Panel/List refers to the object at the path after `=` (from the
+//                                     prefab root; `.` is the root itself): that GameObject, or its component of the field's type, as a
+//                                     prefab that sets two fields to one object (`field = Path` for the root's own scripts)
+//     statusUI = -                    the field `statusUI` of the root's scripts stays empty (the prefab leaves it to the code to set)
 // Array elements of UnityEngine.Object types are placeholder children named <field><index> (or blank assets); other element
 // types are default values. Only names and counts: no layout, art or values.
+// A sheet (a texture sliced into sprites) that code loads whole with Resources.LoadAll(path, type) has a .view too: each entry is
+// the name of one of its sprites, in order, and LoadAll gives a blank asset of the type for each.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -121,11 +127,22 @@ namespace UnityEngine
 			return result;
 		}
 
-		// the shipped text assets in the folder at the path; art is never there, so other types give an empty array
+		// the shipped text assets in the folder at the path; art is never there, so other types give the blank sprites a sheet's
+		// .view names, or an empty array
 		public static Object[] LoadAll(string _path, Type _type)
 		{
 			List<Object> result = new List<Object>();
-			if (_type != typeof(Object) && _type != typeof(TextAsset)) return result.ToArray();
+			if (_type != typeof(Object) && _type != typeof(TextAsset))
+			{
+				string sheet = Path.Combine(EngineHost.ResourcesPath ?? "", (_path ?? "") + ".view");
+				if (!File.Exists(sheet)) return result.ToArray();
+				foreach (string raw in File.ReadAllLines(sheet))
+				{
+					string line = raw.Trim();
+					if (line.Length > 0 && !line.StartsWith("#")) result.Add(Load(_path + "/" + line, _type));
+				}
+				return result.ToArray();
+			}
 			string dir = Path.Combine(EngineHost.ResourcesPath ?? "", _path ?? "");
 			if (Directory.Exists(dir))
 			{
@@ -158,6 +175,7 @@ namespace UnityEngine
 		}
 
 		private static readonly Regex s_arrayLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_][A-Za-z0-9_]*)\[(\d+)\]$");
+		private static readonly Regex s_refLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_][A-Za-z0-9_]*)\s*=\s*(.+)$");
 		private static readonly Regex s_pathLine = new Regex(@"^(.*?)\s*(?:<([^>]*)>)?$");
 
 		internal static void ApplyView(GameObject _prefab, string[] _lines, string _file)
@@ -167,7 +185,16 @@ namespace UnityEngine
 			{
 				string line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#")) continue;
-				Match m = s_arrayLine.Match(line);
+				Match m = s_refLine.Match(line);
+				if (m.Success)
+				{
+					string owner = m.Groups[1].Success && m.Groups[1].Value.Length > 0 ? m.Groups[1].Value : ".";
+					GameObject target = viewPath(_prefab, owner);
+					if (target.m_viewRefs == null) target.m_viewRefs = new Dictionary<string, KeyValuePair<int, string>>();
+					target.m_viewRefs[m.Groups[2].Value] = new KeyValuePair<int, string>(owner == "." ? 0 : owner.Split('/').Length, m.Groups[3].Value.Trim());
+					continue;
+				}
+				m = s_arrayLine.Match(line);
 				if (m.Success)
 				{
 					GameObject target = viewPath(_prefab, m.Groups[1].Success ? m.Groups[1].Value : ".");

@@ -139,6 +139,8 @@ public class CharaTests : IDisposable
 		Assert.Equal(zeni - 200, session.Server.Player.Zeni);
 		Assert.Equal(Calc.CalcStatus(cards[0].Serial, 1, 3, materials).LbAtk, session.Server.Player.FindCard(cards[0].Serial).LbAttack);
 		GameSession.Until(() => CardCache.Find(cards[0].Serial).Exp == 500);
+		// the merge animation (blank) plays out and the result is shown
+		GameSession.Until(() => merge.GetComponentsInChildren<SpriteStudio>().Any(s => s.name == "ui_merge_success.dss"));
 	}
 
 	[Fact]
@@ -154,5 +156,34 @@ public class CharaTests : IDisposable
 		Assert.Equal(LocalizedString.Get("mergeWarnMat"), GameSession.AlertText());
 		EngineHost.Step(5);
 		Assert.DoesNotContain("mergeCard", session.Server.Commands);
+	}
+
+	[Fact]
+	public void EvolvingACardWithItsItemsMovesItOn()
+	{
+		List<GameServer.ServerCard> cards = spareCards(37);
+		cards[0].Level = 20;
+		session.Server.Player.Items[2000005] = 5;
+		session.SignIn();
+		long zeni = session.Server.Player.Zeni;
+
+		GameObject evolution = openOverMap("Evolution");
+		GameSession.Until(() => frameOf(cards[0].Serial) != null);
+		GameSession.Tap(frameOf(cards[0].Serial), "");
+		// the evolution path (Card 38), then its details, then the confirmation
+		GameObject next = evolution.transform.Find("ImageBgMask/BgBase2/BgBase1/FooterSelectEvo/ButtonBg/Button").gameObject;
+		GameSession.Until(() => next.activeInHierarchy);
+		Assert.True(GameSession.Tap(next));
+		Assert.True(GameSession.Tap(next));
+		Assert.Equal(LocalizedString.Get("textAskEvoluiton"), GameSession.AlertText());
+		GameSession.TapAlert();
+		GameSession.Until(() => evolution.transform.Find("ImageBgMask/BgBase2/BgBase1/EvoDetailView/ResultAnim").GetComponentsInChildren<SpriteStudio>().Length > 0);
+
+		Assert.Null(session.Server.Player.FindCard(cards[0].Serial));
+		Assert.Single(session.Server.Player.Cards, c => c.ItemNo == 38);
+		Assert.Equal(3, session.Server.Player.Items[2000005]);
+		Assert.Equal(zeni - 1000, session.Server.Player.Zeni);
+		Assert.Null(CardCache.Find(cards[0].Serial));
+		Assert.Equal(1, Enumerable.Range(0, CardCache.Count()).Count(i => CardCache.GetItemNo(i) == 38));
 	}
 }

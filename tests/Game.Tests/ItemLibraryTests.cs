@@ -75,6 +75,40 @@ public class ItemLibraryTests
 		}
 	}
 
+	// the area-ability screen: an area chosen, its first (locked) ability tapped and its unlock confirmed
+	[Fact]
+	public void AnAreaAbilityIsUnlockedFromTheAreaAbilityScreen()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.OpenMap();
+			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("AreaAbilityTop");
+			EngineHost.Step(2);
+			AreaAbilityTop top = scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
+			Assert.True(GameSession.Tap(top.SceneAreaSelect.GetComponent<AreaSelect>().areaButtons[0].gameObject));
+			EngineHost.Step(2);
+			AreaAbilitySelect select = top.SceneAreaAbilitySelect.GetComponent<AreaAbilitySelect>();
+			AAIcon icon = select.AAMapObj.GetComponentsInChildren<AAIcon>().First(i => i.AreaAbilityDetail.AreaAbilityNo == 1);
+			Assert.Equal(AAIcon.LockStatus.LOCK, icon.NowLockStatus);
+
+			Assert.True(GameSession.Tap(icon.BtnLock.gameObject));
+			EngineHost.Step(1);
+			Assert.True(select.AAUnlockWindowObj.activeSelf);
+			Assert.Equal("500", select.AAUnlockWindowScript.ZeniText.text);
+			// the window's OK button (its handler is set in the prefab)
+			select.AAUnlockWindowScript.PressedOk();
+			GameSession.Until(() => !select.AAUnlockWindowObj.activeSelf);
+			EngineHost.Step(2);
+
+			Assert.Equal(4, session.Server.Player.Items[GrowthStone]);
+			Assert.Equal(9500, session.Server.Player.Zeni);
+			Assert.Contains(1L, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(Convert.ToInt64));
+			// unlocked: it can be set once the area has the fame points it costs
+			Assert.Equal(AAIcon.LockStatus.OFF_NOTPOINT, icon.NowLockStatus);
+		}
+	}
+
 	[Fact]
 	public void TheChosenAreaAbilitiesGiveTheAreasForcesTheirShareOfTheBonus()
 	{
@@ -120,17 +154,17 @@ public class ItemLibraryTests
 			library.ChangeCardSelect();
 			LibCard card = library.LibCardObj.GetComponent<LibCard>();
 			Transform panel = library.LibCardObj.transform.Find("PanelBase");
-			GameSession.Until(() => album(panel).Count == 6);
+			GameSession.Until(() => album(panel).Count == 8);
 
 			// the sub-info button: HP (max + limit break) under the characters obtained (cards 1 to 4), nothing under the others
 			card.OnSubSort();
-			Assert.Equal(new List<string> { "3500", "3600", "3700", "3800", "", "" }, album(panel));
+			Assert.Equal(new List<string> { "3500", "3600", "3700", "3800", "", "", "", "" }, album(panel));
 
 			// force 1 (cards 1 and 4) filtered out
 			GameSession.Tap(card.SellSelectScript.gameObject, "Toggle0");
 			card.PressedToggleBtn();
 			EngineHost.Step(1);
-			Assert.Equal(new List<string> { "3600", "3700", "", "" }, album(panel));
+			Assert.Equal(new List<string> { "3600", "3700", "", "", "", "" }, album(panel));
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -190,6 +191,96 @@ public class StartupTests
 			Until(() => Loaded("NewsFrame"));
 			Assert.Equal(new string[] { "authorize", "getUserData", "getItemInfo" },
 				session.Server.Commands.Where(c => c != "isReview" && c != "getInfoList").ToArray());
+		}
+	}
+
+	[Fact]
+	public void OlderClientIsToldToUpdateAndTitleShowsTheVersionUp()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// the server serves from one version above the client's (sent in each request's header)
+			Version version = Version.Parse(SingletonBehaviour<ApplicationInfomation>.Instance.ApplicationVersion);
+			session.Server.RequiredVersion = new Version(version.Major, version.Minor + 1, 0).ToString();
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+			Until(() => GameSession.AlertText() != null);
+
+			Assert.Equal(LocalizedString.Get("versionupMessage"), GameSession.AlertText());
+			Assert.True(Loaded("Title"));
+			Assert.DoesNotContain("confirmName", session.Server.Commands);
+			Assert.False(AgreementWindow.CheckEnable());
+		}
+	}
+
+	[Fact]
+	public void BannedAccountIsStoppedAtAuthorizeWithTheBanWindow()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn("Hero");
+			session.Server.Player.Banned = true;
+			session.Server.Commands.Clear();
+
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+			Until(() => AccountBanWindow.CheckEnable());
+
+			Assert.Equal("このアカウントは利用停止中です。", EngineHost.FindPath("AlertCanvas/AccountBanWindow(Clone)/ImageBg/Message").GetComponent<Text>().text);
+			Assert.Equal(new string[] { "start", "authorize" }, session.Server.Commands.Where(c => c != "isReview").ToArray());
+			Assert.True(Loaded("Title"));
+			Assert.False(Loaded("NewsFrame"));
+		}
+	}
+
+	[Fact]
+	public void TitleMenuOpensTheTermsPageInTheWebViewAndCloses()
+	{
+		using (GameSession session = new GameSession())
+		{
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/TapBar/Right");
+			Assert.True(TitleMenu.CheckEnable());
+			Assert.Equal(LocalizedString.Get("titleMenu"), EngineHost.FindPath("Canvas/TitleMenu(Clone)/ImageBg/Title").GetComponent<Text>().text);
+
+			Tap("Canvas/TitleMenu(Clone)/ImageBg/Buttons/Application");
+			Until(() => GameObject.Find("WebViewObject(Clone)") != null);
+			WebView view = GameObject.Find("WebViewObject(Clone)").GetComponent<WebView>();
+			Until(() => !view.Loading);
+			Assert.Equal(session.Server.BaseUrl + "page/Application", view.Url);
+			Assert.Contains("<title>Application</title>", view.Html);
+			Assert.True(TitleMenu.CheckEnable());
+
+			Tap("Canvas/TitleMenu(Clone)/ImageBg/ButtonClose");
+			EngineHost.Step(1);
+			Assert.False(TitleMenu.CheckEnable());
+		}
+	}
+
+	[Fact]
+	public void DownloadScreenRunsToItsEndAndGoesOnToTheNews()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// the device build: resources from the manifests the authorize answer names, through the Download screen
+			SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
+			session.SignIn("Hero");
+			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
+
+			GameSession.Open("Title", 30);
+			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
+			Until(() => Loaded("Download"));
+			// the shared bundle is not on the device yet: asked first, then fetched with the download page open, then loaded
+			Until(() => GameSession.AlertText() != null);
+			Assert.Equal(LocalizedString.Get("downloadConfirmation"), GameSession.AlertText());
+			GameSession.TapAlert(true);
+			Until(() => File.Exists(BundleLoader.GetBundleFilePath("common")) && EngineHost.FindPath("Canvas/Download(Clone)/NextButton").activeSelf);
+			Assert.True(WebViewController.IsWebViewOpen());
+			Assert.Equal("100%", EngineHost.FindPath("Canvas/Download(Clone)/Progress/Rate").GetComponent<Text>().text);
+			Tap("Canvas/Download(Clone)/NextButton");
+			Until(() => Loaded("NewsFrame"));
+
+			Assert.False(EngineHost.FindPath("Canvas/Title(Clone)/ButtonRoot").activeSelf);
 		}
 	}
 }
