@@ -361,6 +361,11 @@ namespace UnityEngine
 							// nor is a serialized event: one with no listeners
 							f.SetValue(_c, Activator.CreateInstance(ft));
 						}
+						else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && !ft.IsArray && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && f.GetValue(_c) == null)
+						{
+							// nor is a field of a [Serializable] class: one with its default values
+							f.SetValue(_c, Activator.CreateInstance(ft));
+						}
 						else if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(_c) == null)
 						{
 							fillArray(_c, f, go, 0);

@@ -38,6 +38,7 @@ public sealed class GameSession : IDisposable
 		{
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name)).name = name;
 		}
+		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
 		// the first scene's sound object (its Awake sets the sound system up)
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 	}
