@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PRIROVEL.Engine;
@@ -103,6 +104,44 @@ public class DemoTutorialTests
 			Assert.Equal((int)TutorialStep.MISSION, PlayerParameterCache.GetStep());
 			Assert.Equal("setStep", session.Server.Commands.Last());
 			Assert.DoesNotContain("getInfoList", session.Server.Commands);
+		}
+	}
+
+	[Fact]
+	public void FreshPlayerSignsUpThroughTitleIntoTheTutorialBattleWithTheTeam()
+	{
+		using (GameSession session = new GameSession())
+		{
+			GameSession.Open("Title", 30);
+			Assert.True(EngineHost.Tap("Canvas/Title(Clone)/ButtonRoot/Next"));
+			GameSession.Until(() => AgreementWindow.CheckEnable(), 3000);
+			Assert.True(EngineHost.Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes"));
+			GameSession.Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable(), 3000);
+			Assert.True(EngineHost.Type("Canvas/NameWindow(Clone)/Input/InputTitleParent", "Hero"));
+			EngineHost.Step(2);
+			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Input/ButtonYes"));
+			GameSession.Until(() => EngineHost.FindPath("Canvas/NameWindow(Clone)/Result").activeSelf, 3000);
+			EngineHost.Step(1);
+			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Result/ButtonYes"));
+			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleStatusUICanvas") != null, 3000);
+			EngineHost.Step(30);
+
+			// the first battle's step is sent before the battle, which then carries the tutorial's first phase
+			Assert.Equal("setStep", session.Server.Commands.Last());
+			Assert.Equal((int)TutorialStep.FIRST_BATTLE, session.Server.Player.Step);
+			BattleController bc = SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleController").GetComponent<BattleController>();
+			Assert.True(bc.IsTutorial());
+			Assert.Equal(1, bc.Work.param.Tutorial);
+
+			// the player's team (slot order, as the server holds it) is the battle's team
+			Dictionary<string, object> team = (Dictionary<string, object>)((List<object>)session.Server.Player.Team["teams"])[0];
+			long[] serials = ((List<object>)team["cards"]).Cast<Dictionary<string, object>>().OrderBy(c => Convert.ToInt64(c["slotNo"])).Select(c => Convert.ToInt64(c["cardSerial"])).ToArray();
+			Assert.Equal(serials, bc.Work.param.players.Select(p => p.CardSerial).ToArray());
+			Assert.Equal(session.Server.Player.Cards.Where(c => serials.Contains(c.Serial)).Sum(c => c.Hp), (int)bc.Work.MaxHp);
+
+			// its first guide is up and holds every member until it points one out
+			Assert.True(Tutorial.Instance.IsDemo());
+			Assert.True(bc.GetPlayerList().All(p => p.IsActed()));
 		}
 	}
 }
