@@ -860,7 +860,13 @@ namespace GameServer
 			case 1: p.Stamina += p.StaminaMax; break;
 			case 2: p.BattlePnt = p.BattleMax; break;
 			case 3: p.CharaMax += 5; break;
-			case 4: p.TeamMax += 1; break;
+			case 4:
+				// チーム枠: 空きのチームを1つ足し、チームも返す(クライアントはチームの数で枠を数える)。
+				List< object > teams = ( List< object > )p.Team[ "teams" ];
+				teams.Add( new Dictionary< string, object > { { "teamNo", teams.Count + 1 }, { "name", "チーム" + ( teams.Count + 1 ) }, { "leaderSerial", 0L },
+					{ "cards", Enumerable.Range( 1, 6 ).Select( i => ( object )new Dictionary< string, object > { { "cardSerial", 0L }, { "slotNo", i } } ).ToList() } } );
+				p.TeamMax += 1;
+				return new Dictionary< string, object > { { "player", p.PlayerJson() }, { "team", p.Team } };
 			}
 			return new Dictionary< string, object > { { "player", p.PlayerJson() } };
 		}

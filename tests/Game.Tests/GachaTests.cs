@@ -63,4 +63,24 @@ public class GachaTests : IDisposable
 		Assert.DoesNotContain("doGacha", session.Server.Commands);
 		Assert.Equal(2, session.Server.Player.FreeGem);
 	}
+
+	[Fact]
+	public void TheCardListShowsTheCardsTheServerLists()
+	{
+		session.SignIn();
+		GameSession.OpenFieldMap();
+		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
+		EngineHost.Step(30);
+		gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0).Find("DoGachaImage/InfoImageBg/ButtonGo").GetComponent<Button>().onClick.Invoke();
+		GameSession.Until(() => gacha.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("GachaInfoCharaBase")));
+
+		Assert.Contains("getGachaCardList", session.Server.Commands);
+		System.Collections.Generic.List<string> names = gacha.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("GachaInfoCharaBase")).Select(t => t.Find("Name").GetComponent<Text>().text).ToList();
+		int doNo = Convert.ToInt32(session.Server.Master.Rows("gacha_detail").First()["gacha_do1_no"]);	// the shipped gacha (the first page)
+		System.Collections.IDictionary listed = (System.Collections.IDictionary)GameSession.Run(cb => GameRequest.Gacha.GetGachaCardList(doNo, cb)).Response["result"];
+		System.Collections.Generic.List<string> expected = listed.Values.Cast<System.Collections.IDictionary>().SelectMany(r => ((System.Collections.IList)r["output_cards"]).Cast<object>())
+			.Select(n => Master.Instance.FindEntity<CardEntity>().Find(Convert.ToInt32(n))).Where(d => d != null).Select(d => d.Name).ToList();
+		Assert.NotEmpty(expected);
+		Assert.Equal(expected.OrderBy(n => n), names.OrderBy(n => n));
+	}
 }

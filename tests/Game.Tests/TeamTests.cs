@@ -128,4 +128,26 @@ public class TeamTests : IDisposable
 		EngineHost.Step(5);
 		Assert.DoesNotContain("setTeam", session.Server.Commands);
 	}
+
+	[Fact]
+	public void BuyingATeamSlotSpendsGemsAndAddsATeam()
+	{
+		session.SignIn();
+		openSetTeam();
+		long gems = session.Server.Player.FreeGem;
+
+		// the blank slot's add button: SetTeam's ADD_WAKU step opens the purchase popup
+		UmehoshiPopup.ShowPopupDeckMax();
+		GameSession.Until(() => GameSession.Child("AlertCanvas", "UmehoshiPopup") != null);
+		GameSession.Tap(GameSession.Child("AlertCanvas", "UmehoshiPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+		GameSession.Until(() => GameSession.AlertText() != null);
+
+		Assert.Contains("buy", session.Server.Commands);
+		Assert.Equal(gems - 10, session.Server.Player.FreeGem);
+		Assert.Equal(3, session.Server.Player.TeamMax);
+		Assert.Equal(3, ((List<object>)session.Server.Player.Team["teams"]).Count);
+		Assert.Equal(3, PlayerParameterCache.GetTeamMax());
+		Assert.Equal(3, TeamCache.GetCount());
+		Assert.Equal(gems - 10, PlayerParameterCache.GetTotalGem());
+	}
 }
