@@ -7,41 +7,36 @@ using Xunit;
 
 public class BattleTests
 {
-	private static GameObject scene(string _name)
-	{
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
-	}
-
 	[Fact]
 	public void RetiringFromThePauseMenuEndsTheQuestAndReturnsToTheMap()
 	{
 		using (GameSession session = new GameSession())
 		{
 			QuestTests.DecideFirstQuest(session);
-			GameSession.Until(() => scene("BattleStatusUICanvas") != null);
-			BattleController bc = scene("BattleController").GetComponent<BattleController>();
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 			EngineHost.Step(30);
 
 			// the battle is on screen and saved, so that News could offer to resume it
-			Assert.NotNull(scene("Battle"));
-			Assert.Same(scene("BattleStatusUICanvas").GetComponent<BattleStatusController>(), bc.statusUI);
+			Assert.NotNull(GameSession.Scene("Battle"));
+			Assert.Same(GameSession.Scene("BattleStatusUICanvas").GetComponent<BattleStatusController>(), bc.statusUI);
 			Assert.True(BattleWork.IsSaveDataExists());
 
 			// pause menu, retire, and its confirmation
 			bc.statusUI.OpenMenuDialog();
 			EngineHost.Step(5);
 			bc.statusUI.GetMenuDialog().RetireButtonCallback();
-			GameSession.Until(() => scene("ContinueReconfirmationPopup") != null);
+			GameSession.Until(() => GameSession.Scene("ContinueReconfirmationPopup") != null);
 			EngineHost.Step(5);
-			GameSession.Tap(scene("ContinueReconfirmationPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+			GameSession.Tap(GameSession.Scene("ContinueReconfirmationPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 			GameSession.Until(() => session.Server.Commands.Contains("endQuest"));
-			GameSession.Until(() => scene("FieldMap") != null && scene("BattleController") == null);
+			GameSession.Until(() => GameSession.Scene("FieldMap") != null && GameSession.Scene("BattleController") == null);
 
 			// a retire clears nothing, closes the battle and its save
 			Assert.Equal(0, session.Server.Player.Quests[1]);
 			Assert.Equal(2, session.Server.Player.BattleNo);
 			Assert.False(BattleWork.IsSaveDataExists());
-			Assert.Null(scene("ResultCanvas4"));
+			Assert.Null(GameSession.Scene("ResultCanvas4"));
 		}
 	}
 
@@ -51,9 +46,9 @@ public class BattleTests
 		using (GameSession session = new GameSession())
 		{
 			QuestTests.DecideFirstQuest(session);
-			GameSession.Until(() => scene("BattleStatusUICanvas") != null);
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
 			EngineHost.Step(30);
-			int hp = (int)scene("BattleController").GetComponent<BattleController>().Work.Hp;
+			int hp = (int)GameSession.Scene("BattleController").GetComponent<BattleController>().Work.Hp;
 			Assert.True(BattleWork.IsSaveDataExists());
 
 			// the program stops mid-battle: only the save is left; News' "return" opens the controller and resumes
@@ -62,11 +57,11 @@ public class BattleTests
 			EngineHost.Step(5);
 			BattleController bc = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("BattleController").GetComponent<BattleController>();
 			Assert.True(bc.ResumeBattle());
-			GameSession.Until(() => scene("BattleStatusUICanvas") != null);
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
 
 			Assert.Equal(1, bc.Work.GetQuestNo());
 			Assert.Equal(hp, (int)bc.Work.Hp);
-			Assert.NotNull(scene("Battle"));
+			Assert.NotNull(GameSession.Scene("Battle"));
 			Assert.Equal(new[] { "startQuest" }, session.Server.Commands.Where(c => c == "startQuest"));
 		}
 	}

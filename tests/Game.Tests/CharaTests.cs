@@ -41,7 +41,7 @@ public class CharaTests : IDisposable
 
 	private static GameObject openOverMap(string _scene)
 	{
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive(_scene);
 		EngineHost.Step(30);
 		return scene;

@@ -11,11 +11,6 @@ public class FriendTests
 {
 	const string FriendRows = "Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase";
 
-	static GameObject scene(string _name)
-	{
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
-	}
-
 	/// <summary>The names on the shown rows of the friend list, sorted.</summary>
 	static List<string> rows(GameObject _list)
 	{
@@ -55,8 +50,8 @@ public class FriendTests
 			session.SignIn();
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("FriendList");
-			GameSession.Until(() => scene("FriendList") != null && rows(scene("FriendList")).Count > 0);
-			GameObject list = scene("FriendList");
+			GameSession.Until(() => GameSession.Scene("FriendList") != null && rows(GameSession.Scene("FriendList")).Count > 0);
+			GameObject list = GameSession.Scene("FriendList");
 
 			// まさお has sent a request: the list opens on the received requests.
 			Assert.Equal(new List<string> { "まさお" }, rows(list));
@@ -82,7 +77,7 @@ public class FriendTests
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("InviteFriend");
 			EngineHost.Step(5);
-			GameObject invite = scene("InviteFriend");
+			GameObject invite = GameSession.Scene("InviteFriend");
 			InputField code = invite.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode/FriendIDParent").GetComponent<InputField>();
 			const string Send = "Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode/ButtonBG/Button";
 
@@ -98,9 +93,9 @@ public class FriendTests
 			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("textInviteSccess"));
 			GameSession.TapAlert();
 			// The inviter is found and offered a friend request.
-			GameSession.Until(() => scene("InviteFriendAlert") != null);
+			GameSession.Until(() => GameSession.Scene("InviteFriendAlert") != null);
 			EngineHost.Step(5);
-			GameSession.Tap(scene("InviteFriendAlert"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+			GameSession.Tap(GameSession.Scene("InviteFriendAlert"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("textClaimedFriend"));
 			GameSession.TapAlert();
 
@@ -109,10 +104,10 @@ public class FriendTests
 			Assert.Equal("招待コードは入力済みです。", GameSession.Run(cb => Invite.GetInviteCmd("11111114", cb)).UserError);
 
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("FriendList");
-			GameSession.Until(() => scene("FriendList") != null && rows(scene("FriendList")).Count > 0);
-			GameSession.Tap(scene("FriendList"), "PlateBase/ClaimedListButtonBG/Button");
+			GameSession.Until(() => GameSession.Scene("FriendList") != null && rows(GameSession.Scene("FriendList")).Count > 0);
+			GameSession.Tap(GameSession.Scene("FriendList"), "PlateBase/ClaimedListButtonBG/Button");
 			EngineHost.Step(2);
-			Assert.Equal(new List<string> { "ゆうき" }, rows(scene("FriendList")));
+			Assert.Equal(new List<string> { "ゆうき" }, rows(GameSession.Scene("FriendList")));
 		}
 	}
 
@@ -143,7 +138,7 @@ public class FriendTests
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("PlayerParameter");
 			EngineHost.Step(2);
-			GameObject profile = scene("PlayerParameter");
+			GameObject profile = GameSession.Scene("PlayerParameter");
 			Text name = profile.transform.Find("Window/Parameter/Name").GetComponent<Text>();
 			Assert.Equal("Tester", name.text);
 
@@ -175,13 +170,13 @@ public class FriendTests
 	{
 		SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("AppSetting");
 		EngineHost.Step(2);
-		AppSetting setting = scene("AppSetting").GetComponent<AppSetting>();
+		AppSetting setting = GameSession.Scene("AppSetting").GetComponent<AppSetting>();
 		GameSession.Tap(setting.gameObject, "StaminaToggle");
 		// the OK button's handler (wired in the prefab)
 		setting.PressedOk();
 		Assert.Equal("変更を保存しますか?", GameSession.AlertText());
 		GameSession.TapAlert();
-		GameSession.Until(() => scene("AppSetting") == null);
+		GameSession.Until(() => GameSession.Scene("AppSetting") == null);
 	}
 
 	[Fact]
@@ -229,8 +224,8 @@ public class FriendTests
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("UserPolicy");
 			EngineHost.Step(2);
 
-			GameSession.Tap(scene("UserPolicy"), "Base/ImageBgMask/BgBase2/BgBase1/LinkScrollView/Content/ApplicationButton");
-			Assert.NotNull(scene("WebViewController"));
+			GameSession.Tap(GameSession.Scene("UserPolicy"), "Base/ImageBgMask/BgBase2/BgBase1/LinkScrollView/Content/ApplicationButton");
+			Assert.NotNull(GameSession.Scene("WebViewController"));
 			WebView view = GameObject.Find("WebViewObject(Clone)").GetComponent<WebView>();
 			GameSession.Until(() => !view.Loading);
 

@@ -17,7 +17,7 @@ public class GachaTests : IDisposable
 	/// <summary>Opens Gacha over the field map as Item and News do, and taps the single draw of the first page.</summary>
 	private static GameObject tapSingleDraw()
 	{
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
 		EngineHost.Step(30);
 		Transform page = gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0);
@@ -68,7 +68,7 @@ public class GachaTests : IDisposable
 	public void TheCardListShowsTheCardsTheServerLists()
 	{
 		session.SignIn();
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
 		EngineHost.Step(30);
 		gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0).Find("DoGachaImage/InfoImageBg/ButtonGo").GetComponent<Button>().onClick.Invoke();

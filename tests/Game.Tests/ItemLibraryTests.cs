@@ -11,11 +11,6 @@ public class ItemLibraryTests
 {
 	const int GrowthStone = 2000005;
 
-	static GameObject scene(string _name)
-	{
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
-	}
-
 	[Fact]
 	public void ItemListsTheHeldItemsOfTheChosenKindAndLeadsToAreaAbilities()
 	{
@@ -25,9 +20,9 @@ public class ItemLibraryTests
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Item");
 			EngineHost.Step(2);
-			Item item = scene("Item").GetComponent<Item>();
-			ItemSelect select = scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
-			Transform icons = scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
+			Item item = GameSession.Scene("Item").GetComponent<Item>();
+			ItemSelect select = GameSession.Scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
+			Transform icons = GameSession.Scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
 			GameSession.Until(() => icons.childCount > 0);
 			EngineHost.Step(30);
 
@@ -45,8 +40,8 @@ public class ItemLibraryTests
 
 			item.PressedAreaScene();
 			EngineHost.Step(2);
-			Assert.Null(scene("Item"));
-			Assert.NotNull(scene("AreaAbilityTop"));
+			Assert.Null(GameSession.Scene("Item"));
+			Assert.NotNull(GameSession.Scene("AreaAbilityTop"));
 		}
 	}
 
@@ -85,7 +80,7 @@ public class ItemLibraryTests
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("AreaAbilityTop");
 			EngineHost.Step(2);
-			AreaAbilityTop top = scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
+			AreaAbilityTop top = GameSession.Scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
 			Assert.True(GameSession.Tap(top.SceneAreaSelect.GetComponent<AreaSelect>().areaButtons[0].gameObject));
 			EngineHost.Step(2);
 			AreaAbilitySelect select = top.SceneAreaAbilitySelect.GetComponent<AreaAbilitySelect>();
@@ -149,7 +144,7 @@ public class ItemLibraryTests
 			GameSession.OpenMap();
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Library");
 			EngineHost.Step(2);
-			Library library = scene("Library").GetComponent<Library>();
+			Library library = GameSession.Scene("Library").GetComponent<Library>();
 			// the main page's album button
 			library.ChangeCardSelect();
 			LibCard card = library.LibCardObj.GetComponent<LibCard>();

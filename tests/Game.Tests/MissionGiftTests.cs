@@ -11,11 +11,6 @@ public class MissionGiftTests
 {
 	const string MissionList = "ImageBgMask/BgBase2/BgBase1/ShopView/ListBase/ImageScrollView/ScrollRect/PanelBase";
 
-	static GameObject scene(string _name)
-	{
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
-	}
-
 	/// <summary>The titles of the shown items of a list.</summary>
 	static List<string> shown(Transform _list, string _title)
 	{
@@ -27,15 +22,21 @@ public class MissionGiftTests
 		return titles;
 	}
 
+	// Mission from the field map's button, once its list is filled
+	static GameObject openMission()
+	{
+		GameSession.OpenMap().OnClickMission();
+		GameSession.Until(() => GameSession.Scene("Mission") != null && GameSession.Scene("Mission").transform.Find(MissionList).childCount > 0);
+		return GameSession.Scene("Mission");
+	}
+
 	[Fact]
 	public void MissionShowsTheClearedMissionAndReceivingAllAddsItsReward()
 	{
 		using (GameSession session = new GameSession())
 		{
 			session.SignIn();
-			GameSession.OpenMap().OnClickMission();
-			GameSession.Until(() => scene("Mission") != null && scene("Mission").transform.Find(MissionList).childCount > 0);
-			GameObject mission = scene("Mission");
+			GameObject mission = openMission();
 			Transform list = mission.transform.Find(MissionList);
 
 			// A cleared mission waits: the screen opens on the achievements, with it alone.
@@ -57,9 +58,7 @@ public class MissionGiftTests
 		using (GameSession session = new GameSession())
 		{
 			session.SignIn();
-			GameSession.OpenMap().OnClickMission();
-			GameSession.Until(() => scene("Mission") != null && scene("Mission").transform.Find(MissionList).childCount > 0);
-			GameObject mission = scene("Mission");
+			GameObject mission = openMission();
 			Transform list = mission.transform.Find(MissionList);
 
 			GameSession.Tap(mission, "ImageBgMask/BgBase2/BgBase1/Footer/Mission/Button");
@@ -68,8 +67,8 @@ public class MissionGiftTests
 			GameSession.Tap(merge.gameObject, "Body/Panel/Link/Button");
 			EngineHost.Step(2);
 
-			Assert.NotNull(scene("Merge"));
-			Assert.Null(scene("Mission"));
+			Assert.NotNull(GameSession.Scene("Merge"));
+			Assert.Null(GameSession.Scene("Mission"));
 		}
 	}
 
@@ -80,8 +79,8 @@ public class MissionGiftTests
 		{
 			session.SignIn();
 			GameSession.OpenMap().OnClickGiftsButton("Gifts");
-			GameSession.Until(() => scene("GiftsFrame") != null && scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			Gifts gifts = scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
 			Transform content = gifts.GiftsScrollView.Find("Content");
 			Assert.Equal(new List<string> { "ログインボーナス", "キャラプレゼント" }, shown(content, "Title/Text"));
 			long gem = session.Server.Player.FreeGem;
@@ -117,10 +116,10 @@ public class MissionGiftTests
 			player.CharaMax += 2;
 			session.SignIn();
 			GameSession.OpenMap().OnClickGiftsButton("Gifts");
-			GameSession.Until(() => scene("GiftsFrame") != null && scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			GameSession.Tap(scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
-			GameSession.Until(() => scene("Room") != null && GameObject.Find("imageData.2") != null);
-			GameObject room = scene("Room");
+			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			GameSession.Tap(GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
+			GameSession.Until(() => GameSession.Scene("Room") != null && GameObject.Find("imageData.2") != null);
+			GameObject room = GameSession.Scene("Room");
 
 			// three listed; only two can be picked
 			foreach (string frame in new[] { "imageData.0", "imageData.1", "imageData.2" }) GameSession.Tap(GameObject.Find(frame), "");

@@ -9,17 +9,12 @@ using Xunit;
 
 public class PvpTests
 {
-	static GameObject scene(string _name)
-	{
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
-	}
-
 	/// <summary>PvpTop opened from the field map with its modes fetched.</summary>
 	static PvpTop open()
 	{
 		GameSession.OpenMap().OnClickPvPButton("PvP");
-		GameSession.Until(() => scene("PvpTop") != null && scene("PvpTop").GetComponent<PvpTop>().ScenePvpSelect.activeSelf);
-		return scene("PvpTop").GetComponent<PvpTop>();
+		GameSession.Until(() => GameSession.Scene("PvpTop") != null && GameSession.Scene("PvpTop").GetComponent<PvpTop>().ScenePvpSelect.activeSelf);
+		return GameSession.Scene("PvpTop").GetComponent<PvpTop>();
 	}
 
 	/// <summary>PvpTop on the rival list, a rival chosen.</summary>
@@ -46,11 +41,11 @@ public class PvpTests
 			int battleNo = session.Server.Player.BattleNo;
 
 			top.PressedPvpBattleStart();
-			GameSession.Until(() => scene("BattleController") != null);
+			GameSession.Until(() => GameSession.Scene("BattleController") != null);
 
 			Assert.Equal(4, session.Server.Player.BattlePnt);
 			Assert.Equal(battleNo + 1, session.Server.Player.BattleNo);
-			BattleWork work = scene("BattleController").GetComponent<BattleController>().Work;
+			BattleWork work = GameSession.Scene("BattleController").GetComponent<BattleController>().Work;
 			Assert.Equal(BattleParam.BattleMode.AsyncPVP, work.param.battleMode);
 			Assert.Equal(session.Server.Player.Others[2].Name, work.pvpParam.Name);
 			Assert.Equal(session.Server.Player.Others[2].Team[0].ItemNo, (int)work.pvpParam.Enemies[0].CardNo);
@@ -70,8 +65,8 @@ public class PvpTests
 			top.PressedPvpBattleStart();
 			EngineHost.Step(30);
 
-			Assert.NotNull(scene("UmehoshiPopup"));
-			Assert.Null(scene("BattleController"));
+			Assert.NotNull(GameSession.Scene("UmehoshiPopup"));
+			Assert.Null(GameSession.Scene("BattleController"));
 			Assert.Equal(battleNo, session.Server.Player.BattleNo);
 		}
 	}

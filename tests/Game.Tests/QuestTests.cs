@@ -2,21 +2,11 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using PRIROVEL.Engine;
+using GameObjectExtensions;
 using Xunit;
 
 public class QuestTests
 {
-	static Transform findRecursively(Transform _t, string _name)
-	{
-		if (_t.name == _name) return _t;
-		foreach (Transform child in _t)
-		{
-			Transform found = findRecursively(child, _name);
-			if (found != null) return found;
-		}
-		return null;
-	}
-
 	// From the field map: location 1's EpisodeList, its first episode, the first quest's details and decide, the first helper,
 	// then the team's go. The icons' buttons are clicked by their own listeners (EpisodeList reads the touch through its own
 	// touch areas, which have no size here).
@@ -35,10 +25,10 @@ public class QuestTests
 		EngineHost.Step(30);
 
 		HelperList helperList = UnityEngine.Object.FindObjectOfType<HelperList>();
-		findRecursively(helperList.transform, "HelperIcon(Clone)").Find("Button").GetComponent<Button>().onClick.Invoke();
+		helperList.gameObject.FindChildRecursively("HelperIcon(Clone)").transform.Find("Button").GetComponent<Button>().onClick.Invoke();
 		EngineHost.Step(30);
 		TeamSelect teamSelect = UnityEngine.Object.FindObjectOfType<TeamSelect>();
-		findRecursively(teamSelect.transform, "ButtonGo").GetComponent<Button>().onClick.Invoke();
+		teamSelect.gameObject.FindChildRecursively("ButtonGo").GetComponent<Button>().onClick.Invoke();
 	}
 
 	[Fact]

@@ -16,15 +16,9 @@ public class StartupTests
 		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_scene) != null;
 	}
 
-	// steps frames until the condition holds, giving the server stand-in real time to answer between frames
 	static void Until(Func<bool> _done)
 	{
-		for (int i = 0; i < 3000 && !_done(); i++)
-		{
-			EngineHost.Step(1);
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.True(_done(), "condition not reached");
+		GameSession.Until(_done, 3000);
 	}
 
 	static void Tap(string _path)

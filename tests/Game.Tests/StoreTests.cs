@@ -86,7 +86,7 @@ public class StoreTests : IDisposable
 	{
 		session.Server.Player.Stamina = 3;
 		session.SignIn();
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		long gems = session.Server.Player.FreeGem;
 
 		UmehoshiPopup.ShowPopupStamina();
@@ -121,7 +121,7 @@ public class StoreTests : IDisposable
 	public void ExchangingGemsForZeniMovesBothBalances()
 	{
 		session.SignIn();
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		long gems = session.Server.Player.FreeGem;
 		long zeni = session.Server.Player.Zeni;
 

@@ -20,7 +20,7 @@ public class TeamTests : IDisposable
 	/// <summary>SetTeam opened from the menu over the field map, once its teams are laid out.</summary>
 	private static GameObject openSetTeam()
 	{
-		GameSession.OpenFieldMap();
+		GameSession.OpenMap();
 		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("SetTeam");
 		GameSession.Until(() => laidOut(scene));
 		return scene;

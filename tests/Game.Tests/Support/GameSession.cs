@@ -91,15 +91,6 @@ public sealed class GameSession : IDisposable
 		return EngineHost.Tap(path);
 	}
 
-	/// <summary>The field map with its start area, as the game shows it after the title (menus and popups run over it).</summary>
-	public static void OpenFieldMap()
-	{
-		GameObject map = Open("FieldMap");
-		map.GetComponent<FieldMap>().MoveRequestStartArea();
-		Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea") != null);
-		for (int i = 0; i < 30; i++) EngineHost.Step(1);
-	}
-
 	/// <summary>The newest active child of the root object whose name starts with _name (nothing made on demand), or null.</summary>
 	public static GameObject Child(string _root, string _name)
 	{
@@ -168,6 +159,12 @@ public sealed class GameSession : IDisposable
 		bool tapped = EngineHost.Tap(path);
 		foreach (KeyValuePair<Transform, string> r in renamed) r.Key.name = r.Value;
 		Assert.True(tapped, "no " + path);
+	}
+
+	/// <summary>The loaded scene of that name, or null.</summary>
+	public static GameObject Scene(string _name)
+	{
+		return SingletonBehaviour<PFSceneManager>.Instance.GetScene(_name);
 	}
 
 	/// <summary>Loads a screen the way the game does and lets it start.</summary>
