@@ -9,14 +9,6 @@ using PRIROVEL.Engine;
 public class FieldMapEventObjectBase : FieldMapTouchObject
 {
 	/// <summary>
-	/// 種類の別名. EventObject はデモだけのキャラを EventType.DEMO_ONLY で見分ける.
-	/// </summary>
-	protected static class EventType
-	{
-		public const FieldMapEventObjectType DEMO_ONLY = FieldMapEventObjectType.DemoOnly;
-	}
-
-	/// <summary>
 	/// 拠点の周りをうろつく範囲.
 	/// </summary>
 	private const float WanderRange = 80f;

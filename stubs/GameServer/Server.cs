@@ -343,52 +343,7 @@ namespace GameServer
 
 		public static object Parse( string _text )
 		{
-			if( string.IsNullOrWhiteSpace( _text ) )
-			{
-				return null;
-			}
-			try
-			{
-				using( JsonDocument document = JsonDocument.Parse( _text ) )
-				{
-					return convert( document.RootElement );
-				}
-			}
-			catch( JsonException )
-			{
-				return null;
-			}
-		}
-
-		private static object convert( JsonElement _element )
-		{
-			switch( _element.ValueKind )
-			{
-			case JsonValueKind.Object:
-				Dictionary< string, object > dict = new Dictionary< string, object >();
-				foreach( JsonProperty property in _element.EnumerateObject() )
-				{
-					dict[ property.Name ] = convert( property.Value );
-				}
-				return dict;
-			case JsonValueKind.Array:
-				List< object > list = new List< object >();
-				foreach( JsonElement item in _element.EnumerateArray() )
-				{
-					list.Add( convert( item ) );
-				}
-				return list;
-			case JsonValueKind.String:
-				return _element.GetString();
-			case JsonValueKind.Number:
-				long l;
-				return _element.TryGetInt64( out l ) ? ( object )l : _element.GetDouble();
-			case JsonValueKind.True:
-				return true;
-			case JsonValueKind.False:
-				return false;
-			}
-			return null;
+			return MiniJSON.Json.Deserialize( _text );
 		}
 
 		public static string Write( object _value )
