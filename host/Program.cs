@@ -1,9 +1,10 @@
 // The start: does the engine's part and nothing more. Starts the server stand-in on 127.0.0.1, points the game's server
 // setting at it, creates the root objects the first Unity scene would hold, loads "Title" through the game's own
 // PFSceneManager and steps frames. Prints each change of the loaded scenes, and takes commands from standard input
-// (or the file given as argument), one a line: tap PATH | type PATH TEXT | frames N | scenes [PATH] | quit
-// Only "frames N" advances time.
-// A PATH may start with a scene name ("Title/...") in place of the scene root's own path.
+// (or the file given as argument), one a line: tap PATH | hold PATH N | drag PATH DX DY N | press X Y | type PATH TEXT |
+// frames N | scenes [PATH] | restart [clean] | quit
+// Only frames, hold and drag advance time. A PATH may start with a scene name ("Title/...") in place of the scene root's own
+// path; a part "Name[2]" is the second sibling of that name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,49 +19,76 @@ static class Program
 
 	static string shown = string.Empty;
 
+	static GameServer.Server server;
+
 	static int Main(string[] _args)
 	{
 		string resources = findResources();
 		EngineHost.ResourcesPath = resources;
-		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_host");
+		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_host_" + Environment.ProcessId);	// one a run: runs side by side keep apart
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
+		server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
+		start();
 
-		GameServer.Server server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
+		TextReader input = _args.Length > 0 ? new StreamReader(_args[0]) : Console.In;
+		string line;
+		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
+		{
+			string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			int n;
+			float x, y;
+			if (words.Length == 0) continue;
+			Console.WriteLine("> " + line.Trim());
+			if (words[0] == "quit") break;
+			else if (words[0] == "frames" && words.Length > 1 && int.TryParse(words[1], out n)) step(n);
+			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(fullPath(words[1])), words[1]);
+			else if (words[0] == "hold" && words.Length > 2 && int.TryParse(words[2], out n)) report(EngineHost.Hold(fullPath(words[1]), n), words[1]);
+			else if (words[0] == "drag" && words.Length > 4 && float.TryParse(words[2], out x) && float.TryParse(words[3], out y) && int.TryParse(words[4], out n))
+				report(EngineHost.Drag(fullPath(words[1]), x, y, n), words[1]);
+			else if (words[0] == "press" && words.Length > 2 && float.TryParse(words[1], out x) && float.TryParse(words[2], out y)) EngineHost.Press(x, y);
+			else if (words[0] == "type" && words.Length > 2) report(EngineHost.Type(fullPath(words[1]), line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]), words[1]);
+			else if (words[0] == "scenes") listScenes(words.Length > 1 ? words[1] : null);
+			else if (words[0] == "restart" && (words.Length == 1 || words[1] == "clean"))
+			{
+				EngineHost.Restart(words.Length > 1);
+				start();
+			}
+			else Console.WriteLine("unknown command: " + line.Trim());
+		}
+		server.Stop();
+		return 0;
+	}
+
+	// what the app's first scene does: the game's server setting, the scene's root objects, Title
+	static void start()
+	{
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
 		// the in-app web pages, served by the stand-in too
 		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
 		{
 			url.SetValue(SingletonBehaviour<ApplicationInfomation>.Instance.Environment.WebViewUrls, server.BaseUrl + "page/" + url.Name);
 		}
-
 		foreach (string name in SceneRoots)
 		{
 			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
 			root.name = name;
+		}
+		// its cameras show the game's 768x1024 screen (as its touch code converts) fitted to the height; its canvases, by the UI camera
+		foreach (string name in SceneRoots)
+		{
+			GameObject root = GameObject.Find(name);
+			if (name.EndsWith("Canvas")) root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+			else
+			{
+				root.GetComponent<Camera>().orthographic = true;
+				root.GetComponent<Camera>().orthographicSize = 512f;
+			}
 		}
 		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
 		// the first scene's sound object (its Awake sets the sound system up)
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("Title");
 		step(1);
-
-		TextReader input = _args.Length > 0 ? new StreamReader(_args[0]) : Console.In;
-		string line;
-		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
-		{
-			string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-			int frames;
-			if (words.Length == 0) continue;
-			Console.WriteLine("> " + line.Trim());
-			if (words[0] == "quit") break;
-			else if (words[0] == "frames" && words.Length > 1 && int.TryParse(words[1], out frames)) step(frames);
-			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(fullPath(words[1])), words[1]);
-			else if (words[0] == "type" && words.Length > 2) report(EngineHost.Type(fullPath(words[1]), words[2]), words[1]);
-			else if (words[0] == "scenes") listScenes(words.Length > 1 ? words[1] : null);
-			else Console.WriteLine("unknown command: " + line.Trim());
-		}
-		server.Stop();
-		return 0;
 	}
 
 	// src/Resources, looked for upwards from the working folder and from the program's folder
@@ -79,9 +107,9 @@ static class Program
 
 	static void step(int _frames)
 	{
-		for (int i = 0; i < _frames; i++)
+		for (int i = 0; i <= _frames; i++)
 		{
-			EngineHost.Step(1);
+			if (i > 0) EngineHost.Step(1);
 			string now = string.Join(", ", loadedScenes());
 			if (now != shown) Console.WriteLine("[scenes] " + now);
 			shown = now;
@@ -102,11 +130,6 @@ static class Program
 		return names;
 	}
 
-	static string pathOf(Transform _t)
-	{
-		return _t.parent == null ? _t.name : pathOf(_t.parent) + "/" + _t.name;
-	}
-
 	// "Title/a/b" -> "Canvas/Title(Clone)/a/b" when Title is a loaded scene
 	static string fullPath(string _path)
 	{
@@ -114,12 +137,13 @@ static class Program
 		string first = slash < 0 ? _path : _path.Substring(0, slash);
 		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene(first);
 		if (scene == null) return _path;
-		return pathOf(scene.transform) + (slash < 0 ? string.Empty : _path.Substring(slash));
+		return EngineHost.PathOf(scene) + (slash < 0 ? string.Empty : _path.Substring(slash));
 	}
 
 	static void report(bool _done, string _path)
 	{
 		if (!_done) Console.WriteLine("not found or inactive: " + _path);
+		else step(0);	// the scenes a tap changed
 	}
 
 	static void listScenes(string _path)
@@ -135,10 +159,10 @@ static class Program
 			Console.WriteLine("not found: " + _path);
 			return;
 		}
-		string basePath = pathOf(target.transform);
+		string basePath = EngineHost.PathOf(target);
 		foreach (Text text in target.GetComponentsInChildren<Text>(true))
 		{
-			Console.WriteLine("  " + pathOf(text.transform).Substring(basePath.Length).TrimStart('/') + ": " + text.text);
+			Console.WriteLine("  " + EngineHost.PathOf(text.gameObject).Substring(basePath.Length).TrimStart('/') + ": " + text.text);
 		}
 	}
 }

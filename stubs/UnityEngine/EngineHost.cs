@@ -1,6 +1,7 @@
 // The engine stand-in (not Unity): EngineHost is the engine's own loop, which host/ and the tests drive (see /work/notes/engine_api.md).
 // It keeps the scene (every GameObject, in creation order), runs the MonoBehaviour life cycle, the coroutines, Invoke timers and
-// delayed destruction, and acts as the input system (Tap, Type). Time advances by a fixed 1/30 s per frame, so runs repeat exactly.
+// delayed destruction, and acts as the input system and the device (Tap, Hold, Drag, Press, Type, Restart). Time advances by a fixed
+// 1/30 s per frame, so runs repeat exactly.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,26 +93,59 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		/// <summary>"Root/child/grandchild" from the roots (active roots first); under a placeholder, missing children are made as Find does.</summary>
+		/// <summary>"Root/child/grandchild" from the roots (active roots first); a part "Name[2]" is the second sibling of that name,
+		/// a part without a number the first of that name that has the rest. Nothing is made on demand: a missing path is null.</summary>
 		public static GameObject FindPath(string _path)
 		{
 			if (string.IsNullOrEmpty(_path)) return null;
-			string path = _path.Trim().TrimStart('/');
-			int slash = path.IndexOf('/');
-			string first = slash < 0 ? path : path.Substring(0, slash);
-			string rest = slash < 0 ? null : path.Substring(slash + 1);
-			GameObject[] roots = Roots();
-			for (int pass = 0; pass < 2; pass++)
+			List<GameObject> roots = new List<GameObject>();
+			foreach (GameObject root in Roots()) if (root.activeSelf) roots.Add(root);
+			foreach (GameObject root in Roots()) if (!root.activeSelf) roots.Add(root);
+			return findIn(roots, _path.Trim().Trim('/').Split('/'), 0);
+		}
+
+		private static GameObject findIn(List<GameObject> _candidates, string[] _parts, int _at)
+		{
+			string name = _parts[_at];
+			int nth = 0;
+			int open = name.LastIndexOf('[');
+			if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
+			int seen = 0;
+			foreach (GameObject go in _candidates)
 			{
-				foreach (GameObject root in roots)
-				{
-					if (root.name != first || root.activeSelf != (pass == 0)) continue;
-					if (rest == null) return root;
-					Transform t = root.transform.Find(rest);
-					if (t != null) return t.gameObject;
-				}
+				if (go.m_destroyed || go.name != name || (nth > 0 && ++seen != nth)) continue;
+				if (_at == _parts.Length - 1) return go;
+				List<GameObject> children = new List<GameObject>();
+				foreach (Transform c in go.m_transform.m_children) children.Add(c.m_gameObject);
+				GameObject found = findIn(children, _parts, _at + 1);
+				if (found != null || nth > 0) return found;
 			}
 			return null;
+		}
+
+		/// <summary>The object's path as FindPath takes it, with "[N]" where siblings share its name.</summary>
+		public static string PathOf(GameObject _go)
+		{
+			Transform t = _go.transform;
+			IEnumerable<Transform> siblings = t.m_parent != null ? (IEnumerable<Transform>)t.m_parent.m_children : Array.ConvertAll(Roots(), (GameObject g) => g.transform);
+			int nth = 0, count = 0;
+			foreach (Transform s in siblings)
+			{
+				if (s.m_gameObject.m_destroyed || s.m_gameObject.name != _go.name) continue;
+				count++;
+				if (s == t) nth = count;
+			}
+			string part = count > 1 ? _go.name + "[" + nth + "]" : _go.name;
+			return t.m_parent == null ? part : PathOf(t.m_parent.m_gameObject) + "/" + part;
+		}
+
+		/// <summary>The app closed and started again: every object gone (as Reset), what PlayerPrefs held saved as the engine does on
+		/// quit, and the saved data kept; clean: a new device, the saved data gone. The host then sets up the first scene again.</summary>
+		public static void Restart(bool _clean)
+		{
+			if (!_clean) PlayerPrefs.Save();
+			Reset();
+			if (_clean && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
 		}
 
 		/// <summary>A fresh start: every object destroyed, no coroutines or timers, time and frame count 0, PlayerPrefs in memory cleared.</summary>
@@ -656,33 +690,159 @@ namespace UnityEngine
 
 		// ---- input ----
 
-		/// <summary>As the input system does for a tap on the object: pointer down, up and click, each to the nearest handler up the hierarchy
-		/// (Button.onClick and the Toggle flip come from their click handlers). False when the object is missing or inactive.</summary>
-		public static bool Tap(string _path)
+		/// <summary>The object's point on the screen as its camera shows it: under a canvas, its root canvas's camera (a canvas without
+		/// one draws in screen pixels); elsewhere (a 3D object) the camera that has it in view, of several the one drawn last (highest
+		/// depth, then newest).</summary>
+		public static Vector3 ScreenPoint(GameObject _go)
+		{
+			Vector3 p = _go.transform.position;
+			List<Camera> canvasCameras = new List<Camera>();
+			Camera best = null;
+			foreach (GameObject go in AllObjects())
+			{
+				foreach (Component c in go.m_components)
+				{
+					if (c is Canvas && ((Canvas)c).worldCamera != null) canvasCameras.Add(((Canvas)c).worldCamera);
+				}
+			}
+			Canvas canvas = null;	// the root canvas: a nested one draws as its root does
+			for (Transform t = _go.transform; t != null; t = t.m_parent)
+			{
+				foreach (Component c in t.m_gameObject.m_components) if (c is Canvas) canvas = (Canvas)c;
+			}
+			if (canvas != null) return canvas.worldCamera != null ? canvas.worldCamera.WorldToScreenPoint(p) : p;
+			foreach (GameObject go in AllObjects())
+			{
+				foreach (Component c in go.m_components)
+				{
+					Camera cam = c as Camera;
+					if (cam == null || !cam.isActiveAndEnabled || canvasCameras.Contains(cam) || (best != null && best.depth > cam.depth)) continue;
+					Vector3 s = cam.WorldToScreenPoint(p);
+					if (s.z > 0f && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height) best = cam;
+				}
+			}
+			return best != null ? best.WorldToScreenPoint(p) : p;
+		}
+
+		private static GameObject target(string _path)
 		{
 			GameObject go = FindPath(_path);
-			if (go == null || !go.activeInHierarchy) return false;
+			return go != null && go.activeInHierarchy ? go : null;
+		}
+
+		private static PointerEventData pointer(Vector3 _screen)
+		{
 			PointerEventData data = new PointerEventData(EventSystem.current);
-			Vector3 p = go.transform.position;
-			data.position = new Vector2(p.x, p.y);
-			Input.press(p);
-			ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, (IPointerDownHandler h) => h.OnPointerDown(data));
-			ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, (IPointerUpHandler h) => h.OnPointerUp(data));
-			if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, (IPointerClickHandler h) => h.OnPointerClick(data));
+			data.position = new Vector2(_screen.x, _screen.y);
+			return data;
+		}
+
+		// The pointer events of the input module run in a frame's Update; what they destroy is gone before the next frame's Update.
+		private static void pointerDown(GameObject _go, PointerEventData _data)
+		{
+			ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(_go, (IPointerDownHandler h) => h.OnPointerDown(_data));
+			processDestroy();
+		}
+
+		private static void pointerUp(GameObject _go, PointerEventData _data, bool _click)
+		{
+			ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(_go, (IPointerUpHandler h) => h.OnPointerUp(_data));
+			if (_click && _go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(_go, (IPointerClickHandler h) => h.OnPointerClick(_data));
+			processDestroy();
+		}
+
+		/// <summary>A tap on the object: pressed at its screen point (Input sees it on the next frame), pointer down, up and click, each
+		/// to the nearest handler up the hierarchy (Button.onClick and the Toggle flip come from their click handlers). False when
+		/// the object is missing or inactive.</summary>
+		public static bool Tap(string _path)
+		{
+			GameObject go = target(_path);
+			if (go == null) return false;
+			Vector3 s = ScreenPoint(go);
+			PointerEventData data = pointer(s);
+			Input.press(s);
+			Input.release();
+			pointerDown(go, data);
+			pointerUp(go, data, true);
 			return true;
 		}
 
-		/// <summary>InputField.text = text, then its onEndEdit. False when there is no InputField at the path.</summary>
+		/// <summary>The object pressed for _frames frames (stepped here), then released with its click: a long press.</summary>
+		public static bool Hold(string _path, int _frames)
+		{
+			GameObject go = target(_path);
+			if (go == null) return false;
+			Vector3 s = ScreenPoint(go);
+			PointerEventData data = pointer(s);
+			Input.press(s);
+			pointerDown(go, data);
+			Step(_frames);
+			Input.release();
+			pointerUp(go, data, true);
+			return true;
+		}
+
+		/// <summary>Pressed at the object's screen point, moved by (_dx, _dy) pixels over _frames frames (stepped here) and released:
+		/// Input held and moving, and the drag events to the nearest drag handler up from the object. No click.</summary>
+		public static bool Drag(string _path, float _dx, float _dy, int _frames)
+		{
+			GameObject go = target(_path);
+			if (go == null) return false;
+			Vector3 s = ScreenPoint(go);
+			PointerEventData data = pointer(s);
+			Input.press(s);
+			pointerDown(go, data);
+			Step(1);
+			int n = Math.Max(1, _frames);
+			for (int i = 1; i <= n; i++)
+			{
+				Vector3 now = s + new Vector3(_dx * i / n, _dy * i / n, 0f);
+				data.delta = new Vector2(now.x - data.position.x, now.y - data.position.y);
+				data.position = new Vector2(now.x, now.y);
+				data.dragging = true;
+				Input.move(now);
+				if (i == 1) ExecuteEvents.ExecuteHierarchy<IBeginDragHandler>(go, (IBeginDragHandler h) => h.OnBeginDrag(data));
+				ExecuteEvents.ExecuteHierarchy<IDragHandler>(go, (IDragHandler h) => h.OnDrag(data));
+				processDestroy();
+				Step(1);
+			}
+			Input.release();
+			data.dragging = false;
+			pointerUp(go, data, false);
+			ExecuteEvents.ExecuteHierarchy<IEndDragHandler>(go, (IEndDragHandler h) => h.OnEndDrag(data));
+			processDestroy();
+			return true;
+		}
+
+		/// <summary>A touch at a screen point, as Input sees it (the game's own touch code reads it).</summary>
+		public static void Press(float _x, float _y)
+		{
+			Input.press(new Vector3(_x, _y, 0f));
+			Input.release();
+		}
+
+		/// <summary>InputField.text = text, then its onEndEdit; on a Slider, its value. False when there is neither at the path.</summary>
 		public static bool Type(string _path, string _text)
 		{
-			GameObject go = FindPath(_path);
-			if (go == null || !go.activeInHierarchy) return false;
-			UI.InputField field = go.GetComponent<UI.InputField>();
-			if (field == null) return false;
+			GameObject go = target(_path);
+			if (go == null) return false;
+			UI.InputField field = null;
+			UI.Slider slider = null;
+			foreach (Component c in go.m_components)
+			{
+				if (field == null) field = c as UI.InputField;
+				if (slider == null) slider = c as UI.Slider;
+			}
+			float value = 0f;
+			if (field == null && (slider == null || !float.TryParse(_text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))) return false;
 			try
 			{
-				field.text = _text;
-				field.onEndEdit.Invoke(field.text);
+				if (field == null) slider.value = value;
+				else
+				{
+					field.text = _text;
+					field.onEndEdit.Invoke(field.text);
+				}
 			}
 			catch (Exception e)
 			{

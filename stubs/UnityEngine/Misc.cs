@@ -186,7 +186,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void reset() { s_values = new Dictionary<string, object>(); }
+		internal static void reset() { s_values = null; }	// read again from the saved file on next use
 
 		public static void SetInt(string _key, int _value) { values[_key] = _value; }
 		public static void SetFloat(string _key, float _value) { values[_key] = _value; }
@@ -215,20 +215,23 @@ namespace UnityEngine
 		Escape = 27,
 	}
 
-	// No keyboard, mouse or touch screen here: EngineHost.Tap/Type stand for the player. The pointer of a Tap is also seen
-	// here, as Unity's Input sees a touch: pressed on the frame after the tap, released on the frame after that.
+	// No keyboard, mouse or touch screen here: EngineHost's Tap/Hold/Drag/Press stand for the player's finger. Unity's Input sees
+	// a press from the frame after it begins (down on that frame), held and moved while it lasts, and up on the frame after it ends.
 	public static class Input
 	{
 		private static int s_downFrame = -10;
+		private static int s_upFrame = -10;
 		private static Vector3 s_position;
 
-		internal static void press(Vector3 _position) { s_downFrame = Time.frameCount + 1; s_position = _position; }
-		internal static void reset() { s_downFrame = -10; s_position = Vector3.zero; }
+		internal static void press(Vector3 _position) { s_downFrame = Time.frameCount + 1; s_upFrame = int.MaxValue; s_position = _position; }
+		internal static void move(Vector3 _position) { s_position = _position; }
+		internal static void release() { s_upFrame = Math.Max(Time.frameCount + 1, s_downFrame + 1); }
+		internal static void reset() { s_downFrame = s_upFrame = -10; s_position = Vector3.zero; }
 
 		public static bool GetKeyDown(KeyCode _key) { return false; }
 		public static bool GetMouseButtonDown(int _button) { return _button == 0 && Time.frameCount == s_downFrame; }
-		public static bool GetMouseButton(int _button) { return _button == 0 && Time.frameCount == s_downFrame; }
-		public static bool GetMouseButtonUp(int _button) { return _button == 0 && Time.frameCount == s_downFrame + 1; }
+		public static bool GetMouseButton(int _button) { return _button == 0 && Time.frameCount >= s_downFrame && Time.frameCount < s_upFrame; }
+		public static bool GetMouseButtonUp(int _button) { return _button == 0 && Time.frameCount == s_upFrame; }
 		public static Vector3 mousePosition { get { return s_position; } }
 	}
 

@@ -81,28 +81,35 @@ namespace UnityEngine
 		bool IsRaycastLocationValid(Vector2 _sp, Camera _eventCamera);
 	}
 
-	// World and screen map as for an orthographic camera of the fixed screen, centred on the camera's position.
+	// World and screen map as Unity's camera does, centred on the camera's position: a perspective camera (Unity's default, a
+	// camera that code adds) projects through its field of view; an orthographic one (the first scene's cameras, set by host/)
+	// maps orthographicSize units to half the screen height.
 	public sealed class Camera : Behaviour
 	{
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public float depth;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
+		public bool orthographic;
+		public float fieldOfView = 60f;
 		public float orthographicSize = Screen.height / 2f;
 
 		private float pixelWidth { get { return Screen.width * rect.width; } }
 		private float pixelHeight { get { return Screen.height * rect.height; } }
-		private float unitsPerPixel { get { return orthographicSize * 2f / pixelHeight; } }
+		// world units a pixel covers at depth _z
+		private float unitsPerPixel(float _z) { return (orthographic ? orthographicSize : _z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f)) * 2f / pixelHeight; }
 
 		public Vector3 WorldToScreenPoint(Vector3 _p)
 		{
 			Vector3 local = transform.InverseTransformPoint(_p);
-			return new Vector3(local.x / unitsPerPixel + pixelWidth / 2f, local.y / unitsPerPixel + pixelHeight / 2f, local.z);
+			float upp = unitsPerPixel(local.z);
+			return new Vector3(local.x / upp + pixelWidth / 2f, local.y / upp + pixelHeight / 2f, local.z);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 _p)
 		{
-			Vector3 local = new Vector3((_p.x - pixelWidth / 2f) * unitsPerPixel, (_p.y - pixelHeight / 2f) * unitsPerPixel, _p.z);
+			float upp = unitsPerPixel(_p.z);
+			Vector3 local = new Vector3((_p.x - pixelWidth / 2f) * upp, (_p.y - pixelHeight / 2f) * upp, _p.z);
 			return transform.TransformPoint(local);
 		}
 

@@ -27,6 +27,12 @@ public sealed class GameSession : IDisposable
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_tests_" + Environment.ProcessId);	// one a process: test runs of others may go on at the same time
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
 		Server = GameServer.Server.Start(MasterPath);
+		start(_withRoots);
+	}
+
+	// as host/ starts the app: the game's server setting and the first scene's root objects
+	void start(bool _withRoots)
+	{
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = Server.BaseUrl;
 		// the web view's pages (terms, help, support...) on the stand-in too
 		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
@@ -36,12 +42,44 @@ public sealed class GameSession : IDisposable
 		if (!_withRoots) return;
 		foreach (string name in SceneRoots)
 		{
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name)).name = name;
+			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+			root.name = name;
+		}
+		foreach (string name in SceneRoots)
+		{
+			GameObject root = GameObject.Find(name);
+			if (name.EndsWith("Canvas")) root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+			else
+			{
+				root.GetComponent<Camera>().orthographic = true;
+				root.GetComponent<Camera>().orthographicSize = 512f;
+			}
 		}
 		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
 		// the first scene's sound object (its Awake sets the sound system up)
 		new GameObject("SoundManager").AddComponent<SoundManager>();
 	}
+
+	/// <summary>As host's restart: the app closed and started again with the same saved data (clean: none) and server, Title loaded.</summary>
+	public void Restart(bool _clean = false)
+	{
+		EngineHost.Restart(_clean);
+		start(true);
+		Open("Title", 1);
+	}
+
+	/// <summary>"Title/a/b" -> "Canvas/Title(Clone)/a/b" when Title is a loaded scene, as host/ reads a path.</summary>
+	public static string FullPath(string _path)
+	{
+		int slash = _path.IndexOf('/');
+		GameObject scene = Scene(slash < 0 ? _path : _path.Substring(0, slash));
+		return scene == null ? _path : EngineHost.PathOf(scene) + (slash < 0 ? string.Empty : _path.Substring(slash));
+	}
+
+	/// <summary>tap, hold and drag as host/ takes them; each fails the test when the object is missing or inactive.</summary>
+	public static void Tap(string _path) { Assert.True(EngineHost.Tap(FullPath(_path)), "no " + _path); }
+	public static void Hold(string _path, int _frames) { Assert.True(EngineHost.Hold(FullPath(_path), _frames), "no " + _path); }
+	public static void Drag(string _path, float _dx, float _dy, int _frames) { Assert.True(EngineHost.Drag(FullPath(_path), _dx, _dy, _frames), "no " + _path); }
 
 	public static string MasterPath
 	{
@@ -86,9 +124,7 @@ public sealed class GameSession : IDisposable
 	/// <summary>Taps the object as the input system would (pointer events and click; a disabled button does not take it).</summary>
 	public static bool Tap(GameObject _object)
 	{
-		string path = _object.name;
-		for (Transform t = _object.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-		return EngineHost.Tap(path);
+		return EngineHost.Tap(EngineHost.PathOf(_object));
 	}
 
 	/// <summary>The newest active child of the root object whose name starts with _name (nothing made on demand), or null.</summary>
@@ -139,26 +175,12 @@ public sealed class GameSession : IDisposable
 		return SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").GetComponent<FieldMapArea>();
 	}
 
-	/// <summary>Taps the object at _path under _root as the input system does (EngineHost.Tap); an ancestor that shares its name
-	/// with a sibling (a list row) is told apart by a name of its own for the tap. An empty _path taps _root. Fails when the object is not there.</summary>
+	/// <summary>Taps the object at _path under _root as the input system does (EngineHost.Tap). An empty _path taps _root.
+	/// Fails when the object is not there.</summary>
 	public static void Tap(GameObject _root, string _path)
 	{
-		Transform target = _path.Length == 0 ? _root.transform : _root.transform.Find(_path);
-		Assert.True(target != null, "no " + _path);
-		Dictionary<Transform, string> renamed = new Dictionary<Transform, string>();
-		string path = string.Empty;
-		for (Transform t = target; t != null; t = t.parent)
-		{
-			if (t.parent != null && t.parent.Cast<Transform>().Count(c => c.name == t.name) > 1)
-			{
-				renamed[t] = t.name;
-				t.name = t.name + "#" + renamed.Count;
-			}
-			path = t.name + (path.Length > 0 ? "/" + path : string.Empty);
-		}
-		bool tapped = EngineHost.Tap(path);
-		foreach (KeyValuePair<Transform, string> r in renamed) r.Key.name = r.Value;
-		Assert.True(tapped, "no " + path);
+		string path = EngineHost.PathOf(_root) + (_path.Length > 0 ? "/" + _path : string.Empty);
+		Assert.True(EngineHost.Tap(path), "no " + path);
 	}
 
 	/// <summary>The loaded scene of that name, or null.</summary>
