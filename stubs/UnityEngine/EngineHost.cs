@@ -730,6 +730,20 @@ namespace UnityEngine
 			return go != null && go.activeInHierarchy ? go : null;
 		}
 
+		// Who takes the pointer events of a press: the object, when it or a parent handles them; else (a 3D object, a label) the UI
+		// laid over the view to catch its touches, which the stand-in cannot hit-test (no layout): the newest active object under
+		// a canvas with a drag handler (a touch mask, a scroll view). _go when there is none.
+		private static GameObject receiver(GameObject _go)
+		{
+			if (_go != null && (ExecuteEvents.GetEventHandler<IPointerDownHandler>(_go) != null || ExecuteEvents.GetEventHandler<IPointerClickHandler>(_go) != null || ExecuteEvents.GetEventHandler<IDragHandler>(_go) != null)) return _go;
+			List<GameObject> all = AllObjects();
+			for (int i = all.Count - 1; i >= 0; i--)
+			{
+				if (all[i].activeInHierarchy && ExecuteEvents.GetEventHandler<IDragHandler>(all[i]) == all[i] && all[i].GetComponentInParent<Canvas>() != null) return all[i];
+			}
+			return _go;
+		}
+
 		private static PointerEventData pointer(Vector3 _screen)
 		{
 			PointerEventData data = new PointerEventData(EventSystem.current);
@@ -759,6 +773,7 @@ namespace UnityEngine
 			GameObject go = target(_path);
 			if (go == null) return false;
 			Vector3 s = ScreenPoint(go);
+			go = receiver(go);
 			PointerEventData data = pointer(s);
 			Input.press(s);
 			Input.release();
@@ -773,6 +788,7 @@ namespace UnityEngine
 			GameObject go = target(_path);
 			if (go == null) return false;
 			Vector3 s = ScreenPoint(go);
+			go = receiver(go);
 			PointerEventData data = pointer(s);
 			Input.press(s);
 			pointerDown(go, data);
@@ -789,6 +805,7 @@ namespace UnityEngine
 			GameObject go = target(_path);
 			if (go == null) return false;
 			Vector3 s = ScreenPoint(go);
+			go = receiver(go);
 			PointerEventData data = pointer(s);
 			Input.press(s);
 			pointerDown(go, data);
@@ -814,11 +831,17 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>A touch at a screen point, as Input sees it (the game's own touch code reads it).</summary>
+		/// <summary>A touch at a screen point, as Input sees it (the game's own touch code reads it); its pointer events go to the UI
+		/// that catches touches on a 3D view, if any.</summary>
 		public static void Press(float _x, float _y)
 		{
+			PointerEventData data = pointer(new Vector3(_x, _y, 0f));
+			GameObject go = receiver(null);
 			Input.press(new Vector3(_x, _y, 0f));
 			Input.release();
+			if (go == null) return;
+			pointerDown(go, data);
+			pointerUp(go, data, true);
 		}
 
 		/// <summary>InputField.text = text, then its onEndEdit; on a Slider, its value. False when there is neither at the path.</summary>
