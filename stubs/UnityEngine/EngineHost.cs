@@ -151,6 +151,7 @@ namespace UnityEngine
 		/// <summary>A fresh start: every object destroyed, no coroutines or timers, time and frame count 0, PlayerPrefs in memory cleared.</summary>
 		public static void Reset()
 		{
+			Time.outsideFrames();	// the teardown is no frame of a run (frame -1)
 			// objects made by OnDestroy handlers during the teardown (e.g. a singleton asked for again) go too
 			for (int pass = 0; pass < 8 && Roots().Length > 0; pass++)
 			{

@@ -68,6 +68,8 @@ namespace UnityEngine
 			s_timeScale = 1f;
 			s_deltaTime = EngineHost.FrameTime;
 		}
+
+		internal static void outsideFrames() { s_frameCount = -1; }
 	}
 
 	public enum RuntimePlatform

@@ -11,11 +11,15 @@ namespace PRIROVEL.Engine
 		// インスタンス。
 		private static T instance;
 
+		// インスタンスが破棄されたフレーム。そのフレームの後始末の間は作り直さない。
+		private static int destroyedFrame = -1;
+
 		// 初期化済みフラグ。
 		private bool isInitialized = false;
 
 		/// <summary>
 		/// インスタンスを返す。無ければシーン上から探し、それでも無ければ作成する。
+		/// インスタンスが破棄されたフレーム(シーンの後始末の途中)では作成せず null を返す。
 		/// </summary>
 		public static T Instance
 		{
@@ -24,6 +28,11 @@ namespace PRIROVEL.Engine
 				if( instance == null )
 				{
 					instance = Object.FindObjectOfType< T >();
+				}
+
+				if( instance == null && destroyedFrame == Time.frameCount )
+				{
+					return null;
 				}
 
 				if( instance == null )
@@ -73,6 +82,7 @@ namespace PRIROVEL.Engine
 			if( instance == this )
 			{
 				instance = null;
+				destroyedFrame = Time.frameCount;
 			}
 		}
 	}
