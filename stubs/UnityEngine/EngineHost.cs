@@ -152,10 +152,12 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Time.outsideFrames();	// the teardown is no frame of a run (frame -1)
-			// objects made by OnDestroy handlers during the teardown (e.g. a singleton asked for again) go too
+			// newest first, so that what the others' OnDestroy use goes last; objects made by OnDestroy handlers go too
 			for (int pass = 0; pass < 8 && Roots().Length > 0; pass++)
 			{
-				foreach (GameObject go in Roots())
+				GameObject[] roots = Roots();
+				Array.Reverse(roots);
+				foreach (GameObject go in roots)
 				{
 					try { DestroyNow(go); }
 					catch (Exception e) { LogException(e); }
