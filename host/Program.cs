@@ -73,11 +73,16 @@ static class Program
 			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
 			root.name = name;
 		}
-		// its cameras show the game's 768x1024 screen (as its touch code converts) fitted to the height; its canvases, by the UI camera
+		// its cameras show the game's 768x1024 screen (as its touch code converts) fitted to the height; its canvases, by the UI
+		// camera, are the screen in those units
 		foreach (string name in SceneRoots)
 		{
 			GameObject root = GameObject.Find(name);
-			if (name.EndsWith("Canvas")) root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+			if (name.EndsWith("Canvas"))
+			{
+				root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+				((RectTransform)root.transform).sizeDelta = new Vector2(1024f * Screen.width / Screen.height, 1024f);
+			}
 			else
 			{
 				root.GetComponent<Camera>().orthographic = true;

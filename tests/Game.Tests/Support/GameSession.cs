@@ -48,7 +48,11 @@ public sealed class GameSession : IDisposable
 		foreach (string name in SceneRoots)
 		{
 			GameObject root = GameObject.Find(name);
-			if (name.EndsWith("Canvas")) root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+			if (name.EndsWith("Canvas"))
+			{
+				root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+				((RectTransform)root.transform).sizeDelta = new Vector2(1024f * Screen.width / Screen.height, 1024f);
+			}
 			else
 			{
 				root.GetComponent<Camera>().orthographic = true;
