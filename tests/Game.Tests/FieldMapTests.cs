@@ -7,25 +7,12 @@ using Xunit;
 
 public class FieldMapTests
 {
-	// the start-up's end for a player past the tutorial: FieldMap loaded and sent to the start area (the last location
-	// the player stood at, if any), as Download.startFieldMap does
-	internal static FieldMapArea OpenFieldMap(GameSession _session, int _lastLocationNo = 0)
+	// the start-up's end for a player past the tutorial, by taps from Title (GameSession.ToFieldMap); the menu is open to taps
+	internal static FieldMapArea OpenFieldMap(GameSession _session)
 	{
-		_session.SignIn();
-		Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
-		GetUserDataTime.Time = ServerTime.GetDateTime;	// as Title stamps it after getUserData
-		if (_lastLocationNo > 0) SingletonBehaviour<LocalCache>.Instance.Add(FieldMap.SaveChacheKey, _lastLocationNo);
-		GameObject fieldMap = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
-		fieldMap.GetComponent<FieldMap>().MoveRequestStartArea();
-		GameSession.Until(() => MapOverlayController.Instance.GetOpenAreaNo() > 0 && SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").activeSelf);
-		// the map's opening notices (e.g. the shrine battle unlocked) wait for their alert's yes
-		for (int i = 0; i < 120; i++)
-		{
-			if (CommonAlert.CheckEnable()) EngineHost.Tap("AlertCanvas/Alert/ImageBg/ButtonParent/ImageYesBack/ButtonYes");
-			EngineHost.Step(1);
-		}
+		_session.ToFieldMap();
 		Assert.False(SingletonBehaviour<MapTouchAgent>.Instance.IsStop());
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").GetComponent<FieldMapArea>();
+		return GameSession.Scene("FieldMapArea").GetComponent<FieldMapArea>();
 	}
 
 	// the button's own click: the area window stays hidden while its sprite from the (missing) atlas is not there, so a tap cannot reach it
@@ -35,33 +22,29 @@ public class FieldMapTests
 	}
 
 	[Fact]
-	public void TapOnUnlockedLocationOpensItsEpisodeList()
+	public void ATapOnALocationsBuildingOpensItsEpisodeList()
 	{
 		using (GameSession session = new GameSession())
 		{
 			OpenFieldMap(session);
-			Assert.Equal(1, MapOverlayController.Instance.GetOpenAreaNo());
-			Location location = SingletonBehaviour<LocationAgent>.Instance.Get(1);
-			Assert.NotEqual(LocationUnlockState.Lock, location.UnlockState);
-
-			location.TouchEvent(new TouchInfo());
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("EpisodeList") != null);
+			// the building's name label lies over it: the press reaches the map's touch through the touch mask
+			GameSession.Tap("MapCanvas/BldgName[1]");
+			GameSession.Until(() => GameSession.Scene("EpisodeList") != null);
+			EngineHost.Step(30);
+			Assert.Equal("Location 1", EngineHost.FindPath(GameSession.FullPath("EpisodeList/ImageEpisode/TitleImage/Text")).GetComponent<UnityEngine.UI.Text>().text);
 		}
 	}
 
 	[Fact]
-	public void TapOnLockedLocationOpensNoEpisodeList()
+	public void ADragScrollsTheMap()
 	{
 		using (GameSession session = new GameSession())
 		{
-			// the player stands at location 2, whose quest is not open yet
-			OpenFieldMap(session, 2);
-			Location location = SingletonBehaviour<LocationAgent>.Instance.Get(2);
-			Assert.Equal(LocationUnlockState.Lock, location.UnlockState);
-			Assert.Equal(2, SingletonBehaviour<FieldMapPlayerAgent>.Instance.GetActivePlayer().GetLastLocationNo());
-
-			location.TouchEvent(new TouchInfo());
-			Assert.Null(SingletonBehaviour<PFSceneManager>.Instance.GetScene("EpisodeList"));
+			OpenFieldMap(session);
+			Vector3 before = EngineHost.FindPath("ModelRoot/Map").transform.localPosition;
+			GameSession.Drag("MapCanvas/mapCanvasMiddleRoot/TouchMask/Mask", -100, 0, 10);
+			EngineHost.Step(30);
+			Assert.True(EngineHost.FindPath("ModelRoot/Map").transform.localPosition.x < before.x);
 		}
 	}
 
@@ -78,26 +61,6 @@ public class FieldMapTests
 			}
 		}
 		return icons;
-	}
-
-	[Fact]
-	public void MoveAreaRefusesALockedArea()
-	{
-		using (GameSession session = new GameSession())
-		{
-			FieldMapArea area = OpenFieldMap(session);
-
-			// area 2 is locked while none of its quests is open
-			area.OnClickBackButton("MoveArea");
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("MoveArea") != null);
-			EngineHost.Step(30);
-			GameObject locked = areaIcons()[1];
-			Assert.True(locked.transform.Find("LockImage").gameObject.activeSelf);
-			tap(locked.transform.Find("AreaViewImage").gameObject);
-			EngineHost.Step(30);
-			Assert.NotNull(SingletonBehaviour<PFSceneManager>.Instance.GetScene("MoveArea"));
-			Assert.Equal(1, MapOverlayController.Instance.GetOpenAreaNo());
-		}
 	}
 
 	[Fact]

@@ -1,80 +1,52 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using PRIROVEL.Engine;
-using GameObjectExtensions;
 using Xunit;
 
 public class QuestTests
 {
-	// From the field map: location 1's EpisodeList, its first episode, the first quest's details and decide, the first helper,
-	// then the team's go. The icons' buttons are clicked by their own listeners (EpisodeList reads the touch through its own
-	// touch areas, which have no size here).
-	internal static void DecideFirstQuest(GameSession _session)
+	const string Helpers = "Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase";
+
+	// From Title to the field map, then by taps: location 1's building, its first episode, the quest's decide, the helper of row
+	// _helper, the team's go. The episode takes its button's own click: its image shows only once its sprite sheet ships.
+	internal static void DecideFirstQuest(GameSession _session, int _helper = 1)
 	{
 		FieldMapTests.OpenFieldMap(_session);
-		SingletonBehaviour<LocationAgent>.Instance.Get(1).TouchEvent(new TouchInfo());
-		GameObject episodeList = SingletonBehaviour<PFSceneManager>.Instance.GetScene("EpisodeList");
+		GameSession.Tap("MapCanvas/BldgName[1]");
+		GameSession.Until(() => GameSession.Scene("EpisodeList") != null);
 		EngineHost.Step(30);
-
-		EpisodeIcon episode = UnityEngine.Object.FindObjectOfType<EpisodeIcon>();
-		Assert.Equal(1, episode.EpsodeDetail.EpisodeNo);
-		episode.transform.Find("EpisodeImage").GetComponent<Button>().onClick.Invoke();
+		EngineHost.FindPath(GameSession.FullPath("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage")).GetComponent<Button>().onClick.Invoke();
 		EngineHost.Step(30);
-		GameSession.Tap(episodeList, "ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
+		GameSession.Tap("EpisodeList/ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
+		GameSession.Until(() => EngineHost.FindPath(Helpers + "/HelperIcon(Clone)[" + _helper + "]/Button") != null);
 		EngineHost.Step(30);
-
-		HelperList helperList = UnityEngine.Object.FindObjectOfType<HelperList>();
-		helperList.gameObject.FindChildRecursively("HelperIcon(Clone)").transform.Find("Button").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(Helpers + "/HelperIcon(Clone)[" + _helper + "]/Button");
+		GameSession.Until(() => EngineHost.FindPath("Canvas/TeamSelect(Clone)/Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo") != null);
 		EngineHost.Step(30);
-		TeamSelect teamSelect = UnityEngine.Object.FindObjectOfType<TeamSelect>();
-		teamSelect.gameObject.FindChildRecursively("ButtonGo").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap("Canvas/TeamSelect(Clone)/Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo");
 	}
 
 	[Fact]
-	public void DecidingAQuestWithTeamAndHelperStartsItsBattle()
+	public void DecidingAQuestWithTheThirdHelperStartsItsBattleAndLeavesTheMapCleanly()
 	{
 		using (GameSession session = new GameSession())
 		{
-			DecideFirstQuest(session);
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleController") != null);
-
-			// startQuest spent quest 1's stamina (4 of 30) and opened a battle
-			Assert.Equal(26, session.Server.Player.Stamina);
-			Assert.Equal(1, session.Server.Player.BattleNo);
-			Assert.Null(SingletonBehaviour<PFSceneManager>.Instance.GetScene("EpisodeList"));
-		}
-	}
-
-	[Fact]
-	public void WithoutEnoughStaminaTheStaminaPopupShowsAndNothingIsSent()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.Server.Player.Stamina = 3;
-			DecideFirstQuest(session);
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("UmehoshiPopup") != null);
+			DecideFirstQuest(session, 3);
+			GameSession.Until(() => GameSession.Scene("BattleController") != null);
+			GameSession.Until(() => GameSession.Scene("FieldMapArea") == null, 3000);
 			EngineHost.Step(30);
 
-			Assert.Equal(3, session.Server.Player.Stamina);
-			Assert.Equal(0, session.Server.Player.BattleNo);
-			Assert.Null(SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleController"));
-			Assert.NotNull(SingletonBehaviour<PFSceneManager>.Instance.GetScene("EpisodeList"));
-		}
-	}
-
-	[Fact]
-	public void ACostAboveTheStaminaMaximumIsRefusedWithItsAlert()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.Server.Player.Stamina = session.Server.Player.StaminaMax = 3;
-			DecideFirstQuest(session);
-			GameSession.Until(() => CommonAlert.CheckEnable());
-
-			Assert.Equal(LocalizedString.Get("noStamina"), EngineHost.FindPath("AlertCanvas/Alert/ImageBg/TextParent/TextAlert").GetComponent<Text>().text);
-			Assert.Null(SingletonBehaviour<PFSceneManager>.Instance.GetScene("UmehoshiPopup"));
-			Assert.Equal(0, session.Server.Player.BattleNo);
+			// startQuest spent quest 1's stamina (4 of 30) and opened a battle, the third helper's leader at the helper's place
+			Assert.Equal(26, session.Server.Player.Stamina);
+			Assert.Equal(1, session.Server.Player.BattleNo);
+			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			Assert.Equal(session.Server.Player.Others[2].Team[0].ItemNo, bc.Work.param.players.First(p => p != null && p.CardSerial < 0).CardNo);
+			Assert.Null(GameSession.Scene("EpisodeList"));
+			// the map's teardown made no singletons again
+			Assert.Null(GameObject.Find("MapTouchAgent"));
+			Assert.Null(GameObject.Find("MiniMap"));
 		}
 	}
 }

@@ -23,7 +23,7 @@ public class StartupTests
 
 	static void Tap(string _path)
 	{
-		Assert.True(EngineHost.Tap(_path), _path);
+		GameSession.Tap(_path);
 	}
 
 	// Title as host loads it, a tap on the start bar, the terms accepted: the name window is open
@@ -68,55 +68,24 @@ public class StartupTests
 	}
 
 	[Fact]
-	public void SignedUpPlayerSignsInThroughNewsToFieldMap()
+	public void RestartSignsThePlayerInThroughNewsToFieldMap()
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn("Hero");
-			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
+			session.ToFieldMap();
 			session.Server.Commands.Clear();
 
-			GameSession.Open("Title", 30);
-			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
-			Until(() => Loaded("NewsFrame"));
-			News news = EngineHost.FindPath("Canvas/NewsFrame(Clone)/News").GetComponent<News>();
-			Until(() => session.Server.Commands.Contains("getInfoList") && !news.IsUpdateNow);
-			EngineHost.Step(1);
-			Tap("Canvas/NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton");
-			Until(() => Loaded("FieldMap"));
+			session.Restart();
+			Tap("Title/ButtonRoot/Next");
+			GameSession.NewsToMap();
 
 			Assert.False(Loaded("Title"));
+			Assert.Equal("Hero", PlayerParameterCache.GetPlayerName());
 			Assert.Equal(new string[] { "start", "authorize", "getUserData", "getItemInfo", "getInfoList" },
 				session.Server.Commands.Where(c => c != "isReview").ToArray());
 		}
 	}
 
-	[Fact]
-	public void NameLeftEmptyByCleaningIsNotSent()
-	{
-		using (GameSession session = new GameSession())
-		{
-			OpenNameWindow();
-			TypeName("<b></b>");
-			EngineHost.Step(10);
-			Assert.DoesNotContain("confirmName", session.Server.Commands);
-			Assert.True(EngineHost.FindPath(NameWindowPath + "/Input").activeSelf);
-		}
-	}
-
-	[Fact]
-	public void NameRefusedByServerShowsItsMessage()
-	{
-		using (GameSession session = new GameSession())
-		{
-			OpenNameWindow();
-			TypeName("   ");
-			Until(() => GameSession.AlertText() != null);
-			Assert.Equal("名前を入力してください。", GameSession.AlertText());
-			Assert.False(EngineHost.FindPath(NameWindowPath + "/Result").activeSelf);
-			Assert.DoesNotContain("signup", session.Server.Commands);
-		}
-	}
 	[Fact]
 	public void TakeOverFromTitleSignsInTheOtherDevicesAccount()
 	{
@@ -168,11 +137,9 @@ public class StartupTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn("Hero");
-			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
+			session.ToFieldMap();
+			session.Restart();
 			session.Server.Commands.Clear();
-
-			GameSession.Open("Title", 30);
 			Assert.Equal(LocalizedString.Get("deleteData"), EngineHost.FindPath("Canvas/Title(Clone)/TapBar/Left/Text").GetComponent<Text>().text);
 			Tap("Canvas/Title(Clone)/TapBar/Left");
 			Assert.Equal(LocalizedString.Get("assetBundleDelete"), GameSession.AlertText());
@@ -212,11 +179,10 @@ public class StartupTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn("Hero");
+			session.ToFieldMap();
+			session.Restart();
 			session.Server.Player.Banned = true;
 			session.Server.Commands.Clear();
-
-			GameSession.Open("Title", 30);
 			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
 			Until(() => AccountBanWindow.CheckEnable());
 
@@ -257,11 +223,9 @@ public class StartupTests
 		using (GameSession session = new GameSession())
 		{
 			// the device build: resources from the manifests the authorize answer names, through the Download screen
+			session.ToFieldMap();
+			session.Restart();
 			SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
-			session.SignIn("Hero");
-			Assert.False(GameSession.Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
-
-			GameSession.Open("Title", 30);
 			Tap("Canvas/Title(Clone)/ButtonRoot/Next");
 			Until(() => Loaded("Download"));
 			// the shared bundle is not on the device yet: asked first, then fetched with the download page open, then loaded

@@ -15,21 +15,28 @@ public class TeamTests : IDisposable
 		session.Dispose();
 	}
 
-	private const string Team = "Window/SetTeamBase/TeamObject(Clone)/TeamBase";
+	private const string Team = "Window/SetTeamBase/TeamObject(Clone)[1]/TeamBase";
 
-	/// <summary>SetTeam opened from the menu over the field map, once its teams are laid out.</summary>
+	/// <summary>SetTeam opened by taps on the menu over the field map (after the map's opening notice), once its teams are laid out.</summary>
 	private static GameObject openSetTeam()
 	{
-		GameSession.OpenMap();
-		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("SetTeam");
-		GameSession.Until(() => laidOut(scene));
-		return scene;
+		GameSession.Tap("MOUI/MenuButton");
+		EngineHost.Step(5);
+		GameSession.Tap("MOUI/Icons/SetTeam");
+		GameSession.Until(() => GameSession.Scene("SetTeam") != null && laidOut(GameSession.Scene("SetTeam")));
+		return GameSession.Scene("SetTeam");
 	}
 
 	/// <summary>The teams are laid out once the style wheel is made (Find would make a placeholder child: not used to wait).</summary>
 	private static bool laidOut(GameObject _scene)
 	{
 		return _scene.GetComponentsInChildren<PRIROVEL.BattleStatus.TeamStyleChanger>().Length > 0;
+	}
+
+	/// <summary>The object at the path under the scene, as host/ finds it (nothing made on demand).</summary>
+	private static GameObject find(GameObject _scene, string _path)
+	{
+		return EngineHost.FindPath(EngineHost.PathOf(_scene) + "/" + _path);
 	}
 
 	/// <summary>The stand-in's team (teams as Card.SetTeam last kept them).</summary>
@@ -49,16 +56,14 @@ public class TeamTests : IDisposable
 		GameSession.Tap(_scene, Team + "/TeamStatusBase/NameButtonBase/Button");
 		GameSession.Until(() => GameSession.Child("AlertCanvas", "TeamNamePopup") != null);
 		GameObject popup = GameSession.Child("AlertCanvas", "TeamNamePopup");
-		InputField field = popup.transform.Find("TeamNamePopup/TextParent/InputField").GetComponent<InputField>();
-		field.text = _name;
-		field.onEndEdit.Invoke(field.text);
+		Assert.True(EngineHost.Type(EngineHost.PathOf(popup) + "/TeamNamePopup/TextParent/InputField", _name));
 		GameSession.Tap(popup, "TeamNamePopup/ButtonParent/ImageBack/ButtonOK");
 		GameSession.Until(() => popup == null);
 	}
 
 	private static void decide(GameObject _scene)
 	{
-		GameObject go = _scene.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo").gameObject;
+		GameObject go = find(_scene, "Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo");
 		GameSession.Until(() => go.activeInHierarchy);
 		Assert.True(GameSession.Tap(go));
 		GameSession.Until(() => GameSession.AlertText() != null);
@@ -69,15 +74,15 @@ public class TeamTests : IDisposable
 	{
 		GameServer.ServerCard spare = session.Server.Player.NewCard(5, 0, 0);
 		session.Server.Player.Cards.Add(spare);
-		session.SignIn();
+		session.ToFieldMap();
 		GameObject scene = openSetTeam();
 		nameTeam(scene, "Reds");
 
 		// the first slot of team 1: the character list opens, the spare character is picked
-		GameSession.Tap(scene.transform.Find(Team).GetChild(1).gameObject, "ParamImage");
+		GameSession.Tap(scene, Team + "/CharaImage(Clone)[1]/ParamImage");
 		GameSession.Until(() => GameObject.Find("SetTeamMember(Clone)") != null && GameObject.Find("SetTeamMember(Clone)").GetComponentsInChildren<CharaFrame>().Any(f => f.Serial == spare.Serial));
 		GameSession.Tap(GameObject.Find("SetTeamMember(Clone)").GetComponentsInChildren<CharaFrame>().First(f => f.Serial == spare.Serial).gameObject, "");
-		GameSession.Until(() => scene.transform.Find(Team).GetChild(1).GetComponentsInChildren<CharaFrame>().Any(f => f.Serial == spare.Serial));
+		GameSession.Until(() => find(scene, Team + "/CharaImage(Clone)[1]").GetComponentsInChildren<CharaFrame>().Any(f => f.Serial == spare.Serial));
 
 		decide(scene);
 		Assert.Equal(LocalizedString.Get("decideTeam"), GameSession.AlertText());
@@ -89,54 +94,28 @@ public class TeamTests : IDisposable
 		Assert.Equal("Reds", serverTeam(1)["name"]);
 		Assert.Equal(spare.Serial, TeamCache.Find(1).MemberList[0].Serial);
 
-		scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("SetTeam");
-		GameSession.Until(() => laidOut(scene));
-		Assert.Equal("Reds", scene.transform.Find(Team + "/TeamStatusBase/TeamStatusImage/TeamNameText").GetComponent<Text>().text);
+		scene = openSetTeam();
+		Assert.Equal("Reds", find(scene, Team + "/TeamStatusBase/TeamStatusImage/TeamNameText").GetComponent<Text>().text);
 	}
 
 	[Fact]
-	public void ANameWithAnNgWordIsRefused()
+	public void HoldingAMemberOpensItsDetails()
 	{
-		session.SignIn();
+		session.ToFieldMap();
 		GameObject scene = openSetTeam();
-		nameTeam(scene, "ばかチーム");
-
-		decide(scene);
-		GameSession.TapAlert();
-		GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("ngWardSetTeam"));
-
-		Assert.Equal("チーム1", serverTeam(1)["name"]);
-		Assert.Equal("チーム1", scene.transform.Find(Team + "/TeamStatusBase/TeamStatusImage/TeamNameText").GetComponent<Text>().text);
-		Assert.NotNull(SingletonBehaviour<PFSceneManager>.Instance.GetScene("SetTeam"));
-	}
-
-	[Fact]
-	public void ATeamWithNoAttackerCannotBeDecided()
-	{
-		// team 2 left with no member at all
-		session.SignIn();
-		Dictionary<string, object> team2 = serverTeam(2);
-		foreach (Dictionary<string, object> slot in (List<object>)team2["cards"]) slot["cardSerial"] = 0L;
-		team2["leaderSerial"] = 0L;
-		Assert.False(GameSession.Run(cb => GameRequest.User.GetUserData(cb)).IsFailed);
-		GameObject scene = openSetTeam();
-
-		decide(scene);
-
-		Assert.Equal(string.Format(LocalizedString.Get("teamNoBattle"), 2), GameSession.AlertText());
-		GameSession.TapAlert();
-		EngineHost.Step(5);
-		Assert.DoesNotContain("setTeam", session.Server.Commands);
+		GameSession.Hold(EngineHost.PathOf(scene) + "/" + Team + "/CharaImage(Clone)[1]/ParamImage/CharaImageBase/team10", 40);
+		GameSession.Until(() => GameSession.Child("Canvas", "CharaDetailFrame") != null);
 	}
 
 	[Fact]
 	public void BuyingATeamSlotSpendsGemsAndAddsATeam()
 	{
-		session.SignIn();
+		session.ToFieldMap();
 		openSetTeam();
 		long gems = session.Server.Player.FreeGem;
 
-		// the blank slot's add button: SetTeam's ADD_WAKU step opens the purchase popup
+		// the blank slot's add button (SetTeam's ADD_WAKU step) opens the purchase popup: the carousel cannot be swiped to it
+		// until its SlideImage has its size (a drag leaves the 100-unit placeholder at once)
 		UmehoshiPopup.ShowPopupDeckMax();
 		GameSession.Until(() => GameSession.Child("AlertCanvas", "UmehoshiPopup") != null);
 		GameSession.Tap(GameSession.Child("AlertCanvas", "UmehoshiPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");

@@ -69,7 +69,7 @@ public sealed class GameSession : IDisposable
 	{
 		EngineHost.Restart(_clean);
 		start(true);
-		Open("Title", 1);
+		Open("Title", 30);
 	}
 
 	/// <summary>"Title/a/b" -> "Canvas/Title(Clone)/a/b" when Title is a loaded scene, as host/ reads a path.</summary>
@@ -78,6 +78,39 @@ public sealed class GameSession : IDisposable
 		int slash = _path.IndexOf('/');
 		GameObject scene = Scene(slash < 0 ? _path : _path.Substring(0, slash));
 		return scene == null ? _path : EngineHost.PathOf(scene) + (slash < 0 ? string.Empty : _path.Substring(slash));
+	}
+
+	/// <summary>From Title by taps, as a new player: the terms, a name, sign-up, the news, the field map with its opening notices
+	/// closed by their OK. The server's player is put past the tutorial first: the tutorial is not the job here.</summary>
+	public void ToFieldMap(string _name = "Hero")
+	{
+		Server.Player.Step = (int)TutorialStep.END;
+		Open("Title", 30);
+		Tap("Title/ButtonRoot/Next");
+		Until(() => AgreementWindow.CheckEnable());
+		Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes");
+		Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable());
+		Assert.True(EngineHost.Type("Canvas/NameWindow(Clone)/Input/InputTitleParent", _name));
+		EngineHost.Step(2);
+		Tap("Canvas/NameWindow(Clone)/Input/ButtonYes");
+		Until(() => EngineHost.FindPath("Canvas/NameWindow(Clone)/Result").activeInHierarchy);
+		EngineHost.Step(1);
+		Tap("Canvas/NameWindow(Clone)/Result/ButtonYes");
+		NewsToMap();
+	}
+
+	/// <summary>The news the start-up opens, its next button, the field map with its opening notices closed by their OK.</summary>
+	public static void NewsToMap()
+	{
+		Until(() => Scene("NewsFrame") != null && !Scene("NewsFrame").GetComponentInChildren<News>().IsUpdateNow, 3000);
+		EngineHost.Step(1);
+		Tap("NewsFrame/News/ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton");
+		Until(() => Scene("FieldMapArea") != null && Scene("FieldMapArea").activeSelf, 3000);
+		for (int i = 0; i < 120; i++)
+		{
+			if (LastAlert() != null) TapAlert();
+			EngineHost.Step(1);
+		}
 	}
 
 	/// <summary>tap, hold and drag as host/ takes them; each fails the test when the object is missing or inactive.</summary>
@@ -167,7 +200,7 @@ public sealed class GameSession : IDisposable
 	{
 		GameObject alert = LastAlert();
 		Assert.NotNull(alert);
-		alert.transform.Find(_yes ? "ImageBg/ButtonParent/ImageYesBack/ButtonYes" : "ImageBg/ButtonParent/ImageNoBack/ButtonNo").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Tap(EngineHost.PathOf(alert) + (_yes ? "/ImageBg/ButtonParent/ImageYesBack/ButtonYes" : "/ImageBg/ButtonParent/ImageNoBack/ButtonNo"));
 	}
 
 	/// <summary>The field map as the start-up leaves it (FieldMap and its start area): the screens opened from the map run over it.</summary>
