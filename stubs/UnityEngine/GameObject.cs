@@ -17,7 +17,8 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_placeholder;        // stands for missing art: see Placeholders
 		[NonSerialized] internal int m_placeholderDepth;
 		[NonSerialized] internal Dictionary<string, int> m_viewArrays;  // array sizes from a .view file
-		[NonSerialized] internal Dictionary<string, KeyValuePair<int, string>> m_viewRefs;  // fields a .view points at another object: levels up to the prefab root, path from there
+		[NonSerialized] internal Dictionary<string, KeyValuePair<int, string>> m_viewRefs;  // fields a .view points at another object: levels up to the prefab root, path from there (or gives a value)
+		[NonSerialized] internal List<ViewBind> m_viewBinds;  // its controls' events bound to scripts of the prefab by a .view
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
 		[NonSerialized] private int m_layer;
 		[NonSerialized] private string m_tag = "Untagged";
@@ -325,6 +326,7 @@ namespace UnityEngine
 		{
 			GameObject go = _c.m_gameObject;
 			if (go == null || !go.m_placeholder || _c is Transform) return;
+			Bind(_c);
 			for (Type t = _c.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 			{
 				bool engine = t.Assembly == typeof(Object).Assembly;
@@ -346,6 +348,10 @@ namespace UnityEngine
 							if (go.m_placeholderDepth >= MaxDepth) continue;
 							v = make(ft, fieldChildName(f.Name), go);
 							if (v != null) f.SetValue(_c, v);
+						}
+						else if (go.m_viewRefs != null && go.m_viewRefs.ContainsKey(f.Name))
+						{
+							f.SetValue(_c, Resources.ParseValue(go.m_viewRefs[f.Name].Value, ft));	// a serialized value the .view gives
 						}
 						else if (go.m_viewArrays != null && go.m_viewArrays.ContainsKey(f.Name))
 						{
@@ -377,6 +383,41 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// the event member (field or property) of the component by that name, or null
+		internal static Events.UnityEventBase EventOf(Component _c, string _name)
+		{
+			FieldInfo f = _c.GetType().GetField(_name, BindingFlags.Instance | BindingFlags.Public);
+			if (f != null) return f.GetValue(_c) as Events.UnityEventBase;
+			PropertyInfo p = _c.GetType().GetProperty(_name, BindingFlags.Instance | BindingFlags.Public);
+			return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(_c) as Events.UnityEventBase : null;
+		}
+
+		// the .view bindings of the component's object whose event the component has get a listener that calls the bound method,
+		// as a prefab's persistent call (added to each clone, since a clone's events start without listeners)
+		internal static void Bind(Component _c)
+		{
+			GameObject go = _c.m_gameObject;
+			if (go == null || go.m_viewBinds == null || _c is Transform) return;
+			foreach (ViewBind b in go.m_viewBinds)
+			{
+				Events.UnityEventBase ev = EventOf(_c, b.Event);
+				if (ev == null) continue;
+				Type arg = null;
+				for (Type t = ev.GetType(); t != null && arg == null; t = t.BaseType)
+				{
+					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)) arg = t.GetGenericArguments()[0];
+				}
+				ViewBind bind = b;
+				if (arg == null) ev.addListener(new Events.UnityAction(delegate { bind.Call(go, null); }));
+				else ev.addListener((Delegate)typeof(Placeholders).GetMethod("action", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(arg).Invoke(null, new object[] { go, bind }));
+			}
+		}
+
+		private static Events.UnityAction<T> action<T>(GameObject _go, ViewBind _bind)
+		{
+			return delegate (T _value) { _bind.Call(_go, _value); };
 		}
 
 		// the object a .view line `Path.field = OtherPath` points the field at (the GameObject, or its component of the field's type), or null
@@ -455,6 +496,89 @@ namespace UnityEngine
 		}
 	}
 
+	// a .view line `Path.event -> [Target:]Class.Method[(arg)]` (see Resources.cs)
+	internal sealed class ViewBind
+	{
+		internal readonly string Event;
+		private readonly int m_levels;	// up from the control to the prefab root
+		private readonly string m_target, m_class, m_method, m_arg;
+
+		internal ViewBind(string _event, int _levels, string _target, string _class, string _method, string _arg)
+		{
+			Event = _event;
+			m_levels = _levels;
+			m_target = _target;
+			m_class = _class;
+			m_method = _method;
+			m_arg = _arg;
+		}
+
+		internal void Call(GameObject _control, object _value)
+		{
+			Transform root = _control.m_transform;
+			for (int i = 0; i < m_levels && root.m_parent != null; i++) root = root.m_parent;
+			Transform from = m_target == null ? root : root.Find(m_target);
+			Type type = Resources.findType(m_class);
+			Component script = from == null || type == null ? null : find(from, type);
+			MethodInfo method = null;
+			if (script != null)
+			{
+				foreach (MethodInfo m in script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (m.Name == m_method && m.GetParameters().Length <= 1 && (method == null || m.GetParameters().Length == (m_arg != null || _value != null ? 1 : 0))) method = m;
+				}
+			}
+			if (method == null)
+			{
+				Debug.LogWarning("view binding of " + _control.name + ": no " + m_class + "." + m_method + " on the prefab");
+				return;
+			}
+			object[] args = new object[method.GetParameters().Length];
+			if (args.Length == 1)
+			{
+				Type pt = method.GetParameters()[0].ParameterType;
+				if (m_arg == null) args[0] = _value != null && pt.IsInstanceOfType(_value) ? _value : (pt.IsValueType ? Activator.CreateInstance(pt) : null);
+				else if (typeof(Object).IsAssignableFrom(pt))
+				{
+					Transform t = m_arg == "." ? root : root.Find(m_arg);
+					args[0] = t == null ? null : pt == typeof(GameObject) ? (object)t.m_gameObject : t.m_gameObject.GetComponent(pt);
+				}
+				else args[0] = Resources.ParseValue(m_arg, pt);
+			}
+			try
+			{
+				method.Invoke(script, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
+		}
+
+		// the first component of the type from the object down (inactive ones too)
+		private static Component find(Transform _t, Type _type)
+		{
+			Component c = _t.m_gameObject.findComponent(_type);
+			if (c != null) return c;
+			foreach (Transform child in _t.m_children)
+			{
+				c = find(child, _type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+	}
+
+	// the pointer down/up of a .view binding, as an EventTrigger on the prefab would send them
+	internal sealed class ViewTrigger : Behaviour, EventSystems.IPointerDownHandler, EventSystems.IPointerUpHandler
+	{
+		public Events.UnityEvent<EventSystems.PointerEventData> pointerDown = new Events.UnityEvent<EventSystems.PointerEventData>();
+		public Events.UnityEvent<EventSystems.PointerEventData> pointerUp = new Events.UnityEvent<EventSystems.PointerEventData>();
+
+		public void OnPointerDown(EventSystems.PointerEventData _eventData) { pointerDown.Invoke(_eventData); }
+		public void OnPointerUp(EventSystems.PointerEventData _eventData) { pointerUp.Invoke(_eventData); }
+	}
+
 	// Object.Instantiate: a deep clone of the GameObject hierarchy. Fields are copied the way Unity's serializer does:
 	// public or [SerializeField] fields of serializable types; references to objects inside the cloned hierarchy point to the clones.
 	internal static class Cloner
@@ -487,6 +611,7 @@ namespace UnityEngine
 			{
 				if (p.Key is Transform) continue;
 				copyFields(p.Key, p.Value, map, 0);
+				Placeholders.Bind(p.Value);
 			}
 			clone.name = srcGo.name + "(Clone)";
 			if (_parent != null) clone.m_transform.setParentRaw(_parent, _worldPositionStays);
@@ -511,6 +636,7 @@ namespace UnityEngine
 			go.m_placeholderDepth = _src.m_placeholderDepth;
 			go.m_viewArrays = _src.m_viewArrays;
 			go.m_viewRefs = _src.m_viewRefs;
+			go.m_viewBinds = _src.m_viewBinds;
 			_map[_src] = go;
 			if (_parent != null) go.m_transform.setParentRaw(_parent, false);
 			go.m_transform.copyLocal(_src.m_transform);

@@ -21,6 +21,15 @@
 //                                     prefab root; `.` is the root itself): that GameObject, or its component of the field's type, as a
 //                                     prefab that sets two fields to one object (`field = Path` for the root's own scripts)
 //     statusUI = -                    the field `statusUI` of the root's scripts stays empty (the prefab leaves it to the code to set)
+//     List.ColumnNum = 4              a serialized value the code reads (a number, true/false, a vector `(x, y, z)`) in that field of
+//     point/p1.localPosition = (0, 0, 5)  the scripts on the object; a property of its Transform (a position) is set at once
+//     Footer/Sell.onClick -> Sell.PressedSellExecuteCheck   a control's event bound to a public method of a script on the prefab (the
+//                                     first one found from the root down; `Path:Class.Method` looks from Path): onClick (a Button is
+//                                     added if the object has none), onValueChanged (name its Toggle/Slider), or any event member of a
+//                                     component there; pointerDown/pointerUp (pointer down/up, as an EventTrigger would pass them).
+//                                     `Method(arg)` passes what the prefab would: a number, true/false or text, or for an object
+//                                     parameter the object at that path from the root (`.` the root); without it a method that takes
+//                                     one argument gets the event's value (a Toggle's bool, a Slider's float).
 // Array elements of UnityEngine.Object types are placeholder children named <field><index> (or blank assets); other element
 // types are default values. Only names and counts: no layout, art or values.
 // A sheet (a texture sliced into sprites) that code loads whole with Resources.LoadAll(path, type) has a .view too: each entry is
@@ -174,6 +183,8 @@ namespace UnityEngine
 			return prefab;
 		}
 
+		private static readonly Regex s_bindLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_]\w*)\s*->\s*(?:(.+?):)?([A-Za-z_]\w*)\.([A-Za-z_]\w*)(?:\((.*)\))?$");
+		private static readonly Regex s_valueText = new Regex(@"^(-?[0-9.]+|true|false|\(.*\))$");
 		private static readonly Regex s_arrayLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_][A-Za-z0-9_]*)\[(\d+)\]$");
 		private static readonly Regex s_refLine = new Regex(@"^(?:(.*)\.)?([A-Za-z_][A-Za-z0-9_]*)\s*=\s*(.+)$");
 		private static readonly Regex s_pathLine = new Regex(@"^(.*?)\s*(?:<([^>]*)>)?$");
@@ -185,11 +196,27 @@ namespace UnityEngine
 			{
 				string line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#")) continue;
-				Match m = s_refLine.Match(line);
+				Match m = s_bindLine.Match(line);
+				if (m.Success)
+				{
+					string owner = m.Groups[1].Success && m.Groups[1].Value.Length > 0 ? m.Groups[1].Value : ".";
+					GameObject control = viewPath(_prefab, owner);
+					if (control.m_viewBinds == null) control.m_viewBinds = new List<ViewBind>();
+					control.m_viewBinds.Add(new ViewBind(m.Groups[2].Value, owner == "." ? 0 : owner.Split('/').Length, m.Groups[3].Success ? m.Groups[3].Value : null,
+						m.Groups[4].Value, m.Groups[5].Value, m.Groups[6].Success ? m.Groups[6].Value.Trim() : null));
+					continue;
+				}
+				m = s_refLine.Match(line);
 				if (m.Success)
 				{
 					string owner = m.Groups[1].Success && m.Groups[1].Value.Length > 0 ? m.Groups[1].Value : ".";
 					GameObject target = viewPath(_prefab, owner);
+					System.Reflection.PropertyInfo prop = target.m_transform.GetType().GetProperty(m.Groups[2].Value);
+					if (prop != null && s_valueText.IsMatch(m.Groups[3].Value.Trim()))
+					{
+						prop.SetValue(target.m_transform, ParseValue(m.Groups[3].Value.Trim(), prop.PropertyType));
+						continue;
+					}
 					if (target.m_viewRefs == null) target.m_viewRefs = new Dictionary<string, KeyValuePair<int, string>>();
 					target.m_viewRefs[m.Groups[2].Value] = new KeyValuePair<int, string>(owner == "." ? 0 : owner.Split('/').Length, m.Groups[3].Value.Trim());
 					continue;
@@ -218,6 +245,40 @@ namespace UnityEngine
 				if (type == null) Debug.LogWarning(_file + ": no component type " + c.Value);
 				else if (c.Key.findComponent(type) == null) c.Key.AddComponent(type);
 			}
+			addControls(_prefab);
+		}
+
+		// a bound object without a component that has the event gets the control the event implies (a Button, the pointer trigger)
+		private static void addControls(GameObject _go)
+		{
+			if (_go.m_viewBinds != null)
+			{
+				foreach (ViewBind b in _go.m_viewBinds)
+				{
+					bool found = false;
+					foreach (Component c in _go.m_components) found |= Placeholders.EventOf(c, b.Event) != null;
+					if (found) continue;
+					if (b.Event == "onClick") _go.AddComponent(typeof(UI.Button));
+					else if (b.Event == "pointerDown" || b.Event == "pointerUp") _go.AddComponent(typeof(ViewTrigger));
+				}
+			}
+			foreach (Transform child in _go.m_transform.m_children.ToArray()) addControls(child.m_gameObject);
+		}
+
+		// a .view value for a field or property of the type: a number, true/false, text, a vector (x, y[, z])
+		internal static object ParseValue(string _text, Type _type)
+		{
+			string s = _text.Trim().Trim('"');
+			if (_type == typeof(Vector3) || _type == typeof(Vector2))
+			{
+				string[] parts = s.Trim('(', ')').Split(',');
+				float[] v = new float[3];
+				for (int i = 0; i < parts.Length && i < 3; i++) v[i] = float.Parse(parts[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+				if (_type == typeof(Vector2)) return new Vector2(v[0], v[1]);
+				return new Vector3(v[0], v[1], v[2]);
+			}
+			if (_type.IsEnum) return Enum.Parse(_type, s);
+			return Convert.ChangeType(s, _type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private static GameObject viewPath(GameObject _root, string _path)
