@@ -82,6 +82,11 @@ public class Menu : PFScene
 			});
 		}
 
+		// 戻るボタン (shown while a friend's profile is open)
+		this.transform.FindChild("ButtonBack").GetComponent<Button>().onClick.AddListener(() => {
+			FriendParameter.OnClose();
+		});
+
 		refresh();
 	}
 

@@ -333,6 +333,11 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) continue;
+					if (go.m_viewRefs != null && go.m_viewRefs.ContainsKey(f.Name) && !typeof(Object).IsAssignableFrom(f.FieldType))
+					{
+						f.SetValue(_c, Resources.ParseValue(go.m_viewRefs[f.Name].Value, f.FieldType));	// a serialized value the .view gives
+						continue;
+					}
 					// of the engine's own components, only the references a prefab always sets (marked [SerializeField] here)
 					if (engine && !f.IsDefined(typeof(SerializeField), true)) continue;
 					Type ft = f.FieldType;
@@ -348,10 +353,6 @@ namespace UnityEngine
 							if (go.m_placeholderDepth >= MaxDepth) continue;
 							v = make(ft, fieldChildName(f.Name), go);
 							if (v != null) f.SetValue(_c, v);
-						}
-						else if (go.m_viewRefs != null && go.m_viewRefs.ContainsKey(f.Name))
-						{
-							f.SetValue(_c, Resources.ParseValue(go.m_viewRefs[f.Name].Value, ft));	// a serialized value the .view gives
 						}
 						else if (go.m_viewArrays != null && go.m_viewArrays.ContainsKey(f.Name))
 						{
