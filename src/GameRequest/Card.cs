@@ -106,7 +106,21 @@ namespace GameRequest
 			param[ "sort" ] = _sort;
 			param[ "subSort" ] = _subSort;
 			param[ "cardSerials" ] = _serials;
-			AppRequest.Send( "setTemporary", param, null, AppRequest.ToDelegate( _callback ), _userData, _isRetry );
+			AppRequest.Send( "setTemporary", param, applyTemporary, AppRequest.ToDelegate( _callback ), _userData, _isRetry );
+		}
+
+		/// <summary>
+		/// ルームから受け取ったキャラ(result.card)を所持のカード一覧へ足す。ルームの間は一覧がルームのものなので、所持の一覧に切り替えて足す。
+		/// </summary>
+		private static void applyTemporary( RequestParameter _parameter )
+		{
+			Dictionary< string, object > result = AppRequest.GetResult( _parameter );
+			if( result != null && result.ContainsKey( "card" ) )
+			{
+				CardCache.mainUse();
+				CardCache.Add( ( IList )result[ "card" ] );
+				CardCache.roomUse();
+			}
 		}
 	}
 }

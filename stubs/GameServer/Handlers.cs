@@ -64,7 +64,7 @@ namespace GameServer
 			{ "getInviteCnt", c => new Dictionary< string, object > { { "inviteCnt", c.Player.InviteCnt }, { "inviteFlag", c.Player.InvitedBy.Length > 0 ? 1 : 0 } } },
 			// 対人戦
 			{ "getPvpData", PvpData },
-			{ "getPvpRivalList", c => c.Player.Others.Select( o => ( object )Rival( o ) ).ToList() },
+			{ "getPvpRivalList", c => c.Player.Others.Select( o => ( object )Rival( o, rivalBonus( c.Player, o ) ) ).ToList() },
 			{ "startPvp", StartPvp },
 			{ "endPvp", EndPvp },
 			{ "getPvpRankingMonth", Ranking },
@@ -75,9 +75,9 @@ namespace GameServer
 			// 地区ボーナス・マップ
 			{ "setAreaAbility", SetAreaAbility },
 			{ "unlockAreaAbility", UnlockAreaAbility },
-			{ "getMapItem", c => { c.Player.Give( Player.ZENI, 100 ); return new Dictionary< string, object > { { "itemGet", true }, { "emissionItemNo", Player.ZENI }, { "emissionItemCnt", 100 }, { "player", c.Player.PlayerJson() } }; } },
+			{ "getMapItem", GetMapItem },
 			// お知らせ・サポート
-			{ "getInfoList", c => new List< object >() },
+			{ "getInfoList", InfoList },
 			{ "getSupport", c => new Dictionary< string, object > { { "key", c.Player.UserloginId + "-" + c.Str( "applicationVersion" ) } } },
 			// ストア(課金)
 			{ "getItemInfo", c => new Dictionary< string, object > { { "items", Products.Select( x => ( object )new Dictionary< string, object >( x ) ).ToList() } } },
@@ -200,6 +200,7 @@ namespace GameServer
 				throw new ApiError( BAD, "パスワードは4文字以上で入力してください。" );
 			}
 			c.Player.InheritPassword = password;
+			c.Player.CountMission( Player.MISSION_TAKEOVER );
 			return new Dictionary< string, object > { { "result", 1 }, { "transCode", c.Player.UserloginId } };
 		}
 
@@ -327,9 +328,15 @@ namespace GameServer
 			long before = c.Player.Zeni;
 			c.Player.Zeni -= cost;
 			list.ForEach( x => c.Player.Cards.Remove( x ) );
+			c.Player.CountMission( Player.MISSION_MERGE );
 
 			int levelMax = Math.Max( 1, ( int )Json.Long( row, "card_level_max" ) );
-			target.Exp += list.Sum( x => ( int )Json.Long( cardRow( c, x.ItemNo ), "base_exp" ) * x.Level );
+			// 大成功: m_merge_bonus の行(1 は通常)を引き、経験値にその倍率。
+			List< Dictionary< string, object > > bonuses = c.Player.Master.Rows( "merge_bonus" ).OrderBy( r => Json.Long( r, "merge_bonus_no" ) ).ToList();
+			Dictionary< string, object > bonus = bonuses.Count == 0 ? null : bonuses[ Math.Max( 0, random.Next( 10 ) - ( 10 - bonuses.Count ) ) ];
+			double bonusRate = bonus != null ? Convert.ToDouble( bonus[ "merge_bonus" ] ) : 1.0;
+			target.Exp += ( int )( list.Sum( x => ( int )Json.Long( cardRow( c, x.ItemNo ), "base_exp" ) * x.Level ) * bonusRate );
+			MergeStyles( c.Player, target, list, campaignRate( c, 12 ) );
 			List< Dictionary< string, object > > growth = c.Player.Master.Rows( "card_growth" ).Where( r => Json.Long( r, "rare_no" ) == Json.Long( row, "rare_no" ) && Json.Long( r, "growth_no" ) == Json.Long( row, "growth_no" ) ).ToList();
 			Func< int, long > needExp = level => growth.Where( r => Json.Long( r, "card_level" ) < level ).Sum( r => Json.Long( r, "level_exp" ) );
 			while( target.Level < levelMax && target.Exp >= needExp( target.Level + 1 ) )
@@ -353,8 +360,34 @@ namespace GameServer
 			return new Dictionary< string, object > {
 				{ "cardAdd", target.ToJson() },
 				{ "cardDel", new Dictionary< string, object > { { "cardSerial", list.Select( x => ( object )x.Serial.ToString() ).ToList() } } },
-				{ "zeni", zeni( before, c.Player.Zeni ) }, { "bonusNo", 0 }, { "team", c.Player.Team },
+				{ "zeni", zeni( before, c.Player.Zeni ) }, { "bonusNo", Json.Long( bonus, "merge_bonus_no" ) }, { "team", c.Player.Team },
 			};
+		}
+
+		/// <summary>The rate of the running campaign of a type (CampaignType) among the request's campaignNos, 1 if none.</summary>
+		private static float campaignRate( Call c, int _type )
+		{
+			DateTime now = Player.Now(), begin, end;
+			Dictionary< string, object > campaign = c.Player.Master.Rows( "campaign" ).FirstOrDefault( r => Json.Long( r, "campaign_type" ) == _type
+				&& c.List( "campaignNos" ).Any( n => Convert.ToInt64( n ) == Json.Long( r, "campaign_no" ) )
+				&& DateTime.TryParse( Json.Str( r, "begin_date" ), out begin ) && DateTime.TryParse( Json.Str( r, "end_date" ), out end ) && begin <= now && now <= end );
+			return campaign != null ? Convert.ToSingle( campaign[ "campaign_value" ] ) : 1.0f;
+		}
+
+		/// <summary>
+		/// 合成のスタイル経験値(クライアントの予想 Calc.CalcSkillStyleLvup と同じ): 素材のスタイルが強化するキャラのスタイルと同じなら、
+		/// 100 × 素材の style_exp_uprate × 素材のそのスタイルのレベル(× キャンペーン倍率)。レベルは 1 + 経験値 / 100(下がらない)。
+		/// </summary>
+		public static void MergeStyles( Player _player, ServerCard _target, List< ServerCard > _materials, float _rate )
+		{
+			Func< int, int > gain = styleNo => styleNo <= 0 ? 0 : _materials.Sum( m => {
+				double uprate = Convert.ToDouble( _player.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == m.ItemNo )?.GetValueOrDefault( "style_exp_uprate" ) ?? 0 );
+				return ( m.Style1No == styleNo ? ( int )( 100 * uprate * m.Style1Lv ) : 0 ) + ( m.Style2No == styleNo ? ( int )( 100 * uprate * m.Style2Lv ) : 0 );
+			} );
+			_target.Style1Exp += ( int )( gain( _target.Style1No ) * _rate );
+			_target.Style2Exp += ( int )( gain( _target.Style2No ) * _rate );
+			_target.Style1Lv = Math.Max( _target.Style1Lv, 1 + _target.Style1Exp / 100 );
+			_target.Style2Lv = Math.Max( _target.Style2Lv, 1 + _target.Style2Exp / 100 );
 		}
 
 		/// <summary>進化: 最大レベルのキャラが、マスターの進化表の素材とゼニーを払い、次のキャラになる(元のキャラは無くなる)。</summary>
@@ -366,7 +399,9 @@ namespace GameServer
 			{
 				throw new ApiError( BAD, "このキャラは進化できません。" );
 			}
-			Dictionary< string, object > emission = c.Player.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == Json.Long( evolution, "next_emission_item_no" ) );
+			// 進化先は要求の emissionItemNo(進化表のこのキャラの next_emission_item_no のどれか)。
+			Dictionary< string, object > emission = c.Player.Master.Rows( "evolution" ).Any( r => Json.Long( r, "item_no" ) == card.ItemNo && Json.Long( r, "next_emission_item_no" ) == c.Long( "emissionItemNo" ) )
+				? c.Player.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == c.Long( "emissionItemNo" ) ) : null;
 			if( emission == null )
 			{
 				throw new ApiError( BAD, "このキャラは進化できません。" );
@@ -399,8 +434,10 @@ namespace GameServer
 			long before = c.Player.Zeni;
 			c.Player.Zeni -= cost;
 			c.Player.Cards.Remove( card );
-			List< object > cards = c.Player.Give( ( int )Json.Long( emission, "item_no" ), 1 );
-			return new Dictionary< string, object > { { "zeni", zeni( before, c.Player.Zeni ) }, { "card", cards }, { "items", c.Player.ItemsJson() } };
+			ServerCard evolved = c.Player.NewCard( emission );
+			c.Player.Cards.Add( evolved );
+			c.Player.CountMission( Player.MISSION_EVOLUTION );
+			return new Dictionary< string, object > { { "zeni", zeni( before, c.Player.Zeni ) }, { "card", new List< object > { evolved.ToJson() } }, { "items", c.Player.ItemsJson() }, { "missions", c.Player.MissionsJson() } };
 		}
 
 		/// <summary>ルームから受け取る: 選んだキャラを一時保管から所持へ、空き枠まで。</summary>
@@ -420,7 +457,10 @@ namespace GameServer
 				c.Player.Temporary.Remove( card );
 				c.Player.Cards.Add( card );
 			}
-			return Temporary( c );
+			// ルームのページと、所持へ移ったキャラ(クライアントはカード一覧に足す)。
+			Dictionary< string, object > result = ( Dictionary< string, object > )Temporary( c );
+			result[ "card" ] = taken.Select( x => ( object )x.ToJson() ).ToList();
+			return result;
 		}
 
 		private static object Temporary( Call c )
@@ -501,6 +541,9 @@ namespace GameServer
 			{
 				firstClear = p.Quests[ questNo ] == 0;
 				p.Quests[ questNo ] = 1;
+				p.AddFame( questNo, firstClear );
+				p.CountMission( Player.MISSION_QUEST_CLEAR, questNo );
+				p.CountMission( Player.MISSION_EPISODE_CLEAR, ( int )Json.Long( p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ), "episode_no" ) );
 				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
 				Dictionary< string, object > quest = p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ) ?? new Dictionary< string, object >();
 				p.Exp += ( int )Json.Long( quest, "player_exp" );
@@ -515,8 +558,10 @@ namespace GameServer
 					p.Quests[ ( int )Json.Long( next, "quest_no" ) ] = 0;
 				}
 			}
+			p.CountMission( Player.MISSION_QUEST_PLAY, questNo );
 			p.BattleNo++;
-			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() } };
+			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() },
+				{ "area", p.AreaJson() }, { "missions", p.MissionsJson() }, { "eventBattles", p.EventBattlesJson() } };
 		}
 
 		// ---- ガチャ ---------------------------------------------------------------
@@ -547,19 +592,25 @@ namespace GameServer
 			}
 			List< int > pool = gachaPool( c, detail );
 			List< object > cards = new List< object >();
+			List< object > temp = new List< object >();		// 所持数が一杯で一時保管(ルーム)へ行ったキャラ
 			HashSet< int > owned = new HashSet< int >( c.Player.Cards.Select( x => x.ItemNo ) );
 			for( int i = 0; i < count && pool.Count > 0; i++ )
 			{
 				int itemNo = pool[ random.Next( pool.Count ) ];
 				bool isNew = !owned.Contains( itemNo );
 				owned.Add( itemNo );
-				Dictionary< string, object > card = ( Dictionary< string, object > )c.Player.Give( itemNo, 1 )[ 0 ];
-				card[ "isNewAlbum" ] = isNew ? 1 : 0;
-				cards.Add( card );
+				int tempBefore = temp.Count;
+				List< object > given = c.Player.Give( itemNo, 1, temp );
+				foreach( Dictionary< string, object > card in given.Concat( temp.Skip( tempBefore ) ) )
+				{
+					card[ "isNewAlbum" ] = isNew ? 1 : 0;
+				}
+				cards.AddRange( given );
 			}
 			c.Player.GachaPlayCnt[ doNo ] = ( c.Player.GachaPlayCnt.ContainsKey( doNo ) ? c.Player.GachaPlayCnt[ doNo ] : 0 ) + 1;
+			c.Player.CountMission( Player.MISSION_GACHA );
 			return new Dictionary< string, object > {
-				{ "card", cards }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() },
+				{ "card", cards }, { "temp", temp }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() },
 				{ "gacha", new List< object > { new Dictionary< string, object > { { "gachaDoNo", doNo }, { "gachaPlayCnt", c.Player.GachaPlayCnt[ doNo ] } } } },
 			};
 		}
@@ -663,6 +714,10 @@ namespace GameServer
 				throw new ApiError( BAD, "この操作はできません。" );
 			}
 			other.FriendStatus = _to;
+			if( _to == 1 )
+			{
+				c.Player.CountMission( Player.MISSION_FRIEND );
+			}
 			return new Dictionary< string, object > { { "helpers", c.Player.HelpersJson() } };
 		}
 
@@ -679,6 +734,7 @@ namespace GameServer
 			Other( c );
 			c.Player.InvitedBy = c.Str( "friendCode" );
 			c.Player.Give( Player.GEM, 10 );
+			c.Player.CountMission( Player.MISSION_INVITE );
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 
@@ -703,11 +759,20 @@ namespace GameServer
 			};
 		}
 
-		private static Dictionary< string, object > Rival( ServerOther _other )
+		/// <summary>
+		/// 対戦相手のボーナス: 今月まだ勝っていない相手に勝つと、相手の段位ぶんのスターポイントが上乗せされる(勝った相手は0)。
+		/// </summary>
+		private static int rivalBonus( Player _player, ServerOther _other )
+		{
+			DateTime now = Player.Now();
+			return _player.PvpResults.Any( r => r.FriendCode.Length == 0 && r.RivalCode == _other.FriendCode && r.Win == 1 && r.Date.Year == now.Year && r.Date.Month == now.Month ) ? 0 : _other.GradeNo;
+		}
+
+		private static Dictionary< string, object > Rival( ServerOther _other, int _bonus )
 		{
 			return new Dictionary< string, object > {
 				{ "friendCode", _other.FriendCode }, { "playerName", _other.Name }, { "comment", _other.Comment }, { "level", _other.Level }, { "titleNo", _other.TitleNo },
-				{ "gradeNo", _other.GradeNo }, { "starPt", _other.StarPt }, { "getBonus", 0 }, { "getPoint", 1 + _other.GradeNo },
+				{ "gradeNo", _other.GradeNo }, { "starPt", _other.StarPt }, { "getBonus", _bonus }, { "getPoint", 1 + _other.GradeNo },
 				{ "itemNo", _other.Team[ 0 ].ItemNo }, { "cardLevel", _other.Team[ 0 ].Level },
 			};
 		}
@@ -721,6 +786,8 @@ namespace GameServer
 			}
 			c.Player.BattlePnt--;
 			c.Player.BattleNo++;
+			c.Player.PvpRival = rival;
+			c.Player.CountMission( Player.MISSION_PVP );
 			Dictionary< string, object > team = new Dictionary< string, object > { { "leaderSerial", rival.Team[ 0 ].Serial }, { "name", rival.Name + "のチーム" } };
 			Dictionary< string, object > param = new Dictionary< string, object >();
 			for( int i = 0; i < rival.Team.Count; i++ )
@@ -747,34 +814,60 @@ namespace GameServer
 			{
 				c.Player.StarPt += 3;
 			}
+			recordPvp( c );
 			c.Player.BattleNo++;
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 
-		/// <summary>ランキング: 自分と他のプレイヤー(フレンドだけも可)をスターポイント順に。</summary>
+		/// <summary>Keeps the result of the PvP battle that ends (the rankings read these); a win over a rival not yet beaten this month adds its bonus.</summary>
+		private static void recordPvp( Call c )
+		{
+			ServerOther rival = c.Player.PvpRival;
+			int bonus = c.Int( "result" ) == 1 && rival != null ? rivalBonus( c.Player, rival ) : 0;
+			c.Player.StarPt += bonus;
+			c.Player.PvpResults.Add( new PvpResult { RivalCode = rival != null ? rival.FriendCode : string.Empty, Date = Player.Now(), EventNo = c.Int( "eventNo" ),
+				Win = c.Int( "result" ) == 1 ? 1 : 0, Point = c.Int( "result" ) == 1 ? 3 + bonus : 0, Damage = ( int )Json.Long( c.Dict( "stats" ), "givenDamage" ) } );
+		}
+
+		private const int RANKING_PAGE = 5;		// 1ページの人数
+
+		/// <summary>
+		/// ランキング: 残っている対戦の記録から、その月(getPvpRankingMonth: year, month)またはそのイベント(getPvpRankingEvent: eventNo)に
+		/// 対戦した人(フレンドだけも可)を rankType(1 スターポイント, 2 勝利数, 3 最大連勝, 4 最大ダメージ)の順に、pageNo のページ(0 なら自分のいるページ)。
+		/// </summary>
 		private static object Ranking( Call c )
 		{
 			Player p = c.Player;
+			bool byEvent = c.Param.ContainsKey( "eventNo" );
+			List< PvpResult > kept = p.PvpResults.Where( r => byEvent ? r.EventNo == c.Int( "eventNo" ) : r.Date.Year == c.Int( "year" ) && r.Date.Month == c.Int( "month" ) ).OrderBy( r => r.Date ).ToList();
+			Func< string, int[] > score = code => {
+				List< PvpResult > mine = kept.Where( r => r.FriendCode == code ).ToList();
+				int streak = 0, maxStreak = 0;
+				mine.ForEach( r => { streak = r.Win == 1 ? streak + 1 : 0; maxStreak = Math.Max( maxStreak, streak ); } );
+				return new[] { mine.Sum( r => r.Point ), mine.Count( r => r.Win == 1 ), maxStreak, mine.Select( r => r.Damage ).DefaultIfEmpty( 0 ).Max(), mine.Count };
+			};
 			var entries = p.Others.Where( o => c.Int( "isFriend" ) == 0 || o.FriendStatus == 1 )
-				.Select( o => new { Name = o.Name, o.TitleNo, Point = o.StarPt, Own = 0, Team = o.Team } ).ToList();
-			entries.Add( new { Name = p.Name, TitleNo = p.TitleNo, Point = p.StarPt, Own = 1, Team = p.Cards.Take( 3 ).ToList() } );
+				.Select( o => new { Name = o.Name, o.TitleNo, Score = score( o.FriendCode ), Own = 0, Team = o.Team } ).ToList();
+			entries.Add( new { Name = p.Name, TitleNo = p.TitleNo, Score = score( string.Empty ), Own = 1, Team = p.Cards.Take( 3 ).ToList() } );
+			int type = Math.Min( 4, Math.Max( 1, c.Int( "rankType" ) ) ) - 1;
+			var ranked = entries.Where( e => e.Score[ 4 ] > 0 ).OrderByDescending( e => e.Score[ type ] ).ToList();
+			int myRank = ranked.FindIndex( e => e.Own == 1 ) + 1;
+			int totalPage = ( ranked.Count + RANKING_PAGE - 1 ) / RANKING_PAGE;
+			int myPage = myRank > 0 ? ( myRank - 1 ) / RANKING_PAGE + 1 : 0;
+			int page = c.Int( "pageNo" ) > 0 ? c.Int( "pageNo" ) : Math.Max( 1, myPage );
 			List< object > list = new List< object >();
-			int rank = 0, myRank = 0;
-			foreach( var e in entries.OrderByDescending( e => e.Point ) )
+			int rank = ( page - 1 ) * RANKING_PAGE;
+			foreach( var e in ranked.Skip( rank ).Take( RANKING_PAGE ) )
 			{
 				rank++;
-				if( e.Own == 1 )
-				{
-					myRank = rank;
-				}
 				Dictionary< string, object > team = new Dictionary< string, object >();
 				for( int i = 0; i < 6; i++ )
 				{
 					team[ "item_no" + ( i + 1 ) ] = i < e.Team.Count ? ( object )e.Team[ i ].ItemNo : i < 5 ? ( object )string.Empty : -1;	// 6枠: 空きは ""、表示は5枠まで(6枠目は -1)
 				}
-				list.Add( new Dictionary< string, object > { { "rank", rank }, { "playerName", e.Name }, { "titleNo", e.TitleNo }, { "isOwn", e.Own }, { "point", e.Point }, { "winCnt", 0 }, { "maxWinSerial", 0 }, { "maxDamage", 0 }, { "team", team } } );
+				list.Add( new Dictionary< string, object > { { "rank", rank }, { "playerName", e.Name }, { "titleNo", e.TitleNo }, { "isOwn", e.Own }, { "point", e.Score[ 0 ] }, { "winCnt", e.Score[ 1 ] }, { "maxWinSerial", e.Score[ 2 ] }, { "maxDamage", e.Score[ 3 ] }, { "team", team } } );
 			}
-			return new Dictionary< string, object > { { "rank_list", list }, { "my_data", new Dictionary< string, object > { { "rank", myRank }, { "page", 1 } } }, { "total_page", 1 } };
+			return new Dictionary< string, object > { { "rank_list", list }, { "my_data", new Dictionary< string, object > { { "rank", myRank }, { "page", myPage } } }, { "total_page", totalPage } };
 		}
 
 		// ---- ストア(課金) ---------------------------------------------------------
@@ -885,6 +978,41 @@ namespace GameServer
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 
+		/// <summary>マップアイテムを拾う: その地区のまだ拾っていないアイテム(keyCode は m_mapevent_item_view の番号)の view_item_no を1つ、1回だけ。</summary>
+		private static object GetMapItem( Call c )
+		{
+			Dictionary< string, object > row = c.Player.Master.Rows( "mapevent_item_view" ).FirstOrDefault( r => Json.Long( r, "event_item_view_no" ) == c.Long( "keyCode" ) && Json.Long( r, "appear_area_no" ) == c.Long( "areaNo" ) );
+			if( row == null || !c.Player.PickedMapItems.Add( c.Int( "keyCode" ) ) )
+			{
+				throw new ApiError( NOT_FOUND, "アイテムが見つかりません。" );
+			}
+			int itemNo = ( int )Json.Long( row, "view_item_no" );
+			bool full = itemNo < 2000000 && c.Player.Cards.Count >= c.Player.CharaMax;
+			List< object > cards = full ? new List< object >() : c.Player.Give( itemNo, 1 );
+			if( full )
+			{
+				c.Player.PickedMapItems.Remove( c.Int( "keyCode" ) );
+			}
+			return new Dictionary< string, object > { { "itemGet", !full }, { "emissionItemNo", itemNo }, { "emissionItemCnt", 1 }, { "card", cards },
+				{ "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() }, { "eventItems", c.Player.EventItemsJson() } };
+		}
+
+		/// <summary>The notices (news.json beside this code) in their period, startDate to limitDate.</summary>
+		private static object InfoList( Call c )
+		{
+			string text;
+			using( System.IO.Stream stream = typeof( Handlers ).Assembly.GetManifestResourceStream( "news.json" ) )
+			using( System.IO.StreamReader reader = new System.IO.StreamReader( stream ) )
+			{
+				text = reader.ReadToEnd();
+			}
+			DateTime now = Player.Now();
+			return ( ( List< object > )Json.Parse( text ) ).Cast< Dictionary< string, object > >().Where( n => {
+				DateTime start, end;
+				return ( !DateTime.TryParse( Json.Str( n, "startDate" ), out start ) || start <= now ) && ( !DateTime.TryParse( Json.Str( n, "limitDate" ), out end ) || now <= end );
+			} ).Cast< object >().ToList();
+		}
+
 		private static object SetAreaAbility( Call c )
 		{
 			int areaNo = c.Int( "areaNo" );
@@ -893,6 +1021,12 @@ namespace GameServer
 			if( setting.Any( s => !unlock.Any( u => Convert.ToInt64( u ) == Convert.ToInt64( s ) ) ) )
 			{
 				throw new ApiError( BAD, "解放されていない地区ボーナスです。" );
+			}
+			// 付けられるのは地区の名声ポイントまで(1つごとに point を使う)。
+			long points = setting.Sum( s => Json.Long( c.Player.Master.Rows( "area_ability" ).FirstOrDefault( r => Json.Long( r, "area_ability_no" ) == Convert.ToInt64( s ) ), "point" ) );
+			if( points > c.Player.Fame( areaNo ) )
+			{
+				throw new ApiError( BAD, "名声ポイントが足りません。" );
 			}
 			c.Player.AreaAbilitySetting[ areaNo ] = setting.Select( s => ( object )Convert.ToInt64( s ) ).ToList();
 			return new Dictionary< string, object > { { "areaAbility", c.Player.AreaAbilityJson() }, { "setting", c.Player.AreaAbilitySetting[ areaNo ] }, { "unlock", unlock } };

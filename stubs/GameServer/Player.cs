@@ -50,6 +50,7 @@ namespace GameServer
 	public class ServerMission
 	{
 		public string Kind;		// normal / daily / event
+		public int Type, TargetNo;	// 数える行動(Player.MISSION_*)と対象(0 なら何でも)
 		public int MissionNo, Progress, CompValue, State;	// State 0 in progress, 1 completed, 2 received
 		public string CompleteDate = string.Empty, ReceivedDate = string.Empty, DailyLimit = string.Empty;
 		public int EmissionItemNo;
@@ -60,6 +61,15 @@ namespace GameServer
 				// 受取期限: 達成から30日
 				{ "deadLine", CompleteDate.Length > 0 ? DateTime.Parse( CompleteDate ).AddDays( 30 ).ToString( "yyyy-MM-dd HH:mm:ss" ) : string.Empty } };
 		}
+	}
+
+	/// <summary>One PvP battle as the stand-in keeps it (the rankings are computed from these): who fought (FriendCode empty for the player),
+	/// the rival, when, in which event, won or not, the star points got and the damage dealt.</summary>
+	public class PvpResult
+	{
+		public string FriendCode = string.Empty, RivalCode = string.Empty;
+		public DateTime Date;
+		public int EventNo, Win, Point, Damage;
 	}
 
 	/// <summary>Another player: a friend, a friend request, or a PvP rival.</summary>
@@ -90,6 +100,18 @@ namespace GameServer
 		public const int ZENI = 2000001;
 		public const int GEM = 2000003;
 
+		// ミッションが数える行動(mission_type)。target_no が 0 でなければその対象(クエスト番号)だけ数える。
+		public const int MISSION_QUEST_CLEAR = 1;	// クエストをクリア
+		public const int MISSION_MERGE = 2;			// 強化(合成)
+		public const int MISSION_QUEST_PLAY = 3;	// クエストを遊ぶ(勝ち負けを問わず終える)
+		public const int MISSION_EVOLUTION = 4;		// 進化
+		public const int MISSION_GACHA = 5;			// ガチャを引く
+		public const int MISSION_PVP = 6;			// 対人戦を遊ぶ
+		public const int MISSION_FRIEND = 7;		// フレンドになる
+		public const int MISSION_INVITE = 8;		// 招待コードを入力
+		public const int MISSION_TAKEOVER = 9;		// 引き継ぎパスワードを設定
+		public const int MISSION_EPISODE_CLEAR = 10;	// エピソード(target_no)のクエストをクリア
+
 		public string UserloginId = string.Empty, Password = string.Empty, FriendCode = string.Empty, InheritPassword = string.Empty;
 		public string Name = string.Empty, Comment = string.Empty;
 		public string InvitedBy = string.Empty;		// 入力した招待コード(入力は1回だけ)
@@ -109,6 +131,10 @@ namespace GameServer
 		public Dictionary< int, List< object > > AreaAbilityUnlock = new Dictionary< int, List< object > >();
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
 		public List< ServerCard > Temporary = new List< ServerCard >();	// 一時保管(ルーム): 所持数が一杯の時に受け取ったキャラ
+		public Dictionary< int, int > FamePnt = new Dictionary< int, int >();	// 地区ごとの名声ポイント
+		public HashSet< int > PickedMapItems = new HashSet< int >();		// 拾ったマップアイテム(event_item_view_no)
+		public List< PvpResult > PvpResults = new List< PvpResult >();		// 対戦の記録(ランキングの元)
+		public ServerOther PvpRival;		// 今の対戦の相手
 		public int BattleNo;
 		public bool Banned;				// 利用停止中のアカウント(認証でアカウント停止を返す)
 		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
@@ -168,22 +194,18 @@ namespace GameServer
 				this.AddGift( ( int )Json.Long( cards[ cards.Count - 1 ], "item_no" ), 1, "キャラプレゼント", "キャラをプレゼント！" );
 			}
 
-			// ミッション: 1件目は達成済み。
+			// ミッション: マスターの全件(期間外のイベントは除く)、進捗0から。
 			foreach( string kind in new[] { "normal", "daily", "event" } )
 			{
-				foreach( Dictionary< string, object > row in _master.Rows( "mission_" + kind ).Take( 2 ) )
+				foreach( Dictionary< string, object > row in _master.Rows( "mission_" + kind ).Where( r => kind != "event" || inPeriod( r, "begin_date", "end_date" ) ) )
 				{
 					ServerMission mission = new ServerMission { Kind = kind, MissionNo = ( int )Json.Long( row, "mission_no" ), CompValue = ( int )Json.Long( row, "comp_value" ), EmissionItemNo = ( int )Json.Long( row, "emission_item_no" ) };
 					if( kind == "daily" )
 					{
 						mission.DailyLimit = Date( Now().Date.AddDays( 1 ).AddSeconds( -1 ) );
 					}
-					if( this.Missions.Count == 0 )
-					{
-						mission.State = 1;
-						mission.Progress = mission.CompValue;
-						mission.CompleteDate = Date( Now() );
-					}
+					mission.Type = ( int )Json.Long( row, "mission_type" );
+					mission.TargetNo = ( int )Json.Long( row, "target_no" );
 					this.Missions.Add( mission );
 				}
 			}
@@ -194,6 +216,17 @@ namespace GameServer
 			{
 				ServerOther other = new ServerOther { FriendCode = ( 11111110 + i ).ToString(), Name = names[ i ], Comment = "よろしく！", Level = 10 + i * 5, TitleNo = 0, GradeNo = 1 + i % 3, StarPt = i * 10 };
 				other.FriendStatus = i < 2 ? 1 : i == 2 ? 2 : 0;
+				List< Dictionary< string, object > > locations = _master.Rows( "location" );
+				other.LocationNo = locations.Count > 0 ? ( int )Json.Long( locations[ i % locations.Count ], "location_no" ) : 0;
+				// 今月と先月の対戦の記録(勝ち負けと与ダメージは人ごとに違う)。
+				for( int month = 0; month < 2; month++ )
+				{
+					for( int b = 0; b < 1 + ( i * 2 + month * 3 ) % 5; b++ )
+					{
+						int win = ( i + b * 2 + month ) % 4 == 0 ? 0 : 1;
+						this.PvpResults.Add( new PvpResult { FriendCode = other.FriendCode, Date = new DateTime( Now().Year, Now().Month, 1 ).AddMonths( -month ).AddHours( 1 + b ), EventNo = 1, Win = win, Point = win * 3, Damage = 1000 * ( 1 + ( i * 7 + b * 3 + month * 5 ) % 9 ) } );
+					}
+				}
 				for( int c = 0; c < 3; c++ )
 				{
 					ServerCard card = this.NewCard( ( int )Json.Long( cards[ ( i + c ) % cards.Count ], "item_no" ), style1, style2 );
@@ -202,6 +235,31 @@ namespace GameServer
 				}
 				this.Others.Add( other );
 			}
+		}
+
+		private bool inPeriod( Dictionary< string, object > _row, string _start, string _end )
+		{
+			DateTime start, end;
+			return ( !DateTime.TryParse( Json.Str( _row, _start ), out start ) || start <= Now() ) && ( !DateTime.TryParse( Json.Str( _row, _end ), out end ) || Now() <= end );
+		}
+
+		/// <summary>The style a style_select_no of an emission row gives: its first m_style_weight row by weight (0 if none).</summary>
+		private int selectStyle( long _styleSelectNo )
+		{
+			List< Dictionary< string, object > > rows = this.Master.Rows( "style_weight" ).Where( r => Json.Long( r, "style_select_no" ) == _styleSelectNo ).OrderByDescending( r => Json.Long( r, "weight" ) ).ToList();
+			return rows.Count > 0 ? ( int )Json.Long( rows[ 0 ], "chara_style_no" ) : 0;
+		}
+
+		/// <summary>A new card as an emission row gives it: the card of item_no, with the styles its style_select_no1/2 choose.</summary>
+		public ServerCard NewCard( Dictionary< string, object > _emission )
+		{
+			return this.NewCard( ( int )Json.Long( _emission, "item_no" ), this.selectStyle( Json.Long( _emission, "style_select_no1" ) ), this.selectStyle( Json.Long( _emission, "style_select_no2" ) ) );
+		}
+
+		/// <summary>The emission row of a card (the one whose item_no is the card), or null.</summary>
+		public Dictionary< string, object > CardEmission( int _itemNo )
+		{
+			return this.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == _itemNo && Json.Long( r, "card_level" ) > 0 );
 		}
 
 		public ServerCard NewCard( int _itemNo, int _style1, int _style2 )
@@ -242,19 +300,24 @@ namespace GameServer
 			return serials;
 		}
 
-		/// <summary>Adds what an item number stands for: a card below 2000000 (to the temporary box when the main box is full), zeni, gems,
-		/// or an item. The new cards put in the main box are returned.</summary>
-		public List< object > Give( int _itemNo, int _count )
+		/// <summary>Adds what an item number stands for: a card below 2000000 (with the styles of its emission row; to the temporary box
+		/// when the main box is full, listed in _temp), zeni, gems, or an item. The new cards put in the main box are returned.</summary>
+		public List< object > Give( int _itemNo, int _count, List< object > _temp = null )
 		{
 			List< object > cards = new List< object >();
 			if( _itemNo < 2000000 )
 			{
+				Dictionary< string, object > emission = this.CardEmission( _itemNo );
 				for( int i = 0; i < _count; i++ )
 				{
-					ServerCard card = this.NewCard( _itemNo, 0, 0 );
+					ServerCard card = emission != null ? this.NewCard( emission ) : this.NewCard( _itemNo, 0, 0 );
 					if( this.Cards.Count >= this.CharaMax )
 					{
 						this.Temporary.Add( card );
+						if( _temp != null )
+						{
+							_temp.Add( card.ToJson() );
+						}
 						continue;
 					}
 					this.Cards.Add( card );
@@ -324,6 +387,96 @@ namespace GameServer
 			return this.Others.Where( o => o.FriendStatus != 0 ).Select( o => ( object )o.ToHelperJson( now ) ).ToList();
 		}
 
+		/// <summary>Counts one action (MISSION_*) on the missions in progress that count it; a mission whose count reaches its comp_value is completed.</summary>
+		public void CountMission( int _type, int _target = 0, int _count = 1 )
+		{
+			foreach( ServerMission mission in this.Missions.Where( m => m.State == 0 && m.Type == _type && ( m.TargetNo == 0 || m.TargetNo == _target ) ) )
+			{
+				mission.Progress = Math.Min( mission.CompValue, mission.Progress + _count );
+				if( mission.Progress >= mission.CompValue )
+				{
+					mission.State = 1;
+					mission.CompleteDate = Date( Now() );
+				}
+			}
+		}
+
+		/// <summary>The area a quest is played in (its first m_quest_location's location), 0 if none.</summary>
+		public int QuestArea( int _questNo )
+		{
+			Dictionary< string, object > questLocation = this.Master.Rows( "quest_location" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == _questNo );
+			Dictionary< string, object > location = questLocation == null ? null : this.Master.Rows( "location" ).FirstOrDefault( r => Json.Long( r, "location_no" ) == Json.Long( questLocation, "location_no" ) );
+			return ( int )Json.Long( location, "area_no" );
+		}
+
+		/// <summary>名声ポイント: クエストをクリアすると、その地区に fame_pt(初クリアは fame_pt_first も)。</summary>
+		public void AddFame( int _questNo, bool _firstClear )
+		{
+			Dictionary< string, object > quest = this.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == _questNo );
+			int areaNo = this.QuestArea( _questNo );
+			if( quest == null || areaNo <= 0 )
+			{
+				return;
+			}
+			this.FamePnt[ areaNo ] = this.Fame( areaNo ) + ( int )Json.Long( quest, "fame_pt" ) + ( _firstClear ? ( int )Json.Long( quest, "fame_pt_first" ) : 0 );
+		}
+
+		public int Fame( int _areaNo )
+		{
+			return this.FamePnt.ContainsKey( _areaNo ) ? this.FamePnt[ _areaNo ] : 0;
+		}
+
+		/// <summary>Each area's fame points and the title they reach (the m_title row of the area with the highest fame_pt not above them).</summary>
+		public List< object > AreaJson()
+		{
+			return this.Master.Rows( "area" ).Select( area => {
+				int areaNo = ( int )Json.Long( area, "area_no" ), fame = this.Fame( areaNo );
+				Dictionary< string, object > title = this.Master.Rows( "title" ).Where( t => Json.Long( t, "area_no" ) == areaNo && Json.Long( t, "fame_pt" ) <= fame ).OrderByDescending( t => Json.Long( t, "fame_pt" ) ).FirstOrDefault();
+				return ( object )new Dictionary< string, object > { { "areaNo", areaNo }, { "famePnt", fame }, { "titleNo", Json.Long( title, "title_no" ) } };
+			} ).ToList();
+		}
+
+		/// <summary>Whether a map event row is on now for this player: its dates, the area's fame points within start/end_fame_point,
+		/// clear_quest_no cleared and nonclear_quest_no not cleared (0: no condition).</summary>
+		private bool eventOn( Dictionary< string, object > _row )
+		{
+			int fame = this.Fame( ( int )Json.Long( _row, "appear_area_no" ) );
+			int clear = ( int )Json.Long( _row, "clear_quest_no" ), nonclear = ( int )Json.Long( _row, "nonclear_quest_no" );
+			return this.inPeriod( _row, "start_date", "end_date" )
+				&& fame >= Json.Long( _row, "start_fame_point" ) && ( Json.Long( _row, "end_fame_point" ) <= 0 || fame <= Json.Long( _row, "end_fame_point" ) )
+				&& ( clear <= 0 || ( this.Quests.ContainsKey( clear ) && this.Quests[ clear ] == 1 ) )
+				&& ( nonclear <= 0 || !this.Quests.ContainsKey( nonclear ) || this.Quests[ nonclear ] == 0 );
+		}
+
+		private static Dictionary< string, object > eventChara( string _kind, long _no, long _areaNo, DateTime _start, DateTime _end )
+		{
+			return new Dictionary< string, object > { { "uniqueKey", _kind + "-" + _no }, { "keyCode", _no }, { "areaNo", _areaNo }, { "viewNo", _no }, { "startDate", Date( _start ) }, { "endDate", Date( _end ) } };
+		}
+
+		/// <summary>The map items not picked up yet (keyCode: the m_mapevent_item_view number), shown from now for a day.</summary>
+		public List< object > EventItemsJson()
+		{
+			return this.Master.Rows( "mapevent_item_view" ).Where( r => !this.PickedMapItems.Contains( ( int )Json.Long( r, "event_item_view_no" ) ) )
+				.Select( r => ( object )eventChara( "item", Json.Long( r, "event_item_view_no" ), Json.Long( r, "appear_area_no" ), Now().AddMinutes( -1 ), Now().AddDays( 1 ) ) ).ToList();
+		}
+
+		/// <summary>The map battles that are on for this player, in their dates.</summary>
+		public List< object > EventBattlesJson()
+		{
+			return this.Master.Rows( "mapevent_battle" ).Where( this.eventOn ).Select( r => {
+				DateTime start, end;
+				DateTime.TryParse( Json.Str( r, "start_date" ), out start );
+				if( !DateTime.TryParse( Json.Str( r, "end_date" ), out end ) ) { end = Now().AddDays( 1 ); }
+				return ( object )eventChara( "battle", Json.Long( r, "event_battle_no" ), Json.Long( r, "appear_area_no" ), start, end );
+			} ).ToList();
+		}
+
+		/// <summary>The specials (event quests) in their dates.</summary>
+		public List< object > SpQuestsJson()
+		{
+			return this.Master.Rows( "special" ).Where( r => this.inPeriod( r, "start_date", "end_date" ) ).Select( r => ( object )new Dictionary< string, object > { { "specialNo", Json.Long( r, "special_no" ) } } ).ToList();
+		}
+
 		/// <summary>Everything getUserData answers.</summary>
 		public Dictionary< string, object > UserDataJson()
 		{
@@ -333,16 +486,16 @@ namespace GameServer
 				{ "team", this.Team },
 				{ "items", ItemsJson() },
 				{ "quests", QuestsJson() },
-				{ "spQuests", new List< object >() },
+				{ "spQuests", SpQuestsJson() },
 				{ "areaAbility", AreaAbilityJson() },
-				{ "area", new List< object >() },
+				{ "area", AreaJson() },
 				{ "gacha", this.GachaPlayCnt.Select( g => ( object )new Dictionary< string, object > { { "gachaDoNo", g.Key }, { "gachaPlayCnt", g.Value } } ).ToList() },
 				{ "helpers", HelpersJson() },
 				{ "missions", MissionsJson() },
 				{ "giftNum", this.Gifts.Count },
 				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", 1 }, { "battleNo", this.BattleNo } } },
-				{ "eventItems", new List< object >() },
-				{ "eventBattles", new List< object >() },
+				{ "eventItems", EventItemsJson() },
+				{ "eventBattles", EventBattlesJson() },
 			};
 		}
 

@@ -112,6 +112,7 @@ public class ItemLibraryTests
 			session.SignIn();
 			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb));
 			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb));
+			session.Server.Player.FamePnt[1] = 2;
 
 			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.SetAreaAbility(1, new List<int> { 1, 2 }, cb)).IsFailed);
 			Assert.False(GameSession.Run(cb => User.GetUserData(cb)).IsFailed);

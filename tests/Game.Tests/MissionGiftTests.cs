@@ -35,6 +35,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
+			session.Server.Player.CountMission(GameServer.Player.MISSION_QUEST_CLEAR, 1);
 			session.SignIn();
 			GameObject mission = openMission();
 			Transform list = mission.transform.Find(MissionList);

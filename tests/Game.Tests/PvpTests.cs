@@ -76,18 +76,18 @@ public class PvpTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.Server.Player.StarPt = 25;
+			session.Server.Player.PvpResults.Add(new GameServer.PvpResult { Date = DateTime.Now, EventNo = 1, Win = 1, Point = 7 });
 			session.SignIn();
 			PvpTop top = open();
 
 			top.ChangeSceneRanking();
 			Transform rows = top.ScenePvpRanking.GetComponent<PvpRanking>().PanelBase.transform;
-			GameSession.Until(() => rows.childCount == 7);
+			GameSession.Until(() => rows.childCount == 5);
 
-			// たけし 0, ひろし 10, まさお 20, ゆうき 30, さとる 40, けんじ 50 and the player with 25
+			// this month's kept results: ひろし 9, まさお 9, the player 7, ゆうき 6, さとる 6 on the first page (けんじ 3, たけし 0 on the second)
 			List<string> names = new List<string>();
 			foreach (Transform row in rows) names.Add(row.Find("TitleImage/Rank").GetComponent<Text>().text + " " + row.Find("TitleImage/Title").GetComponent<Text>().text);
-			Assert.Equal(new List<string> { "1 けんじ", "2 さとる", "3 ゆうき", "4 Tester", "5 まさお", "6 ひろし", "7 たけし" }, names);
+			Assert.Equal(new List<string> { "1 ひろし", "2 まさお", "3 Tester", "4 ゆうき", "5 さとる" }, names);
 		}
 	}
 }
