@@ -126,12 +126,14 @@ public class DemoTutorialTests
 			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleStatusUICanvas") != null, 3000);
 			EngineHost.Step(30);
 
-			// the first battle's step is sent before the battle, which then carries the tutorial's first phase
-			Assert.Equal("setStep", session.Server.Commands.Last());
+			// the first battle's step is sent, then the quest is started, and the battle carries the tutorial's first phase
+			Assert.Equal(new string[] { "setStep", "startQuest" }, session.Server.Commands.Skip(session.Server.Commands.Count - 2));
 			Assert.Equal((int)TutorialStep.FIRST_BATTLE, session.Server.Player.Step);
 			BattleController bc = SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleController").GetComponent<BattleController>();
 			Assert.True(bc.IsTutorial());
 			Assert.Equal(1, bc.Work.param.Tutorial);
+			// with the enemies of its quest's rounds in the master data
+			Assert.Equal(new int[] { 2, 3 }, bc.Work.eParam.Rounds.Select(r => (int)r.Enemies[0].EnemyNo).ToArray());
 
 			// the player's team (slot order, as the server holds it) is the battle's team
 			Dictionary<string, object> team = (Dictionary<string, object>)((List<object>)session.Server.Player.Team["teams"])[0];
