@@ -42,6 +42,12 @@ public class Menu : PFScene
 		"AppSetting",
 	};
 
+	/// <summary>
+	/// The screens that show the back button, the one opened over another first, and how each closes.
+	/// </summary>
+	private static readonly string[] backScenes = { "FriendParameter", "Gacha", "Evolution", "SetTeam", "Mission", "Umehoshi", "GiftsFrame", "EpisodeList" };
+	private static readonly UnityEngine.Events.UnityAction[] backCloses = { FriendParameter.OnClose, Gacha.OnClose, Evolution.OnClose, SetTeam.OnClose, Mission.OnClose, Umehoshi.OnClose, Gifts.OnClose, EpisodeList.OnClose };
+
 	private static Menu instance = null;
 
 	private static bool isInvalidTouch = false;
@@ -82,9 +88,17 @@ public class Menu : PFScene
 			});
 		}
 
-		// 戻るボタン (shown while a friend's profile is open)
+		// 戻るボタン: closes the screen that shows it (SetBackVisilbe), the newest first
 		this.transform.FindChild("ButtonBack").GetComponent<Button>().onClick.AddListener(() => {
-			FriendParameter.OnClose();
+			if (isTouchLocked()) {
+				return;
+			}
+			for (int i = 0; i < backScenes.Length; ++i) {
+				if (SingletonBehaviour<PFSceneManager>.Instance.GetScene(backScenes[i]) != null) {
+					backCloses[i]();
+					return;
+				}
+			}
 		});
 
 		refresh();
