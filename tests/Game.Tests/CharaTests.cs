@@ -12,8 +12,9 @@ public class CharaTests : IDisposable
 
 	public CharaTests()
 	{
-		// the card cache is static: a test before may have left the library's room list in use
+		// the card cache and the menu are static: a test before may have left the library's room list in use, or a screen open
 		CardCache.roomEnd();
+		Menu.OnClose();
 	}
 
 	public void Dispose()
@@ -39,12 +40,14 @@ public class CharaTests : IDisposable
 		return null;
 	}
 
+	/// <summary>Opens the screen from the field map's menu.</summary>
 	private static GameObject openOverMap(string _scene)
 	{
 		GameSession.OpenMap();
-		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive(_scene);
+		GameSession.Tap("MOUI/MenuButton");
+		GameSession.Tap("MOUI/Icons/" + _scene);
 		EngineHost.Step(30);
-		return scene;
+		return GameSession.Scene(_scene);
 	}
 
 	[Fact]
@@ -59,7 +62,7 @@ public class CharaTests : IDisposable
 		Assert.True(GameSession.Tap(frameOf(cards[0].Serial)));
 		Assert.True(GameSession.Tap(frameOf(cards[1].Serial)));
 		Assert.Equal(300, Calc.CalcSellCards(cards.Select(c => c.Serial).ToList()));
-		sell.GetComponent<Sell>().PressedSellExecuteCheck();
+		GameSession.Tap("Sell/SellExecuteBtn");
 		Assert.Equal(string.Format(LocalizedString.Get("sellConfirmation"), "300"), GameSession.AlertText());
 		GameSession.TapAlert();
 		GameSession.Until(() => GameSession.AlertText() == string.Format(LocalizedString.Get("sellResult"), "300"));
@@ -80,17 +83,17 @@ public class CharaTests : IDisposable
 		GameSession.Until(() => frameOf(cards[0].Serial) != null);
 
 		// a long press on the character opens its details; the lock there goes through Card.LockCard
-		frameOf(cards[0].Serial).GetComponent<CharaFrame>().onLongPress.Invoke();
+		Assert.True(EngineHost.Hold(EngineHost.PathOf(frameOf(cards[0].Serial)), 60));
 		GameSession.Until(() => PRIROVEL.CharaDetail.CharaDetail.CheckEnable());
 		PRIROVEL.CharaDetail.CharaDetail detail = SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame").GetComponent<PRIROVEL.CharaDetail.CharaDetail>();
-		detail.HScrollViewTransform.Find("Containts/Param1/FavoriteLockButton/UnLockImage").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(detail.HScrollViewTransform.gameObject, "Containts/Param1/FavoriteLockButton/UnLockImage");
 		GameSession.Until(() => CardCache.Find(cards[0].Serial).IsLock == 1);
 		Assert.Equal(1, session.Server.Player.FindCard(cards[0].Serial).IsLock);
-		detail.GetComponent<CharaDetailFrame>().OnClose();
+		GameSession.Tap("CharaDetailFrame/OutsideFrame");
 		GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame") == null);
 
 		GameSession.Tap(frameOf(cards[0].Serial));
-		sell.GetComponent<Sell>().PressedSellExecuteCheck();
+		GameSession.Tap("Sell/SellExecuteBtn");
 		EngineHost.Step(5);
 
 		Assert.Null(GameSession.AlertText());
@@ -134,11 +137,13 @@ public class CharaTests : IDisposable
 
 		Assert.Null(session.Server.Player.FindCard(cards[1].Serial));
 		Assert.Null(session.Server.Player.FindCard(cards[2].Serial));
-		Assert.Equal(500, session.Server.Player.FindCard(cards[0].Serial).Exp);
-		Assert.Equal(Calc.CalcLvupLevel(cards[0].Serial, 1, 0, 500), session.Server.Player.FindCard(cards[0].Serial).Level);
+		// 500 times the bonus the server drew (a great success multiplies it)
+		int exp = session.Server.Player.FindCard(cards[0].Serial).Exp;
+		Assert.Contains(exp, session.Server.Master.Rows("merge_bonus").Select(r => (int)(500 * Convert.ToDouble(r["merge_bonus"]))));
+		Assert.Equal(Calc.CalcLvupLevel(cards[0].Serial, 1, 0, exp), session.Server.Player.FindCard(cards[0].Serial).Level);
 		Assert.Equal(zeni - 200, session.Server.Player.Zeni);
 		Assert.Equal(Calc.CalcStatus(cards[0].Serial, 1, 3, materials).LbAtk, session.Server.Player.FindCard(cards[0].Serial).LbAttack);
-		GameSession.Until(() => CardCache.Find(cards[0].Serial).Exp == 500);
+		GameSession.Until(() => CardCache.Find(cards[0].Serial).Exp == exp);
 		// the merge animation (blank) plays out and the result is shown
 		GameSession.Until(() => merge.GetComponentsInChildren<SpriteStudio>().Any(s => s.name == "ui_merge_success.dss"));
 	}

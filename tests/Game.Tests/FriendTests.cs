@@ -9,6 +9,14 @@ using Xunit;
 
 public class FriendTests
 {
+	/// <summary>Opens the screen from the field map's menu (whose state is static: a test before may have left a screen open).</summary>
+	static void fromMenu(string _scene)
+	{
+		Menu.OnClose();
+		GameSession.Tap("MOUI/MenuButton");
+		GameSession.Tap("MOUI/Icons/" + _scene);
+	}
+
 	const string FriendRows = "Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase";
 
 	/// <summary>The names on the shown rows of the friend list, sorted.</summary>
@@ -49,7 +57,7 @@ public class FriendTests
 		{
 			session.SignIn();
 			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("FriendList");
+			fromMenu("FriendList");
 			GameSession.Until(() => GameSession.Scene("FriendList") != null && rows(GameSession.Scene("FriendList")).Count > 0);
 			GameObject list = GameSession.Scene("FriendList");
 
@@ -75,7 +83,7 @@ public class FriendTests
 		{
 			session.SignIn();
 			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("InviteFriend");
+			fromMenu("InviteFriend");
 			EngineHost.Step(5);
 			GameObject invite = GameSession.Scene("InviteFriend");
 			InputField code = invite.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode/FriendIDParent").GetComponent<InputField>();
@@ -103,7 +111,9 @@ public class FriendTests
 			Assert.False(invite.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode").gameObject.activeSelf);
 			Assert.Equal("招待コードは入力済みです。", GameSession.Run(cb => Invite.GetInviteCmd("11111114", cb)).UserError);
 
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("FriendList");
+			GameSession.Tap("InviteFriend/ButtonClose");
+			GameSession.Until(() => GameSession.Scene("InviteFriend") == null);
+			fromMenu("FriendList");
 			GameSession.Until(() => GameSession.Scene("FriendList") != null && rows(GameSession.Scene("FriendList")).Count > 0);
 			GameSession.Tap(GameSession.Scene("FriendList"), "PlateBase/ClaimedListButtonBG/Button");
 			EngineHost.Step(2);
@@ -168,12 +178,10 @@ public class FriendTests
 	/// <summary>Opens the settings as the menu does, taps the stamina reminder toggle, then OK and YES.</summary>
 	static void switchStaminaReminder()
 	{
-		SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("AppSetting");
+		fromMenu("AppSetting");
 		EngineHost.Step(2);
-		AppSetting setting = GameSession.Scene("AppSetting").GetComponent<AppSetting>();
-		GameSession.Tap(setting.gameObject, "StaminaToggle");
-		// the OK button's handler (wired in the prefab)
-		setting.PressedOk();
+		GameSession.Tap("AppSetting/StaminaToggle");
+		GameSession.Tap("AppSetting/DecideBtn");
 		Assert.Equal("変更を保存しますか?", GameSession.AlertText());
 		GameSession.TapAlert();
 		GameSession.Until(() => GameSession.Scene("AppSetting") == null);

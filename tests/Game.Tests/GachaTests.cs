@@ -14,17 +14,26 @@ public class GachaTests : IDisposable
 		session.Dispose();
 	}
 
-	/// <summary>Opens Gacha over the field map as Item and News do, and taps the single draw of the first page.</summary>
-	private static GameObject tapSingleDraw()
+	const string Page = "Gacha/Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask/GachaPageImage(Clone)/";
+
+	/// <summary>Opens Gacha by the field map's button.</summary>
+	private static GameObject openGacha()
 	{
 		GameSession.OpenMap();
-		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
+		GameSession.Tap("FieldMapArea/moveButtonRight/GachaButton");
 		EngineHost.Step(30);
+		return GameSession.Scene("Gacha");
+	}
+
+	/// <summary>Opens Gacha and taps the single draw of the first page.</summary>
+	private static GameObject tapSingleDraw()
+	{
+		GameObject gacha = openGacha();
 		Transform page = gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0);
 		// the page shows the shipped gacha: one draw for 5 gems, ten for 50
 		Assert.Equal("1回", page.Find("DoGachaImage/1UseJemImage/Title").GetComponent<Text>().text);
 		Assert.Equal("<color=#ff6565>×5</color>", page.Find("DoGachaImage/1UseJemImage/Text").GetComponent<Text>().text);
-		page.Find("DoGachaImage/ImageBg1/ButtonGo").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(Page + "DoGachaImage/ImageBg1/ButtonGo");
 		EngineHost.Step(5);
 		return gacha;
 	}
@@ -46,9 +55,13 @@ public class GachaTests : IDisposable
 		GameSession.Until(() => CardCache.Find(drawn.Serial) != null);
 		Assert.Equal(drawn.ItemNo, CardCache.Find(drawn.Serial).ItemNo);
 		Assert.Equal(gems - 5, PlayerParameterCache.GetTotalGem());
-		// the reveal plays and ends, then the drawn character's detail opens
-		GameSession.Until(() => PRIROVEL.CharaDetail.CharaDetail.CheckEnable());
-		Assert.NotNull(SingletonBehaviour<PFSceneManager>.Instance.GetScene("CharaDetailFrame"));
+		// the reveal plays and ends, then the drawn character's detail opens with the result's buttons; "again" draws once more
+		GameSession.Until(() => GameObject.Find("GachaYesNoBase(Clone)") != null, 1200);
+		GameSession.Tap("CharaDetailFrame/MainWindow/GachaYesNoBase(Clone)/ButtonBase/YesImageBg/ButtonGo");
+		GameSession.Until(() => GameSession.AlertText() != null);
+		GameSession.TapAlert();
+		GameSession.Until(() => session.Server.Player.Cards.Count == cards + 2);
+		Assert.Equal(gems - 10, session.Server.Player.FreeGem);
 	}
 
 	[Fact]
@@ -68,10 +81,8 @@ public class GachaTests : IDisposable
 	public void TheCardListShowsTheCardsTheServerLists()
 	{
 		session.SignIn();
-		GameSession.OpenMap();
-		GameObject gacha = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Gacha");
-		EngineHost.Step(30);
-		gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0).Find("DoGachaImage/InfoImageBg/ButtonGo").GetComponent<Button>().onClick.Invoke();
+		GameObject gacha = openGacha();
+		GameSession.Tap(Page + "DoGachaImage/InfoImageBg/ButtonGo");
 		GameSession.Until(() => gacha.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("GachaInfoCharaBase")));
 
 		Assert.Contains("getGachaCardList", session.Server.Commands);

@@ -11,6 +11,16 @@ public class ItemLibraryTests
 {
 	const int GrowthStone = 2000005;
 
+	/// <summary>Opens the screen from the field map's menu (whose state is static: a test before may have left a screen open).</summary>
+	static GameObject fromMenu(string _scene)
+	{
+		Menu.OnClose();
+		GameSession.Tap("MOUI/MenuButton");
+		GameSession.Tap("MOUI/Icons/" + _scene);
+		EngineHost.Step(2);
+		return GameSession.Scene(_scene);
+	}
+
 	[Fact]
 	public void ItemListsTheHeldItemsOfTheChosenKindAndLeadsToAreaAbilities()
 	{
@@ -18,9 +28,7 @@ public class ItemLibraryTests
 		{
 			session.SignIn();
 			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Item");
-			EngineHost.Step(2);
-			Item item = GameSession.Scene("Item").GetComponent<Item>();
+			fromMenu("Item");
 			ItemSelect select = GameSession.Scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
 			Transform icons = GameSession.Scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
 			GameSession.Until(() => icons.childCount > 0);
@@ -33,12 +41,13 @@ public class ItemLibraryTests
 			Assert.False(select.NonItemTextImage.activeSelf);
 
 			// "その他" (tickets): none held.
-			select.PressedAnotherBtn();
+			GameSession.Tap("Item/ItemSelect/itemSelectButton");
+			GameSession.Tap("Item/ItemSelect/ChangeScript/AnotherBtn");
 			EngineHost.Step(2);
 			Assert.True(select.NonItemTextImage.activeSelf);
 			Assert.Equal("その他", select.itemSelectText.text);
 
-			item.PressedAreaScene();
+			GameSession.Tap("Item/ItemSelect/AreaLink");
 			EngineHost.Step(2);
 			Assert.Null(GameSession.Scene("Item"));
 			Assert.NotNull(GameSession.Scene("AreaAbilityTop"));
@@ -78,8 +87,7 @@ public class ItemLibraryTests
 		{
 			session.SignIn();
 			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("AreaAbilityTop");
-			EngineHost.Step(2);
+			fromMenu("AreaAbilityTop");
 			AreaAbilityTop top = GameSession.Scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
 			Assert.True(GameSession.Tap(top.SceneAreaSelect.GetComponent<AreaSelect>().areaButtons[0].gameObject));
 			EngineHost.Step(2);
@@ -91,8 +99,7 @@ public class ItemLibraryTests
 			EngineHost.Step(1);
 			Assert.True(select.AAUnlockWindowObj.activeSelf);
 			Assert.Equal("500", select.AAUnlockWindowScript.ZeniText.text);
-			// the window's OK button (its handler is set in the prefab)
-			select.AAUnlockWindowScript.PressedOk();
+			GameSession.Tap("AreaAbilityTop/AreaAbilitySelect/AAUnlockWindowObj/OkButton");
 			GameSession.Until(() => !select.AAUnlockWindowObj.activeSelf);
 			EngineHost.Step(2);
 
@@ -143,22 +150,18 @@ public class ItemLibraryTests
 		{
 			session.SignIn();
 			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Library");
-			EngineHost.Step(2);
-			Library library = GameSession.Scene("Library").GetComponent<Library>();
-			// the main page's album button
-			library.ChangeCardSelect();
+			Library library = fromMenu("Library").GetComponent<Library>();
+			GameSession.Tap("Library/LibSelectObj/CardButton");
 			LibCard card = library.LibCardObj.GetComponent<LibCard>();
 			Transform panel = library.LibCardObj.transform.Find("PanelBase");
 			GameSession.Until(() => album(panel).Count == 8);
 
 			// the sub-info button: HP (max + limit break) under the characters obtained (cards 1 to 4), nothing under the others
-			card.OnSubSort();
+			GameSession.Tap("Library/LibCardObj/SubSortButton");
 			Assert.Equal(new List<string> { "3500", "3600", "3700", "3800", "", "", "", "" }, album(panel));
 
 			// force 1 (cards 1 and 4) filtered out
-			GameSession.Tap(card.SellSelectScript.gameObject, "Toggle0");
-			card.PressedToggleBtn();
+			GameSession.Tap("Library/LibCardObj/SellSelectScript/Toggle0");
 			EngineHost.Step(1);
 			Assert.Equal(new List<string> { "3600", "3700", "", "", "", "" }, album(panel));
 		}

@@ -25,7 +25,8 @@ public class MissionGiftTests
 	// Mission from the field map's button, once its list is filled
 	static GameObject openMission()
 	{
-		GameSession.OpenMap().OnClickMission();
+		GameSession.OpenMap();
+		GameSession.Tap("FieldMapArea/moveButtonLeft/MissionButton");
 		GameSession.Until(() => GameSession.Scene("Mission") != null && GameSession.Scene("Mission").transform.Find(MissionList).childCount > 0);
 		return GameSession.Scene("Mission");
 	}
@@ -79,7 +80,8 @@ public class MissionGiftTests
 		using (GameSession session = new GameSession())
 		{
 			session.SignIn();
-			GameSession.OpenMap().OnClickGiftsButton("Gifts");
+			GameSession.OpenMap();
+			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
 			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
 			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
 			Transform content = gifts.GiftsScrollView.Find("Content");
@@ -87,8 +89,7 @@ public class MissionGiftTests
 			long gem = session.Server.Player.FreeGem;
 			int cards = session.Server.Player.Cards.Count;
 
-			// the "receive all" button's handler (wired in the prefab)
-			gifts.ReceiveAllGift();
+			GameSession.Tap("GiftsFrame/Gifts/ReceiveGiftAkkBtn");
 			GameSession.Until(() => GameSession.AlertText() == "プレゼントを2件受け取りました。");
 			GameSession.TapAlert();
 			GameSession.Until(() => !gifts.IsUpdateNow);
@@ -116,7 +117,8 @@ public class MissionGiftTests
 			player.Give(player.Cards[0].ItemNo, 3);
 			player.CharaMax += 2;
 			session.SignIn();
-			GameSession.OpenMap().OnClickGiftsButton("Gifts");
+			GameSession.OpenMap();
+			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
 			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
 			GameSession.Tap(GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
 			GameSession.Until(() => GameSession.Scene("Room") != null && GameObject.Find("imageData.2") != null);

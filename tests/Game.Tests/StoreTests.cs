@@ -28,11 +28,11 @@ public class StoreTests : IDisposable
 	{
 		GameObject store = openStore();
 		Assert.Equal("ジェム10個", store.transform.Find(ItemPath + "/ImageTitleFrame/TextNumTitle").GetComponent<Text>().text);
-		store.transform.Find(ItemPath + "/ButtonFrame/ImageButtonBg/Button").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(store, ItemPath + "/ButtonFrame/ImageButtonBg/Button");
 		GameSession.Until(() => GameSession.Child("AlertCanvas", "CheckAge") != null);
 		GameObject age = GameSession.Child("AlertCanvas", "CheckAge");
 		Assert.Equal(LocalizedString.Get("storeAgeTitle"), age.transform.Find("ImageBg/Title").GetComponent<Text>().text);
-		age.transform.Find("ImageBg/Button3").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(age, "ImageBg/Button3");
 		Assert.Equal(LocalizedString.Get("storeErrorOver18"), GameSession.AlertText());
 		GameSession.TapAlert();
 		return store;
@@ -75,7 +75,7 @@ public class StoreTests : IDisposable
 		session.Server.Player.MonthPaid = 4900;
 		GameObject store = openStore();
 
-		store.transform.Find(ItemPath + "/ButtonFrame/ImageButtonBg/Button").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(store, ItemPath + "/ButtonFrame/ImageButtonBg/Button");
 		GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("storeErrorLimit"));
 
 		Assert.Equal(0, session.Server.Player.PaidGem);
@@ -93,7 +93,7 @@ public class StoreTests : IDisposable
 		EngineHost.Step(3);
 		GameSession.Until(() => UmehoshiPopup.isShowing);
 		GameObject popup = SingletonBehaviour<PFSceneManager>.Instance.GetScene("UmehoshiPopup");
-		popup.transform.Find("ImageBg/ButtonParent/ImageYesBack/ButtonYes").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(popup, "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 		GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("umehoshiShopItemName1") + "しました");
 
 		Assert.Equal(33, session.Server.Player.Stamina);
@@ -128,11 +128,11 @@ public class StoreTests : IDisposable
 		GameObject store = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("StoreZeni");
 		EngineHost.Step(5);
 		Assert.Equal("50,000ゼニ", store.transform.Find("ImageBgMask/BgBase2/BgBase1/ImageScrollView/ScrollStoreRect/PanelStoreBase/storeItem.1/ImageTitleFrame/TextNumTitle").GetComponent<Text>().text);
-		store.transform.Find("ImageBgMask/BgBase2/BgBase1/ImageScrollView/ScrollStoreRect/PanelStoreBase/storeItem.1/ButtonFrame/ImageButtonBg/Button").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(store, "ImageBgMask/BgBase2/BgBase1/ImageScrollView/ScrollStoreRect/PanelStoreBase/storeItem.1/ButtonFrame/ImageButtonBg/Button");
 		EngineHost.Step(3);
 		GameSession.Until(() => UmehoshiPopup.isShowing);
 		GameObject popup = SingletonBehaviour<PFSceneManager>.Instance.GetScene("UmehoshiPopup");
-		popup.transform.Find("ImageBg/ButtonParent/ImageYesBack/ButtonYes").GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap(popup, "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 		GameSession.Until(() => PlayerParameterCache.GetZeni() != zeni);
 
 		Assert.Equal(zeni + 50000, session.Server.Player.Zeni);
