@@ -243,17 +243,29 @@ namespace GameServer
 			return ( !DateTime.TryParse( Json.Str( _row, _start ), out start ) || start <= Now() ) && ( !DateTime.TryParse( Json.Str( _row, _end ), out end ) || Now() <= end );
 		}
 
-		/// <summary>The style a style_select_no of an emission row gives: its first m_style_weight row by weight (0 if none).</summary>
-		private int selectStyle( long _styleSelectNo )
+		/// <summary>The style a style_select_no of an emission row gives: its first m_style_weight row by weight that is not _other (0 if none).</summary>
+		private int selectStyle( long _styleSelectNo, int _other )
 		{
-			List< Dictionary< string, object > > rows = this.Master.Rows( "style_weight" ).Where( r => Json.Long( r, "style_select_no" ) == _styleSelectNo ).OrderByDescending( r => Json.Long( r, "weight" ) ).ToList();
+			List< Dictionary< string, object > > rows = this.Master.Rows( "style_weight" ).Where( r => Json.Long( r, "style_select_no" ) == _styleSelectNo && Json.Long( r, "chara_style_no" ) != _other ).OrderByDescending( r => Json.Long( r, "weight" ) ).ToList();
 			return rows.Count > 0 ? ( int )Json.Long( rows[ 0 ], "chara_style_no" ) : 0;
 		}
 
-		/// <summary>A new card as an emission row gives it: the card of item_no, with the styles its style_select_no1/2 choose.</summary>
+		/// <summary>A new card as an emission row gives it: the card of item_no, with the two different styles its style_select_no1/2 choose.</summary>
 		public ServerCard NewCard( Dictionary< string, object > _emission )
 		{
-			return this.NewCard( ( int )Json.Long( _emission, "item_no" ), this.selectStyle( Json.Long( _emission, "style_select_no1" ) ), this.selectStyle( Json.Long( _emission, "style_select_no2" ) ) );
+			int style1 = this.selectStyle( Json.Long( _emission, "style_select_no1" ), 0 );
+			ServerCard card = this.NewCard( ( int )Json.Long( _emission, "item_no" ), style1, this.selectStyle( Json.Long( _emission, "style_select_no2" ), style1 ) );
+			// card_level: 出すときのレベル(経験値はそのレベルまでの累計、能力は成長表のそのレベルの growth_rate)。
+			Dictionary< string, object > row = this.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == card.ItemNo ) ?? new Dictionary< string, object >();
+			List< Dictionary< string, object > > growth = this.Master.Rows( "card_growth" ).Where( r => Json.Long( r, "rare_no" ) == Json.Long( row, "rare_no" ) && Json.Long( r, "growth_no" ) == Json.Long( row, "growth_no" ) ).ToList();
+			card.Level = Math.Max( 1, ( int )Json.Long( _emission, "card_level" ) );
+			card.Exp = ( int )growth.Where( r => Json.Long( r, "card_level" ) < card.Level ).Sum( r => Json.Long( r, "level_exp" ) );
+			Dictionary< string, object > rate = growth.FirstOrDefault( r => Json.Long( r, "card_level" ) == card.Level );
+			Func< string, int > grow = name => ( int )( Json.Long( row, name + "_min" ) + ( Json.Long( row, name + "_max" ) - Json.Long( row, name + "_min" ) ) * ( rate != null ? Convert.ToDouble( rate[ "growth_rate" ] ) : 0.0 ) );
+			card.Attack = grow( "attack" );
+			card.Hp = grow( "hp" );
+			card.Recover = grow( "recover" );
+			return card;
 		}
 
 		/// <summary>The emission row of a card (the one whose item_no is the card), or null.</summary>
