@@ -3,6 +3,9 @@
 // PFSceneManager and steps frames. Prints each change of the loaded scenes, and takes commands from standard input
 // (or the file given as argument), one a line: tap PATH | type PATH TEXT | frames N | scenes [PATH] | quit
 // Only "frames N" advances time.
+// "--scene NAME" plays that scene instead of Title, as the editor plays a scene of its own (the debug screens): the same roots,
+// server stand-in and master data (the file the stand-in serves, parsed as a start that has it). The working folder is the
+// project's folder (the one holding src/), as in the editor.
 // A PATH may start with a scene name ("Title/...") in place of the scene root's own path.
 using System;
 using System.Collections.Generic;
@@ -20,7 +23,14 @@ static class Program
 
 	static int Main(string[] _args)
 	{
+		List<string> args = new List<string>(_args);
+		int sceneArg = args.IndexOf("--scene");
+		string first = sceneArg >= 0 && sceneArg + 1 < args.Count ? args[sceneArg + 1] : "Title";
+		if (sceneArg >= 0) args.RemoveRange(sceneArg, Math.Min(2, args.Count - sceneArg));
+		TextReader input = args.Count > 0 ? new StreamReader(args[0]) : Console.In;
+
 		string resources = findResources();
+		Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetDirectoryName(resources)));
 		EngineHost.ResourcesPath = resources;
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_host");
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
@@ -41,10 +51,10 @@ static class Program
 		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
 		// the first scene's sound object (its Awake sets the sound system up)
 		new GameObject("SoundManager").AddComponent<SoundManager>();
-		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("Title");
+		if (first != "Title") SingletonBehaviour<Master>.Instance.Add(File.ReadAllText(Path.Combine(resources, "MasterData", "master.json")));
+		SingletonBehaviour<PFSceneManager>.Instance.LoadScene(first);
 		step(1);
 
-		TextReader input = _args.Length > 0 ? new StreamReader(_args[0]) : Console.In;
 		string line;
 		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
 		{
