@@ -23,6 +23,7 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 		{ "BattleStatusUICanvas", "BattleStatusController" },
 		{ "CharaDetail", "PRIROVEL.CharaDetail.CharaDetail" },
 		{ "Demo", "Demo.Demo" },
+		{ "Tutorial", "DebugTutorialBase" },
 	};
 
 	/// <summary>
