@@ -34,22 +34,27 @@ public class DebugScreenTests
 				Assert.Equal(cards[i].ImageBaseName + "_th", panel.Find("Member." + i + "/Image").GetComponent<Image>().sprite.name);
 			}
 
-			GameSession.Tap(scene, "ButtonClose");
+			GameSession.Tap("DebugCharaList/ButtonClose");
 			EngineHost.Step(1);
 			Assert.Null(GameSession.Scene("DebugCharaList"));
 		}
 	}
 
 	[Fact]
-	public void ScreenDebugShowsTheScreenInfo()
+	public void ScreenDebugShowsTheScreenInfoAndCloses()
 	{
 		using (new GameSession())
 		{
 			GameObject scene = play("ScreenDebug");
-			Assert.True(scene.transform.Find("DebugCanvas").GetComponent<Canvas>().enabled);
+			GameSession.Tap("ScreenDebug/DebugCanvas/ButtonBaseInfo");
+			EngineHost.Step(1);
 			string info = scene.transform.Find("BaseInfo/Contents/Panel/Text").GetComponent<Text>().text;
 			Assert.Contains("Screen.width : " + Screen.width, info);
 			Assert.Contains("\tDebugCanvas\n", info);
+
+			GameSession.Tap("ScreenDebug/DebugCanvas/ButtonClose");
+			EngineHost.Step(1);
+			Assert.Null(GameSession.Scene("ScreenDebug"));
 		}
 	}
 
@@ -64,11 +69,11 @@ public class DebugScreenTests
 			try
 			{
 				GameObject scene = play("DemoDebug");
-				GameSession.Tap(scene, "DemoTitleScrollView/Content/demo");
+				GameSession.Tap("DemoDebug/DemoTitleScrollView/Content/demo");
 				EngineHost.Step(2);
-				GameSession.Tap(scene, "DemoFileScrollView/Content/demo_0001");
+				GameSession.Tap("DemoDebug/DemoFileScrollView/Content/demo_0001");
 				EngineHost.Step(2);
-				GameSession.Tap(scene, "DemoKeyScrollView/Content/demo_0001");
+				GameSession.Tap("DemoDebug/DemoKeyScrollView/Content/demo_0001");
 				GameSession.Until(() => GameSession.Scene("Demo") != null, 10);
 
 				// a tap moves the story on, to its last line and its end; then the key list is back
@@ -88,6 +93,33 @@ public class DebugScreenTests
 			{
 				Directory.SetCurrentDirectory(cwd);
 			}
+		}
+	}
+
+	[Fact]
+	public void TutorialScreenPlaysItsGuidanceThenItsGoButtonCloses()
+	{
+		using (new GameSession())
+		{
+			// DebugTutorialBase, at the first tutorial step (a new player's): the quest guidance plays, Go waits for its end
+			play("Tutorial");
+			const string go = "Tutorial/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo";
+			Button goButton = EngineHost.FindPath(GameSession.FullPath(go)).GetComponent<Button>();
+			GameSession.Until(() => GameObject.Find("DemoCanvas").GetComponentsInChildren<Text>().Length > 0 && GameObject.Find("DemoCanvas").GetComponentsInChildren<Text>()[0].text == "Choose the episode.", 100);
+			GameSession.Tap(go);
+			EngineHost.Step(1);
+			Assert.NotNull(GameSession.Scene("Tutorial"));
+
+			for (int i = 0; i < 20 && !goButton.interactable; i++)
+			{
+				EngineHost.Tap("DemoCanvas");
+				EngineHost.Step(30);
+			}
+			GameSession.Tap(go);
+			EngineHost.Step(1);
+			Assert.Null(GameSession.Scene("Tutorial"));
+			Assert.Null(GameSession.Scene("Demo"));
+			Assert.True(EngineHost.FindPath("Canvas/ButtonBack") == null);
 		}
 	}
 
