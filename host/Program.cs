@@ -27,6 +27,8 @@ static class Program
 
 		GameServer.Server server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
+		// the device build: resources from the manifests the authorize answer names, through the Download screen
+		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
 		// the in-app web pages, served by the stand-in too
 		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
 		{

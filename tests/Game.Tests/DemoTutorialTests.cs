@@ -92,12 +92,18 @@ public class DemoTutorialTests
 	{
 		using (GameSession session = new GameSession())
 		{
+			// the device build, as host/ runs it: the step's resources through the Download screen
+			SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
 			session.SignIn("Hero");
 			Assert.False(GameSession.Run(cb => GameRequest.User.SetStep((int)TutorialStep.ASSETS_DOWNLOAD, cb)).IsFailed);
 			session.Server.Commands.Clear();
 
 			GameSession.Open("Title", 30);
 			Assert.True(EngineHost.Tap("Canvas/Title(Clone)/ButtonRoot/Next"));
+			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("downloadConfirmation"), 3000);
+			GameSession.TapAlert(true);
+			GameSession.Until(() => File.Exists(BundleLoader.GetBundleFilePath("common")) && EngineHost.FindPath("Canvas/Download(Clone)/NextButton").activeSelf, 3000);
+			Assert.True(EngineHost.Tap("Canvas/Download(Clone)/NextButton"));
 			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap") != null, 3000);
 
 			Assert.Equal((int)TutorialStep.MISSION, session.Server.Player.Step);
