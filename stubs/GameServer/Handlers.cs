@@ -297,7 +297,9 @@ namespace GameServer
 				return result;
 			}
 			c.Player.Team = team;
+			c.Player.StepOn( 300, 350 );	// チュートリアル: 編成
 			result[ "team" ] = team;
+			result[ "player" ] = c.Player.PlayerJson();
 			return result;
 		}
 
@@ -542,6 +544,7 @@ namespace GameServer
 				firstClear = p.Quests[ questNo ] == 0;
 				p.Quests[ questNo ] = 1;
 				p.AddFame( questNo, firstClear );
+				p.StepOn( 100, 200, 200, 300, 400, 500 );	// チュートリアル: 1～3戦目
 				p.CountMission( Player.MISSION_QUEST_CLEAR, questNo );
 				p.CountMission( Player.MISSION_EPISODE_CLEAR, ( int )Json.Long( p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ), "episode_no" ) );
 				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
@@ -609,6 +612,7 @@ namespace GameServer
 			}
 			c.Player.GachaPlayCnt[ doNo ] = ( c.Player.GachaPlayCnt.ContainsKey( doNo ) ? c.Player.GachaPlayCnt[ doNo ] : 0 ) + 1;
 			c.Player.CountMission( Player.MISSION_GACHA );
+			c.Player.StepOn( 500, 600 );	// チュートリアル: ガチャ
 			return new Dictionary< string, object > {
 				{ "card", cards }, { "temp", temp }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() },
 				{ "gacha", new List< object > { new Dictionary< string, object > { { "gachaDoNo", doNo }, { "gachaPlayCnt", c.Player.GachaPlayCnt[ doNo ] } } } },
@@ -690,6 +694,7 @@ namespace GameServer
 				mission.State = 2;
 				mission.ReceivedDate = Player.Date( Player.Now() );
 			}
+			c.Player.StepOn( 700, 800 );	// チュートリアル: ミッション
 			return new Dictionary< string, object > { { "card", cards }, { "missions", c.Player.MissionsJson() }, { "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() } };
 		}
 
@@ -992,6 +997,10 @@ namespace GameServer
 			if( full )
 			{
 				c.Player.PickedMapItems.Remove( c.Int( "keyCode" ) );
+			}
+			else
+			{
+				c.Player.StepOn( 350, 400 );	// チュートリアル: プレゼント
 			}
 			return new Dictionary< string, object > { { "itemGet", !full }, { "emissionItemNo", itemNo }, { "emissionItemCnt", 1 }, { "card", cards },
 				{ "player", c.Player.PlayerJson() }, { "items", c.Player.ItemsJson() }, { "eventItems", c.Player.EventItemsJson() } };

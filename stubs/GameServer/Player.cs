@@ -387,6 +387,22 @@ namespace GameServer
 			return this.Others.Where( o => o.FriendStatus != 0 ).Select( o => ( object )o.ToHelperJson( now ) ).ToList();
 		}
 
+		/// <summary>
+		/// The tutorial's steps that the server moves on (the client sends setStep only for 100, 700 and 1000): pairs of the step the
+		/// player is at when doing the action and the step it leads to; the first pair matching the current step applies.
+		/// </summary>
+		public void StepOn( params int[] _pairs )
+		{
+			for( int i = 0; i + 1 < _pairs.Length; i += 2 )
+			{
+				if( this.Step == _pairs[ i ] )
+				{
+					this.Step = _pairs[ i + 1 ];
+					return;
+				}
+			}
+		}
+
 		/// <summary>Counts one action (MISSION_*) on the missions in progress that count it; a mission whose count reaches its comp_value is completed.</summary>
 		public void CountMission( int _type, int _target = 0, int _count = 1 )
 		{
