@@ -14,7 +14,7 @@ using PRIROVEL.Engine;
 static class Program
 {
 	// the roots the first scene holds, which the game finds by name
-	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "OverUICanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
+	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
 
 	static string shown = string.Empty;
 

@@ -45,6 +45,24 @@ public class ResultUIController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 各画面は結果が返ってから順に出す(初回クリアは自分の連続表示ごと隠す).
+	/// </summary>
+	void Awake()
+	{
+		foreach (MonoBehaviour viewer in new MonoBehaviour[] { expViewer, clearRewardViewer, firstClearRewardViewer, missionResultViewer })
+		{
+			if (viewer != null)
+			{
+				viewer.gameObject.SetActive(false);
+			}
+		}
+		if (firstClearRewardViewer != null)
+		{
+			firstClearRewardViewer.transform.parent.gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
 	/// 戦闘の成績(PlayStats.GetParametersHashtable).
 	/// </summary>
 	private Hashtable getStats()
@@ -121,7 +139,7 @@ public class ResultUIController : MonoBehaviour
 		}
 		BattleWork.RemoveSaveData();
 
-		if (_parameter.IsFailed || !_isSuccess)
+		if (_parameter.IsFailed)
 		{
 			finish();
 			return;
@@ -130,15 +148,25 @@ public class ResultUIController : MonoBehaviour
 		Dictionary<string, object> result = AppRequest.GetResult(_parameter);
 		bool isFirstClear = (result != null && result.ContainsKey("firstClear") && JsonUtil.getIntValue(result, "firstClear") != 0);
 
+		// 勝てなかった戦闘は経験値の画面だけ(得たものはない)
 		viewerList.Clear();
 		if (expViewer != null)
 		{
 			expViewer.SetPlayerGrowInfo(_beforeLevel, _beforeExp, PlayerParameterCache.GetLevel(), PlayerParameterCache.GetExpTotal());
 			addViewer(expViewer.gameObject, expViewer.EventEnd);
 		}
+		if (!_isSuccess)
+		{
+			next();
+			return;
+		}
 		if (clearRewardViewer != null)
 		{
 			clearRewardViewer.ZeniCnt = work.Zeni;
+			if (result != null && result.ContainsKey("drops"))
+			{
+				addDrops(result["drops"] as IList);
+			}
 			addViewer(clearRewardViewer.gameObject, clearRewardViewer.EventEnd);
 		}
 		if (firstClearRewardViewer != null && isFirstClear)
@@ -150,6 +178,48 @@ public class ResultUIController : MonoBehaviour
 			addViewer(missionResultViewer.gameObject, missionResultViewer.EventEnd);
 		}
 		next();
+	}
+
+	/// <summary>
+	/// 敵が落としたキャラとアイテムを報酬の一覧に並べる(ゼニーは数えて出す).
+	/// </summary>
+	private void addDrops(IList _drops)
+	{
+		Master master = SingletonBehaviour<Master>.Instance;
+		foreach (Dictionary<string, object> drop in _drops)
+		{
+			int itemNo = JsonUtil.getIntValue(drop, "itemNo");
+			int itemCnt = JsonUtil.getIntValue(drop, "itemCnt");
+			string name;
+			string list;
+			string image;
+			if (itemNo < 2000000)
+			{
+				CardDetail card = master.FindEntity<CardEntity>().Find(itemNo);
+				name = card != null ? card.Name : itemNo.ToString();
+				list = "CharaList";
+				image = "CharaImage";
+			}
+			else if (itemNo == 2000001)
+			{
+				continue;
+			}
+			else
+			{
+				ItemDetail item = master.FindEntity<ItemEntity>().Find(itemNo);
+				name = item != null ? item.Name : itemNo.ToString();
+				list = "ItemList";
+				image = "ItemImage";
+			}
+			GameObject row = new GameObject(name);
+			row.transform.SetParent(clearRewardViewer.transform.FindChild(list), false);
+			GameObject icon = new GameObject(image);
+			icon.AddComponent<Image>();
+			icon.transform.SetParent(row.transform, false);
+			Text text = new GameObject("Text").AddComponent<Text>();
+			text.text = name + " x" + itemCnt;
+			text.transform.SetParent(icon.transform, false);
+		}
 	}
 
 	private void addViewer(GameObject _viewer, UnityEngine.Events.UnityEvent _eventEnd)
@@ -178,6 +248,7 @@ public class ResultUIController : MonoBehaviour
 			return;
 		}
 		viewerList[viewerIndex].SetActive(true);
+		viewerList[viewerIndex].transform.parent.gameObject.SetActive(true);
 	}
 
 	/// <summary>

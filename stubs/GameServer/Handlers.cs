@@ -452,6 +452,11 @@ namespace GameServer
 			}
 			c.Player.Stamina -= vit;
 			c.Player.BattleNo++;
+			c.Player.QuestInPlay = questNo;
+			c.Player.PvpEventInPlay = 0;
+			c.Player.BattleDrops.Clear();
+			// 敵ごとのドロップ: その敵のドロップ表から重みで1つ(バトル番号から決まる乱数)。
+			Random random = new Random( c.Player.BattleNo );
 
 			List< object > rounds = new List< object >();
 			foreach( Dictionary< string, object > round in c.Player.Master.Rows( "round" ).Where( r => Json.Long( r, "quest_no" ) == questNo ).OrderBy( r => Json.Long( r, "round_no" ) ) )
@@ -461,7 +466,7 @@ namespace GameServer
 				{
 					// 6枠とも送る(空き枠は enemyNo 0)。クライアントは6枠を読む。
 					long enemyNo = Json.Long( round, "enemy_no" + i );
-					enemies.Add( enemyNo > 0 ? new Dictionary< string, object > { { "enemyNo", enemyNo }, { "dropList", new List< object >() } } : new Dictionary< string, object > { { "enemyNo", 0 } } );
+					enemies.Add( enemyNo > 0 ? new Dictionary< string, object > { { "enemyNo", enemyNo }, { "dropList", Drop( c.Player, enemyNo, random ) } } : new Dictionary< string, object > { { "enemyNo", 0 } } );
 				}
 				rounds.Add( new Dictionary< string, object > { { "enemyData", enemies } } );
 			}
@@ -485,8 +490,26 @@ namespace GameServer
 			};
 		}
 
+		private static List< object > Drop( Player _player, long _enemyNo, Random _random )
+		{
+			Dictionary< string, object > enemy = _player.Master.Rows( "enemy" ).FirstOrDefault( r => Json.Long( r, "enemy_no" ) == _enemyNo ) ?? new Dictionary< string, object >();
+			List< Dictionary< string, object > > table = _player.Master.Rows( "drop" ).Where( r => Json.Long( r, "drop_group_no" ) == Json.Long( enemy, "drop_group_no" ) ).ToList();
+			long total = table.Sum( r => Json.Long( r, "drop_weight" ) );
+			if( total <= 0 )
+			{
+				return new List< object >();
+			}
+			long pick = ( long )( _random.NextDouble() * total );
+			Dictionary< string, object > row = table.First( r => ( pick -= Json.Long( r, "drop_weight" ) ) < 0 );
+			Dictionary< string, object > drop = new Dictionary< string, object > {
+				{ "itemNo", Json.Long( row, "emission_item_no" ) }, { "itemCnt", Json.Long( row, "drop_cnt" ) }, { "cardLevel", 1 }, { "charaStyleNo1", 0 }, { "charaStyleNo2", 0 },
+			};
+			_player.BattleDrops.Add( drop );
+			return new List< object > { drop };
+		}
+
 		/// <summary>
-		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てばゼニーと経験値を得てクエストをクリアにし、次のクエストを解放する。
+		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てば敵の落としたもの(ゼニー、キャラ、アイテム)と経験値を得てクエストをクリアにし、次のクエストを解放する。
 		/// </summary>
 		private static object EndQuest( Call c )
 		{
@@ -497,18 +520,25 @@ namespace GameServer
 			}
 			int questNo = c.Int( "questNo" );
 			bool firstClear = false;
+			List< object > drops = new List< object >(), cards = new List< object >();
 			if( c.Int( "result" ) == 1 )
 			{
 				firstClear = p.Quests[ questNo ] == 0;
 				p.Quests[ questNo ] = 1;
-				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
+				foreach( Dictionary< string, object > drop in p.BattleDrops )
+				{
+					cards.AddRange( p.Give( ( int )Json.Long( drop, "itemNo" ), ( int )Json.Long( drop, "itemCnt" ) ) );
+					drops.Add( drop );
+				}
 				Dictionary< string, object > quest = p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ) ?? new Dictionary< string, object >();
 				p.Exp += ( int )Json.Long( quest, "player_exp" );
-				while( p.Exp >= p.NeedExp )
+				// レベルはマスターのプレイヤーレベル表(level_exp: そのレベルになる累計経験値)で上がる
+				Dictionary< string, object > nextLevel;
+				while( ( nextLevel = p.Master.Rows( "player_level" ).FirstOrDefault( r => Json.Long( r, "level_no" ) == p.Level + 1 ) ) != null && p.Exp >= Json.Long( nextLevel, "level_exp" ) )
 				{
 					p.Level++;
-					p.NeedExp += 100 * p.Level;
 				}
+				p.NeedExp = nextLevel != null ? ( int )Json.Long( nextLevel, "level_exp" ) : p.Exp;
 				Dictionary< string, object > next = p.Master.Rows( "quest" ).Where( r => Json.Long( r, "quest_no" ) > questNo ).OrderBy( r => Json.Long( r, "quest_no" ) ).FirstOrDefault();
 				if( next != null && !p.Quests.ContainsKey( ( int )Json.Long( next, "quest_no" ) ) )
 				{
@@ -516,7 +546,9 @@ namespace GameServer
 				}
 			}
 			p.BattleNo++;
-			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() } };
+			p.QuestInPlay = 0;
+			p.BattleDrops.Clear();
+			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "drops", drops }, { "card", cards }, { "items", p.ItemsJson() }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() } };
 		}
 
 		// ---- ガチャ ---------------------------------------------------------------
@@ -721,6 +753,9 @@ namespace GameServer
 			}
 			c.Player.BattlePnt--;
 			c.Player.BattleNo++;
+			c.Player.PvpEventInPlay = c.Int( "eventNo" );
+			c.Player.QuestInPlay = 0;
+			c.Player.PvpRival = rival;
 			Dictionary< string, object > team = new Dictionary< string, object > { { "leaderSerial", rival.Team[ 0 ].Serial }, { "name", rival.Name + "のチーム" } };
 			Dictionary< string, object > param = new Dictionary< string, object >();
 			for( int i = 0; i < rival.Team.Count; i++ )
@@ -736,18 +771,24 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>対戦終了: 今のバトルの結果だけ受け付け、勝てばスターポイント3。</summary>
+		/// <summary>対戦終了: 今のバトルの結果だけ受け付ける。勝てば相手の獲得ポイント(ライバル一覧の getPoint)を得て、負ければ相手が自分の分を得る(ランキングはこの点の順)。</summary>
 		private static object EndPvp( Call c )
 		{
-			if( c.Int( "battleNo" ) != c.Player.BattleNo )
+			if( c.Int( "battleNo" ) != c.Player.BattleNo || c.Player.PvpRival == null )
 			{
 				throw new ApiError( BAD, "バトル情報が正しくありません。" );
 			}
 			if( c.Int( "result" ) == 1 )
 			{
-				c.Player.StarPt += 3;
+				c.Player.StarPt += 1 + c.Player.PvpRival.GradeNo;
+			}
+			else
+			{
+				c.Player.PvpRival.StarPt += 1 + c.Player.GradeNo;
 			}
 			c.Player.BattleNo++;
+			c.Player.PvpEventInPlay = 0;
+			c.Player.PvpRival = null;
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 

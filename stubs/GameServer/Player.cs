@@ -110,6 +110,9 @@ namespace GameServer
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
 		public List< ServerCard > Temporary = new List< ServerCard >();	// 一時保管(ルーム): 所持数が一杯の時に受け取ったキャラ
 		public int BattleNo;
+		public int QuestInPlay, PvpEventInPlay;		// 戦闘中のクエスト・対戦のイベント(0 はなし): 中断した戦闘の再開に使う
+		public ServerOther PvpRival;				// 戦闘中の対戦の相手
+		public List< Dictionary< string, object > > BattleDrops = new List< Dictionary< string, object > >();	// 戦闘中のクエストの敵が落とすもの
 		public bool Banned;				// 利用停止中のアカウント(認証でアカウント停止を返す)
 		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
 		public long MonthPaid;			// 今月の課金額(円)
@@ -135,11 +138,12 @@ namespace GameServer
 			{
 				this.Cards.Add( this.NewCard( ( int )Json.Long( cards[ i % cards.Count ], "item_no" ), style1, style2 ) );
 			}
-			// チームは6枠(slotNo 1〜6、空き枠は cardSerial 0)。6枠目がリーダーの枠。
+			// チームは6枠(slotNo 1〜6、空き枠は cardSerial 0)。クエストでは1〜5枠がメンバー、6枠目はヘルパーの席(TeamSelect)なので、
+			// リーダーもメンバーの枠に置く。チュートリアルの1戦目は4・5枠(位置3と4)の2人で戦う。
 			Func< long[], List< object > > slots = serials => serials.Select( ( serial, i ) => ( object )new Dictionary< string, object > { { "cardSerial", serial }, { "slotNo", i + 1 } } ).ToList();
 			Func< int, long > serialAt = i => i < this.Cards.Count ? this.Cards[ i ].Serial : 0;
-			List< object > team1 = slots( new long[] { serialAt( 1 ), serialAt( 2 ), 0, 0, 0, serialAt( 0 ) } );
-			List< object > team2 = slots( new long[] { 0, 0, 0, 0, 0, serialAt( 3 ) } );
+			List< object > team1 = slots( new long[] { serialAt( 2 ), 0, 0, serialAt( 1 ), serialAt( 0 ), 0 } );
+			List< object > team2 = slots( new long[] { 0, 0, 0, 0, serialAt( 3 ), 0 } );
 			this.Team = new Dictionary< string, object > {
 				{ "selectTeamNo", 1 },
 				{ "teams", new List< object > {
@@ -340,7 +344,7 @@ namespace GameServer
 				{ "helpers", HelpersJson() },
 				{ "missions", MissionsJson() },
 				{ "giftNum", this.Gifts.Count },
-				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", 1 }, { "battleNo", this.BattleNo } } },
+				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", this.PvpEventInPlay }, { "battleNo", this.PvpEventInPlay > 0 ? this.BattleNo : 0 } } },
 				{ "eventItems", new List< object >() },
 				{ "eventBattles", new List< object >() },
 			};
@@ -348,7 +352,7 @@ namespace GameServer
 
 		public List< object > QuestsJson()
 		{
-			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", 0 } } ).ToList();
+			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", q.Key == this.QuestInPlay ? 1 : 0 } } ).ToList();
 		}
 
 		public List< object > AreaAbilityJson()

@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public sealed class GameSession : IDisposable
 {
-	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "OverUICanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
+	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
 
 	public readonly GameServer.Server Server;
 
