@@ -17,18 +17,18 @@ public class GachaTests : IDisposable
 	const string Page = "Gacha/Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask/GachaPageImage(Clone)/";
 
 	/// <summary>Opens Gacha by the field map's button.</summary>
-	private static GameObject openGacha()
+	private static GameObject openGacha(GameSession _session)
 	{
-		GameSession.OpenMap();
+		FieldMapTests.OpenFieldMap(_session);
 		GameSession.Tap("FieldMapArea/moveButtonRight/GachaButton");
 		EngineHost.Step(30);
 		return GameSession.Scene("Gacha");
 	}
 
 	/// <summary>Opens Gacha and taps the single draw of the first page.</summary>
-	private static GameObject tapSingleDraw()
+	private static GameObject tapSingleDraw(GameSession _session)
 	{
-		GameObject gacha = openGacha();
+		GameObject gacha = openGacha(_session);
 		Transform page = gacha.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask").GetChild(0);
 		// the page shows the shipped gacha: one draw for 5 gems, ten for 50
 		Assert.Equal("1回", page.Find("DoGachaImage/1UseJemImage/Title").GetComponent<Text>().text);
@@ -41,11 +41,10 @@ public class GachaTests : IDisposable
 	[Fact]
 	public void DrawSpendsGemsAndAddsTheDrawnCard()
 	{
-		session.SignIn();
 		long gems = session.Server.Player.FreeGem;
 		int cards = session.Server.Player.Cards.Count;
 
-		tapSingleDraw();
+		tapSingleDraw(session);
 		Assert.StartsWith("Gem", GameSession.AlertText());
 		GameSession.TapAlert();
 		GameSession.Until(() => session.Server.Player.Cards.Count == cards + 1);
@@ -68,9 +67,8 @@ public class GachaTests : IDisposable
 	public void TooFewGemsShowsTheAlertAndSendsNothing()
 	{
 		session.Server.Player.FreeGem = 2;
-		session.SignIn();
 
-		tapSingleDraw();
+		tapSingleDraw(session);
 
 		Assert.Equal("Gem" + LocalizedString.Get("doGachaNoJem"), GameSession.AlertText());
 		Assert.DoesNotContain("doGacha", session.Server.Commands);
@@ -80,8 +78,7 @@ public class GachaTests : IDisposable
 	[Fact]
 	public void TheCardListShowsTheCardsTheServerLists()
 	{
-		session.SignIn();
-		GameObject gacha = openGacha();
+		GameObject gacha = openGacha(session);
 		GameSession.Tap(Page + "DoGachaImage/InfoImageBg/ButtonGo");
 		GameSession.Until(() => gacha.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("GachaInfoCharaBase")));
 

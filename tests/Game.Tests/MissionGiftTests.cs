@@ -23,9 +23,9 @@ public class MissionGiftTests
 	}
 
 	// Mission from the field map's button, once its list is filled
-	static GameObject openMission()
+	static GameObject openMission(GameSession _session)
 	{
-		GameSession.OpenMap();
+		FieldMapTests.OpenFieldMap(_session);
 		GameSession.Tap("FieldMapArea/moveButtonLeft/MissionButton");
 		GameSession.Until(() => GameSession.Scene("Mission") != null && GameSession.Scene("Mission").transform.Find(MissionList).childCount > 0);
 		return GameSession.Scene("Mission");
@@ -37,8 +37,7 @@ public class MissionGiftTests
 		using (GameSession session = new GameSession())
 		{
 			session.Server.Player.CountMission(GameServer.Player.MISSION_QUEST_CLEAR, 1);
-			session.SignIn();
-			GameObject mission = openMission();
+			GameObject mission = openMission(session);
 			Transform list = mission.transform.Find(MissionList);
 
 			// A cleared mission waits: the screen opens on the achievements, with it alone.
@@ -59,8 +58,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameObject mission = openMission();
+			GameObject mission = openMission(session);
 			Transform list = mission.transform.Find(MissionList);
 
 			GameSession.Tap(mission, "ImageBgMask/BgBase2/BgBase1/Footer/Mission/Button");
@@ -79,8 +77,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			FieldMapTests.OpenFieldMap(session);
 			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
 			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
 			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
@@ -116,8 +113,7 @@ public class MissionGiftTests
 			player.CharaMax = player.Cards.Count;
 			player.Give(player.Cards[0].ItemNo, 3);
 			player.CharaMax += 2;
-			session.SignIn();
-			GameSession.OpenMap();
+			FieldMapTests.OpenFieldMap(session);
 			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
 			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
 			GameSession.Tap(GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
