@@ -31,6 +31,7 @@ public class ResultUIController : MonoBehaviour
 
 	private BattleWork work = null;
 	private List<GameObject> viewerList = new List<GameObject>();
+	private List<Button> nextButtonList = new List<Button>();
 	private int viewerIndex = -1;
 	private bool isSend = false;
 	private bool isFinish = false;
@@ -150,10 +151,11 @@ public class ResultUIController : MonoBehaviour
 
 		// 勝てなかった戦闘は経験値の画面だけ(得たものはない)
 		viewerList.Clear();
+		nextButtonList.Clear();
 		if (expViewer != null)
 		{
 			expViewer.SetPlayerGrowInfo(_beforeLevel, _beforeExp, PlayerParameterCache.GetLevel(), PlayerParameterCache.GetExpTotal());
-			addViewer(expViewer.gameObject, expViewer.EventEnd);
+			addViewer(expViewer.gameObject, expViewer.EventEnd, expViewer.NextButton);
 		}
 		if (!_isSuccess)
 		{
@@ -167,15 +169,15 @@ public class ResultUIController : MonoBehaviour
 			{
 				addDrops(result["drops"] as IList);
 			}
-			addViewer(clearRewardViewer.gameObject, clearRewardViewer.EventEnd);
+			addViewer(clearRewardViewer.gameObject, clearRewardViewer.EventEnd, clearRewardViewer.NextButton);
 		}
 		if (firstClearRewardViewer != null && isFirstClear)
 		{
-			addViewer(firstClearRewardViewer.gameObject, firstClearRewardViewer.EventEnd);
+			addViewer(firstClearRewardViewer.gameObject, firstClearRewardViewer.EventEnd, firstClearRewardViewer.NextButton);
 		}
 		if (missionResultViewer != null)
 		{
-			addViewer(missionResultViewer.gameObject, missionResultViewer.EventEnd);
+			addViewer(missionResultViewer.gameObject, missionResultViewer.EventEnd, missionResultViewer.NextButton);
 		}
 		next();
 	}
@@ -222,8 +224,9 @@ public class ResultUIController : MonoBehaviour
 		}
 	}
 
-	private void addViewer(GameObject _viewer, UnityEngine.Events.UnityEvent _eventEnd)
+	private void addViewer(GameObject _viewer, UnityEngine.Events.UnityEvent _eventEnd, Button _nextButton)
 	{
+		nextButtonList.Add(_nextButton);
 		_viewer.SetActive(false);
 		if (_eventEnd != null)
 		{
@@ -246,6 +249,11 @@ public class ResultUIController : MonoBehaviour
 		{
 			finish();
 			return;
+		}
+		// 次へのボタンは画面で共通: 前の画面の分を外してから開く
+		if (nextButtonList[viewerIndex] != null)
+		{
+			nextButtonList[viewerIndex].onClick.RemoveAllListeners();
 		}
 		viewerList[viewerIndex].SetActive(true);
 		viewerList[viewerIndex].transform.parent.gameObject.SetActive(true);

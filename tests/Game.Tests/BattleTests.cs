@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,17 +8,152 @@ using Xunit;
 
 public class BattleTests
 {
+	/// <summary>Quest 1 decided from the map (QuestTests' way); its battle on screen.</summary>
+	internal static BattleController start(GameSession _session)
+	{
+		QuestTests.DecideFirstQuest(_session);
+		GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+		return GameSession.Scene("BattleController").GetComponent<BattleController>();
+	}
+
+	/// <summary>Steps frames until _done; every 10 frames the next member who has not acted yet is tapped (its button), as a player does.</summary>
+	internal static void fight(BattleController _bc, Func<bool> _done, int _frames = 3000)
+	{
+		for (int i = 0; i < _frames && !_done(); i++)
+		{
+			if (i % 10 == 0)
+			{
+				BattlePlayer member = _bc.GetPlayerList().FirstOrDefault(p => p.IsLive() && !p.IsActed() && p.state == BattleActor.State.Idle);
+				if (member != null) GameSession.Tap(member.button.gameObject);
+			}
+			EngineHost.Step(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(_done(), "the battle did not get there");
+	}
+
+	/// <summary>The results, page by page through their Next button (a tap on the page first skips what it is still showing), until the
+	/// field map is back.</summary>
+	internal static void throughResults()
+	{
+		GameSession.Until(() => GameSession.Scene("ResultCanvas4") != null, 1200);
+		for (int i = 0; i < 1200 && GameSession.Scene("ResultCanvas4") != null; i++)
+		{
+			if (i % 20 == 19)
+			{
+				Button next = GameSession.Scene("ResultCanvas4").GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == "NextButton" && b.interactable);
+				if (next != null) GameSession.Tap(next.gameObject);
+				else
+				{
+					Button skip = GameSession.Scene("ResultCanvas4").GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == "FullScreenButton");
+					if (skip != null) GameSession.Tap(skip.gameObject);
+				}
+			}
+			EngineHost.Step(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		GameSession.Until(() => GameSession.Scene("FieldMap") != null && GameSession.Scene("BattleController") == null);
+		EngineHost.Step(10);
+	}
+
+	/// <summary>What a battle leaves behind once it is over: nothing of it among the root objects or on the canvas.</summary>
+	static void nothingLeft()
+	{
+		string[] battleRoots = { "OverUICanvas", "HpGaugeEffectPool", "TeamStyleEffectPool", "DropItemPool", "ChanceButton", "UpperBattleUICanvas", "ButtonBack" };
+		Assert.Empty(EngineHost.Roots().Where(r => battleRoots.Contains(r.name)).Select(r => r.name));
+		Assert.Null(EngineHost.FindPath("Canvas/FadeImage"));
+	}
+
+	[Fact]
+	public void AWonQuestShowsTheExpZeniAndDropsEndQuestSendsBackAndReturnsToTheMap()
+	{
+		using (GameSession session = new GameSession())
+		{
+			BattleController bc = start(session);
+			List<Dictionary<string, object>> drops = session.Server.Player.BattleDrops.ToList();
+			long zeni = session.Server.Player.Zeni;
+			int cards = session.Server.Player.Cards.Count;
+
+			// round after round: each tap's attack lowers an enemy's HP, the enemies hit back
+			fight(bc, () => bc.GetEnemyList().Any(e => (int)e.Hp < (int)e.MaxHp));
+			fight(bc, () => bc.Work.RoundNo == 1);
+			fight(bc, () => (int)bc.Work.Hp < (int)bc.Work.MaxHp || GameSession.Scene("ResultCanvas4") != null);
+			fight(bc, () => session.Server.Commands.Contains("endQuest"));
+			GameSession.Until(() => GameSession.Scene("ResultCanvas4").transform.Find("Window/Pages/ExpViewer").gameObject.activeSelf);
+
+			// won: the enemies' drops are the player's, quest 1 is clear and its exp is gained
+			long droppedZeni = drops.Where(d => (long)d["itemNo"] == GameServer.Player.ZENI).Sum(d => (long)d["itemCnt"]);
+			Assert.Equal(zeni + droppedZeni, session.Server.Player.Zeni);
+			Assert.Equal(droppedZeni, bc.Work.Zeni);
+			Assert.Equal(cards + drops.Count(d => (long)d["itemNo"] < 2000000), session.Server.Player.Cards.Count);
+			Assert.Equal(1, session.Server.Player.Quests[1]);
+			Assert.Equal(10, session.Server.Player.Exp);
+
+			// the rewards page counts the zeni up and lists the characters dropped
+			ClearRewardViewer reward = GameSession.Scene("ResultCanvas4").GetComponent<ResultUIController>().clearRewardViewer;
+			Button next = GameSession.Scene("ResultCanvas4").transform.Find("Window/NextButton").GetComponent<Button>();
+			GameSession.Until(() => next.interactable);
+			GameSession.Tap(next.gameObject);
+			GameSession.Until(() => reward.gameObject.activeSelf && reward.transform.Find("ZeniText").GetComponent<Text>().text == droppedZeni.ToString());
+			Assert.Equal(drops.Count(d => (long)d["itemNo"] < 2000000), reward.transform.Find("CharaList").childCount);
+
+			throughResults();
+			Assert.Null(GameSession.Scene("ResultCanvas4"));
+			nothingLeft();
+			Assert.Equal(0, session.Server.Player.QuestInPlay);
+		}
+	}
+
+	[Fact]
+	public void ALostBattleOffersAContinueForGemsAndRefusingTheNextEndsInTheResults()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// a weak team (and helpers): no attack and 1 HP each
+			foreach (GameServer.ServerCard card in session.Server.Player.Cards.Concat(session.Server.Player.Others.SelectMany(o => o.Team)))
+			{
+				card.Attack = 0;
+				card.Hp = 1;
+			}
+			long gems = session.Server.Player.FreeGem;
+			BattleController bc = start(session);
+
+			// lost: the continue for gems
+			fight(bc, () => GameSession.Scene("UmehoshiPopup") != null);
+			EngineHost.Step(30);
+			GameObject offer = GameSession.Scene("UmehoshiPopup");
+			GameSession.Tap(offer.transform.Find("ImageBg/ButtonParent").GetComponentsInChildren<Button>().First(b => b.name == "ButtonYes").gameObject);
+			GameSession.Until(() => GameSession.AlertText() != null);
+			GameSession.TapAlert();
+			Assert.Contains("roundContinue", session.Server.Commands);
+			Assert.True(session.Server.Player.FreeGem < gems);
+			GameSession.Until(() => (int)bc.Work.Hp == (int)bc.Work.MaxHp);
+
+			// lost again: no, and yes to ending it
+			fight(bc, () => GameSession.Scene("UmehoshiPopup") != null);
+			EngineHost.Step(30);
+			GameSession.Tap(GameSession.Scene("UmehoshiPopup"), "ImageBg/ButtonParent/ImageNoBack/ButtonNo");
+			GameSession.Until(() => GameSession.Scene("ContinueReconfirmationPopup") != null);
+			EngineHost.Step(30);
+			GameSession.Tap(GameSession.Scene("ContinueReconfirmationPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+			GameSession.Until(() => session.Server.Commands.Contains("endQuest"));
+
+			throughResults();
+			Assert.Equal(0, session.Server.Player.Quests[1]);
+			Assert.Equal(0, session.Server.Player.Exp);
+			nothingLeft();
+		}
+	}
+
 	[Fact]
 	public void RetiringFromThePauseMenuEndsTheQuestAndReturnsToTheMap()
 	{
 		using (GameSession session = new GameSession())
 		{
-			QuestTests.DecideFirstQuest(session);
-			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
-			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			BattleController bc = start(session);
 			EngineHost.Step(30);
 
-			// the battle is on screen and saved, so that News could offer to resume it
+			// the battle is on screen and saved, so that it could be resumed
 			Assert.NotNull(GameSession.Scene("Battle"));
 			Assert.Same(GameSession.Scene("BattleStatusUICanvas").GetComponent<BattleStatusController>(), bc.statusUI);
 			Assert.True(BattleWork.IsSaveDataExists());
@@ -30,39 +166,46 @@ public class BattleTests
 			EngineHost.Step(5);
 			GameSession.Tap(GameSession.Scene("ContinueReconfirmationPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 			GameSession.Until(() => session.Server.Commands.Contains("endQuest"));
-			GameSession.Until(() => GameSession.Scene("FieldMap") != null && GameSession.Scene("BattleController") == null);
+			throughResults();
 
 			// a retire clears nothing, closes the battle and its save
 			Assert.Equal(0, session.Server.Player.Quests[1]);
 			Assert.Equal(2, session.Server.Player.BattleNo);
 			Assert.False(BattleWork.IsSaveDataExists());
-			Assert.Null(GameSession.Scene("ResultCanvas4"));
+			nothingLeft();
 		}
 	}
 
 	[Fact]
-	public void ASavedBattleResumesAsNewsDoes()
+	public void ABattleLeftInTheMiddleResumesAfterARestart()
 	{
 		using (GameSession session = new GameSession())
 		{
-			QuestTests.DecideFirstQuest(session);
-			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+			BattleController bc = start(session);
+			fight(bc, () => bc.Work.RoundNo == 1);
 			EngineHost.Step(30);
-			int hp = (int)GameSession.Scene("BattleController").GetComponent<BattleController>().Work.Hp;
-			Assert.True(BattleWork.IsSaveDataExists());
+			int hp = (int)bc.Work.Hp;
 
-			// the program stops mid-battle: only the save is left; News' "return" opens the controller and resumes
-			SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
-			SingletonBehaviour<PFSceneManager>.Instance.UnloadScene("BattleController");
-			EngineHost.Step(5);
-			BattleController bc = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("BattleController").GetComponent<BattleController>();
-			Assert.True(bc.ResumeBattle());
-			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+			// the app closed mid-battle and started again: after the start-up, News offers to return to the quest in play
+			session.Restart();
+			EngineHost.Step(30);
+			GameSession.Tap("Title/ButtonRoot/Next");
+			GameSession.Until(() => EngineHost.FindPath("Canvas/NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton") != null, 1200);
+			GameSession.Until(() => GameSession.Scene("Tips") == null);
+			GameSession.Tap("Canvas/NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton");
+			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("interruptionReturn"));
+			GameSession.TapAlert();
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null, 1200);
+			bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 
 			Assert.Equal(1, bc.Work.GetQuestNo());
+			Assert.Equal(1, bc.Work.RoundNo);
 			Assert.Equal(hp, (int)bc.Work.Hp);
-			Assert.NotNull(GameSession.Scene("Battle"));
-			Assert.Equal(new[] { "startQuest" }, session.Server.Commands.Where(c => c == "startQuest"));
+			Assert.Single(session.Server.Commands, c => c == "startQuest");
+
+			// and plays on to its end
+			fight(bc, () => session.Server.Commands.Contains("endQuest"));
+			Assert.Equal(1, session.Server.Player.Quests[1]);
 		}
 	}
 }
