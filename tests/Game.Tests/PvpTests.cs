@@ -90,4 +90,28 @@ public class PvpTests
 			Assert.Equal(new List<string> { "1 けんじ", "2 さとる", "3 ゆうき", "4 Tester", "5 まさお", "6 ひろし", "7 たけし" }, names);
 		}
 	}
+
+	[Fact]
+	public void APvpBattleRunsToItsResultAndTheWinChangesThePoints()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			PvpTop top = rivalChosen(session);
+			GameServer.ServerOther rival = session.Server.Player.Others[2];
+			int points = session.Server.Player.StarPt;
+
+			top.PressedPvpBattleStart();
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			Assert.True(bc.IsPVP());
+
+			// the rival's team falls to the taps; the win is sent with endPvp, and the map is back
+			BattleTests.fight(bc, () => session.Server.Commands.Contains("endPvp"), 6000);
+			GameSession.Until(() => GameSession.Scene("FieldMap") != null && GameSession.Scene("BattleController") == null);
+			Assert.Equal(points + 1 + rival.GradeNo, session.Server.Player.StarPt);
+			Assert.Equal(0, session.Server.Player.PvpEventInPlay);
+			Assert.False(BattleWork.IsSaveDataExists());
+		}
+	}
 }
