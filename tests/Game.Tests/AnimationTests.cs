@@ -186,4 +186,32 @@ public class AnimationTests
 			Assert.Null(SpriteStudio.Create("eff_bad.dss"));
 		}
 	}
+
+	/// <summary>The battle acts on what the shipped actor placeholders hold: each attack a player or an enemy plays has its hit with the
+	/// whole damage (BattleActor.InitActor counts hits and shares), and every motion has the parts the battle reads by name.</summary>
+	[Fact]
+	public void EachShippedActorsAttacksHoldTheirHitAndThePartsTheBattleReads()
+	{
+		using (GameSession session = new GameSession(false))
+		{
+			string[] files = Directory.GetFiles(EngineHost.ResourcesPath, "act_ch*_?.dss.bytes");
+			Assert.NotEmpty(files);
+			foreach (string file in files)
+			{
+				if (file.EndsWith("_m.dss.bytes")) continue;	// the field map's walkers
+				SpriteStudio[] motions = SpriteStudio.CreateAll(Path.GetFileName(file).Replace(".bytes", ""));
+				foreach (string motion in new[] { "attack1", "attack2", "attacksp", "rampage" })
+				{
+					SpriteStudio ss = Array.Find(motions, m => m.GetAnimname() == motion);
+					Assert.True(ss.GetTotalTime() > 0f, file + " " + motion);
+					Assert.Equal(new List<string> { "hit hit_01 dam:100% " }, ss.GetCmdEvents());
+				}
+				foreach (SpriteStudio ss in motions)
+				{
+					foreach (string part in new[] { "foot_p", "effect_p", "enemy_p" }) Assert.True(ss.GetPartsID(part) >= 0, file + " " + ss.GetAnimname() + " " + part);
+				}
+			}
+			Assert.NotNull(SpriteStudio.Create("eff_hit_01.dss"));
+		}
+	}
 }
