@@ -5,6 +5,9 @@
 // frames N | scenes [PATH] | restart [clean] | quit
 // Only frames, hold and drag advance time. A PATH may start with a scene name ("Title/...") in place of the scene root's own
 // path; a part "Name[2]" is the second sibling of that name.
+// "--scene NAME" plays that scene instead of Title, as the editor plays a scene of its own (the debug screens): the same roots
+// and server stand-in, and the master data (the file the stand-in serves) parsed first. The working folder is the project's
+// folder (the one holding src/), as in the editor.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,16 +24,24 @@ static class Program
 
 	static GameServer.Server server;
 
+	static string first = "Title";
+
 	static int Main(string[] _args)
 	{
+		List<string> args = new List<string>(_args);
+		int sceneArg = args.IndexOf("--scene");
+		if (sceneArg >= 0 && sceneArg + 1 < args.Count) first = args[sceneArg + 1];
+		if (sceneArg >= 0) args.RemoveRange(sceneArg, Math.Min(2, args.Count - sceneArg));
+		TextReader input = args.Count > 0 ? new StreamReader(args[0]) : Console.In;
+
 		string resources = findResources();
+		Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetDirectoryName(resources)));
 		EngineHost.ResourcesPath = resources;
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_host_" + Environment.ProcessId);	// one a run: runs side by side keep apart
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
 		server = GameServer.Server.Start(Path.Combine(resources, "MasterData", "master.json"));
 		start();
 
-		TextReader input = _args.Length > 0 ? new StreamReader(_args[0]) : Console.In;
 		string line;
 		while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
 		{
@@ -59,10 +70,12 @@ static class Program
 		return 0;
 	}
 
-	// what the app's first scene does: the game's server setting, the scene's root objects, Title
+	// what the app's first scene does: the game's server setting, the scene's root objects, Title (or the --scene one)
 	static void start()
 	{
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
+		// the device build: resources from the manifests the authorize answer names, through the Download screen
+		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
 		// the in-app web pages, served by the stand-in too
 		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
 		{
@@ -87,7 +100,8 @@ static class Program
 		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
 		// the first scene's sound object (its Awake sets the sound system up)
 		new GameObject("SoundManager").AddComponent<SoundManager>();
-		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("Title");
+		if (first != "Title") SingletonBehaviour<Master>.Instance.Add(File.ReadAllText(Path.Combine(EngineHost.ResourcesPath, "MasterData", "master.json")));
+		SingletonBehaviour<PFSceneManager>.Instance.LoadScene(first);
 		step(1);
 	}
 
