@@ -187,11 +187,12 @@ namespace GameServer
 				this.Quests[ ( int )Json.Long( quests[ 0 ], "quest_no" ) ] = 0;
 			}
 
-			// プレゼント: ジェムとカード。
+			// プレゼント: ジェムとカード(進化表にある最後のキャラ、無ければ最後のキャラ)。
 			this.AddGift( GEM, 10, "ログインボーナス", "ジェムをプレゼント！" );
 			if( cards.Count > 0 )
 			{
-				this.AddGift( ( int )Json.Long( cards[ cards.Count - 1 ], "item_no" ), 1, "キャラプレゼント", "キャラをプレゼント！" );
+				Dictionary< string, object > gift = cards.LastOrDefault( r => _master.Rows( "evolution" ).Any( e => Json.Long( e, "item_no" ) == Json.Long( r, "item_no" ) ) ) ?? cards[ cards.Count - 1 ];
+				this.AddGift( ( int )Json.Long( gift, "item_no" ), 1, "キャラプレゼント", "キャラをプレゼント！" );
 			}
 
 			// ミッション: マスターの全件(期間外のイベントは除く)、進捗0から。
