@@ -134,8 +134,10 @@ namespace GameServer
 		public Dictionary< int, int > FamePnt = new Dictionary< int, int >();	// 地区ごとの名声ポイント
 		public HashSet< int > PickedMapItems = new HashSet< int >();		// 拾ったマップアイテム(event_item_view_no)
 		public List< PvpResult > PvpResults = new List< PvpResult >();		// 対戦の記録(ランキングの元)
-		public ServerOther PvpRival;		// 今の対戦の相手
 		public int BattleNo;
+		public int QuestInPlay, PvpEventInPlay;		// 戦闘中のクエスト・対戦のイベント(0 はなし): 中断した戦闘の再開に使う
+		public ServerOther PvpRival;				// 戦闘中の対戦の相手
+		public List< Dictionary< string, object > > BattleDrops = new List< Dictionary< string, object > >();	// 戦闘中のクエストの敵が落とすもの
 		public bool Banned;				// 利用停止中のアカウント(認証でアカウント停止を返す)
 		public int AgeGrade;			// 課金の年齢区分: 0 未設定, 1 18歳以上, 2 15〜17歳, 3 15歳未満
 		public long MonthPaid;			// 今月の課金額(円)
@@ -161,11 +163,12 @@ namespace GameServer
 			{
 				this.Cards.Add( this.NewCard( ( int )Json.Long( cards[ i % cards.Count ], "item_no" ), style1, style2 ) );
 			}
-			// チームは6枠(slotNo 1〜6、空き枠は cardSerial 0)。6枠目がリーダーの枠。
+			// チームは6枠(slotNo 1〜6、空き枠は cardSerial 0)。クエストでは1〜5枠がメンバー、6枠目はヘルパーの席(TeamSelect)なので、
+			// リーダーもメンバーの枠に置く。チュートリアルの1戦目は4・5枠(位置3と4)の2人で戦う。
 			Func< long[], List< object > > slots = serials => serials.Select( ( serial, i ) => ( object )new Dictionary< string, object > { { "cardSerial", serial }, { "slotNo", i + 1 } } ).ToList();
 			Func< int, long > serialAt = i => i < this.Cards.Count ? this.Cards[ i ].Serial : 0;
-			List< object > team1 = slots( new long[] { serialAt( 1 ), serialAt( 2 ), 0, 0, 0, serialAt( 0 ) } );
-			List< object > team2 = slots( new long[] { 0, 0, 0, 0, 0, serialAt( 3 ) } );
+			List< object > team1 = slots( new long[] { serialAt( 2 ), 0, 0, serialAt( 1 ), serialAt( 0 ), 0 } );
+			List< object > team2 = slots( new long[] { 0, 0, 0, 0, serialAt( 3 ), 0 } );
 			this.Team = new Dictionary< string, object > {
 				{ "selectTeamNo", 1 },
 				{ "teams", new List< object > {
@@ -243,17 +246,29 @@ namespace GameServer
 			return ( !DateTime.TryParse( Json.Str( _row, _start ), out start ) || start <= Now() ) && ( !DateTime.TryParse( Json.Str( _row, _end ), out end ) || Now() <= end );
 		}
 
-		/// <summary>The style a style_select_no of an emission row gives: its first m_style_weight row by weight (0 if none).</summary>
-		private int selectStyle( long _styleSelectNo )
+		/// <summary>The style a style_select_no of an emission row gives: its first m_style_weight row by weight that is not _other (0 if none).</summary>
+		private int selectStyle( long _styleSelectNo, int _other )
 		{
-			List< Dictionary< string, object > > rows = this.Master.Rows( "style_weight" ).Where( r => Json.Long( r, "style_select_no" ) == _styleSelectNo ).OrderByDescending( r => Json.Long( r, "weight" ) ).ToList();
+			List< Dictionary< string, object > > rows = this.Master.Rows( "style_weight" ).Where( r => Json.Long( r, "style_select_no" ) == _styleSelectNo && Json.Long( r, "chara_style_no" ) != _other ).OrderByDescending( r => Json.Long( r, "weight" ) ).ToList();
 			return rows.Count > 0 ? ( int )Json.Long( rows[ 0 ], "chara_style_no" ) : 0;
 		}
 
-		/// <summary>A new card as an emission row gives it: the card of item_no, with the styles its style_select_no1/2 choose.</summary>
+		/// <summary>A new card as an emission row gives it: the card of item_no, with the two different styles its style_select_no1/2 choose.</summary>
 		public ServerCard NewCard( Dictionary< string, object > _emission )
 		{
-			return this.NewCard( ( int )Json.Long( _emission, "item_no" ), this.selectStyle( Json.Long( _emission, "style_select_no1" ) ), this.selectStyle( Json.Long( _emission, "style_select_no2" ) ) );
+			int style1 = this.selectStyle( Json.Long( _emission, "style_select_no1" ), 0 );
+			ServerCard card = this.NewCard( ( int )Json.Long( _emission, "item_no" ), style1, this.selectStyle( Json.Long( _emission, "style_select_no2" ), style1 ) );
+			// card_level: 出すときのレベル(経験値はそのレベルまでの累計、能力は成長表のそのレベルの growth_rate)。
+			Dictionary< string, object > row = this.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == card.ItemNo ) ?? new Dictionary< string, object >();
+			List< Dictionary< string, object > > growth = this.Master.Rows( "card_growth" ).Where( r => Json.Long( r, "rare_no" ) == Json.Long( row, "rare_no" ) && Json.Long( r, "growth_no" ) == Json.Long( row, "growth_no" ) ).ToList();
+			card.Level = Math.Max( 1, ( int )Json.Long( _emission, "card_level" ) );
+			card.Exp = ( int )growth.Where( r => Json.Long( r, "card_level" ) < card.Level ).Sum( r => Json.Long( r, "level_exp" ) );
+			Dictionary< string, object > rate = growth.FirstOrDefault( r => Json.Long( r, "card_level" ) == card.Level );
+			Func< string, int > grow = name => ( int )( Json.Long( row, name + "_min" ) + ( Json.Long( row, name + "_max" ) - Json.Long( row, name + "_min" ) ) * ( rate != null ? Convert.ToDouble( rate[ "growth_rate" ] ) : 0.0 ) );
+			card.Attack = grow( "attack" );
+			card.Hp = grow( "hp" );
+			card.Recover = grow( "recover" );
+			return card;
 		}
 
 		/// <summary>The emission row of a card (the one whose item_no is the card), or null.</summary>
@@ -509,7 +524,7 @@ namespace GameServer
 				{ "helpers", HelpersJson() },
 				{ "missions", MissionsJson() },
 				{ "giftNum", this.Gifts.Count },
-				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", 1 }, { "battleNo", this.BattleNo } } },
+				{ "pvpInfo", new Dictionary< string, object > { { "eventNo", this.PvpEventInPlay }, { "battleNo", this.PvpEventInPlay > 0 ? this.BattleNo : 0 } } },
 				{ "eventItems", EventItemsJson() },
 				{ "eventBattles", EventBattlesJson() },
 			};
@@ -517,7 +532,7 @@ namespace GameServer
 
 		public List< object > QuestsJson()
 		{
-			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", 0 } } ).ToList();
+			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", q.Key == this.QuestInPlay ? 1 : 0 } } ).ToList();
 		}
 
 		public List< object > AreaAbilityJson()
