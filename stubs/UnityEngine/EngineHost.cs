@@ -695,7 +695,7 @@ namespace UnityEngine
 
 		/// <summary>The object's point on the screen as its camera shows it: under a canvas, its root canvas's camera (a canvas without
 		/// one draws in screen pixels); elsewhere (a 3D object) the camera that has it in view, of several the one drawn last (highest
-		/// depth, then newest).</summary>
+		/// depth, then newest), aiming at the middle of a sprite standing on it.</summary>
 		public static Vector3 ScreenPoint(GameObject _go)
 		{
 			Vector3 p = _go.transform.position;
@@ -714,6 +714,13 @@ namespace UnityEngine
 				foreach (Component c in t.m_gameObject.m_components) if (c is Canvas) canvas = (Canvas)c;
 			}
 			if (canvas != null) return canvas.worldCamera != null ? canvas.worldCamera.WorldToScreenPoint(p) : p;
+			// a sprite standing on the object (a board of the map): its middle, as far above the point as the touch code measures it
+			foreach (SpriteRenderer sr in _go.GetComponentsInChildren<SpriteRenderer>())
+			{
+				if (sr.sprite == null) continue;
+				p += Vector3.up * sr.sprite.rect.height * sr.transform.lossyScale.y / 2f;
+				break;
+			}
 			foreach (GameObject go in AllObjects())
 			{
 				foreach (Component c in go.m_components)
@@ -733,12 +740,12 @@ namespace UnityEngine
 			return go != null && go.activeInHierarchy ? go : null;
 		}
 
-		// Who takes the pointer events of a press: the object, when it or a parent handles them; else (a 3D object, a label) the UI
-		// laid over the view to catch its touches, which the stand-in cannot hit-test (no layout): the newest active object under
-		// a canvas with a drag handler (a touch mask, a scroll view). _go when there is none.
+		// Who takes the pointer events of a press: a canvas object or one with its own handler, itself; elsewhere (a 3D object) the UI
+		// laid over the view to catch its touches, which the stand-in cannot hit-test (no layout): the newest active object under a
+		// canvas with a drag handler (a touch mask, a scroll view). _go when there is none.
 		private static GameObject receiver(GameObject _go)
 		{
-			if (_go != null && (ExecuteEvents.GetEventHandler<IPointerDownHandler>(_go) != null || ExecuteEvents.GetEventHandler<IPointerClickHandler>(_go) != null || ExecuteEvents.GetEventHandler<IDragHandler>(_go) != null)) return _go;
+			if (_go != null && (_go.GetComponentInParent<Canvas>() != null || ExecuteEvents.GetEventHandler<IPointerDownHandler>(_go) != null || ExecuteEvents.GetEventHandler<IPointerClickHandler>(_go) != null)) return _go;
 			List<GameObject> all = AllObjects();
 			for (int i = all.Count - 1; i >= 0; i--)
 			{

@@ -27,8 +27,8 @@ public class FieldMapTests
 		using (GameSession session = new GameSession())
 		{
 			OpenFieldMap(session);
-			// the building's name label lies over it: the press reaches the map's touch through the touch mask
-			GameSession.Tap("MapCanvas/BldgName[1]");
+			// the press reaches the map's touch through the touch mask laid over the map
+			GameSession.Tap("ModelRoot/Map/UniquBldg[1]");
 			GameSession.Until(() => GameSession.Scene("EpisodeList") != null);
 			EngineHost.Step(30);
 			Assert.Equal("Location 1", EngineHost.FindPath(GameSession.FullPath("EpisodeList/ImageEpisode/TitleImage/Text")).GetComponent<UnityEngine.UI.Text>().text);

@@ -10,14 +10,14 @@ public class QuestTests
 	const string Helpers = "Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase";
 
 	// From Title to the field map, then by taps: location 1's building, its first episode, the quest's decide, the helper of row
-	// _helper, the team's go. The episode takes its button's own click: its image shows only once its sprite sheet ships.
+	// _helper, the team's go.
 	internal static void DecideFirstQuest(GameSession _session, int _helper = 1)
 	{
 		FieldMapTests.OpenFieldMap(_session);
-		GameSession.Tap("MapCanvas/BldgName[1]");
+		GameSession.Tap("ModelRoot/Map/UniquBldg[1]");
 		GameSession.Until(() => GameSession.Scene("EpisodeList") != null);
 		EngineHost.Step(30);
-		EngineHost.FindPath(GameSession.FullPath("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage")).GetComponent<Button>().onClick.Invoke();
+		GameSession.Tap("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage");
 		EngineHost.Step(30);
 		GameSession.Tap("EpisodeList/ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
 		GameSession.Until(() => EngineHost.FindPath(Helpers + "/HelperIcon(Clone)[" + _helper + "]/Button") != null);
