@@ -114,9 +114,12 @@ public class TeamTests : IDisposable
 		openSetTeam();
 		long gems = session.Server.Player.FreeGem;
 
-		// the blank slot's add button (SetTeam's ADD_WAKU step) opens the purchase popup: the carousel cannot be swiped to it
-		// until its SlideImage has its size (a drag leaves the 100-unit placeholder at once)
-		UmehoshiPopup.ShowPopupDeckMax();
+		// the carousel swiped past team 2 to the blank slot: its add button opens the purchase popup
+		GameSession.Drag("SetTeam/Window/SlideImage", -250, 0, 10);
+		EngineHost.Step(30);
+		GameSession.Drag("SetTeam/Window/SlideImage", -250, 0, 10);
+		EngineHost.Step(30);
+		GameSession.Tap("SetTeam/Window/SetTeamBase/TeamObject(Clone)[1]/TeamBrank/AddObject/AddButton");
 		GameSession.Until(() => GameSession.Child("AlertCanvas", "UmehoshiPopup") != null);
 		GameSession.Tap(GameSession.Child("AlertCanvas", "UmehoshiPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
 		GameSession.Until(() => GameSession.AlertText() != null);
