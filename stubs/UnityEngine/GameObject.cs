@@ -411,14 +411,16 @@ namespace UnityEngine
 					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)) arg = t.GetGenericArguments()[0];
 				}
 				ViewBind bind = b;
-				if (arg == null) ev.addListener(new Events.UnityAction(delegate { bind.Call(go, null); }));
-				else ev.addListener((Delegate)typeof(Placeholders).GetMethod("action", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(arg).Invoke(null, new object[] { go, bind }));
+				Transform root = b.Root(go);	// taken now, as the prefab holds its objects: the code may move them later
+				Transform from = b.From(root);
+				if (arg == null) ev.addListener(new Events.UnityAction(delegate { bind.Call(go, root, from, null); }));
+				else ev.addListener((Delegate)typeof(Placeholders).GetMethod("action", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(arg).Invoke(null, new object[] { go, root, from, bind }));
 			}
 		}
 
-		private static Events.UnityAction<T> action<T>(GameObject _go, ViewBind _bind)
+		private static Events.UnityAction<T> action<T>(GameObject _go, Transform _root, Transform _from, ViewBind _bind)
 		{
-			return delegate (T _value) { _bind.Call(_go, _value); };
+			return delegate (T _value) { _bind.Call(_go, _root, _from, _value); };
 		}
 
 		// the object a .view line `Path.field = OtherPath` points the field at (the GameObject, or its component of the field's type), or null
@@ -514,13 +516,24 @@ namespace UnityEngine
 			m_arg = _arg;
 		}
 
-		internal void Call(GameObject _control, object _value)
+		// the prefab root, from the control
+		internal Transform Root(GameObject _control)
 		{
 			Transform root = _control.m_transform;
 			for (int i = 0; i < m_levels && root.m_parent != null; i++) root = root.m_parent;
-			Transform from = m_target == null ? root : root.Find(m_target);
+			return root;
+		}
+
+		// where the script is looked for, from the prefab root
+		internal Transform From(Transform _root)
+		{
+			return m_target == null ? _root : _root.Find(m_target);
+		}
+
+		internal void Call(GameObject _control, Transform _root, Transform _from, object _value)
+		{
 			Type type = Resources.findType(m_class);
-			Component script = from == null || type == null ? null : find(from, type);
+			Component script = _from == null || type == null ? null : find(_from, type);
 			MethodInfo method = null;
 			if (script != null)
 			{
@@ -541,7 +554,7 @@ namespace UnityEngine
 				if (m_arg == null) args[0] = _value != null && pt.IsInstanceOfType(_value) ? _value : (pt.IsValueType ? Activator.CreateInstance(pt) : null);
 				else if (typeof(Object).IsAssignableFrom(pt))
 				{
-					Transform t = m_arg == "." ? root : root.Find(m_arg);
+					Transform t = m_arg == "." ? _root : _root.Find(m_arg);
 					args[0] = t == null ? null : pt == typeof(GameObject) ? (object)t.m_gameObject : t.m_gameObject.GetComponent(pt);
 				}
 				else args[0] = Resources.ParseValue(m_arg, pt);
