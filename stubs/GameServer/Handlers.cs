@@ -571,7 +571,6 @@ namespace GameServer
 				p.StepOn( 100, 200, 200, 300, 400, 500 );	// チュートリアル: 1～3戦目
 				p.CountMission( Player.MISSION_QUEST_CLEAR, questNo );
 				p.CountMission( Player.MISSION_EPISODE_CLEAR, ( int )Json.Long( p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ), "episode_no" ) );
-				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
 				foreach( Dictionary< string, object > drop in p.BattleDrops )
 				{
 					cards.AddRange( p.Give( ( int )Json.Long( drop, "itemNo" ), ( int )Json.Long( drop, "itemCnt" ) ) );

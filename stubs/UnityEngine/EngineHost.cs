@@ -733,14 +733,14 @@ namespace UnityEngine
 
 		// Who takes the pointer events of a press: the object, when it or a parent handles them; else (a 3D object, a label) the UI
 		// laid over the view to catch its touches, which the stand-in cannot hit-test (no layout): the newest active object under
-		// a canvas with a drag handler (a touch mask, a scroll view). _go when there is none.
+		// a canvas with a drag handler that is no button (a touch mask, a scroll view). _go when there is none.
 		private static GameObject receiver(GameObject _go)
 		{
 			if (_go != null && (ExecuteEvents.GetEventHandler<IPointerDownHandler>(_go) != null || ExecuteEvents.GetEventHandler<IPointerClickHandler>(_go) != null || ExecuteEvents.GetEventHandler<IDragHandler>(_go) != null)) return _go;
 			List<GameObject> all = AllObjects();
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (all[i].activeInHierarchy && ExecuteEvents.GetEventHandler<IDragHandler>(all[i]) == all[i] && all[i].GetComponentInParent<Canvas>() != null) return all[i];
+				if (all[i].activeInHierarchy && ExecuteEvents.GetEventHandler<IDragHandler>(all[i]) == all[i] && all[i].GetComponent<UI.Button>() == null && all[i].GetComponentInParent<Canvas>() != null) return all[i];
 			}
 			return _go;
 		}
