@@ -571,7 +571,6 @@ namespace GameServer
 				p.StepOn( 100, 200, 200, 300, 400, 500 );	// チュートリアル: 1～3戦目
 				p.CountMission( Player.MISSION_QUEST_CLEAR, questNo );
 				p.CountMission( Player.MISSION_EPISODE_CLEAR, ( int )Json.Long( p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ), "episode_no" ) );
-				p.Zeni += Math.Max( 0, c.Long( "zeni" ) );
 				foreach( Dictionary< string, object > drop in p.BattleDrops )
 				{
 					cards.AddRange( p.Give( ( int )Json.Long( drop, "itemNo" ), ( int )Json.Long( drop, "itemCnt" ) ) );
@@ -798,12 +797,13 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// 対戦相手のボーナス: 今月まだ勝っていない相手に勝つと、相手の段位ぶんのスターポイントが上乗せされる(勝った相手は0)。
+		/// 対戦相手のボーナス(リベンジ): 今月最後の対戦でその相手に負けていれば、勝ったときに相手の段位ぶんのスターポイントが上乗せされる。
 		/// </summary>
 		private static int rivalBonus( Player _player, ServerOther _other )
 		{
 			DateTime now = Player.Now();
-			return _player.PvpResults.Any( r => r.FriendCode.Length == 0 && r.RivalCode == _other.FriendCode && r.Win == 1 && r.Date.Year == now.Year && r.Date.Month == now.Month ) ? 0 : _other.GradeNo;
+			PvpResult last = _player.PvpResults.LastOrDefault( r => r.FriendCode.Length == 0 && r.RivalCode == _other.FriendCode && r.Date.Year == now.Year && r.Date.Month == now.Month );
+			return last != null && last.Win == 0 ? _other.GradeNo : 0;
 		}
 
 		private static Dictionary< string, object > Rival( ServerOther _other, int _bonus )
@@ -850,6 +850,7 @@ namespace GameServer
 			{
 				throw new ApiError( BAD, "バトル情報が正しくありません。" );
 			}
+			int points = c.Player.StarPt;
 			if( c.Int( "result" ) == 1 )
 			{
 				c.Player.StarPt += 1 + c.Player.PvpRival.GradeNo;
@@ -858,21 +859,22 @@ namespace GameServer
 			{
 				c.Player.PvpRival.StarPt += 1 + c.Player.GradeNo;
 			}
-			recordPvp( c );
+			recordPvp( c, c.Player.StarPt - points );
 			c.Player.BattleNo++;
 			c.Player.PvpEventInPlay = 0;
 			c.Player.PvpRival = null;
 			return new Dictionary< string, object > { { "player", c.Player.PlayerJson() } };
 		}
 
-		/// <summary>Keeps the result of the PvP battle that ends (the rankings read these); a win over a rival not yet beaten this month adds its bonus.</summary>
-		private static void recordPvp( Call c )
+		/// <summary>Keeps the result of the PvP battle that ends (the rankings read these): a win over a rival who won the last battle this month adds
+		/// its bonus; the points kept are the star points the battle gave.</summary>
+		private static void recordPvp( Call c, int _points )
 		{
 			ServerOther rival = c.Player.PvpRival;
-			int bonus = c.Int( "result" ) == 1 && rival != null ? rivalBonus( c.Player, rival ) : 0;
+			int bonus = c.Int( "result" ) == 1 ? rivalBonus( c.Player, rival ) : 0;
 			c.Player.StarPt += bonus;
-			c.Player.PvpResults.Add( new PvpResult { RivalCode = rival != null ? rival.FriendCode : string.Empty, Date = Player.Now(), EventNo = c.Int( "eventNo" ),
-				Win = c.Int( "result" ) == 1 ? 1 : 0, Point = c.Int( "result" ) == 1 ? 3 + bonus : 0, Damage = ( int )Json.Long( c.Dict( "stats" ), "givenDamage" ) } );
+			c.Player.PvpResults.Add( new PvpResult { RivalCode = rival.FriendCode, Date = Player.Now(), EventNo = c.Int( "eventNo" ),
+				Win = c.Int( "result" ) == 1 ? 1 : 0, Point = _points + bonus, Damage = ( int )Json.Long( c.Dict( "stats" ), "givenDamage" ) } );
 		}
 
 		private const int RANKING_PAGE = 5;		// 1ページの人数
