@@ -169,9 +169,16 @@ public sealed class GameSession : IDisposable
 	/// <summary>The field map as the start-up leaves it (FieldMap and its start area): the screens opened from the map run over it.</summary>
 	public static FieldMapArea OpenMap()
 	{
+		// a player past the tutorial (during it, the map's tutorial part locks the buttons)
+		if (PlayerParameterCache.GetStep() < (int)TutorialStep.END) Assert.False(Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
 		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap").GetComponent<FieldMap>().MoveRequestStartArea();
 		Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea") != null);
-		EngineHost.Step(30);
+		// the map's opening notices (e.g. the shrine battle unlocked) wait for their alert's yes, as FieldMapTests' opening does
+		for (int i = 0; i < 120; i++)
+		{
+			if (CommonAlert.CheckEnable()) EngineHost.Tap("AlertCanvas/Alert/ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+			EngineHost.Step(1);
+		}
 		return SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").GetComponent<FieldMapArea>();
 	}
 
