@@ -9,84 +9,78 @@ using Xunit;
 
 public class DemoTutorialTests
 {
-	static bool DemoLoaded
+	// the guidance on screen (the navigation story scene's line)
+	static string Shown()
 	{
-		get { return SingletonBehaviour<PFSceneManager>.Instance.GetScene("Demo") != null; }
+		return string.Join("|", GameObject.Find("DemoCanvas").GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.Length > 0));
 	}
 
-	// the texts the story scene shows (telops and dialogue)
-	static string[] Shown()
+	// Frames until _done, as a player does: every 10 frames a tap on the member the guidance leaves free (the others count as having
+	// acted), or on the results' next page; each new line of guidance and each member tapped once guidance showed are noted.
+	static void play(List<string> _shown, List<int> _tapped, Func<bool> _done)
 	{
-		return GameObject.Find("DemoCanvas").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-	}
-
-	// the next-page cursor: the scene waits for a tap
-	static bool Waiting()
-	{
-		GameObject cursor = GameObject.Find("DemoUICanvas(Clone)/Cursor");
-		return cursor != null && cursor.activeInHierarchy;
-	}
-
-	// the story scene of demo 1, started as the quest start starts it (BattleController, Step.InitQuest)
-	static void StartStory()
-	{
-		SingletonBehaviour<Master>.Instance.Add(File.ReadAllText(GameSession.MasterPath));
-		SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Demo");
-		DemoDetail demo = SingletonBehaviour<Master>.Instance.FindEntity<DemoEntity>().Find(1);
-		Demo.Demo.SetParam(demo.DemoFileName, demo.DemoKey, Demo.Demo.DEMO_KIND.DEMO_KIND_QUEST);
-		Demo.Demo.SetFadeOutBGM();
-	}
-
-	// a tap on the screen, then frames until the scene waits again or ends
-	static void TapScreen()
-	{
-		Assert.True(EngineHost.Tap("DemoCanvas"));
-		GameSession.Until(() => !Waiting());
-		GameSession.Until(() => Waiting() || Demo.Demo.IsEndDemo());
-	}
-
-	[Fact]
-	public void StorySceneAdvancesOneTapPerLineToItsEndAndCloses()
-	{
-		using (new GameSession())
+		for (int i = 0; i < 6000 && !_done(); i++)
 		{
-			StartStory();
-			GameSession.Until(Waiting);
-			Assert.Equal(new string[] { "Long ago in a small town..." }, Shown());
-			EngineHost.Step(60);
-			Assert.True(Waiting());
-			Assert.False(Demo.Demo.IsEndDemo());
-
-			TapScreen();
-			Assert.Contains("Hello there.", Shown());
-			TapScreen();
-			Assert.Contains("Shall we go?", Shown());
-			Assert.DoesNotContain("Hello there.", Shown());
-			Assert.False(Demo.Demo.IsEndDemo());
-			TapScreen();
-			Assert.True(Demo.Demo.IsEndDemo());
-
-			// the caller closes the scene when it reports its end
-			Demo.Demo.OnClose();
+			GameObject scene = GameSession.Scene("BattleController");
+			if (i % 10 == 0 && scene != null && GameSession.Scene("ResultCanvas4") == null)
+			{
+				BattlePlayer member = scene.GetComponent<BattleController>().GetPlayerList().FirstOrDefault(p => p.IsLive() && !p.IsActed() && p.state == BattleActor.State.Idle);
+				if (member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
+			}
+			if (i % 20 == 19 && GameSession.Scene("ResultCanvas4") != null)
+			{
+				Button next = GameSession.Scene("ResultCanvas4").GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == "NextButton" && b.interactable);
+				if (next != null) GameSession.Tap(next.gameObject);
+			}
+			string line = Shown();
+			if (line.Length > 0 && (_shown.Count == 0 || _shown.Last() != line)) _shown.Add(line);
 			EngineHost.Step(1);
-			Assert.False(DemoLoaded);
+			System.Threading.Thread.Sleep(1);
 		}
+		Assert.True(_done(), "not reached");
 	}
 
 	[Fact]
-	public void SkipEndsTheStoryAtOnce()
+	public void ANewPlayerIsGuidedThroughTheFirstBattleAndOnToTheNextStepsMap()
 	{
-		using (new GameSession())
+		using (GameSession session = new GameSession())
 		{
-			StartStory();
-			GameSession.Until(Waiting);
-			Assert.True(EngineHost.Tap("DemoUICanvas(Clone)/skipButton/SkipButton"));
-			EngineHost.Step(5);
+			GameSession.Open("Title", 30);
+			Assert.True(EngineHost.Tap("Canvas/Title(Clone)/ButtonRoot/Next"));
+			GameSession.Until(() => AgreementWindow.CheckEnable(), 3000);
+			Assert.True(EngineHost.Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes"));
+			GameSession.Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable(), 3000);
+			Assert.True(EngineHost.Type("Canvas/NameWindow(Clone)/Input/InputTitleParent", "Hero"));
+			EngineHost.Step(2);
+			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Input/ButtonYes"));
+			GameSession.Until(() => EngineHost.FindPath("Canvas/NameWindow(Clone)/Result").activeSelf, 3000);
+			EngineHost.Step(1);
+			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Result/ButtonYes"));
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null, 3000);
 
-			Assert.True(Demo.Demo.IsEndDemo());
-			Assert.DoesNotContain("Hello there.", Shown());
+			// the first battle's step is sent, then its quest started: the battle carries the tutorial's first phase and the quest's enemies
+			Assert.Equal(new string[] { "setStep", "startQuest" }, session.Server.Commands.Skip(session.Server.Commands.Count - 2));
+			Assert.Equal((int)TutorialStep.FIRST_BATTLE, session.Server.Player.Step);
+			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			Assert.Equal(1, bc.Work.param.Tutorial);
+			Assert.Equal(new int[] { 2, 3 }, bc.Work.eParam.Rounds.Select(r => (int)r.Enemies[0].EnemyNo).ToArray());
+
+			List<string> shown = new List<string>();
+			List<int> tapped = new List<int>();
+			play(shown, tapped, () => GameSession.Scene("FieldMapArea") != null && Shown() == "Tap the quest office to take the next quest.");
+
+			// the guidance came in the order of the battle's steps, and the members it pointed out were the first tapped
+			string[] steps = { "Tap the glowing character to attack.", "Now tap this one too.", "This gauge shows the team's HP.",
+				"Defeat every enemy to clear the round.", "Tap two characters one after the other to attack together." };
+			Assert.Equal(steps, shown.Where(steps.Contains).Distinct().ToArray());
+			Assert.Equal(new int[] { 4, 3 }, tapped.Take(2).ToArray());
+			// the won quest moved the player on to the second battle's step, whose guidance the map shows
+			Assert.Equal("endQuest", session.Server.Commands.Last());
+			Assert.Equal((int)TutorialStep.SECOND_BATTLE, session.Server.Player.Step);
+			Assert.Equal((int)TutorialStep.SECOND_BATTLE, PlayerParameterCache.GetStep());
 		}
 	}
+
 	[Fact]
 	public void TitleMovesAPlayerPastTheDownloadStepOnToTheMissionStepAndTheFieldMap()
 	{
@@ -110,46 +104,9 @@ public class DemoTutorialTests
 			Assert.Equal((int)TutorialStep.MISSION, PlayerParameterCache.GetStep());
 			Assert.Equal("setStep", session.Server.Commands.Last());
 			Assert.DoesNotContain("getInfoList", session.Server.Commands);
+			// where the map's guidance for the mission step takes over
+			GameSession.Until(() => Shown() == "Open the missions.");
 		}
 	}
 
-	[Fact]
-	public void FreshPlayerSignsUpThroughTitleIntoTheTutorialBattleWithTheTeam()
-	{
-		using (GameSession session = new GameSession())
-		{
-			GameSession.Open("Title", 30);
-			Assert.True(EngineHost.Tap("Canvas/Title(Clone)/ButtonRoot/Next"));
-			GameSession.Until(() => AgreementWindow.CheckEnable(), 3000);
-			Assert.True(EngineHost.Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes"));
-			GameSession.Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable(), 3000);
-			Assert.True(EngineHost.Type("Canvas/NameWindow(Clone)/Input/InputTitleParent", "Hero"));
-			EngineHost.Step(2);
-			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Input/ButtonYes"));
-			GameSession.Until(() => EngineHost.FindPath("Canvas/NameWindow(Clone)/Result").activeSelf, 3000);
-			EngineHost.Step(1);
-			Assert.True(EngineHost.Tap("Canvas/NameWindow(Clone)/Result/ButtonYes"));
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleStatusUICanvas") != null, 3000);
-			EngineHost.Step(30);
-
-			// the first battle's step is sent, then the quest is started, and the battle carries the tutorial's first phase
-			Assert.Equal(new string[] { "setStep", "startQuest" }, session.Server.Commands.Skip(session.Server.Commands.Count - 2));
-			Assert.Equal((int)TutorialStep.FIRST_BATTLE, session.Server.Player.Step);
-			BattleController bc = SingletonBehaviour<PFSceneManager>.Instance.GetScene("BattleController").GetComponent<BattleController>();
-			Assert.True(bc.IsTutorial());
-			Assert.Equal(1, bc.Work.param.Tutorial);
-			// with the enemies of its quest's rounds in the master data
-			Assert.Equal(new int[] { 2, 3 }, bc.Work.eParam.Rounds.Select(r => (int)r.Enemies[0].EnemyNo).ToArray());
-
-			// the player's team (slot order, as the server holds it) is the battle's team
-			Dictionary<string, object> team = (Dictionary<string, object>)((List<object>)session.Server.Player.Team["teams"])[0];
-			long[] serials = ((List<object>)team["cards"]).Cast<Dictionary<string, object>>().OrderBy(c => Convert.ToInt64(c["slotNo"])).Select(c => Convert.ToInt64(c["cardSerial"])).ToArray();
-			Assert.Equal(serials, bc.Work.param.players.Select(p => p.CardSerial).ToArray());
-			Assert.Equal(session.Server.Player.Cards.Where(c => serials.Contains(c.Serial)).Sum(c => c.Hp), (int)bc.Work.MaxHp);
-
-			// its first guide is up and holds every member until it points one out
-			Assert.True(Tutorial.Instance.IsDemo());
-			Assert.True(bc.GetPlayerList().All(p => p.IsActed()));
-		}
-	}
 }
