@@ -151,14 +151,15 @@ namespace UnityEngine
 		/// <summary>A fresh start: every object destroyed, no coroutines or timers, time and frame count 0, PlayerPrefs in memory cleared.</summary>
 		public static void Reset()
 		{
-			Time.outsideFrames();	// the teardown is no frame of a run (frame -1)
-			// newest first, so that what the others' OnDestroy use goes last; objects made by OnDestroy handlers go too
+			// newest first, so that what the others' OnDestroy use goes last; objects made by OnDestroy handlers go too. Each root goes
+			// down in a frame of its own before any frame of a run (a negative one), as scenes unload one by one.
 			for (int pass = 0; pass < 8 && Roots().Length > 0; pass++)
 			{
 				GameObject[] roots = Roots();
 				Array.Reverse(roots);
 				foreach (GameObject go in roots)
 				{
+					Time.outsideFrames();
 					try { DestroyNow(go); }
 					catch (Exception e) { LogException(e); }
 				}
@@ -793,7 +794,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>The object pressed for _frames frames (stepped here), then released with its click: a long press.</summary>
+		/// <summary>The object pressed for _frames frames (stepped here), then released: a long press. The release is no click: the
+		/// engine clicks only what is under the finger then, and what a long press opens lies over the object.</summary>
 		public static bool Hold(string _path, int _frames)
 		{
 			GameObject go = target(_path);
@@ -805,7 +807,7 @@ namespace UnityEngine
 			pointerDown(go, data);
 			Step(_frames);
 			Input.release();
-			pointerUp(go, data, true);
+			pointerUp(go, data, false);
 			return true;
 		}
 

@@ -69,7 +69,7 @@ namespace UnityEngine
 			s_deltaTime = EngineHost.FrameTime;
 		}
 
-		internal static void outsideFrames() { s_frameCount = -1; }
+		internal static void outsideFrames() { s_frameCount = Math.Min(s_frameCount, -1) - 1; }	// -2, -3, ...
 	}
 
 	public enum RuntimePlatform
