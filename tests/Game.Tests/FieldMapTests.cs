@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using PRIROVEL.Engine;
-using GameRequest;
 using Xunit;
 
 public class FieldMapTests
@@ -13,12 +11,6 @@ public class FieldMapTests
 		_session.ToFieldMap();
 		Assert.False(SingletonBehaviour<MapTouchAgent>.Instance.IsStop());
 		return GameSession.Scene("FieldMapArea").GetComponent<FieldMapArea>();
-	}
-
-	// the button's own click: the area window stays hidden while its sprite from the (missing) atlas is not there, so a tap cannot reach it
-	static void tap(GameObject _go)
-	{
-		_go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 	}
 
 	[Fact]
@@ -48,21 +40,6 @@ public class FieldMapTests
 		}
 	}
 
-	// the area icons of the MoveArea screen, by area number (master order of the town's areas)
-	static List<GameObject> areaIcons()
-	{
-		GameObject moveArea = SingletonBehaviour<PFSceneManager>.Instance.GetScene("MoveArea");
-		List<GameObject> icons = new List<GameObject>();
-		foreach (Transform city in moveArea.transform.Find("MoveAreaImage/Mask"))
-		{
-			foreach (Transform icon in city)
-			{
-				if (icon.name != "Name") icons.Add(icon.gameObject);
-			}
-		}
-		return icons;
-	}
-
 	[Fact]
 	public void MoveAreaMovesTheMapToAnUnlockedArea()
 	{
@@ -70,16 +47,14 @@ public class FieldMapTests
 		{
 			// a quest of area 2 is open: the map starts there, at the newest quest
 			session.Server.Player.Quests[4] = 0;
-			FieldMapArea area = OpenFieldMap(session);
+			OpenFieldMap(session);
 			Assert.Equal(2, MapOverlayController.Instance.GetOpenAreaNo());
-			area.OnClickBackButton("MoveArea");
-			GameSession.Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("MoveArea") != null);
+			GameSession.Tap("FieldMapArea/BackButton");
+			GameSession.Until(() => GameSession.Scene("MoveArea") != null);
 			EngineHost.Step(30);
-			GameObject unlocked = areaIcons()[0];
-			Assert.False(unlocked.transform.Find("LockImage").gameObject.activeSelf);
-			tap(unlocked.transform.Find("AreaViewImage").gameObject);
+			GameSession.Tap("MoveArea/MoveAreaImage/Mask/CityImage(Clone)/AreaImageIcon(Clone)[1]/AreaViewImage");
 			GameSession.Until(() => MapOverlayController.Instance.GetOpenAreaNo() == 1 && SingletonBehaviour<LocationAgent>.Instance.Get(1) != null);
-			Assert.Null(SingletonBehaviour<PFSceneManager>.Instance.GetScene("MoveArea"));
+			Assert.Null(GameSession.Scene("MoveArea"));
 		}
 	}
 }
