@@ -22,14 +22,15 @@
 //                                     prefab that sets two fields to one object (`field = Path` for the root's own scripts)
 //     statusUI = -                    the field `statusUI` of the root's scripts stays empty (the prefab leaves it to the code to set)
 //     List.ColumnNum = 4              a serialized value the code reads (a number, true/false, a vector `(x, y, z)`) in that field of
-//     point/p1.localPosition = (0, 0, 5)  the scripts on the object; a property of its Transform (a position) is set at once
+//     point/p1.localPosition = (0, 0, 5)  the scripts on the object; a property of its Transform (a position, a size) is set at once
 //     Footer/Sell.onClick -> Sell.PressedSellExecuteCheck   a control's event bound to a public method of a script on the prefab (the
 //                                     first one found from the root down; `Path:Class.Method` looks from Path): onClick (a Button is
 //                                     added if the object has none), onValueChanged (name its Toggle/Slider), or any event member of a
 //                                     component there; pointerDown/pointerUp (pointer down/up, as an EventTrigger would pass them).
 //                                     `Method(arg)` passes what the prefab would: a number, true/false or text, or for an object
 //                                     parameter the object at that path from the root (`.` the root); without it a method that takes
-//                                     one argument gets the event's value (a Toggle's bool, a Slider's float).
+//                                     one argument gets the event's value (a Toggle's bool, a Slider's float). As a prefab's listener
+//                                     it holds its objects from the clone on, wherever the code moves them.
 // Array elements of UnityEngine.Object types are placeholder children named <field><index> (or blank assets); other element
 // types are default values. Only names and counts: no layout, art or values.
 // A sheet (a texture sliced into sprites) that code loads whole with Resources.LoadAll(path, type) has a .view too: each entry is
