@@ -186,7 +186,7 @@ public class AutoBattle {
 				if( p.state == BattlePlayer.State.Stun ) {
 					timer = 0f;
 					index++;
-				} else if( p.state == BattlePlayer.State.Stay
+				} else if( p.state == BattlePlayer.State.Idle
 					&& !p.IsPauseAct() 
 					&& bc.IsEnableUI() ) {
 					timer += Time.deltaTime;

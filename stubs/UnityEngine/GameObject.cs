@@ -19,6 +19,7 @@ namespace UnityEngine
 		[NonSerialized] internal Dictionary<string, int> m_viewArrays;  // array sizes from a .view file
 		[NonSerialized] internal Dictionary<string, KeyValuePair<int, string>> m_viewRefs;  // fields a .view points at another object: levels up to the prefab root, path from there (or gives a value)
 		[NonSerialized] internal List<ViewBind> m_viewBinds;  // its controls' events bound to scripts of the prefab by a .view
+		[NonSerialized] internal Transform m_viewRoot;  // the instantiated prefab those bindings point into (they stay with it when code moves the control)
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
 		[NonSerialized] private int m_layer;
 		[NonSerialized] private string m_tag = "Untagged";
@@ -518,6 +519,7 @@ namespace UnityEngine
 		{
 			Transform root = _control.m_transform;
 			for (int i = 0; i < m_levels && root.m_parent != null; i++) root = root.m_parent;
+			if (_control.m_viewRoot != null) root = _control.m_viewRoot;
 			Transform from = m_target == null ? root : root.Find(m_target);
 			Type type = Resources.findType(m_class);
 			Component script = from == null || type == null ? null : find(from, type);
@@ -608,6 +610,10 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>(new RefComparer());
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = cloneTree(srcGo, null, map, pairs);
+			foreach (object o in map.Values)
+			{
+				if (o is GameObject && ((GameObject)o).m_viewBinds != null) ((GameObject)o).m_viewRoot = clone.m_transform;
+			}
 			foreach (KeyValuePair<Component, Component> p in pairs)
 			{
 				if (p.Key is Transform) continue;

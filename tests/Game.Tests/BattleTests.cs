@@ -105,6 +105,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AutoBattleWinsTheQuestWithNoTapsOnTheMembers()
+	{
+		using (GameSession session = new GameSession())
+		{
+			BattleController bc = start(session);
+			// the auto switch, turned on again for each round (a round's clear turns it off)
+			for (int i = 0; i < 3000 && !session.Server.Commands.Contains("endQuest"); i++)
+			{
+				GameObject off = EngineHost.FindPath("OverUICanvas/Automatic/Button01");
+				if (i % 30 == 29 && off != null && off.activeInHierarchy && bc.GetEnemyList().Any(e => e.IsLive())) GameSession.Tap(off);
+				EngineHost.Step(1);
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.Equal(1, session.Server.Player.Quests[1]);
+		}
+	}
+
+	[Fact]
 	public void ALostBattleOffersAContinueForGemsAndRefusingTheNextEndsInTheResults()
 	{
 		using (GameSession session = new GameSession())
