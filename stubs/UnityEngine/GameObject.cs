@@ -519,10 +519,11 @@ namespace UnityEngine
 		{
 			Transform root = _control.m_transform;
 			for (int i = 0; i < m_levels && root.m_parent != null; i++) root = root.m_parent;
-			if (_control.m_viewRoot != null) root = _control.m_viewRoot;
 			Transform from = m_target == null ? root : root.Find(m_target);
 			Type type = Resources.findType(m_class);
 			Component script = from == null || type == null ? null : find(from, type);
+			// code moved the control out of its prefab: the script stays the one of the prefab it came with
+			if (script == null && type != null && m_target == null && _control.m_viewRoot != null) script = find(_control.m_viewRoot, type);
 			MethodInfo method = null;
 			if (script != null)
 			{
