@@ -61,7 +61,7 @@ public class PvpSetRivalIcon : MonoBehaviour {
     //// ----------------------------------------------
     //// パラメータ設定
     //// ----------------------------------------------
-    public void SetParam(Dictionary<string, object> data, int index, bool isDecide = false) {
+    public void SetParam(Dictionary<string, object> data, int index, bool isDecide = true) {
 		if( !PvpTopScript ) {
 			var topScriptObj = GameObject.Find( "PvpTop(Clone)");
 			if( topScriptObj ) {

@@ -97,11 +97,19 @@ public class PvpTests
 		using (GameSession session = new GameSession())
 		{
 			FieldMapTests.OpenFieldMap(session);	// past the tutorial
-			PvpTop top = rivalChosen(session);
 			GameServer.ServerOther rival = session.Server.Player.Others[2];
 			int points = session.Server.Player.StarPt;
 
-			top.PressedPvpBattleStart();
+			// PvP from the map, its battle, the third rival's icon, the start
+			GameSession.Tap("FieldMapArea/moveButtonRight/BattleButton");
+			GameSession.Until(() => GameSession.Scene("PvpTop") != null && GameSession.Scene("PvpTop").GetComponent<PvpTop>().ScenePvpSelect.activeSelf);
+			GameSession.Tap("PvpTop/ScenePvpSelect/BattleButton");
+			string icon = "PvpTop/ScenePvpRivalSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase/RivalIcon(Clone)[3]/Button";
+			GameSession.Until(() => EngineHost.FindPath(GameSession.FullPath(icon)) != null);
+			GameSession.Tap(icon);
+			GameSession.Until(() => GameSession.Scene("PvpTop").GetComponent<PvpTop>().RivalCode == rival.FriendCode);
+			EngineHost.Step(10);
+			GameSession.Tap("PvpTop/BattleDecideBtn");
 			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
 			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 			Assert.True(bc.IsPVP());
