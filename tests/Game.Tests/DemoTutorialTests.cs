@@ -15,29 +15,19 @@ public class DemoTutorialTests
 		return string.Join("|", GameObject.Find("DemoCanvas").GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.Length > 0));
 	}
 
-	// Frames until _done, as a player does: every 10 frames a tap on the member the guidance leaves free (the others count as having
-	// acted), or on the results' next page; each new line of guidance and each member tapped once guidance showed are noted.
-	static void play(List<string> _shown, List<int> _tapped, Func<bool> _done)
+	// Frames until the battle's results, as a player does: every 10 frames a tap on the member the guidance leaves free (the others
+	// count as having acted); each new line of guidance and each member tapped once guidance showed are noted.
+	static void play(BattleController _bc, List<string> _shown, List<int> _tapped)
 	{
-		for (int i = 0; i < 6000 && !_done(); i++)
+		for (int i = 0; i < 6000 && GameSession.Scene("ResultCanvas4") == null; i++)
 		{
-			GameObject scene = GameSession.Scene("BattleController");
-			if (i % 10 == 0 && scene != null && GameSession.Scene("ResultCanvas4") == null)
-			{
-				BattlePlayer member = scene.GetComponent<BattleController>().GetPlayerList().FirstOrDefault(p => p.IsLive() && !p.IsActed() && p.state == BattleActor.State.Idle);
-				if (member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
-			}
-			if (i % 20 == 19 && GameSession.Scene("ResultCanvas4") != null)
-			{
-				Button next = GameSession.Scene("ResultCanvas4").GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == "NextButton" && b.interactable);
-				if (next != null) GameSession.Tap(next.gameObject);
-			}
+			BattlePlayer member = _bc.GetPlayerList().FirstOrDefault(p => p.IsLive() && !p.IsActed() && p.state == BattleActor.State.Idle);
+			if (i % 10 == 0 && member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
 			string line = Shown();
 			if (line.Length > 0 && (_shown.Count == 0 || _shown.Last() != line)) _shown.Add(line);
 			EngineHost.Step(1);
 			System.Threading.Thread.Sleep(1);
 		}
-		Assert.True(_done(), "not reached");
 	}
 
 	[Fact]
@@ -67,7 +57,9 @@ public class DemoTutorialTests
 
 			List<string> shown = new List<string>();
 			List<int> tapped = new List<int>();
-			play(shown, tapped, () => GameSession.Scene("FieldMapArea") != null && Shown() == "Tap the quest office to take the next quest.");
+			play(bc, shown, tapped);
+			BattleTests.throughResults();
+			GameSession.Until(() => GameSession.Scene("FieldMapArea") != null && Shown() == "Tap the quest office to take the next quest.");
 
 			// the guidance came in the order of the battle's steps, and the members it pointed out were the first tapped
 			string[] steps = { "Tap the glowing character to attack.", "Now tap this one too.", "This gauge shows the team's HP.",
