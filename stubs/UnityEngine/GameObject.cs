@@ -19,7 +19,6 @@ namespace UnityEngine
 		[NonSerialized] internal Dictionary<string, int> m_viewArrays;  // array sizes from a .view file
 		[NonSerialized] internal Dictionary<string, KeyValuePair<int, string>> m_viewRefs;  // fields a .view points at another object: levels up to the prefab root, path from there (or gives a value)
 		[NonSerialized] internal List<ViewBind> m_viewBinds;  // its controls' events bound to scripts of the prefab by a .view
-		[NonSerialized] internal Transform m_viewRoot;  // the instantiated prefab those bindings point into (they stay with it when code moves the control)
 		[NonSerialized] internal bool m_dontDestroyOnLoad;
 		[NonSerialized] private int m_layer;
 		[NonSerialized] private string m_tag = "Untagged";
@@ -412,14 +411,16 @@ namespace UnityEngine
 					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)) arg = t.GetGenericArguments()[0];
 				}
 				ViewBind bind = b;
-				if (arg == null) ev.addListener(new Events.UnityAction(delegate { bind.Call(go, null); }));
-				else ev.addListener((Delegate)typeof(Placeholders).GetMethod("action", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(arg).Invoke(null, new object[] { go, bind }));
+				Transform root = b.Root(go);	// taken now, as the prefab holds its objects: the code may move them later
+				Transform from = b.From(root);
+				if (arg == null) ev.addListener(new Events.UnityAction(delegate { bind.Call(go, root, from, null); }));
+				else ev.addListener((Delegate)typeof(Placeholders).GetMethod("action", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(arg).Invoke(null, new object[] { go, root, from, bind }));
 			}
 		}
 
-		private static Events.UnityAction<T> action<T>(GameObject _go, ViewBind _bind)
+		private static Events.UnityAction<T> action<T>(GameObject _go, Transform _root, Transform _from, ViewBind _bind)
 		{
-			return delegate (T _value) { _bind.Call(_go, _value); };
+			return delegate (T _value) { _bind.Call(_go, _root, _from, _value); };
 		}
 
 		// the object a .view line `Path.field = OtherPath` points the field at (the GameObject, or its component of the field's type), or null
@@ -515,15 +516,24 @@ namespace UnityEngine
 			m_arg = _arg;
 		}
 
-		internal void Call(GameObject _control, object _value)
+		// the prefab root, from the control
+		internal Transform Root(GameObject _control)
 		{
 			Transform root = _control.m_transform;
 			for (int i = 0; i < m_levels && root.m_parent != null; i++) root = root.m_parent;
-			Transform from = m_target == null ? root : root.Find(m_target);
+			return root;
+		}
+
+		// where the script is looked for, from the prefab root
+		internal Transform From(Transform _root)
+		{
+			return m_target == null ? _root : _root.Find(m_target);
+		}
+
+		internal void Call(GameObject _control, Transform _root, Transform _from, object _value)
+		{
 			Type type = Resources.findType(m_class);
-			Component script = from == null || type == null ? null : find(from, type);
-			// code moved the control out of its prefab: the script stays the one of the prefab it came with
-			if (script == null && type != null && m_target == null && _control.m_viewRoot != null) script = find(_control.m_viewRoot, type);
+			Component script = _from == null || type == null ? null : find(_from, type);
 			MethodInfo method = null;
 			if (script != null)
 			{
@@ -544,7 +554,7 @@ namespace UnityEngine
 				if (m_arg == null) args[0] = _value != null && pt.IsInstanceOfType(_value) ? _value : (pt.IsValueType ? Activator.CreateInstance(pt) : null);
 				else if (typeof(Object).IsAssignableFrom(pt))
 				{
-					Transform t = m_arg == "." ? root : root.Find(m_arg);
+					Transform t = m_arg == "." ? _root : _root.Find(m_arg);
 					args[0] = t == null ? null : pt == typeof(GameObject) ? (object)t.m_gameObject : t.m_gameObject.GetComponent(pt);
 				}
 				else args[0] = Resources.ParseValue(m_arg, pt);
@@ -611,10 +621,6 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>(new RefComparer());
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = cloneTree(srcGo, null, map, pairs);
-			foreach (object o in map.Values)
-			{
-				if (o is GameObject && ((GameObject)o).m_viewBinds != null) ((GameObject)o).m_viewRoot = clone.m_transform;
-			}
 			foreach (KeyValuePair<Component, Component> p in pairs)
 			{
 				if (p.Key is Transform) continue;
