@@ -98,6 +98,8 @@ namespace UnityEngine
 				Debug.LogError("AddComponent: cannot add " + _type.FullName);
 				return null;
 			}
+			// a TextMesh requires its MeshRenderer (the engine adds it with it)
+			if (_type == typeof(TextMesh) && !m_components.Exists(x => x is MeshRenderer)) AddComponent(typeof(MeshRenderer));
 			Component c = (Component)Activator.CreateInstance(_type, true);
 			attach(c);
 			Placeholders.Fill(c);
