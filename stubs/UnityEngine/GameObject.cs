@@ -98,6 +98,8 @@ namespace UnityEngine
 				Debug.LogError("AddComponent: cannot add " + _type.FullName);
 				return null;
 			}
+			// a TextMesh requires its MeshRenderer (the engine adds it with it)
+			if (_type == typeof(TextMesh) && !m_components.Exists(x => x is MeshRenderer)) AddComponent(typeof(MeshRenderer));
 			Component c = (Component)Activator.CreateInstance(_type, true);
 			attach(c);
 			Placeholders.Fill(c);
@@ -621,9 +623,6 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>(new RefComparer());
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = cloneTree(srcGo, null, map, pairs);
-			foreach (object o in map.Values)
-			{
-			}
 			foreach (KeyValuePair<Component, Component> p in pairs)
 			{
 				if (p.Key is Transform) continue;
