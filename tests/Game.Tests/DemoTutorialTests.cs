@@ -22,7 +22,14 @@ public class DemoTutorialTests
 		for (int i = 0; i < 6000 && GameSession.Scene("ResultCanvas4") == null; i++)
 		{
 			BattlePlayer member = _bc.GetPlayerList().FirstOrDefault(p => p.IsLive() && !p.IsActed() && p.state == BattleActor.State.Idle);
-			if (i % 10 == 0 && member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
+			BattleTutorial tutorial = _bc.GetComponentInChildren<BattleTutorial>();
+			if (i % 10 == 0 && member != null && tutorial != null && !tutorial.CanFire() && Tutorial.Instance.IsFingerAnime())
+			{
+				// the guidance asks for the special attack: held, then flicked up
+				GameSession.Drag(EngineHost.PathOf(member.button.gameObject), 0, 200, 60);
+				_tapped.Add(-member.Param.Order);
+			}
+			else if (i % 10 == 0 && member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
 			string line = Shown();
 			if (line.Length > 0 && (_shown.Count == 0 || _shown.Last() != line)) _shown.Add(line);
 			EngineHost.Step(1);
@@ -53,7 +60,7 @@ public class DemoTutorialTests
 			Assert.Equal((int)TutorialStep.FIRST_BATTLE, session.Server.Player.Step);
 			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 			Assert.Equal(1, bc.Work.param.Tutorial);
-			Assert.Equal(new int[] { 2, 3 }, bc.Work.eParam.Rounds.Select(r => (int)r.Enemies[0].EnemyNo).ToArray());
+			Assert.Equal(new int[] { 2, 3, 1 }, bc.Work.eParam.Rounds.Select(r => (int)r.Enemies[0].EnemyNo).ToArray());
 
 			List<string> shown = new List<string>();
 			List<int> tapped = new List<int>();
@@ -61,11 +68,14 @@ public class DemoTutorialTests
 			BattleTests.throughResults();
 			GameSession.Until(() => GameSession.Scene("FieldMapArea") != null && Shown() == "Tap the quest office to take the next quest.");
 
-			// the guidance came in the order of the battle's steps, and the members it pointed out were the first tapped
+			// the guidance came in the order of the battle's steps (those that wait for no action pass at once), the members it pointed
+			// out were the first tapped, and its special attack was flicked
 			string[] steps = { "Tap the glowing character to attack.", "Now tap this one too.", "This gauge shows the team's HP.",
-				"Defeat every enemy to clear the round.", "Tap two characters one after the other to attack together." };
+				"Defeat every enemy to clear the round.", "Tap two characters one after the other to attack together.",
+				"A strong enemy appears.", "Hold the character then flick up to fire the special attack." };
 			Assert.Equal(steps, shown.Where(steps.Contains).Distinct().ToArray());
 			Assert.Equal(new int[] { 4, 3 }, tapped.Take(2).ToArray());
+			Assert.Contains(-4, tapped);
 			// the won quest moved the player on to the second battle's step, whose guidance the map shows
 			Assert.Equal("endQuest", session.Server.Commands.Last());
 			Assert.Equal((int)TutorialStep.SECOND_BATTLE, session.Server.Player.Step);

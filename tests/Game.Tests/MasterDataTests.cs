@@ -59,7 +59,7 @@ public class MasterDataTests
 
 		// a quest leads to its rounds and their enemies
 		List<RoundDetail> rounds = master.FindEntity<RoundEntity>().FindCollection("questNo == 1");
-		Assert.Equal(2, rounds.Count);
+		Assert.Equal(3, rounds.Count);
 		Assert.NotNull(master.FindEntity<EnemyEntity>().Find(rounds[0].EnemyNo1));
 
 		List<CardDetail> found = master.FindEntity<CardEntity>().FindCollection("itemNo > 3 , forceNo == 2");
