@@ -621,6 +621,9 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>(new RefComparer());
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = cloneTree(srcGo, null, map, pairs);
+			foreach (object o in map.Values)
+			{
+			}
 			foreach (KeyValuePair<Component, Component> p in pairs)
 			{
 				if (p.Key is Transform) continue;
