@@ -38,7 +38,7 @@ public class DemoTutorialTests
 	}
 
 	[Fact]
-	public void ANewPlayerIsGuidedThroughTheFirstBattleAndOnToTheNextStepsMap()
+	public void ANewPlayerIsGuidedThroughTheFirstBattleAndOnToTheSecond()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -80,6 +80,33 @@ public class DemoTutorialTests
 			Assert.Equal("endQuest", session.Server.Commands.Last());
 			Assert.Equal((int)TutorialStep.SECOND_BATTLE, session.Server.Player.Step);
 			Assert.Equal((int)TutorialStep.SECOND_BATTLE, PlayerParameterCache.GetStep());
+
+			// the second quest, at the quest office, each screen with its guidance: the episode, the quest, a helper, the team's go
+			EngineHost.Step(90);
+			GameSession.Tap("ModelRoot/Map/Location[3]");
+			GameSession.Until(() => Shown() == "Choose the episode.");
+			EngineHost.Step(60);
+			GameSession.Tap("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage");
+			GameSession.Until(() => Shown() == "Choose the quest.");
+			EngineHost.Step(60);
+			GameSession.Tap("EpisodeList/ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
+			GameSession.Until(() => Shown() == "Choose a helper.");
+			EngineHost.Step(60);
+			GameSession.Tap("Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase/HelperIcon(Clone)[1]/Button");
+			GameSession.Until(() => Shown() == "Start the quest.");
+			EngineHost.Step(60);
+			GameSession.Tap("Canvas/TeamSelect(Clone)/Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo");
+			// the quest's story before it, a line a tap, then the second battle with its guidance
+			GameSession.Until(() => Shown().Contains("Long ago in a small town..."));
+			foreach (string line in new string[] { "Hello there.", "Shall we go?", "Tap the glowing character to attack." })
+			{
+				// the next-page cursor: the scene waits for a tap
+				GameSession.Until(() => EngineHost.FindPath("DemoUICanvas(Clone)/Cursor") != null && EngineHost.FindPath("DemoUICanvas(Clone)/Cursor").activeInHierarchy);
+				GameSession.Tap("DemoCanvas");
+				GameSession.Until(() => Shown().Contains(line), 3000);
+			}
+			Assert.Equal(2, GameSession.Scene("BattleController").GetComponent<BattleController>().Work.param.Tutorial);
+			Assert.Equal("startQuest", session.Server.Commands.Last());
 		}
 	}
 
