@@ -513,20 +513,22 @@ namespace GameServer
 				rounds.Add( new Dictionary< string, object > { { "enemyData", enemies } } );
 			}
 			// 6枠: チームの1～5番(空きは itemNo 0)と、6番目にヘルパー(シリアルを負にして印にする)。
+			// チュートリアル中(ステップ1000未満)はヘルパーが3番目(位置2)の席に入る: チュートリアルのバトル(BattleTutorial)はそこを案内する。
+			int helperAt = c.Player.Step < 1000 ? 2 : 5;
 			List< object > members = new List< object >();
-			for( int slot = 1; slot <= 5; slot++ )
+			for( int slot = 1; slot <= 6; slot++ )
 			{
 				Dictionary< string, object > member = ( ( List< object > )team[ "cards" ] ).Cast< Dictionary< string, object > >().FirstOrDefault( m => Json.Long( m, "slotNo" ) == slot );
-				ServerCard card = member != null ? c.Player.FindCard( Json.Long( member, "cardSerial" ) ) : null;
+				ServerCard card = member != null && slot <= 5 ? c.Player.FindCard( Json.Long( member, "cardSerial" ) ) : null;
 				members.Add( card != null ? card.ToBattleJson() : new Dictionary< string, object > { { "cardSerial", 0 }, { "itemNo", 0 } } );
 			}
 			Dictionary< string, object > helper = c.Dict( "helper" ) ?? new Dictionary< string, object >();
-			members.Add( Json.Long( helper, "itemNo" ) <= 0 ? new Dictionary< string, object > { { "cardSerial", 0 }, { "itemNo", 0 } } : new Dictionary< string, object > {
+			members[ helperAt ] = Json.Long( helper, "itemNo" ) <= 0 ? members[ helperAt ] : new Dictionary< string, object > {
 				{ "cardSerial", -Math.Max( 1, Math.Abs( Json.Long( helper, "cardSerial" ) ) ) }, { "itemNo", Json.Long( helper, "itemNo" ) }, { "cardLevel", Json.Long( helper, "cardLevel" ) },
 				{ "attack", Json.Long( helper, "attack" ) + Json.Long( helper, "limitbreakAttack" ) }, { "hp", Json.Long( helper, "hp" ) + Json.Long( helper, "limitbreakHp" ) }, { "recover", Json.Long( helper, "recover" ) + Json.Long( helper, "limitbreakRecover" ) },
 				{ "styleNo1", Json.Long( helper, "style1No" ) }, { "styleLevel1", Json.Long( helper, "style1Lv" ) }, { "styleNo2", Json.Long( helper, "style2No" ) }, { "styleLevel2", Json.Long( helper, "style2Lv" ) },
 				{ "specialAttackLevel", Json.Long( helper, "specialAttackLevel" ) }, { "dropPoint", 0 },
-			} );
+			};
 			return new Dictionary< string, object > {
 				{ "battleNo", c.Player.BattleNo }, { "roundData", rounds }, { "teamParam", new Dictionary< string, object > { { "cards", members } } }, { "player", c.Player.PlayerJson() },
 			};
