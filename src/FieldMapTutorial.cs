@@ -78,6 +78,8 @@ public class FieldMapTutorial : MonoBehaviour
 					SingletonBehaviour< Tutorial >.Instance.DeleteFingerAnime();
 					SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.SET_TEAM, Tutorial.DEMO_NAVI_NAME_NO.SET_TEAM_MAP);
 				}
+				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.CHARA_PRESENT) )
+				{ SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.PRESENT, Tutorial.DEMO_NAVI_NAME_NO.PRESENT_MAP); }
 				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.ASSETS_DOWNLOAD) )
 				{ SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.GACHA, Tutorial.DEMO_NAVI_NAME_NO.ASSET_DOWNLOAD_MAP); }
 				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.THIRD_BATTLE) )
@@ -106,7 +108,6 @@ public class FieldMapTutorial : MonoBehaviour
 		if( SingletonBehaviour< MapTouchAgent >.Instance.IsStop() == true && SingletonBehaviour< Tutorial >.Instance.IsNaviFadeoutEndDemo() == true )
 		{
 			if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep( TutorialStep.SET_TEAM ) ||
-				SingletonBehaviour< Tutorial >.Instance.IsTutorialStep( TutorialStep.CHARA_PRESENT ) ||
 				SingletonBehaviour< Tutorial >.Instance.IsTutorialStep( TutorialStep.GACHA ) ||
 				SingletonBehaviour< Tutorial >.Instance.IsTutorialStep( TutorialStep.ASSETS_DOWNLOAD ) ||
 				SingletonBehaviour< Tutorial >.Instance.IsTutorialStep( TutorialStep.MISSION ) ||
