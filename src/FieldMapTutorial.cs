@@ -80,6 +80,8 @@ public class FieldMapTutorial : MonoBehaviour
 				}
 				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.CHARA_PRESENT) )
 				{ SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.PRESENT, Tutorial.DEMO_NAVI_NAME_NO.PRESENT_MAP); }
+				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.GACHA) )
+				{ SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.GACHA, Tutorial.DEMO_NAVI_NAME_NO.GACHA_MAP); }
 				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.ASSETS_DOWNLOAD) )
 				{ SingletonBehaviour< Tutorial >.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.GACHA, Tutorial.DEMO_NAVI_NAME_NO.ASSET_DOWNLOAD_MAP); }
 				else if( SingletonBehaviour< Tutorial >.Instance.IsTutorialStep(TutorialStep.THIRD_BATTLE) )
