@@ -29,6 +29,14 @@ public class DemoTutorialTests
 				GameSession.Drag(EngineHost.PathOf(member.button.gameObject), 0, 200, 60);
 				_tapped.Add(-member.Param.Order);
 			}
+			else if (i % 10 == 0 && tutorial != null && Tutorial.Instance.IsFingerAnime() && _bc.Work.FeverMode == BcWork.FEVER_MODE.NON && _bc.statusUI.GetFeverActiveSpriteStudio().gameObject.activeInHierarchy)
+			{
+				// the guidance points at the fever button: a press at its text part's screen point
+				Rect text = _bc.statusUI.GetFeverActiveSpriteStudio().GetPartsRect("text");
+				float rate = 1024f / Screen.height;
+				EngineHost.Press((text.x + text.width / 2 + 384 - (768 - Screen.width * rate) / 2) / rate, (text.y + text.height / 2 + 512) / rate);
+				_tapped.Add(100);
+			}
 			else if (i % 10 == 0 && member != null && GameSession.Tap(member.button.gameObject) && _shown.Count > 0) _tapped.Add(member.Param.Order);
 			string line = Shown();
 			if (line.Length > 0 && (_shown.Count == 0 || _shown.Last() != line)) _shown.Add(line);
@@ -38,7 +46,7 @@ public class DemoTutorialTests
 	}
 
 	[Fact]
-	public void ANewPlayerIsGuidedThroughTheFirstBattleAndOnToTheSecond()
+	public void ANewPlayerIsGuidedThroughTwoBattlesTheTeamAndThePresentOnToTheThirdBattle()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -105,8 +113,44 @@ public class DemoTutorialTests
 				GameSession.Tap("DemoCanvas");
 				GameSession.Until(() => Shown().Contains(line), 3000);
 			}
-			Assert.Equal(2, GameSession.Scene("BattleController").GetComponent<BattleController>().Work.param.Tutorial);
+			bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			Assert.Equal(2, bc.Work.param.Tutorial);
 			Assert.Equal("startQuest", session.Server.Commands.Last());
+
+			// the second battle: the helper in the third seat, guided after the two of the first; the fever button pressed
+			tapped.Clear();
+			play(bc, shown, tapped);
+			Assert.Equal(new int[] { 4, 3, 2, 100 }, tapped.Take(4).ToArray());
+			BattleTests.throughResults();
+			Assert.Equal((int)TutorialStep.SET_TEAM, session.Server.Player.Step);
+			// the team: from the menu, the second place, the character the guidance unlocks, set
+			GameSession.Until(() => GameSession.AlertText() != null);
+			GameSession.TapAlert();
+			GameSession.Until(() => Shown() == "Open the team screen.");
+			GameSession.Tap("Canvas/MOUI(Clone)/MenuButton");
+			EngineHost.Step(30);
+			GameSession.Tap("Canvas/MOUI(Clone)/Icons/SetTeam");
+			GameSession.Until(() => Shown() == "Choose the place to set a character.");
+			EngineHost.Step(100);
+			GameSession.Tap("Canvas/SetTeam(Clone)/Window/SetTeamBase/TeamObject(Clone)[1]/TeamBase/CharaImage(Clone)[2]/BrankImage");
+			GameSession.Until(() => Shown() == "Choose the character to set.");
+			EngineHost.Step(100);
+			CharaFrame chara = GameObject.Find("SetTeamMember(Clone)").GetComponentsInChildren<CharaFrame>().First(f => f.Serial == session.Server.Player.Cards[3].Serial);
+			GameSession.Tap(chara.gameObject, "");
+			GameSession.Until(() => Shown() == "The team is set.");
+			EngineHost.Step(100);
+			GameSession.Tap("Canvas/SetTeam(Clone)/Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo");
+			GameSession.Until(() => GameSession.AlertText() != null);
+			GameSession.TapAlert();
+			// the present on the map, then the third battle's guidance
+			GameSession.Until(() => Shown() == "A present is on the map: tap it to receive it.");
+			Assert.Equal((int)TutorialStep.CHARA_PRESENT, session.Server.Player.Step);
+			EngineHost.Step(200);
+			GameSession.Tap("ModelRoot/Map/CharaRoot[1]");
+			GameSession.Until(() => GameSession.AlertText() != null);
+			GameSession.TapAlert();
+			GameSession.Until(() => Shown() == "Tap the battle sign to take the next quest.");
+			Assert.Equal((int)TutorialStep.THIRD_BATTLE, session.Server.Player.Step);
 		}
 	}
 
