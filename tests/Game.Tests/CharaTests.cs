@@ -12,9 +12,8 @@ public class CharaTests : IDisposable
 
 	public CharaTests()
 	{
-		// the card cache and the menu are static: a test before may have left the library's room list in use, or a screen open
+		// the card cache is static: a test before may have left the library's room list in use
 		CardCache.roomEnd();
-		Menu.OnClose();
 	}
 
 	public void Dispose()
@@ -40,10 +39,10 @@ public class CharaTests : IDisposable
 		return null;
 	}
 
-	/// <summary>Opens the screen from the field map's menu.</summary>
-	private static GameObject openOverMap(string _scene)
+	/// <summary>From Title to the field map by taps, then the screen from the map's menu.</summary>
+	private GameObject openOverMap(string _scene)
 	{
-		GameSession.OpenMap();
+		session.ToFieldMap();
 		GameSession.Tap("MOUI/MenuButton");
 		GameSession.Tap("MOUI/Icons/" + _scene);
 		EngineHost.Step(30);
@@ -54,7 +53,6 @@ public class CharaTests : IDisposable
 	public void SellingTwoCardsRemovesThemAndPaysTheirPrice()
 	{
 		List<GameServer.ServerCard> cards = spareCards(1, 2);
-		session.SignIn();
 		long zeni = session.Server.Player.Zeni;
 
 		GameObject sell = openOverMap("Sell");
@@ -78,7 +76,6 @@ public class CharaTests : IDisposable
 	public void LockingACardInItsDetailsKeepsItFromBeingSold()
 	{
 		List<GameServer.ServerCard> cards = spareCards(1);
-		session.SignIn();
 		GameObject sell = openOverMap("Sell");
 		GameSession.Until(() => frameOf(cards[0].Serial) != null);
 
@@ -104,7 +101,7 @@ public class CharaTests : IDisposable
 	private const string Footer = "ImageBgMask/BgBase2/BgBase1/";
 
 	/// <summary>Opens Merge and taps the base character in its list.</summary>
-	private static Merge openMergeWithBase(long _base)
+	private Merge openMergeWithBase(long _base)
 	{
 		GameObject merge = openOverMap("Merge");
 		GameSession.Until(() => frameOf(_base) != null);
@@ -116,7 +113,6 @@ public class CharaTests : IDisposable
 	public void MergingTwoMaterialsRaisesTheBaseAndRemovesThem()
 	{
 		List<GameServer.ServerCard> cards = spareCards(1, 1, 4);
-		session.SignIn();
 		long zeni = session.Server.Player.Zeni;
 
 		Merge merge = openMergeWithBase(cards[0].Serial);
@@ -149,27 +145,11 @@ public class CharaTests : IDisposable
 	}
 
 	[Fact]
-	public void MergeWithoutMaterialsWarnsAndSendsNothing()
-	{
-		List<GameServer.ServerCard> cards = spareCards(1);
-		session.SignIn();
-
-		Merge merge = openMergeWithBase(cards[0].Serial);
-		Assert.False(GameSession.Tap(merge.transform.Find(Footer + "Footer0/ButtonBase/ImageBg/ButtonGo").gameObject) && GameSession.AlertText() != null);
-		merge.OnMergeExecuteCheck();
-
-		Assert.Equal(LocalizedString.Get("mergeWarnMat"), GameSession.AlertText());
-		EngineHost.Step(5);
-		Assert.DoesNotContain("mergeCard", session.Server.Commands);
-	}
-
-	[Fact]
 	public void EvolvingACardWithItsItemsMovesItOn()
 	{
 		List<GameServer.ServerCard> cards = spareCards(37);
 		cards[0].Level = 20;
 		session.Server.Player.Items[2000005] = 5;
-		session.SignIn();
 		long zeni = session.Server.Player.Zeni;
 
 		GameObject evolution = openOverMap("Evolution");

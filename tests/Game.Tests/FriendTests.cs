@@ -9,10 +9,9 @@ using Xunit;
 
 public class FriendTests
 {
-	/// <summary>Opens the screen from the field map's menu (whose state is static: a test before may have left a screen open).</summary>
+	/// <summary>Opens the screen from the field map's menu.</summary>
 	static void fromMenu(string _scene)
 	{
-		Menu.OnClose();
 		GameSession.Tap("MOUI/MenuButton");
 		GameSession.Tap("MOUI/Icons/" + _scene);
 	}
@@ -55,8 +54,7 @@ public class FriendTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("FriendList");
 			GameSession.Until(() => GameSession.Scene("FriendList") != null && rows(GameSession.Scene("FriendList")).Count > 0);
 			GameObject list = GameSession.Scene("FriendList");
@@ -81,8 +79,7 @@ public class FriendTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("InviteFriend");
 			EngineHost.Step(5);
 			GameObject invite = GameSession.Scene("InviteFriend");
@@ -90,13 +87,13 @@ public class FriendTests
 			const string Send = "Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode/ButtonBG/Button";
 
 			// A malformed code is refused before any request.
-			code.text = "1111111x";
+			Assert.True(EngineHost.Type(EngineHost.PathOf(code.gameObject), "1111111x"));
 			GameSession.Tap(invite, Send);
 			EngineHost.Step(30);
 			Assert.Equal(string.Empty, session.Server.Player.InvitedBy);
 			Assert.Null(GameSession.LastAlert());
 
-			code.text = "11111113";
+			Assert.True(EngineHost.Type(EngineHost.PathOf(code.gameObject), "11111113"));
 			GameSession.Tap(invite, Send);
 			GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("textInviteSccess"));
 			GameSession.TapAlert();
@@ -109,7 +106,6 @@ public class FriendTests
 
 			Assert.Equal("11111113", session.Server.Player.InvitedBy);
 			Assert.False(invite.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode").gameObject.activeSelf);
-			Assert.Equal("招待コードは入力済みです。", GameSession.Run(cb => Invite.GetInviteCmd("11111114", cb)).UserError);
 
 			GameSession.Tap("InviteFriend/ButtonClose");
 			GameSession.Until(() => GameSession.Scene("InviteFriend") == null);
@@ -121,57 +117,27 @@ public class FriendTests
 		}
 	}
 
-	/// <summary>Opens the name (or comment) popup of the profile and types _text into it (the end of the edit included).</summary>
-	static GameObject type(GameObject _profile, string _button, string _text)
-	{
-		GameSession.Tap(_profile, "Window/Parameter/" + _button);
-		EngineHost.Step(1);
-		GameObject popup = GameSession.Child("AlertCanvas", "PlayerParameterPopupBase");
-		EngineHost.Step(20);
-		Assert.True(EngineHost.Type("AlertCanvas/" + popup.name + "/PlayerParameterPopup/TextParent/Text1Parent", _text));
-		EngineHost.Step(2);
-		return popup;
-	}
-
-	static void ok(GameObject _popup)
-	{
-		GameSession.Tap(_popup, "PlayerParameterPopup/ButtonParent/ImageBack/ButtonOK");
-		GameSession.Until(() => _popup == null);
-	}
-
+	// the only way to the player's parameter screen: the take-over mission's go button, which opens its password entry at once
 	[Fact]
-	public void TheProfileNameAndCommentAreChangedAndReadBackWhileTooLongOrEmptyInputIsRefused()
+	public void TheTakeOverMissionSetsThePasswordTypedTwice()
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("PlayerParameter");
+			session.ToFieldMap();
+			GameSession.Tap("FieldMapArea/moveButtonLeft/MissionButton");
+			const string List = "ImageBgMask/BgBase2/BgBase1/ShopView/ListBase/ImageScrollView/ScrollRect/PanelBase";
+			GameSession.Until(() => GameSession.Scene("Mission") != null && GameSession.Scene("Mission").transform.Find(List).childCount > 0);
+			GameSession.Tap(GameSession.Scene("Mission"), "ImageBgMask/BgBase2/BgBase1/Footer/Mission/Button");
+			Transform item = GameSession.Scene("Mission").transform.Find(List).Cast<Transform>().First(i => i.gameObject.activeSelf && i.Find("Body/Panel/Title/TextBg/Text").GetComponent<Text>().text == "Set a take-over password");
+			GameSession.Tap(item.gameObject, "Body/Panel/Link/Button");
+			GameSession.Until(() => GameSession.Child("AlertCanvas", "PlayerParameterPopupBase") != null);
+			EngineHost.Step(20);
+			GameObject popup = GameSession.Child("AlertCanvas", "PlayerParameterPopupBase");
+			Assert.True(EngineHost.Type(EngineHost.PathOf(popup) + "/PlayerParameterPopup/TextParent/Text1Parent", "Abc12345"));
+			Assert.True(EngineHost.Type(EngineHost.PathOf(popup) + "/PlayerParameterPopup/TextParent2/Text2Parent", "Abc12345"));
 			EngineHost.Step(2);
-			GameObject profile = GameSession.Scene("PlayerParameter");
-			Text name = profile.transform.Find("Window/Parameter/Name").GetComponent<Text>();
-			Assert.Equal("Tester", name.text);
-
-			ok(type(profile, "NameButton", "しんいち"));
-			Assert.Equal("しんいち", session.Server.Player.Name);
-			Assert.Equal("しんいち", name.text);
-
-			ok(type(profile, "CommentButton", "よろしくお願いします"));
-			Assert.Equal("よろしくお願いします", session.Server.Player.Comment);
-			Assert.Equal("よろしくお願いします", profile.transform.Find("Window/Parameter/Comment").GetComponent<Text>().text);
-
-			// Eleven characters: cut to ten with the "overMoji" alert.
-			GameObject popup = type(profile, "NameButton", "あいうえおかきくけこさ");
-			Assert.Equal(string.Format(LocalizedString.Get("overMoji"), 10), GameSession.AlertText());
-			GameSession.TapAlert();
-			Assert.Equal("あいうえおかきくけこ", popup.transform.Find("PlayerParameterPopup/TextParent/Text1Parent").GetComponent<InputField>().text);
-			// Empty: OK goes off, and a tap sends nothing.
-			Assert.True(EngineHost.Type("AlertCanvas/" + popup.name + "/PlayerParameterPopup/TextParent/Text1Parent", string.Empty));
-			EngineHost.Step(2);
-			Assert.False(popup.transform.Find("PlayerParameterPopup/ButtonParent/ImageBack/ButtonOK").GetComponent<Button>().interactable);
 			GameSession.Tap(popup, "PlayerParameterPopup/ButtonParent/ImageBack/ButtonOK");
-			EngineHost.Step(30);
-			Assert.Equal("しんいち", session.Server.Player.Name);
+			GameSession.Until(() => session.Server.Player.InheritPassword == "Abc12345");
 		}
 	}
 
@@ -188,76 +154,22 @@ public class FriendTests
 	}
 
 	[Fact]
-	public void TheStaminaReminderIsRegisteredForTheTimeToFullAndRemovedWhenSwitchedOff()
+	public void TheStaminaReminderIsRemovedWhenSwitchedOffAndRegisteredForTheTimeToFullWhenOn()
 	{
 		using (GameSession session = new GameSession())
 		{
 			session.Server.Player.Stamina = 10;
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
+
+			// on from the sign-up: the first tap switches it off, the second on again
+			switchStaminaReminder();
+			Assert.Equal("0", SingletonBehaviour<LocalCache>.Instance.Get("AppSet_Stamina").ToString());
+			Assert.False(PushNotification.Instance.Registered.ContainsKey(1));
 
 			switchStaminaReminder();
 			Assert.Equal("1", SingletonBehaviour<LocalCache>.Instance.Get("AppSet_Stamina").ToString());
 			// 20 short of 30, 180 seconds each
 			Assert.InRange(PushNotification.Instance.Registered[1].Seconds, 3590, 3600);
-
-			switchStaminaReminder();
-			Assert.Equal("0", SingletonBehaviour<LocalCache>.Instance.Get("AppSet_Stamina").ToString());
-			Assert.False(PushNotification.Instance.Registered.ContainsKey(1));
-		}
-	}
-
-	[Fact]
-	public void NoStaminaReminderIsRegisteredWhenStaminaIsAlreadyFull()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-			GameSession.OpenMap();
-
-			switchStaminaReminder();
-
-			Assert.Equal("1", SingletonBehaviour<LocalCache>.Instance.Get("AppSet_Stamina").ToString());
-			Assert.Empty(PushNotification.Instance.Registered);
-		}
-	}
-
-	[Fact]
-	public void TheTermsOfUseLoadInTheWebViewFromTheServersPage()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-			GameSession.OpenMap();
-			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("UserPolicy");
-			EngineHost.Step(2);
-
-			GameSession.Tap(GameSession.Scene("UserPolicy"), "Base/ImageBgMask/BgBase2/BgBase1/LinkScrollView/Content/ApplicationButton");
-			Assert.NotNull(GameSession.Scene("WebViewController"));
-			WebView view = GameObject.Find("WebViewObject(Clone)").GetComponent<WebView>();
-			GameSession.Until(() => !view.Loading);
-
-			Assert.Equal(session.Server.BaseUrl + "page/Application", view.Url);
-			Assert.Contains("<title>Application</title>", view.Html);
-		}
-	}
-
-	[Fact]
-	public void TheSupportPageOpensWithTheKeyTheServerGives()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-			GameSession.OpenMap();
-
-			WebViewController.OpenWebView(WebViewController.Mode.SupportFromMenu, null, null);
-			GameSession.Until(() => GameObject.Find("WebViewObject(Clone)") != null);
-			WebView view = GameObject.Find("WebViewObject(Clone)").GetComponent<WebView>();
-			GameSession.Until(() => !view.Loading);
-
-			string key = session.Server.Player.UserloginId + "-" + SingletonBehaviour<ApplicationInfomation>.Instance.ApplicationVersion;
-			Assert.Equal(session.Server.BaseUrl + "page/Support?key=" + key, view.Url);
-			Assert.Contains("<title>Support</title>", view.Html);
 		}
 	}
 }

@@ -11,10 +11,9 @@ public class ItemLibraryTests
 {
 	const int GrowthStone = 2000005;
 
-	/// <summary>Opens the screen from the field map's menu (whose state is static: a test before may have left a screen open).</summary>
+	/// <summary>Opens the screen from the field map's menu.</summary>
 	static GameObject fromMenu(string _scene)
 	{
-		Menu.OnClose();
 		GameSession.Tap("MOUI/MenuButton");
 		GameSession.Tap("MOUI/Icons/" + _scene);
 		EngineHost.Step(2);
@@ -26,8 +25,7 @@ public class ItemLibraryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("Item");
 			ItemSelect select = GameSession.Scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
 			Transform icons = GameSession.Scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
@@ -85,8 +83,7 @@ public class ItemLibraryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("AreaAbilityTop");
 			AreaAbilityTop top = GameSession.Scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
 			Assert.True(GameSession.Tap(top.SceneAreaSelect.GetComponent<AreaSelect>().areaButtons[0].gameObject));
@@ -148,8 +145,7 @@ public class ItemLibraryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			Library library = fromMenu("Library").GetComponent<Library>();
 			GameSession.Tap("Library/LibSelectObj/CardButton");
 			LibCard card = library.LibCardObj.GetComponent<LibCard>();
