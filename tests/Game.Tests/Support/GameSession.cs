@@ -203,22 +203,6 @@ public sealed class GameSession : IDisposable
 		Tap(EngineHost.PathOf(alert) + (_yes ? "/ImageBg/ButtonParent/ImageYesBack/ButtonYes" : "/ImageBg/ButtonParent/ImageNoBack/ButtonNo"));
 	}
 
-	/// <summary>The field map as the start-up leaves it (FieldMap and its start area): the screens opened from the map run over it.</summary>
-	public static FieldMapArea OpenMap()
-	{
-		// a player past the tutorial (during it, the map's tutorial part locks the buttons)
-		if (PlayerParameterCache.GetStep() < (int)TutorialStep.END) Assert.False(Run(cb => User.SetStep((int)TutorialStep.END, cb)).IsFailed);
-		SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap").GetComponent<FieldMap>().MoveRequestStartArea();
-		Until(() => SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea") != null);
-		// the map's opening notices (e.g. the shrine battle unlocked) wait for their alert's yes, as FieldMapTests' opening does
-		for (int i = 0; i < 120; i++)
-		{
-			if (CommonAlert.CheckEnable()) EngineHost.Tap("AlertCanvas/Alert/ImageBg/ButtonParent/ImageYesBack/ButtonYes");
-			EngineHost.Step(1);
-		}
-		return SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMapArea").GetComponent<FieldMapArea>();
-	}
-
 	/// <summary>Taps the object at _path under _root as the input system does (EngineHost.Tap). An empty _path taps _root.
 	/// Fails when the object is not there.</summary>
 	public static void Tap(GameObject _root, string _path)
