@@ -176,10 +176,10 @@ public class BattleTests
 			Assert.Same(GameSession.Scene("BattleStatusUICanvas").GetComponent<BattleStatusController>(), bc.statusUI);
 			Assert.True(BattleWork.IsSaveDataExists());
 
-			// pause menu, retire, and its confirmation
-			bc.statusUI.OpenMenuDialog();
+			// the pause button, the menu's retire, and its confirmation
+			GameSession.Tap("UpperBattleUICanvas/MenuOpenButton");
 			EngineHost.Step(5);
-			bc.statusUI.GetMenuDialog().RetireButtonCallback();
+			GameSession.Tap(bc.statusUI.GetMenuDialog().gameObject, "Back/RetireButton");
 			GameSession.Until(() => GameSession.Scene("ContinueReconfirmationPopup") != null);
 			EngineHost.Step(5);
 			GameSession.Tap(GameSession.Scene("ContinueReconfirmationPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");

@@ -64,18 +64,6 @@ public class GachaTests : IDisposable
 	}
 
 	[Fact]
-	public void TooFewGemsShowsTheAlertAndSendsNothing()
-	{
-		session.Server.Player.FreeGem = 2;
-
-		tapSingleDraw(session);
-
-		Assert.Equal("Gem" + LocalizedString.Get("doGachaNoJem"), GameSession.AlertText());
-		Assert.DoesNotContain("doGacha", session.Server.Commands);
-		Assert.Equal(2, session.Server.Player.FreeGem);
-	}
-
-	[Fact]
 	public void TheCardListShowsTheCardsTheServerLists()
 	{
 		GameObject gacha = openGacha(session);

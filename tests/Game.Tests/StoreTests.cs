@@ -25,6 +25,7 @@ public class StoreTests : IDisposable
 		EngineHost.Step(30);
 		GameSession.Tap("Gacha/Window/ImageBgMask/BgBase2/BgBase1/GachaBase/GachaPageMask/GachaPageImage(Clone)/DoGachaImage/ImageBg1/ButtonGo");
 		GameSession.Until(() => GameSession.AlertText() != null && GameSession.AlertText().EndsWith(LocalizedString.Get("doGachaNoJem")));
+		Assert.DoesNotContain("doGacha", session.Server.Commands);
 		GameSession.TapAlert();
 		GameSession.Until(() => GameSession.Scene("Store") != null && GameSession.Scene("Store").transform.Find(ItemPath) != null);
 		EngineHost.Step(5);
