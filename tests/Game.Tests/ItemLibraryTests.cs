@@ -52,31 +52,6 @@ public class ItemLibraryTests
 		}
 	}
 
-	[Fact]
-	public void AnAreaAbilityIsUnlockedWithItemsAndZeniAndRefusedWhenTheItemsAreShort()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb)).IsFailed);
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb)).IsFailed);
-
-			// 1 + 2 stones and 500 + 1000 zeni spent, on the server and in the caches
-			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
-			Assert.Equal(2, ItemCache.Find(GrowthStone).ItemCnt);
-			Assert.Equal(8500, PlayerParameterCache.GetZeni());
-			Assert.Equal(new List<long> { 1, 2 }, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(Convert.ToInt64));
-
-			// the third needs 3 stones
-			RequestParameter refused = GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(3, cb));
-			Assert.True(refused.IsFailed);
-			Assert.Equal("素材が足りません。", refused.UserError);
-			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
-			Assert.Equal(8500, session.Server.Player.Zeni);
-		}
-	}
-
 	// the area-ability screen: an area chosen, its first (locked) ability tapped and its unlock confirmed
 	[Fact]
 	public void AnAreaAbilityIsUnlockedFromTheAreaAbilityScreen()
@@ -105,27 +80,6 @@ public class ItemLibraryTests
 			Assert.Contains(1L, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(Convert.ToInt64));
 			// unlocked: it can be set once the area has the fame points it costs
 			Assert.Equal(AAIcon.LockStatus.OFF_NOTPOINT, icon.NowLockStatus);
-		}
-	}
-
-	[Fact]
-	public void TheChosenAreaAbilitiesGiveTheAreasForcesTheirShareOfTheBonus()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb));
-			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb));
-			session.Server.Player.FamePnt[1] = 2;
-
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.SetAreaAbility(1, new List<int> { 1, 2 }, cb)).IsFailed);
-			Assert.False(GameSession.Run(cb => User.GetUserData(cb)).IsFailed);
-
-			// as a battle builds it: attack +5 and +10 in area 1, whose forces 1, 2, 3 get 50%, 30%, 20% (rounded up)
-			global::AreaAbility bonus = global::AreaAbility.Create(AreaAbilityCache.AreaAbilitySetList().ToArray());
-			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
-			Assert.Equal(0, bonus.GetHpUp(1));
-			Assert.Equal(0, bonus.GetAttackUp(0));
 		}
 	}
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -51,6 +51,52 @@ public class ServerRuleTests
 
 			Assert.Equal(new[] { 1 + preview.Style1LvUpCount, 1 + preview.Style2LvUpCount }, new[] { player.Cards[0].Style1Lv, player.Cards[0].Style2Lv });
 			Assert.Equal(new[] { 3, 3 }, new[] { player.Cards[0].Style1Lv, player.Cards[0].Style2Lv });
+		}
+	}
+
+	[Fact]
+	public void AnAreaAbilityIsUnlockedWithItemsAndZeniAndRefusedWhenTheItemsAreShort()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb)).IsFailed);
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb)).IsFailed);
+
+			// 1 + 2 stones and 500 + 1000 zeni spent, on the server and in the caches
+			Assert.Equal(2, session.Server.Player.Items[2000005]);
+			Assert.Equal(2, ItemCache.Find(2000005).ItemCnt);
+			Assert.Equal(8500, PlayerParameterCache.GetZeni());
+			Assert.Equal(new List<long> { 1, 2 }, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(System.Convert.ToInt64));
+
+			// the third needs 3 stones
+			PRIROVEL.Engine.RequestParameter refused = GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(3, cb));
+			Assert.True(refused.IsFailed);
+			Assert.Equal("素材が足りません。", refused.UserError);
+			Assert.Equal(2, session.Server.Player.Items[2000005]);
+			Assert.Equal(8500, session.Server.Player.Zeni);
+		}
+	}
+
+	[Fact]
+	public void TheChosenAreaAbilitiesGiveTheAreasForcesTheirShareOfTheBonus()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb));
+			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb));
+			session.Server.Player.FamePnt[1] = 2;
+
+			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.SetAreaAbility(1, new List<int> { 1, 2 }, cb)).IsFailed);
+			Assert.False(GameSession.Run(cb => GameRequest.User.GetUserData(cb)).IsFailed);
+
+			// as a battle builds it: attack +5 and +10 in area 1, whose forces 1, 2, 3 get 50%, 30%, 20% (rounded up)
+			global::AreaAbility bonus = global::AreaAbility.Create(AreaAbilityCache.AreaAbilitySetList().ToArray());
+			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
+			Assert.Equal(0, bonus.GetHpUp(1));
+			Assert.Equal(0, bonus.GetAttackUp(0));
 		}
 	}
 }
