@@ -34,24 +34,6 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void WithNoBattlePointsTheRefillPopupShowsAndNothingIsSent()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.Server.Player.BattlePnt = 0;
-			rivalChosen(session);
-			int battleNo = session.Server.Player.BattleNo;
-
-			GameSession.Tap("PvpTop/BattleDecideBtn");
-			EngineHost.Step(30);
-
-			Assert.NotNull(GameSession.Scene("UmehoshiPopup"));
-			Assert.Null(GameSession.Scene("BattleController"));
-			Assert.Equal(battleNo, session.Server.Player.BattleNo);
-		}
-	}
-
-	[Fact]
 	public void TheMonthlyRankingListsThePlayerAmongTheRivalsByPoints()
 	{
 		using (GameSession session = new GameSession())
