@@ -73,4 +73,31 @@ public class StoreTests : IDisposable
 		GameSession.TapAlert();
 		Assert.False(UmehoshiPopup.isShowing);
 	}
+	[Fact]
+	public void ExchangingGemsForZeniFromTheNewsMovesBothBalances()
+	{
+		session.ToFieldMap();
+		long gems = session.Server.Player.FreeGem;
+		long zeni = session.Server.Player.Zeni;
+		// the notice that links to the gem services, its "Get zeni" row (fifth in the rows' order)
+		GameSession.Tap("FieldMapArea/moveButtonLeft/NewsButton");
+		EngineHost.Step(60);
+		GameSession.Tap("NewsFrame/News/ImageBgMask/BgBase2/BgBase1/NewsScrollView/Content/NewsDetail(Clone)[8]/LinkButton");
+		GameSession.Until(() => GameSession.Scene("Umehoshi") != null);
+		EngineHost.Step(60);
+		GameSession.Tap("Umehoshi/ImageBgMask/BgBase2/BgBase1/ShopView/ListBase/ImageScrollView/ScrollRect/PanelBase/Child4/ButtonBg/Button");
+		GameSession.Until(() => GameSession.Scene("StoreZeni") != null);
+		EngineHost.Step(5);
+		GameObject store = GameSession.Scene("StoreZeni");
+		Assert.Equal("50,000ゼニ", store.transform.Find("ImageBgMask/BgBase2/BgBase1/ImageScrollView/ScrollStoreRect/PanelStoreBase/storeItem.1/ImageTitleFrame/TextNumTitle").GetComponent<Text>().text);
+		GameSession.Tap(store, "ImageBgMask/BgBase2/BgBase1/ImageScrollView/ScrollStoreRect/PanelStoreBase/storeItem.1/ButtonFrame/ImageButtonBg/Button");
+		GameSession.Until(() => UmehoshiPopup.isShowing && GameSession.Scene("UmehoshiPopup") != null);
+		EngineHost.Step(3);
+		GameSession.Tap(GameSession.Scene("UmehoshiPopup"), "ImageBg/ButtonParent/ImageYesBack/ButtonYes");
+		GameSession.Until(() => PlayerParameterCache.GetZeni() != zeni);
+
+		Assert.Equal(zeni + 50000, session.Server.Player.Zeni);
+		Assert.Equal(gems - 5, session.Server.Player.FreeGem);
+		Assert.Equal(gems - 5, PlayerParameterCache.GetTotalGem());
+	}
 }
