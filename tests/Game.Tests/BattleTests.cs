@@ -127,14 +127,13 @@ public class BattleTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			// a weak team (and helpers): no attack and 1 HP each
-			foreach (GameServer.ServerCard card in session.Server.Player.Cards.Concat(session.Server.Player.Others.SelectMany(o => o.Team)))
-			{
-				card.Attack = 0;
-				card.Hp = 1;
-			}
+			// the new player's team against quest 5's strong enemy, its icon the second at location 1
+			session.Server.Player.Quests[5] = 0;
 			long gems = session.Server.Player.FreeGem;
-			BattleController bc = start(session);
+			QuestTests.DecideFirstQuest(session, 1, 2);
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
+			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
+			Assert.Equal(5, bc.Work.GetQuestNo());
 
 			// lost: the continue for gems
 			fight(bc, () => GameSession.Scene("UmehoshiPopup") != null);
@@ -157,7 +156,7 @@ public class BattleTests
 			GameSession.Until(() => session.Server.Commands.Contains("endQuest"));
 
 			throughResults();
-			Assert.Equal(0, session.Server.Player.Quests[1]);
+			Assert.Equal(0, session.Server.Player.Quests[5]);
 			Assert.Equal(0, session.Server.Player.Exp);
 			nothingLeft();
 		}

@@ -10,8 +10,9 @@ public class QuestTests
 	const string Helpers = "Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase";
 
 	// From Title to the field map, then by taps: location 1's building, its first episode, the quest's decide, the helper of row
-	// _helper, the team's go.
-	internal static void DecideFirstQuest(GameSession _session, int _helper = 1)
+	// _helper, the team's go. Before the decide, quest icons 1 to _quest are tapped in turn (the newest, listed last, is selected
+	// at the start), each enlarged as it is selected.
+	internal static void DecideFirstQuest(GameSession _session, int _helper = 1, int _quest = 0)
 	{
 		FieldMapTests.OpenFieldMap(_session);
 		GameSession.Tap("ModelRoot/Map/UniquBldg[1]");
@@ -19,6 +20,13 @@ public class QuestTests
 		EngineHost.Step(30);
 		GameSession.Tap("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage");
 		EngineHost.Step(30);
+		for (int q = 1; q <= _quest; q++)
+		{
+			string icon = "EpisodeList/ImageEpisode/QuestObject/QuestListImage/QuestIconObject/QuestIconImage(Clone)[" + q + "]";
+			GameSession.Tap(icon);
+			EngineHost.Step(30);
+			Assert.Equal(1.2f, EngineHost.FindPath(GameSession.FullPath(icon)).transform.localScale.x);
+		}
 		GameSession.Tap("EpisodeList/ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
 		GameSession.Until(() => EngineHost.FindPath(Helpers + "/HelperIcon(Clone)[" + _helper + "]/Button") != null);
 		EngineHost.Step(30);
