@@ -57,4 +57,25 @@ public class FieldMapTests
 			Assert.Null(GameSession.Scene("MoveArea"));
 		}
 	}
+
+	[Fact]
+	public void ATapOnAMapItemPicksItUpOnce()
+	{
+		using (GameSession session = new GameSession())
+		{
+			OpenFieldMap(session);
+			int count;
+			session.Server.Player.Items.TryGetValue(2000004, out count);
+			// the area's map item (its first event character) is hit through the touch mask, as the game's touch code finds it
+			GameSession.Tap("ModelRoot/Map/CharaRoot[1]");
+			GameSession.Until(() => GameSession.AlertText() != null);
+			Assert.Equal("Received Stamina Drink Rare 2 x1.", GameSession.AlertText());
+			GameSession.TapAlert();
+			EngineHost.Step(30);
+			// its row's item is given, and the item is no more on the map
+			Assert.Equal(count + 1, session.Server.Player.Items[2000004]);
+			Assert.Single(session.Server.Commands, c => c == "getMapItem");
+			Assert.Empty(session.Server.Player.EventItemsJson());
+		}
+	}
 }
