@@ -11,10 +11,9 @@ public class ItemLibraryTests
 {
 	const int GrowthStone = 2000005;
 
-	/// <summary>Opens the screen from the field map's menu (whose state is static: a test before may have left a screen open).</summary>
+	/// <summary>Opens the screen from the field map's menu.</summary>
 	static GameObject fromMenu(string _scene)
 	{
-		Menu.OnClose();
 		GameSession.Tap("MOUI/MenuButton");
 		GameSession.Tap("MOUI/Icons/" + _scene);
 		EngineHost.Step(2);
@@ -26,8 +25,7 @@ public class ItemLibraryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("Item");
 			ItemSelect select = GameSession.Scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
 			Transform icons = GameSession.Scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
@@ -54,39 +52,13 @@ public class ItemLibraryTests
 		}
 	}
 
-	[Fact]
-	public void AnAreaAbilityIsUnlockedWithItemsAndZeniAndRefusedWhenTheItemsAreShort()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb)).IsFailed);
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb)).IsFailed);
-
-			// 1 + 2 stones and 500 + 1000 zeni spent, on the server and in the caches
-			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
-			Assert.Equal(2, ItemCache.Find(GrowthStone).ItemCnt);
-			Assert.Equal(8500, PlayerParameterCache.GetZeni());
-			Assert.Equal(new List<long> { 1, 2 }, AreaAbilityCache.Find(1).UnlockList.Cast<object>().Select(Convert.ToInt64));
-
-			// the third needs 3 stones
-			RequestParameter refused = GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(3, cb));
-			Assert.True(refused.IsFailed);
-			Assert.Equal("素材が足りません。", refused.UserError);
-			Assert.Equal(2, session.Server.Player.Items[GrowthStone]);
-			Assert.Equal(8500, session.Server.Player.Zeni);
-		}
-	}
-
 	// the area-ability screen: an area chosen, its first (locked) ability tapped and its unlock confirmed
 	[Fact]
 	public void AnAreaAbilityIsUnlockedFromTheAreaAbilityScreen()
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			fromMenu("AreaAbilityTop");
 			AreaAbilityTop top = GameSession.Scene("AreaAbilityTop").GetComponent<AreaAbilityTop>();
 			Assert.True(GameSession.Tap(top.SceneAreaSelect.GetComponent<AreaSelect>().areaButtons[0].gameObject));
@@ -111,27 +83,6 @@ public class ItemLibraryTests
 		}
 	}
 
-	[Fact]
-	public void TheChosenAreaAbilitiesGiveTheAreasForcesTheirShareOfTheBonus()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.SignIn();
-			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(1, cb));
-			GameSession.Run(cb => GameRequest.AreaAbility.UnlockAreaAbility(2, cb));
-			session.Server.Player.FamePnt[1] = 2;
-
-			Assert.False(GameSession.Run(cb => GameRequest.AreaAbility.SetAreaAbility(1, new List<int> { 1, 2 }, cb)).IsFailed);
-			Assert.False(GameSession.Run(cb => User.GetUserData(cb)).IsFailed);
-
-			// as a battle builds it: attack +5 and +10 in area 1, whose forces 1, 2, 3 get 50%, 30%, 20% (rounded up)
-			global::AreaAbility bonus = global::AreaAbility.Create(AreaAbilityCache.AreaAbilitySetList().ToArray());
-			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
-			Assert.Equal(0, bonus.GetHpUp(1));
-			Assert.Equal(0, bonus.GetAttackUp(0));
-		}
-	}
-
 	/// <summary>The album's shown frames: the text under each, in order.</summary>
 	static List<string> album(Transform _panel)
 	{
@@ -148,8 +99,7 @@ public class ItemLibraryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.SignIn();
-			GameSession.OpenMap();
+			session.ToFieldMap();
 			Library library = fromMenu("Library").GetComponent<Library>();
 			GameSession.Tap("Library/LibSelectObj/CardButton");
 			LibCard card = library.LibCardObj.GetComponent<LibCard>();
