@@ -142,6 +142,7 @@ public class CharaTests : IDisposable
 		GameSession.Until(() => CardCache.Find(cards[0].Serial).Exp == exp);
 		// the merge animation (blank) plays out and the result is shown
 		GameSession.Until(() => merge.GetComponentsInChildren<SpriteStudio>().Any(s => s.name == "ui_merge_success.dss"));
+		GameSession.Until(() => merge.transform.Find(Footer + "ImageBgBase/Status/BattleBaseParam/NextLevel").gameObject.activeInHierarchy && merge.transform.Find(Footer + "ImageBgBase/Status/BattleBaseParam/NextLevel").GetComponent<Text>().text == "Lv" + session.Server.Player.FindCard(cards[0].Serial).Level);
 	}
 
 	[Fact]
