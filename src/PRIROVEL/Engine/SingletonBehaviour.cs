@@ -14,6 +14,13 @@ namespace PRIROVEL.Engine
 		// インスタンスが破棄されたフレーム。そのフレームの後始末の間は作り直さない。
 		private static int destroyedFrame = -1;
 
+		// 破棄されたインスタンスがシーンやプレハブに置かれていたもの(Instance が作ったものでない)か。
+		// そうなら次のものが置かれるまで作らない(呼び出し側は null を見る)。
+		private static bool placedDestroyed = false;
+
+		// Instance が作ったものか。
+		private bool isCreated = false;
+
 		// 初期化済みフラグ。
 		private bool isInitialized = false;
 
@@ -30,7 +37,7 @@ namespace PRIROVEL.Engine
 					instance = Object.FindObjectOfType< T >();
 				}
 
-				if( instance == null && destroyedFrame == Time.frameCount )
+				if( instance == null && ( destroyedFrame == Time.frameCount || placedDestroyed ) )
 				{
 					return null;
 				}
@@ -40,6 +47,11 @@ namespace PRIROVEL.Engine
 					GameObject obj = new GameObject( typeof( T ).Name );
 					Object.DontDestroyOnLoad( obj );
 					instance = obj.AddComponent< T >();
+					SingletonBehaviour< T > created = instance as SingletonBehaviour< T >;
+					if( created != null )
+					{
+						created.isCreated = true;
+					}
 				}
 
 				SingletonBehaviour< T > singleton = instance as SingletonBehaviour< T >;
@@ -60,6 +72,7 @@ namespace PRIROVEL.Engine
 		{
 			// 後から置かれたものが今のインスタンス(破棄中に作られた古いものに代わる)。
 			instance = this as T;
+			placedDestroyed = false;
 			if( this.isInitialized == false )
 			{
 				this.isInitialized = true;
@@ -83,6 +96,7 @@ namespace PRIROVEL.Engine
 			{
 				instance = null;
 				destroyedFrame = Time.frameCount;
+				placedDestroyed = !this.isCreated;
 			}
 		}
 	}
