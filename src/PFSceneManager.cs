@@ -28,9 +28,9 @@ public class PFSceneManager : SingletonBehaviour<PFSceneManager>
 
 	/// <summary>
 	/// LoadScene で閉じないシーン。BattleController は自分で Battle を LoadScene した後も GetScene で引かれ、
-	/// 戦闘後は FieldMap を LoadScene してから自分を UnloadScene する。
+	/// 戦闘後は FieldMap を LoadScene してから自分を UnloadScene する。Tips は読み込み先のシーンが Finish で閉じる。
 	/// </summary>
-	private static readonly List<string> residentScenes = new List<string>() { "BattleController" };
+	private static readonly List<string> residentScenes = new List<string>() { "BattleController", "Tips" };
 
 	private class SceneInfo
 	{

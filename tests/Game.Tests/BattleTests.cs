@@ -59,7 +59,7 @@ public class BattleTests
 	/// <summary>What a battle leaves behind once it is over: nothing of it among the root objects or on the canvas.</summary>
 	static void nothingLeft()
 	{
-		string[] battleRoots = { "OverUICanvas", "HpGaugeEffectPool", "TeamStyleEffectPool", "DropItemPool", "ChanceButton", "UpperBattleUICanvas", "ButtonBack" };
+		string[] battleRoots = { "OverUICanvas", "HpGaugeEffectPool", "TeamStyleEffectPool", "DropItemPool", "ChanceButton", "UpperBattleUICanvas", "ButtonBack", "crows" };
 		Assert.Empty(EngineHost.Roots().Where(r => battleRoots.Contains(r.name)).Select(r => r.name));
 		Assert.Null(EngineHost.FindPath("Canvas/FadeImage"));
 	}
