@@ -1,4 +1,4 @@
-// The engine stand-in (not Unity): EngineHost is the engine's own loop, which host/ and the tests drive (see /work/notes/engine_api.md).
+// The engine stand-in (not Unity): EngineHost is the engine's own loop, which host/ and the tests drive.
 // It keeps the scene (every GameObject, in creation order), runs the MonoBehaviour life cycle, the coroutines, Invoke timers and
 // delayed destruction, and acts as the input system and the device (Tap, Hold, Drag, Press, Type, Restart). Time advances by a fixed
 // 1/30 s per frame, so runs repeat exactly.
