@@ -17,9 +17,6 @@ using PRIROVEL.Engine;
 
 static class Program
 {
-	// the roots the first scene holds, which the game finds by name
-	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
-
 	static string shown = string.Empty;
 
 	static GameServer.Server server;
@@ -70,41 +67,12 @@ static class Program
 		return 0;
 	}
 
-	// what the app's first scene does: the game's server setting, the scene's root objects, Title (or the --scene one)
+	// what the app's first scene does (FirstScene) on the device build, then Title (or the --scene one)
 	static void start()
 	{
-		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = server.BaseUrl;
 		// the device build: resources from the manifests the authorize answer names, through the Download screen
 		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
-		// the in-app web pages, served by the stand-in too
-		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
-		{
-			url.SetValue(SingletonBehaviour<ApplicationInfomation>.Instance.Environment.WebViewUrls, server.BaseUrl + "page/" + url.Name);
-		}
-		foreach (string name in SceneRoots)
-		{
-			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
-			root.name = name;
-		}
-		// its cameras show the game's 768x1024 screen (as its touch code converts) fitted to the height; its canvases, by the UI
-		// camera, are the screen in those units
-		foreach (string name in SceneRoots)
-		{
-			GameObject root = GameObject.Find(name);
-			if (name.EndsWith("Canvas"))
-			{
-				root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
-				((RectTransform)root.transform).sizeDelta = new Vector2(1024f * Screen.width / Screen.height, 1024f);
-			}
-			else
-			{
-				root.GetComponent<Camera>().orthographic = true;
-				root.GetComponent<Camera>().orthographicSize = 512f;
-			}
-		}
-		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
-		// the first scene's sound object (its Awake sets the sound system up)
-		new GameObject("SoundManager").AddComponent<SoundManager>();
+		FirstScene.Start(server.BaseUrl);
 		if (first != "Title") SingletonBehaviour<Master>.Instance.Add(File.ReadAllText(Path.Combine(EngineHost.ResourcesPath, "MasterData", "master.json")));
 		SingletonBehaviour<PFSceneManager>.Instance.LoadScene(first);
 		step(1);

@@ -14,8 +14,6 @@ using Xunit;
 /// </summary>
 public sealed class GameSession : IDisposable
 {
-	static readonly string[] SceneRoots = { "Canvas", "AlertCanvas", "MapCanvas", "DemoCanvas", "UICamera", "GameCamera", "AnimCamera" };
-
 	public readonly GameServer.Server Server;
 
 	public GameSession(bool _withRoots = true)
@@ -27,48 +25,14 @@ public sealed class GameSession : IDisposable
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "prirovel_tests_" + Environment.ProcessId);	// one a process: test runs of others may go on at the same time
 		if (Directory.Exists(EngineHost.DataPath)) Directory.Delete(EngineHost.DataPath, true);
 		Server = GameServer.Server.Start(MasterPath);
-		start(_withRoots);
-	}
-
-	// as host/ starts the app: the game's server setting and the first scene's root objects
-	void start(bool _withRoots)
-	{
-		SingletonBehaviour<ApplicationInfomation>.Instance.Environment.RequestUrl = Server.BaseUrl;
-		// the web view's pages (terms, help, support...) on the stand-in too
-		foreach (System.Reflection.FieldInfo url in typeof(GameEnvironment.WebViewUrlList).GetFields())
-		{
-			url.SetValue(SingletonBehaviour<ApplicationInfomation>.Instance.Environment.WebViewUrls, Server.BaseUrl + "page/" + url.Name);
-		}
-		if (!_withRoots) return;
-		foreach (string name in SceneRoots)
-		{
-			GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
-			root.name = name;
-		}
-		foreach (string name in SceneRoots)
-		{
-			GameObject root = GameObject.Find(name);
-			if (name.EndsWith("Canvas"))
-			{
-				root.GetComponent<Canvas>().worldCamera = GameObject.Find("UICamera").GetComponent<Camera>();
-				((RectTransform)root.transform).sizeDelta = new Vector2(1024f * Screen.width / Screen.height, 1024f);
-			}
-			else
-			{
-				root.GetComponent<Camera>().orthographic = true;
-				root.GetComponent<Camera>().orthographicSize = 512f;
-			}
-		}
-		GameObject.Find("GameCamera").tag = "GameCamera";	// the battle finds its camera by tag
-		// the first scene's sound object (its Awake sets the sound system up)
-		new GameObject("SoundManager").AddComponent<SoundManager>();
+		FirstScene.Start(Server.BaseUrl, _withRoots);	// as host/ starts the app
 	}
 
 	/// <summary>As host's restart: the app closed and started again with the same saved data (clean: none) and server, Title loaded.</summary>
 	public void Restart(bool _clean = false)
 	{
 		EngineHost.Restart(_clean);
-		start(true);
+		FirstScene.Start(Server.BaseUrl);
 		Open("Title", 30);
 	}
 
