@@ -763,6 +763,15 @@ namespace UnityEngine
 			return data;
 		}
 
+		// Pressed at the object's screen point (Input sees it); _go becomes the object that takes the pointer events.
+		private static PointerEventData pressAt(ref GameObject _go, out Vector3 _screen)
+		{
+			_screen = ScreenPoint(_go);
+			_go = receiver(_go);
+			Input.press(_screen);
+			return pointer(_screen);
+		}
+
 		// The pointer events of the input module run in a frame's Update; what they destroy is gone before the next frame's Update.
 		private static void pointerDown(GameObject _go, PointerEventData _data)
 		{
@@ -784,10 +793,7 @@ namespace UnityEngine
 		{
 			GameObject go = target(_path);
 			if (go == null) return false;
-			Vector3 s = ScreenPoint(go);
-			go = receiver(go);
-			PointerEventData data = pointer(s);
-			Input.press(s);
+			PointerEventData data = pressAt(ref go, out Vector3 s);
 			Input.release();
 			pointerDown(go, data);
 			pointerUp(go, data, true);
@@ -800,10 +806,7 @@ namespace UnityEngine
 		{
 			GameObject go = target(_path);
 			if (go == null) return false;
-			Vector3 s = ScreenPoint(go);
-			go = receiver(go);
-			PointerEventData data = pointer(s);
-			Input.press(s);
+			PointerEventData data = pressAt(ref go, out Vector3 s);
 			pointerDown(go, data);
 			Step(_frames);
 			Input.release();
@@ -817,10 +820,7 @@ namespace UnityEngine
 		{
 			GameObject go = target(_path);
 			if (go == null) return false;
-			Vector3 s = ScreenPoint(go);
-			go = receiver(go);
-			PointerEventData data = pointer(s);
-			Input.press(s);
+			PointerEventData data = pressAt(ref go, out Vector3 s);
 			pointerDown(go, data);
 			Step(1);
 			int n = Math.Max(1, _frames);
