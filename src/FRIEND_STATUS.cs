@@ -5,7 +5,7 @@
 public class FRIEND_STATUS
 {
 	public const int NONE				= 0;	// 無関係
-	public const int FRIEND				= 1;	// フレンド
+	public const int FRIEND				= 3;	// フレンド
 	public const int APPROVALPENDING	= 2;	// 承認待ち(申請を受けた)
-	public const int CLAIMED			= 3;	// 申請中(申請した)
+	public const int CLAIMED			= 1;	// 申請中(申請した)
 }

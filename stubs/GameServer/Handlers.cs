@@ -55,11 +55,11 @@ namespace GameServer
 			{ "setMissionReward", SetMissionReward },
 			// フレンド
 			{ "searchFriend", c => Other( c ).ToHelperJson( Player.Date( Player.Now() ) ) },
-			{ "sendFriendRequest", c => FriendStatus( c, new[] { 0 }, 3 ) },
-			{ "cancelFriendRequest", c => FriendStatus( c, new[] { 3 }, 0 ) },
-			{ "acceptFriendRequest", c => FriendStatus( c, new[] { 2 }, 1 ) },
+			{ "sendFriendRequest", c => FriendStatus( c, new[] { 0 }, 1 ) },
+			{ "cancelFriendRequest", c => FriendStatus( c, new[] { 1 }, 0 ) },
+			{ "acceptFriendRequest", c => FriendStatus( c, new[] { 2 }, 3 ) },
 			{ "denyFriendRequest", c => FriendStatus( c, new[] { 2 }, 0 ) },
-			{ "removeFriend", c => FriendStatus( c, new[] { 1 }, 0 ) },
+			{ "removeFriend", c => FriendStatus( c, new[] { 3 }, 0 ) },
 			{ "invite", Invite },
 			{ "getInviteCnt", c => new Dictionary< string, object > { { "inviteCnt", c.Player.InviteCnt }, { "inviteFlag", c.Player.InvitedBy.Length > 0 ? 1 : 0 } } },
 			// 対人戦
@@ -744,7 +744,7 @@ namespace GameServer
 			return other;
 		}
 
-		/// <summary>Moves a friend status (0 none, 1 friend, 2 request received, 3 request sent) from one of _from to _to.</summary>
+		/// <summary>Moves a friend status (0 none, 1 request sent, 2 request received, 3 friend) from one of _from to _to.</summary>
 		private static object FriendStatus( Call c, int[] _from, int _to )
 		{
 			ServerOther other = Other( c );
@@ -753,7 +753,7 @@ namespace GameServer
 				throw new ApiError( BAD, "この操作はできません。" );
 			}
 			other.FriendStatus = _to;
-			if( _to == 1 )
+			if( _to == 3 )
 			{
 				c.Player.CountMission( Player.MISSION_FRIEND );
 			}
@@ -896,7 +896,7 @@ namespace GameServer
 				mine.ForEach( r => { streak = r.Win == 1 ? streak + 1 : 0; maxStreak = Math.Max( maxStreak, streak ); } );
 				return new[] { mine.Sum( r => r.Point ), mine.Count( r => r.Win == 1 ), maxStreak, mine.Select( r => r.Damage ).DefaultIfEmpty( 0 ).Max(), mine.Count };
 			};
-			var entries = p.Others.Where( o => c.Int( "isFriend" ) == 0 || o.FriendStatus == 1 )
+			var entries = p.Others.Where( o => c.Int( "isFriend" ) == 0 || o.FriendStatus == 3 )
 				.Select( o => new { Name = o.Name, o.TitleNo, Score = score( o.FriendCode ), Own = 0, Team = o.Team } ).ToList();
 			entries.Add( new { Name = p.Name, TitleNo = p.TitleNo, Score = score( string.Empty ), Own = 1, Team = p.Cards.Take( 3 ).ToList() } );
 			int type = Math.Min( 4, Math.Max( 1, c.Int( "rankType" ) ) ) - 1;

@@ -219,7 +219,7 @@ namespace GameServer
 			for( int i = 0; i < names.Length && cards.Count > 0; i++ )
 			{
 				ServerOther other = new ServerOther { FriendCode = ( 11111110 + i ).ToString(), Name = names[ i ], Comment = "よろしく！", Level = 10 + i * 5, TitleNo = 0, GradeNo = 1 + i % 3, StarPt = i * 10 };
-				other.FriendStatus = i < 2 ? 1 : i == 2 ? 2 : 0;
+				other.FriendStatus = i < 2 ? 3 : i == 2 ? 2 : 0;
 				List< Dictionary< string, object > > locations = _master.Rows( "location" );
 				other.LocationNo = locations.Count > 0 ? ( int )Json.Long( locations[ i % locations.Count ], "location_no" ) : 0;
 				// 今月と先月の対戦の記録(勝ち負けと与ダメージは人ごとに違う)。
@@ -400,7 +400,7 @@ namespace GameServer
 		public List< object > HelpersJson()
 		{
 			string now = Date( Now() );
-			return this.Others.Where( o => o.FriendStatus != 0 ).Select( o => ( object )o.ToHelperJson( now ) ).ToList();
+			return this.Others.Select( o => ( object )o.ToHelperJson( now ) ).ToList();
 		}
 
 		/// <summary>

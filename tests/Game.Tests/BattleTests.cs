@@ -127,10 +127,10 @@ public class BattleTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			// the new player's team against quest 5's strong enemy, its icon the second at location 1
+			// the new player's team with a helper of no relation (row 4; with a friend's, row 1, it does not lose) against quest 5's strong enemy, its icon the second at location 1
 			session.Server.Player.Quests[5] = 0;
 			long gems = session.Server.Player.FreeGem;
-			QuestTests.DecideFirstQuest(session, 1, 2);
+			QuestTests.DecideFirstQuest(session, 4, 2);
 			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
 			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 			Assert.Equal(5, bc.Work.GetQuestNo());

@@ -62,14 +62,14 @@ public class FriendTests
 			// まさお has sent a request: the list opens on the received requests.
 			Assert.Equal(new List<string> { "まさお" }, rows(list));
 			confirm(list, "まさお", "Buttons/ApprovalFriendButton", "textAcceptFriend");
-			Assert.Equal(FRIEND_STATUS.FRIEND, session.Server.Player.FindOther("11111112").FriendStatus);
+			Assert.Equal(3, session.Server.Player.FindOther("11111112").FriendStatus);	// friend, as FriendParameter's PARAM_MODE_FRIEND
 			Assert.Empty(rows(list));
 
 			GameSession.Tap(list, "PlateBase/FriendListButtonBG/Button");
 			EngineHost.Step(2);
 			Assert.Equal(new List<string> { "たけし", "ひろし", "まさお" }, rows(list));
 			confirm(list, "まさお", "Buttons/DeleteFriendButton", "textRemoveFriend");
-			Assert.Equal(FRIEND_STATUS.NONE, session.Server.Player.FindOther("11111112").FriendStatus);
+			Assert.Equal(0, session.Server.Player.FindOther("11111112").FriendStatus);
 			Assert.Equal(new List<string> { "たけし", "ひろし" }, rows(list));
 		}
 	}
@@ -105,6 +105,7 @@ public class FriendTests
 			GameSession.TapAlert();
 
 			Assert.Equal("11111113", session.Server.Player.InvitedBy);
+			Assert.Equal(1, session.Server.Player.FindOther("11111113").FriendStatus);	// request sent, PARAM_MODE_TO
 			Assert.False(invite.transform.Find("Window/ImageBgMask/BgBase2/BgBase1/ImageFrame/InviteIDBase/InviteCode").gameObject.activeSelf);
 
 			GameSession.Tap("InviteFriend/ButtonClose");
