@@ -101,10 +101,8 @@ public static class FindFriend
 			return;
 		}
 		HelperClass helper = HelperClass.CreateFromJSON(result);
-		InviteFriendAlert.Show(helper,
-			() => { SingletonBehaviour<PFSceneManager>.Instance.UnloadScene("InviteFriendAlert"); },
-			() => { SingletonBehaviour<PFSceneManager>.Instance.UnloadScene("InviteFriendAlert"); },
-			() => { SingletonBehaviour<PFSceneManager>.Instance.UnloadScene("InviteFriendAlert"); });
+		// No and back close the alert themselves (OnClose, with its back button); a sent request closes it as they do
+		InviteFriendAlert.Show(helper, InviteFriendAlert.OnClose, null, null);
 	}
 
 	public static bool CheckEnable()
