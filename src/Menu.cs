@@ -23,6 +23,7 @@ public class Menu : PFScene
 		ICON_INVITE,			// 招待
 		ICON_AREA_ABILITY,		// エリアボーナス
 		ICON_SETTING,			// 設定
+		ICON_PLAYER,			// プレイヤー情報
 	}
 
 	/// <summary>
@@ -40,6 +41,7 @@ public class Menu : PFScene
 		"InviteFriend",
 		"AreaAbilityTop",
 		"AppSetting",
+		"PlayerParameter",
 	};
 
 	/// <summary>

@@ -117,5 +117,6 @@ public class PlayerParameter : PFScene
 	{
 		SingletonBehaviour<ResourceManager>.Instance.Unload(resourceTag);
 		SingletonBehaviour<PFSceneManager>.Instance.UnloadScene(resourceTag);
+		Menu.PopupCallback();
 	}
 }

@@ -118,7 +118,7 @@ public class FriendTests
 		}
 	}
 
-	// the only way to the player's parameter screen: the take-over mission's go button, which opens its password entry at once
+	// the take-over mission's go button opens the player's parameter screen with its password entry at once
 	[Fact]
 	public void TheTakeOverMissionSetsThePasswordTypedTwice()
 	{
@@ -139,6 +139,43 @@ public class FriendTests
 			EngineHost.Step(2);
 			GameSession.Tap(popup, "PlayerParameterPopup/ButtonParent/ImageBack/ButtonOK");
 			GameSession.Until(() => session.Server.Player.InheritPassword == "Abc12345");
+		}
+	}
+
+	[Fact]
+	public void TheMenuOpensThePlayersProfileWhereNameAndCommentChangeButATooLongOrEmptyNameIsRefused()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.ToFieldMap();
+			fromMenu("PlayerParameter");
+			EngineHost.Step(5);
+			const string Popup = "AlertCanvas/PlayerParameterPopupBase(Clone)/PlayerParameterPopup";
+			GameSession.Tap("PlayerParameter/Window/Parameter/NameButton");
+			EngineHost.Step(20);
+
+			// too long: cut to ten with an alert; empty: OK sends nothing
+			Assert.True(EngineHost.Type(Popup + "/TextParent/Text1Parent", "HeroHeroHero"));
+			GameSession.Until(() => GameSession.AlertText() == string.Format(LocalizedString.Get("overMoji"), 10));
+			GameSession.TapAlert();
+			Assert.Equal("HeroHeroHe", EngineHost.FindPath(Popup + "/TextParent/Text1Parent").GetComponent<InputField>().text);
+			Assert.True(EngineHost.Type(Popup + "/TextParent/Text1Parent", string.Empty));
+			EngineHost.Step(2);
+			GameSession.Tap(Popup + "/ButtonParent/ImageBack/ButtonOK");
+			EngineHost.Step(30);
+			Assert.Equal("Hero", session.Server.Player.Name);
+
+			Assert.True(EngineHost.Type(Popup + "/TextParent/Text1Parent", "Rename"));
+			EngineHost.Step(2);
+			GameSession.Tap(Popup + "/ButtonParent/ImageBack/ButtonOK");
+			GameSession.Until(() => GameSession.Child("AlertCanvas", "PlayerParameterPopupBase") == null);
+			GameSession.Tap("PlayerParameter/Window/Parameter/CommentButton");
+			EngineHost.Step(20);
+			Assert.True(EngineHost.Type(Popup + "/TextParent/Text1Parent", "Hello"));
+			EngineHost.Step(2);
+			GameSession.Tap(Popup + "/ButtonParent/ImageBack/ButtonOK");
+			GameSession.Until(() => session.Server.Player.Comment == "Hello");
+			Assert.Equal("Rename", session.Server.Player.Name);
 		}
 	}
 
