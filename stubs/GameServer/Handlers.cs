@@ -192,6 +192,7 @@ namespace GameServer
 			return new Dictionary< string, object > { { "result", 1 }, { "comment", comment } };
 		}
 
+		/// <summary>引き継ぎパスワードの設定: 引き継ぎで入力するコード(inheritance が照らし合わせるフレンドコード)を返す。</summary>
 		private static object SetPassword( Call c )
 		{
 			string password = c.Str( "inheritPassword" );
@@ -201,7 +202,7 @@ namespace GameServer
 			}
 			c.Player.InheritPassword = password;
 			c.Player.CountMission( Player.MISSION_TAKEOVER );
-			return new Dictionary< string, object > { { "result", 1 }, { "transCode", c.Player.UserloginId } };
+			return new Dictionary< string, object > { { "result", 1 }, { "transCode", c.Player.FriendCode } };
 		}
 
 		// ---- カード ---------------------------------------------------------------

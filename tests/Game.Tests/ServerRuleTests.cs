@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus, take-over.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -97,6 +97,23 @@ public class ServerRuleTests
 			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
 			Assert.Equal(0, bonus.GetHpUp(1));
 			Assert.Equal(0, bonus.GetAttackUp(0));
+		}
+	}
+
+	[Fact]
+	public void TheTakeOverCodeSetPasswordShowsSignsInWithThatPasswordOnly()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			System.Collections.IDictionary set = (System.Collections.IDictionary)GameSession.Run(cb => GameRequest.User.SetPassword("Abc12345", cb)).Response["result"];
+			System.Func<string, PRIROVEL.Engine.RequestParameter> takeOver = password => GameSession.Run(cb => GameRequest.AppRequest.Send("inheritance",
+				new System.Collections.Hashtable { { "friendCode", set["transCode"] + "" }, { "password", password } }, null, GameRequest.AppRequest.ToDelegate(cb), null, false));
+
+			Assert.True(takeOver("Abc00000").IsFailed);
+			PRIROVEL.Engine.RequestParameter signedIn = takeOver("Abc12345");
+			Assert.False(signedIn.IsFailed);
+			Assert.Equal(session.Server.Player.UserloginId, ((System.Collections.IDictionary)signedIn.Response["result"])["userloginId"]);
 		}
 	}
 }
