@@ -576,7 +576,7 @@ namespace GameServer
 				p.CountMission( Player.MISSION_EPISODE_CLEAR, ( int )Json.Long( p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ), "episode_no" ) );
 				foreach( Dictionary< string, object > drop in p.BattleDrops )
 				{
-					cards.AddRange( p.Give( ( int )Json.Long( drop, "itemNo" ), ( int )Json.Long( drop, "itemCnt" ) ) );
+					cards.AddRange( p.Give( ( int )Json.Long( drop, "itemNo" ), ( int )Json.Long( drop, "itemCnt" ), null, true ) );
 					drops.Add( drop );
 				}
 				Dictionary< string, object > quest = p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo ) ?? new Dictionary< string, object >();

@@ -116,7 +116,7 @@ namespace GameServer
 		public string Name = string.Empty, Comment = string.Empty;
 		public string InvitedBy = string.Empty;		// 入力した招待コード(入力は1回だけ)
 		public int Step, Level = 1, Exp, NeedExp = 100, Stamina = 30, StaminaMax = 30, BattlePnt = 5, BattleMax = 5;
-		public int CharaMax = 100, TeamMax = 2, TitleNo, GradeNo = 1, StarPt, PushStatus = 1, InviteCnt;
+		public int CharaMax = 10, TeamMax = 2, TitleNo, GradeNo = 1, StarPt, PushStatus = 1, InviteCnt;
 		public long Zeni = 10000, FreeGem = 100, PaidGem;
 		public DateTime RegistTime = Now();
 		public List< ServerCard > Cards = new List< ServerCard >();
@@ -317,8 +317,9 @@ namespace GameServer
 		}
 
 		/// <summary>Adds what an item number stands for: a card below 2000000 (with the styles of its emission row; to the temporary box
-		/// when the main box is full, listed in _temp), zeni, gems, or an item. The new cards put in the main box are returned.</summary>
-		public List< object > Give( int _itemNo, int _count, List< object > _temp = null )
+		/// when the main box is full, listed in _temp, unless _overMax: a battle's drops go in beyond the max, and the next quest start
+		/// shows the full box), zeni, gems, or an item. The new cards put in the main box are returned.</summary>
+		public List< object > Give( int _itemNo, int _count, List< object > _temp = null, bool _overMax = false )
 		{
 			List< object > cards = new List< object >();
 			if( _itemNo < 2000000 )
@@ -327,7 +328,7 @@ namespace GameServer
 				for( int i = 0; i < _count; i++ )
 				{
 					ServerCard card = emission != null ? this.NewCard( emission ) : this.NewCard( _itemNo, 0, 0 );
-					if( this.Cards.Count >= this.CharaMax )
+					if( !_overMax && this.Cards.Count >= this.CharaMax )
 					{
 						this.Temporary.Add( card );
 						if( _temp != null )
