@@ -36,7 +36,7 @@ namespace GameServer
 			{ "setTeam", SetTeam },
 			{ "mergeCard", MergeCard },
 			{ "evolutionCard", EvolutionCard },
-			{ "getAlbum", c => new Dictionary< string, object > { { "cards", c.Player.Cards.Select( x => x.ItemNo ).Distinct().Select( n => ( object )new Dictionary< string, object > { { "itemNo", n } } ).ToList() } } },
+			{ "getAlbum", Album },
 			{ "setTemporary", SetTemporary },
 			{ "getTemporary", Temporary },
 			// クエスト
@@ -443,6 +443,14 @@ namespace GameServer
 			return new Dictionary< string, object > { { "zeni", zeni( before, c.Player.Zeni ) }, { "card", new List< object > { evolved.ToJson() } }, { "items", c.Player.ItemsJson() }, { "missions", c.Player.MissionsJson() } };
 		}
 
+		/// <summary>図鑑: 持っているキャラ(getStatus 2)と、見たが持っていないキャラ(getStatus 1: 図鑑は灰色で出す)。</summary>
+		private static object Album( Call c )
+		{
+			List< int > owned = c.Player.Cards.Select( x => x.ItemNo ).Distinct().ToList();
+			Func< int, int, object > entry = ( itemNo, status ) => new Dictionary< string, object > { { "itemNo", itemNo }, { "getStatus", status } };
+			return new Dictionary< string, object > { { "cards", owned.Select( n => entry( n, 2 ) ).Concat( c.Player.Seen.Except( owned ).Select( n => entry( n, 1 ) ) ).ToList() } };
+		}
+
 		/// <summary>ルームから受け取る: 選んだキャラを一時保管から所持へ、空き枠まで。</summary>
 		private static object SetTemporary( Call c )
 		{
@@ -830,6 +838,7 @@ namespace GameServer
 			c.Player.PvpEventInPlay = c.Int( "eventNo" );
 			c.Player.QuestInPlay = 0;
 			c.Player.PvpRival = rival;
+			c.Player.Seen.UnionWith( rival.Team.Select( x => x.ItemNo ) );
 			c.Player.CountMission( Player.MISSION_PVP );
 			Dictionary< string, object > team = new Dictionary< string, object > { { "leaderSerial", rival.Team[ 0 ].Serial }, { "name", rival.Name + "のチーム" } };
 			Dictionary< string, object > param = new Dictionary< string, object >();

@@ -131,6 +131,7 @@ namespace GameServer
 		public Dictionary< int, List< object > > AreaAbilityUnlock = new Dictionary< int, List< object > >();
 		public Dictionary< int, int > GachaPlayCnt = new Dictionary< int, int >();
 		public List< ServerCard > Temporary = new List< ServerCard >();	// 一時保管(ルーム): 所持数が一杯の時に受け取ったキャラ
+		public HashSet< int > Seen = new HashSet< int >();	// 見たキャラ(対戦した相手のチーム): 持っていなければ図鑑に灰色で出る
 		public Dictionary< int, int > FamePnt = new Dictionary< int, int >();	// 地区ごとの名声ポイント
 		public HashSet< int > PickedMapItems = new HashSet< int >();		// 拾ったマップアイテム(event_item_view_no)
 		public List< PvpResult > PvpResults = new List< PvpResult >();		// 対戦の記録(ランキングの元)

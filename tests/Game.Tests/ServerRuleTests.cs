@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus, take-over.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus, take-over, album.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -114,6 +114,21 @@ public class ServerRuleTests
 			PRIROVEL.Engine.RequestParameter signedIn = takeOver("Abc12345");
 			Assert.False(signedIn.IsFailed);
 			Assert.Equal(session.Server.Player.UserloginId, ((System.Collections.IDictionary)signedIn.Response["result"])["userloginId"]);
+		}
+	}
+
+	[Fact]
+	public void TheAlbumListsTheCardsOwnedAndTheOnesOnlySeenInAPvpBattle()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			// さとる's team: cards 5, 6 and 37, none owned
+			Assert.False(GameSession.Run(cb => GameRequest.Pvp.StartPvp(1, 1, "11111114", new List<int>(), cb)).IsFailed);
+
+			System.Collections.IDictionary album = (System.Collections.IDictionary)GameSession.Run(cb => GameRequest.Card.GetAlbum(p => cb(p), null, false)).Response["result"];
+			Dictionary<long, long> status = ((System.Collections.IList)album["cards"]).Cast<System.Collections.IDictionary>().ToDictionary(c => System.Convert.ToInt64(c["itemNo"]), c => System.Convert.ToInt64(c["getStatus"]));
+			Assert.Equal(new Dictionary<long, long> { { 1, 2 }, { 2, 2 }, { 3, 2 }, { 4, 2 }, { 5, 1 }, { 6, 1 }, { 37, 1 } }, status);
 		}
 	}
 }
