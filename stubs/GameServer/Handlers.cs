@@ -553,7 +553,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てば敵の落としたもの(ゼニー、キャラ、アイテム)と経験値を得てクエストをクリアにし、次のクエストを解放する。
+		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てば敵の落としたもの(ゼニー、キャラ、アイテム)と経験値を得てクエストをクリアにし、次のクエストを解放する。チャレンジの状態(Player.ClearChallenges)も返す。
 		/// </summary>
 		private static object EndQuest( Call c )
 		{
@@ -594,10 +594,11 @@ namespace GameServer
 				}
 			}
 			p.CountMission( Player.MISSION_QUEST_PLAY, questNo );
+			int[] challenges = p.ClearChallenges( questNo, c.Int( "result" ) == 1, c.Dict( "stats" ) );
 			p.BattleNo++;
 			p.QuestInPlay = 0;
 			p.BattleDrops.Clear();
-			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "drops", drops }, { "card", cards }, { "items", p.ItemsJson() }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() },
+			return new Dictionary< string, object > { { "firstClear", firstClear ? 1 : 0 }, { "challenges", challenges }, { "drops", drops }, { "card", cards }, { "items", p.ItemsJson() }, { "player", p.PlayerJson() }, { "quests", p.QuestsJson() },
 				{ "area", p.AreaJson() }, { "missions", p.MissionsJson() }, { "eventBattles", p.EventBattlesJson() } };
 		}
 

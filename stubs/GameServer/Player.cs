@@ -123,6 +123,7 @@ namespace GameServer
 		public Dictionary< string, object > Team;		// { selectTeamNo, teams:[{teamNo, name, leaderSerial, cards:[{cardSerial, slotNo}]}] } as set
 		public SortedDictionary< int, int > Items = new SortedDictionary< int, int >();
 		public SortedDictionary< int, int > Quests = new SortedDictionary< int, int >();	// questNo -> complete flag
+		public Dictionary< int, int[] > Challenges = new Dictionary< int, int[] >();	// questNo -> its four challenges' clear flags
 		public List< ServerGift > Gifts = new List< ServerGift >();
 		public List< ServerGift > ReceivedGifts = new List< ServerGift >();
 		public List< ServerMission > Missions = new List< ServerMission >();
@@ -533,7 +534,34 @@ namespace GameServer
 
 		public List< object > QuestsJson()
 		{
-			return this.Quests.Select( q => ( object )new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", q.Key == this.QuestInPlay ? 1 : 0 } } ).ToList();
+			return this.Quests.Select( q => {
+				Dictionary< string, object > json = new Dictionary< string, object > { { "questNo", q.Key }, { "completeFlag", q.Value }, { "unlockFlag", 1 }, { "startFlag", q.Key == this.QuestInPlay ? 1 : 0 } };
+				for( int i = 0; i < 4; i++ )
+				{
+					json[ "challenge" + ( i + 1 ) + "ClearFlag" ] = this.Challenges.ContainsKey( q.Key ) ? this.Challenges[ q.Key ][ i ] : 0;
+				}
+				return ( object )json;
+			} ).ToList();
+		}
+
+		/// <summary>A quest's four challenges after its battle, as the results show them: 1 cleared before, 2 cleared now, 0 not. A won
+		/// battle clears a challenge whose m_quest_challenge condition it meets (condition_type 1: the clear itself; 2: a member of force
+		/// condition_value among the battle's stats cardNo). The cleared ones are kept.</summary>
+		public int[] ClearChallenges( int _questNo, bool _won, Dictionary< string, object > _stats )
+		{
+			Dictionary< string, object > quest = this.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == _questNo );
+			List< object > cardNos = ( _stats != null && _stats.ContainsKey( "cardNo" ) ? _stats[ "cardNo" ] as List< object > : null ) ?? new List< object >();
+			int[] cleared = this.Challenges.ContainsKey( _questNo ) ? this.Challenges[ _questNo ] : ( this.Challenges[ _questNo ] = new int[ 4 ] );
+			int[] states = new int[ 4 ];
+			for( int i = 0; i < 4; i++ )
+			{
+				Dictionary< string, object > challenge = this.Master.Rows( "quest_challenge" ).FirstOrDefault( r => Json.Long( r, "challenge_no" ) == Json.Long( quest, "challenge" + ( i + 1 ) + "_no" ) );
+				long type = Json.Long( challenge, "condition_type" ), value = Json.Long( challenge, "condition_value" );
+				bool met = _won && challenge != null && ( type == 1 || ( type == 2 && cardNos.Any( n => Json.Long( this.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == Convert.ToInt64( n ) ), "force_no" ) == value ) ) );
+				states[ i ] = cleared[ i ] > 0 ? 1 : met ? 2 : 0;
+				cleared[ i ] = states[ i ] > 0 ? 1 : 0;
+			}
+			return states;
 		}
 
 		public List< object > AreaAbilityJson()

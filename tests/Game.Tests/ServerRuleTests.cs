@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, quest challenges, merge styles, area abilities' unlock and bonus.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -33,6 +33,24 @@ public class ServerRuleTests
 		Assert.Equal(120, area1["famePnt"]);
 		Assert.Equal(2L, area1["titleNo"]);	// Title 2 from 100 points
 		Assert.Equal(0, player.Fame(2));
+	}
+
+	[Fact]
+	public void AWonBattleClearsTheChallengesWhoseConditionsItMetAndTheyStayCleared()
+	{
+		GameServer.Player player = new GameServer.Player(new GameServer.MasterData(GameSession.MasterPath));
+		// the stats' cardNo: cards 2 and 3 are of forces 2 and 3, card 4 of force 1
+		Dictionary<string, object> noForce1 = new Dictionary<string, object> { { "cardNo", new List<object> { 2L, 3L, 0L } } };
+		Dictionary<string, object> force1 = new Dictionary<string, object> { { "cardNo", new List<object> { 2L, 4L } } };
+
+		// quest 1's challenges: 1 the clear, 2 Force 1 in the team, no third and fourth (0 not, 1 cleared before, 2 cleared now)
+		Assert.Equal(new[] { 0, 0, 0, 0 }, player.ClearChallenges(1, false, force1));
+		Assert.Equal(new[] { 2, 0, 0, 0 }, player.ClearChallenges(1, true, noForce1));
+		Assert.Equal(new[] { 1, 2, 0, 0 }, player.ClearChallenges(1, true, force1));
+		Assert.Equal(new[] { 1, 1, 0, 0 }, player.ClearChallenges(1, false, null));
+
+		Dictionary<string, object> quest1 = (Dictionary<string, object>)player.QuestsJson()[0];
+		Assert.Equal(new object[] { 1, 1, 0, 0 }, new[] { quest1["challenge1ClearFlag"], quest1["challenge2ClearFlag"], quest1["challenge3ClearFlag"], quest1["challenge4ClearFlag"] });
 	}
 
 	[Fact]
