@@ -177,6 +177,7 @@ public class ResultUIController : MonoBehaviour
 		}
 		if (missionResultViewer != null)
 		{
+			setChallenges(result);
 			addViewer(missionResultViewer.gameObject, missionResultViewer.EventEnd, missionResultViewer.NextButton);
 		}
 		next();
@@ -222,6 +223,27 @@ public class ResultUIController : MonoBehaviour
 			text.text = name + " x" + itemCnt;
 			text.transform.SetParent(icon.transform, false);
 		}
+	}
+
+	/// <summary>
+	/// ミッションの画面にクエストの4つのチャレンジの文と状態を入れる(endQuest の challenges: 0 未達成, 1 達成済み, 2 今回達成).
+	/// </summary>
+	private void setChallenges(Dictionary<string, object> _result)
+	{
+		IList states = (_result != null && _result.ContainsKey("challenges")) ? _result["challenges"] as IList : null;
+		QuestDetail quest = SingletonBehaviour<Master>.Instance.FindEntity<QuestEntity>().Find(work.GetQuestNo());
+		int[] challengeNo = (quest != null) ? new int[] { quest.Challenge1No, quest.Challenge2No, quest.Challenge3No, quest.Challenge4No } : new int[4];
+		int[] state = new int[4];
+		for (int i = 0; i < 4; i++)
+		{
+			state[i] = (states != null && i < states.Count) ? System.Convert.ToInt32(states[i]) : 0;
+			QuestChallengeDetail challenge = SingletonBehaviour<Master>.Instance.FindEntity<QuestChallengeEntity>().Find(challengeNo[i]);
+			missionResultViewer.transform.FindChild("BattleMission" + i + "/BattleMissionText").GetComponent<Text>().text = (challenge != null) ? challenge.Info : string.Empty;
+		}
+		missionResultViewer.Challenge1ClearState = state[0];
+		missionResultViewer.Challenge2ClearState = state[1];
+		missionResultViewer.Challenge3ClearState = state[2];
+		missionResultViewer.Challenge4ClearState = state[3];
 	}
 
 	private void addViewer(GameObject _viewer, UnityEngine.Events.UnityEvent _eventEnd, Button _nextButton)

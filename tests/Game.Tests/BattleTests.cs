@@ -88,6 +88,9 @@ public class BattleTests
 			Assert.Equal(cards + drops.Count(d => (long)d["itemNo"] < 2000000), session.Server.Player.Cards.Count);
 			Assert.Equal(1, session.Server.Player.Quests[1]);
 			Assert.Equal(10, session.Server.Player.Exp);
+			// the missions page: quest 1's two challenges cleared now (the clear; card 1 of force 1 in the team)
+			BattleMissionResultViewer missions = GameSession.Scene("ResultCanvas4").GetComponent<ResultUIController>().missionResultViewer;
+			Assert.Equal(new[] { 2, 2, 0, 0 }, new[] { missions.Challenge1ClearState, missions.Challenge2ClearState, missions.Challenge3ClearState, missions.Challenge4ClearState });
 
 			// the rewards page counts the zeni up and lists the characters dropped
 			ClearRewardViewer reward = GameSession.Scene("ResultCanvas4").GetComponent<ResultUIController>().clearRewardViewer;
