@@ -29,20 +29,20 @@ public class ItemLibraryTests
 			fromMenu("Item");
 			ItemSelect select = GameSession.Scene("Item").transform.Find("ItemSelect").GetComponent<ItemSelect>();
 			Transform icons = GameSession.Scene("Item").transform.Find("ItemSelect/ImageBgMask/BgBase2/SelectBase/HelperListBase/ImageScrollView/ScrollRect/PanelBase");
-			GameSession.Until(() => icons.childCount > 0);
-			EngineHost.Step(30);
+			Func<List<string>> listed = () => { EngineHost.Step(40); List<string> names = new List<string>(); foreach (Transform icon in icons) names.Add(icon.GetComponent<ItemIcon>().itemName.text); return names; };
 
-			// Of the held items only the growth stone (an evolution emblem) is of a kind the list shows.
-			Assert.Equal(1, icons.childCount);
-			Assert.Equal("Growth Stone", icons.GetChild(0).GetComponent<ItemIcon>().itemName.text);
-			Assert.Equal("5", icons.GetChild(0).GetComponent<ItemIcon>().cnt.text);
+			// "すべて": the held items of the kinds the list shows, one of each tab's
+			Assert.Equal(new List<string> { "Friend Point", "Stamina Drink", "Growth Stone" }, listed());
+			Assert.Equal("5", icons.GetChild(2).GetComponent<ItemIcon>().cnt.text);
 			Assert.False(select.NonItemTextImage.activeSelf);
 
-			// "その他" (tickets): none held.
-			GameSession.Tap("Item/ItemSelect/itemSelectButton");
-			GameSession.Tap("Item/ItemSelect/ChangeScript/AnotherBtn");
-			EngineHost.Step(2);
-			Assert.True(select.NonItemTextImage.activeSelf);
+			// each tab: "V進化" (emblems), "地区ボーナス" (fame points), "その他" (tickets)
+			foreach (string[] tab in new[] { new[] { "EvolutionBtn", "Growth Stone" }, new[] { "AreaBonusBtn", "Friend Point" }, new[] { "AnotherBtn", "Stamina Drink" } })
+			{
+				GameSession.Tap("Item/ItemSelect/itemSelectButton");
+				GameSession.Tap("Item/ItemSelect/ChangeScript/" + tab[0]);
+				Assert.Equal(new List<string> { tab[1] }, listed());
+			}
 			Assert.Equal("その他", select.itemSelectText.text);
 
 			GameSession.Tap("Item/ItemSelect/AreaLink");
