@@ -783,16 +783,25 @@ namespace GameServer
 		{
 			DateTime now = Player.Now();
 			List< object > list = new List< object > { new Dictionary< string, object > { { "eventNo", 1 }, { "typeNo", 1 }, { "rankingEmissionNo", 0 } } };
+			List< object > events = new List< object >();
 			foreach( Dictionary< string, object > row in c.Player.Master.Rows( "pvp_async" ).Where( r => Json.Long( r, "event_no" ) > 1 ) )
 			{
 				DateTime start, end;
 				if( DateTime.TryParse( Json.Str( row, "start_date" ), out start ) && DateTime.TryParse( Json.Str( row, "end_date" ), out end ) && start <= now && now <= end )
 				{
 					list.Add( new Dictionary< string, object > { { "eventNo", Json.Long( row, "event_no" ) }, { "typeNo", Json.Long( row, "type_no" ) }, { "rankingEmissionNo", Json.Long( row, "ranking_emission_no" ) } } );
+					// イベントに参加していれば、その順位(ランキングのイベントポイント順: 同点なら相手が先)とイベントポイント
+					int eventNo = ( int )Json.Long( row, "event_no" );
+					Func< string, int > points = code => c.Player.PvpResults.Where( r => r.EventNo == eventNo && r.FriendCode == code ).Sum( r => r.Point );
+					if( c.Player.PvpResults.Any( r => r.EventNo == eventNo && r.FriendCode.Length == 0 ) )
+					{
+						int rank = 1 + c.Player.Others.Count( o => c.Player.PvpResults.Any( r => r.EventNo == eventNo && r.FriendCode == o.FriendCode ) && points( o.FriendCode ) >= points( string.Empty ) );
+						events.Add( new Dictionary< string, object > { { "eventNo", eventNo }, { "rank", rank }, { "eventPt", points( string.Empty ) } } );
+					}
 				}
 			}
 			return new Dictionary< string, object > {
-				{ "pvpList", list }, { "pvpEvent", new List< object >() },
+				{ "pvpList", list }, { "pvpEvent", events },
 				{ "pvpUser", new Dictionary< string, object > { { "gradeNo", c.Player.GradeNo }, { "starPt", c.Player.StarPt } } },
 				{ "nextStar", ( c.Player.StarPt / 10 + 1 ) * 10 },
 			};

@@ -41,7 +41,12 @@ public class PvpTests
 			session.Server.Player.PvpResults.Add(new GameServer.PvpResult { Date = DateTime.Now, EventNo = 1, Win = 1, Point = 7 });
 			PvpTop top = open(session);
 
-			// the monthly mode's ranking button
+			// the event open today is shown first; once the first visit's explanation is over, a swipe across the banners turns to the
+			// monthly mode, and its ranking button
+			Assert.Equal(2, top.ScenePvpSelect.GetComponent<PvpSelect>().SelectEventNo);
+			GameSession.Until(() => !SingletonBehaviour<Tutorial>.Instance.IsFirstExplain());
+			GameSession.Drag("PvpTop/ScenePvpSelect/TouchImageArea", 300, 0, 20);
+			GameSession.Until(() => top.ScenePvpSelect.GetComponent<PvpSelect>().SelectEventNo == 1);
 			Assert.True(GameSession.Tap(top.ScenePvpSelect.GetComponentInChildren<PvpEventBattleSelectIcon>().BtnRanking.gameObject));
 			Transform rows = top.ScenePvpRanking.GetComponent<PvpRanking>().PanelBase.transform;
 			GameSession.Until(() => rows.childCount == 5);

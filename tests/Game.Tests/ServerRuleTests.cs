@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, merge styles, area abilities' unlock and bonus, PvP event standing.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -97,6 +97,28 @@ public class ServerRuleTests
 			Assert.Equal(new[] { 8, 5, 3 }, new[] { bonus.GetAttackUp(1), bonus.GetAttackUp(2), bonus.GetAttackUp(3) });
 			Assert.Equal(0, bonus.GetHpUp(1));
 			Assert.Equal(0, bonus.GetAttackUp(0));
+		}
+	}
+
+	[Fact]
+	public void PvpDataGivesThePlayersRankAndPointsInTheOpenEventOnceFoughtThere()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameServer.Player player = session.Server.Player;
+			System.Func<System.Collections.IList> events = () => (System.Collections.IList)((System.Collections.IDictionary)GameSession.Run(cb => GameRequest.Pvp.GetPvpData(cb)).Response["result"])["pvpEvent"];
+
+			// event 2 is open, not yet fought in
+			Assert.Empty(events());
+
+			// the player's 4 event points; a rival ahead (6), one even (4, ahead as the ranking orders them), one with points of the monthly mode only
+			player.PvpResults.Add(new GameServer.PvpResult { EventNo = 2, Win = 1, Point = 4 });
+			player.PvpResults.Add(new GameServer.PvpResult { FriendCode = player.Others[0].FriendCode, EventNo = 2, Win = 1, Point = 6 });
+			player.PvpResults.Add(new GameServer.PvpResult { FriendCode = player.Others[1].FriendCode, EventNo = 2, Win = 1, Point = 4 });
+			player.PvpResults.Add(new GameServer.PvpResult { FriendCode = player.Others[2].FriendCode, EventNo = 1, Win = 1, Point = 9 });
+			System.Collections.IDictionary standing = (System.Collections.IDictionary)Assert.Single(events());
+			Assert.Equal(new long[] { 2, 3, 4 }, new[] { "eventNo", "rank", "eventPt" }.Select(k => System.Convert.ToInt64(standing[k])).ToArray());
 		}
 	}
 }
