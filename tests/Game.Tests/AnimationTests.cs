@@ -188,7 +188,8 @@ public class AnimationTests
 	}
 
 	/// <summary>The battle acts on what the shipped actor placeholders hold: each attack a player or an enemy plays has its hit with the
-	/// whole damage (BattleActor.InitActor counts hits and shares), and every motion has the parts the battle reads by name.</summary>
+	/// whole damage (BattleActor.InitActor counts hits and shares), a player's special its pause before (SpEffect waits for it), and every
+	/// motion has the parts the battle reads by name.</summary>
 	[Fact]
 	public void EachShippedActorsAttacksHoldTheirHitAndThePartsTheBattleReads()
 	{
@@ -204,7 +205,10 @@ public class AnimationTests
 				{
 					SpriteStudio ss = Array.Find(motions, m => m.GetAnimname() == motion);
 					Assert.True(ss.GetTotalTime() > 0f, file + " " + motion);
-					Assert.Equal(new List<string> { "hit hit_01 dam:100% " }, ss.GetCmdEvents());
+					// a member's special first holds still, as its cut-in would (the special's effect waits for that)
+					List<string> commands = new List<string> { "hit hit_01 dam:100% " };
+					if (motion == "attacksp" && file.EndsWith("_p.dss.bytes")) commands.Insert(0, "stop 0.5 ");
+					Assert.Equal(commands, ss.GetCmdEvents());
 				}
 				foreach (SpriteStudio ss in motions)
 				{
