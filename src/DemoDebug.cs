@@ -633,7 +633,7 @@ public class DemoDebug : MonoBehaviour
 				Demo.Demo.OnClose ();
 
 				//リストの先頭に戻る
-				m_step = m_selectDemoTitle == null ? DEMO_DEBUG_STEP.TITLE_SELECT_INIT : DEMO_DEBUG_STEP.FILE_SELECT_INIT;
+				m_step = DEMO_DEBUG_STEP.FILE_SELECT_INIT;
 			}
 		}
 		break;
