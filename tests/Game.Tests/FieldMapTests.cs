@@ -78,4 +78,30 @@ public class FieldMapTests
 			Assert.Empty(session.Server.Player.EventItemsJson());
 		}
 	}
+
+	[Fact]
+	public void ATapOnANoticesTitleOpensItsDetailAndClosesTheOneOpen()
+	{
+		using (GameSession session = new GameSession())
+		{
+			OpenFieldMap(session);
+			GameSession.Tap("FieldMapArea/moveButtonLeft/NewsButton");
+			const string Content = "NewsFrame/News/ImageBgMask/BgBase2/BgBase1/NewsScrollView/Content/";
+			Func<int, bool> open = n => EngineHost.FindPath(GameSession.FullPath(Content + "NewsDetail(Clone)[" + n + "]/BodyMask/Body")).activeInHierarchy;
+			GameSession.Until(() => EngineHost.FindPath(GameSession.FullPath(Content + "NewsDetail(Clone)[6]")) != null);
+			EngineHost.Step(5);
+			Assert.False(open(5));
+			// the fifth title opens its detail, the sixth opens its own and closes the fifth's, a second tap closes it
+			GameSession.Tap(Content + "NewsTitle(Clone)[5]");
+			EngineHost.Step(5);
+			Assert.True(open(5));
+			GameSession.Tap(Content + "NewsTitle(Clone)[6]");
+			EngineHost.Step(5);
+			Assert.False(open(5));
+			Assert.True(open(6));
+			GameSession.Tap(Content + "NewsTitle(Clone)[6]");
+			EngineHost.Step(5);
+			Assert.False(open(6));
+		}
+	}
 }
