@@ -99,12 +99,23 @@ public class TeamTests : IDisposable
 	}
 
 	[Fact]
-	public void HoldingAMemberOpensItsDetails()
+	public void HoldingAMemberOpensItsDetailsWhosePagesTurnByArrowsAndDrags()
 	{
 		session.ToFieldMap();
 		GameObject scene = openSetTeam();
 		GameSession.Hold(EngineHost.PathOf(scene) + "/" + Team + "/CharaImage(Clone)[1]/ParamImage/CharaImageBase/team10", 40);
 		GameSession.Until(() => GameSession.Child("Canvas", "CharaDetailFrame") != null);
+
+		// the battle preview shows past the first page: the arrows turn to the second page and back, then drags do
+		GameObject preview = GameSession.Child("Canvas", "CharaDetailFrame").transform.Find("MainWindow/FooterParamBase/BattleCharaView").gameObject;
+		GameSession.Tap("CharaDetailFrame/HScrollViewTransform/NextParamButton");
+		EngineHost.Step(1);
+		GameSession.Tap("CharaDetailFrame/HScrollViewTransform/PrevParamButton");
+		GameSession.Until(() => !preview.activeSelf);
+		GameSession.Drag("CharaDetailFrame/HScrollViewTransform", -300, 0, 10);
+		GameSession.Until(() => preview.activeSelf);
+		GameSession.Drag("CharaDetailFrame/HScrollViewTransform", 300, 0, 10);
+		GameSession.Until(() => !preview.activeSelf);
 	}
 
 	[Fact]
