@@ -45,6 +45,7 @@ public class PvpTests
 			Assert.True(GameSession.Tap(top.ScenePvpSelect.GetComponentInChildren<PvpEventBattleSelectIcon>().BtnRanking.gameObject));
 			Transform rows = top.ScenePvpRanking.GetComponent<PvpRanking>().PanelBase.transform;
 			GameSession.Until(() => rows.childCount == 5);
+			Assert.False(top.BattleDecideBtn.gameObject.activeInHierarchy);
 
 			// this month's kept results: ひろし 9, まさお 9, the player 7, ゆうき 6, さとる 6 on the first page (けんじ 3, たけし 0 on the second)
 			List<string> names = new List<string>();
@@ -64,7 +65,7 @@ public class PvpTests
 
 			// PvP from the map, its battle, the third rival's icon, the start: a battle point spent, the battle in PvP mode
 			rivalChosen(session);
-			GameSession.Tap("PvpTop/BattleDecideBtn");
+			GameSession.Tap("PvpTop/ScenePvpRivalDecide/BattleDecideBtn");
 			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null);
 			BattleController bc = GameSession.Scene("BattleController").GetComponent<BattleController>();
 			Assert.True(bc.IsPVP());
