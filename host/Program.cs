@@ -3,8 +3,8 @@
 // PFSceneManager and steps frames. Prints each change of the loaded scenes, and takes commands from standard input
 // (or the file given as argument), one a line: tap PATH | hold PATH N | drag PATH DX DY N | press X Y | type PATH TEXT |
 // frames N | scenes [PATH] | restart [clean] | quit
-// Only frames, hold and drag advance time. A PATH may start with a scene name ("Title/...") in place of the scene root's own
-// path; a part "Name[2]" is the second sibling of that name.
+// A tap, hold or drag prints the screen point it presses ("  at X Y"). Only frames, hold and drag advance time. A PATH may
+// start with a scene name ("Title/...") in place of the scene root's own path; a part "Name[2]" is the second sibling of that name.
 // "--scene NAME" plays that scene instead of Title, as the editor plays a scene of its own (the debug screens): the same roots
 // and server stand-in, and the master data (the file the stand-in serves) parsed first. The working folder is the project's
 // folder (the one holding src/), as in the editor.
@@ -49,10 +49,10 @@ static class Program
 			Console.WriteLine("> " + line.Trim());
 			if (words[0] == "quit") break;
 			else if (words[0] == "frames" && words.Length > 1 && int.TryParse(words[1], out n)) step(n);
-			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(fullPath(words[1])), words[1]);
-			else if (words[0] == "hold" && words.Length > 2 && int.TryParse(words[2], out n)) report(EngineHost.Hold(fullPath(words[1]), n), words[1]);
+			else if (words[0] == "tap" && words.Length > 1) report(EngineHost.Tap(pressing(words[1])), words[1]);
+			else if (words[0] == "hold" && words.Length > 2 && int.TryParse(words[2], out n)) report(EngineHost.Hold(pressing(words[1]), n), words[1]);
 			else if (words[0] == "drag" && words.Length > 4 && float.TryParse(words[2], out x) && float.TryParse(words[3], out y) && int.TryParse(words[4], out n))
-				report(EngineHost.Drag(fullPath(words[1]), x, y, n), words[1]);
+				report(EngineHost.Drag(pressing(words[1]), x, y, n), words[1]);
 			else if (words[0] == "press" && words.Length > 2 && float.TryParse(words[1], out x) && float.TryParse(words[2], out y)) EngineHost.Press(x, y);
 			else if (words[0] == "type" && words.Length > 2) report(EngineHost.Type(fullPath(words[1]), line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]), words[1]);
 			else if (words[0] == "scenes") listScenes(words.Length > 1 ? words[1] : null);
@@ -125,6 +125,16 @@ static class Program
 		GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene(first);
 		if (scene == null) return _path;
 		return EngineHost.PathOf(scene) + (slash < 0 ? string.Empty : _path.Substring(slash));
+	}
+
+	// the full path, after printing the screen point a tap, hold or drag of the object there presses (as its camera shows it)
+	static string pressing(string _path)
+	{
+		GameObject target = EngineHost.FindPath(fullPath(_path));
+		if (target == null || !target.activeInHierarchy) return fullPath(_path);
+		Vector3 point = EngineHost.ScreenPoint(target);
+		Console.WriteLine("  at " + point.x.ToString("0.#") + " " + point.y.ToString("0.#"));
+		return fullPath(_path);
 	}
 
 	static void report(bool _done, string _path)
