@@ -170,4 +170,5 @@ public class ServerRuleTests
 			System.Collections.IDictionary standing = (System.Collections.IDictionary)Assert.Single(events());
 			Assert.Equal(new long[] { 2, 3, 4 }, new[] { "eventNo", "rank", "eventPt" }.Select(k => System.Convert.ToInt64(standing[k])).ToArray());
 		}
+	}
 }
