@@ -122,6 +122,7 @@ public class BattleTests
 				System.Threading.Thread.Sleep(1);
 			}
 			Assert.Equal(1, session.Server.Player.Quests[1]);
+			throughResults();
 		}
 	}
 
