@@ -54,6 +54,20 @@ public class ServerRuleTests
 	}
 
 	[Fact]
+	public void AFullBoxSendsNewCardsToTheRoomButABattlesDropsGoInBeyondItsMax()
+	{
+		GameServer.Player player = new GameServer.Player(new GameServer.MasterData(GameSession.MasterPath));
+		player.Give(1, player.CharaMax - player.Cards.Count + 1);
+		Assert.Equal(player.CharaMax, player.Cards.Count);
+		Assert.Single(player.Temporary);
+
+		// a drop (endQuest): one card over the max, which the next quest start shows as the full box
+		player.Give(1, 1, null, true);
+		Assert.Equal(player.CharaMax + 1, player.Cards.Count);
+		Assert.Single(player.Temporary);
+	}
+
+	[Fact]
 	public void MergeRaisesTheStylesAsTheClientsPreviewShows()
 	{
 		using (GameSession session = new GameSession(false))
