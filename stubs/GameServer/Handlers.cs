@@ -800,13 +800,13 @@ namespace GameServer
 				if( DateTime.TryParse( Json.Str( row, "start_date" ), out start ) && DateTime.TryParse( Json.Str( row, "end_date" ), out end ) && start <= now && now <= end )
 				{
 					list.Add( new Dictionary< string, object > { { "eventNo", Json.Long( row, "event_no" ) }, { "typeNo", Json.Long( row, "type_no" ) }, { "rankingEmissionNo", Json.Long( row, "ranking_emission_no" ) } } );
-					// イベントに参加していれば、その順位(ランキングのイベントポイント順: 同点なら相手が先)とイベントポイント
+					// イベントに参加していれば、そのランキング(イベントポイント順)での順位とイベントポイント
 					int eventNo = ( int )Json.Long( row, "event_no" );
-					Func< string, int > points = code => c.Player.PvpResults.Where( r => r.EventNo == eventNo && r.FriendCode == code ).Sum( r => r.Point );
-					if( c.Player.PvpResults.Any( r => r.EventNo == eventNo && r.FriendCode.Length == 0 ) )
+					List< RankEntry > ranked = Ranked( c.Player, c.Player.PvpResults.Where( r => r.EventNo == eventNo ), false, 0 );
+					int rank = ranked.FindIndex( e => e.Own == 1 ) + 1;
+					if( rank > 0 )
 					{
-						int rank = 1 + c.Player.Others.Count( o => c.Player.PvpResults.Any( r => r.EventNo == eventNo && r.FriendCode == o.FriendCode ) && points( o.FriendCode ) >= points( string.Empty ) );
-						events.Add( new Dictionary< string, object > { { "eventNo", eventNo }, { "rank", rank }, { "eventPt", points( string.Empty ) } } );
+						events.Add( new Dictionary< string, object > { { "eventNo", eventNo }, { "rank", rank }, { "eventPt", ranked[ rank - 1 ].Score[ 0 ] } } );
 					}
 				}
 			}
@@ -909,18 +909,8 @@ namespace GameServer
 		{
 			Player p = c.Player;
 			bool byEvent = c.Param.ContainsKey( "eventNo" );
-			List< PvpResult > kept = p.PvpResults.Where( r => byEvent ? r.EventNo == c.Int( "eventNo" ) : r.Date.Year == c.Int( "year" ) && r.Date.Month == c.Int( "month" ) ).OrderBy( r => r.Date ).ToList();
-			Func< string, int[] > score = code => {
-				List< PvpResult > mine = kept.Where( r => r.FriendCode == code ).ToList();
-				int streak = 0, maxStreak = 0;
-				mine.ForEach( r => { streak = r.Win == 1 ? streak + 1 : 0; maxStreak = Math.Max( maxStreak, streak ); } );
-				return new[] { mine.Sum( r => r.Point ), mine.Count( r => r.Win == 1 ), maxStreak, mine.Select( r => r.Damage ).DefaultIfEmpty( 0 ).Max(), mine.Count };
-			};
-			var entries = p.Others.Where( o => c.Int( "isFriend" ) == 0 || o.FriendStatus == 3 )
-				.Select( o => new { Name = o.Name, o.TitleNo, Score = score( o.FriendCode ), Own = 0, Team = o.Team } ).ToList();
-			entries.Add( new { Name = p.Name, TitleNo = p.TitleNo, Score = score( string.Empty ), Own = 1, Team = p.Cards.Take( 3 ).ToList() } );
-			int type = Math.Min( 4, Math.Max( 1, c.Int( "rankType" ) ) ) - 1;
-			var ranked = entries.Where( e => e.Score[ 4 ] > 0 ).OrderByDescending( e => e.Score[ type ] ).ToList();
+			IEnumerable< PvpResult > kept = p.PvpResults.Where( r => byEvent ? r.EventNo == c.Int( "eventNo" ) : r.Date.Year == c.Int( "year" ) && r.Date.Month == c.Int( "month" ) );
+			List< RankEntry > ranked = Ranked( p, kept, c.Int( "isFriend" ) != 0, Math.Min( 4, Math.Max( 1, c.Int( "rankType" ) ) ) - 1 );
 			int myRank = ranked.FindIndex( e => e.Own == 1 ) + 1;
 			int totalPage = ( ranked.Count + RANKING_PAGE - 1 ) / RANKING_PAGE;
 			int myPage = myRank > 0 ? ( myRank - 1 ) / RANKING_PAGE + 1 : 0;
@@ -938,6 +928,30 @@ namespace GameServer
 				list.Add( new Dictionary< string, object > { { "rank", rank }, { "playerName", e.Name }, { "titleNo", e.TitleNo }, { "isOwn", e.Own }, { "point", e.Score[ 0 ] }, { "winCnt", e.Score[ 1 ] }, { "maxWinSerial", e.Score[ 2 ] }, { "maxDamage", e.Score[ 3 ] }, { "team", team } } );
 			}
 			return new Dictionary< string, object > { { "rank_list", list }, { "my_data", new Dictionary< string, object > { { "rank", myRank }, { "page", myPage } } }, { "total_page", totalPage } };
+		}
+
+		private class RankEntry
+		{
+			public string Name;
+			public int TitleNo, Own;
+			public int[] Score;		// ポイント、勝利数、最大連勝、最大ダメージ、対戦数
+			public List< ServerCard > Team;
+		}
+
+		/// <summary>_kept の対戦の記録で対戦した人(_friendsOnly ならフレンドと自分)を Score[ _type ] の順に。同点なら相手が先。</summary>
+		private static List< RankEntry > Ranked( Player _p, IEnumerable< PvpResult > _kept, bool _friendsOnly, int _type )
+		{
+			List< PvpResult > kept = _kept.OrderBy( r => r.Date ).ToList();
+			Func< string, int[] > score = code => {
+				List< PvpResult > mine = kept.Where( r => r.FriendCode == code ).ToList();
+				int streak = 0, maxStreak = 0;
+				mine.ForEach( r => { streak = r.Win == 1 ? streak + 1 : 0; maxStreak = Math.Max( maxStreak, streak ); } );
+				return new[] { mine.Sum( r => r.Point ), mine.Count( r => r.Win == 1 ), maxStreak, mine.Select( r => r.Damage ).DefaultIfEmpty( 0 ).Max(), mine.Count };
+			};
+			List< RankEntry > entries = _p.Others.Where( o => !_friendsOnly || o.FriendStatus == 3 )
+				.Select( o => new RankEntry { Name = o.Name, TitleNo = o.TitleNo, Score = score( o.FriendCode ), Own = 0, Team = o.Team } ).ToList();
+			entries.Add( new RankEntry { Name = _p.Name, TitleNo = _p.TitleNo, Score = score( string.Empty ), Own = 1, Team = _p.Cards.Take( 3 ).ToList() } );
+			return entries.Where( e => e.Score[ 4 ] > 0 ).OrderByDescending( e => e.Score[ _type ] ).ToList();
 		}
 
 		// ---- ストア(課金) ---------------------------------------------------------
