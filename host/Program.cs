@@ -130,11 +130,12 @@ static class Program
 	// the full path, after printing the screen point a tap, hold or drag of the object there presses (as its camera shows it)
 	static string pressing(string _path)
 	{
-		GameObject target = EngineHost.FindPath(fullPath(_path));
-		if (target == null || !target.activeInHierarchy) return fullPath(_path);
+		string path = fullPath(_path);
+		GameObject target = EngineHost.FindPath(path);
+		if (target == null || !target.activeInHierarchy) return path;
 		Vector3 point = EngineHost.ScreenPoint(target);
 		Console.WriteLine("  at " + point.x.ToString("0.#") + " " + point.y.ToString("0.#"));
-		return fullPath(_path);
+		return path;
 	}
 
 	static void report(bool _done, string _path)
