@@ -562,7 +562,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てば敵の落としたもの(ゼニー、キャラ、アイテム)と経験値を得てクエストをクリアにし、次のクエストを解放する。チャレンジの状態(Player.ClearChallenges)も返す。
+		/// クエスト終了: 今のバトルの結果だけ受け付ける。勝てば敵の落としたもの(ゼニー、キャラ、アイテム)と経験値を得てクエストをクリアにし、次のクエストを解放する。チャレンジの状態(Player.ClearChallenges)も返し、初クリアと初めて達成したチャレンジの報酬を渡す。
 		/// </summary>
 		private static object EndQuest( Call c )
 		{
@@ -604,6 +604,29 @@ namespace GameServer
 			}
 			p.CountMission( Player.MISSION_QUEST_PLAY, questNo );
 			int[] challenges = p.ClearChallenges( questNo, c.Int( "result" ) == 1, c.Dict( "stats" ) );
+			// 報酬: 初クリアでクエストの初回報酬、初めて達成したチャレンジ(状態2)でその報酬。QuestInfo が示すとおり報酬グループの最初の行。
+			Dictionary< string, object > questRow = p.Master.Rows( "quest" ).FirstOrDefault( r => Json.Long( r, "quest_no" ) == questNo );
+			List< long > rewardGroups = new List< long >();
+			if( firstClear )
+			{
+				rewardGroups.Add( Json.Long( questRow, "quest_first_reward_group_no" ) );
+			}
+			for( int i = 0; i < 4; i++ )
+			{
+				if( challenges[ i ] == 2 )
+				{
+					rewardGroups.Add( Json.Long( p.Master.Rows( "quest_challenge" ).FirstOrDefault( r => Json.Long( r, "challenge_no" ) == Json.Long( questRow, "challenge" + ( i + 1 ) + "_no" ) ), "quest_reward_group_no" ) );
+				}
+			}
+			foreach( long group in rewardGroups )
+			{
+				Dictionary< string, object > reward = p.Master.Rows( "quest_reward" ).FirstOrDefault( r => Json.Long( r, "quest_reward_group_no" ) == group );
+				Dictionary< string, object > emission = p.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == Json.Long( reward, "emission_item_no" ) );
+				if( reward != null && emission != null )
+				{
+					cards.AddRange( p.Give( ( int )Json.Long( emission, "item_no" ), Math.Max( 1, ( int )Json.Long( reward, "drop_cnt" ) ) ) );
+				}
+			}
 			p.BattleNo++;
 			p.QuestInPlay = 0;
 			p.BattleDrops.Clear();

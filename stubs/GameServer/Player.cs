@@ -222,7 +222,8 @@ namespace GameServer
 			{
 				ServerOther other = new ServerOther { FriendCode = ( 11111110 + i ).ToString(), Name = names[ i ], Comment = "よろしく！", Level = 10 + i * 5, TitleNo = 0, GradeNo = 1 + i % 3, StarPt = i * 10 };
 				other.FriendStatus = i < 2 ? 3 : i == 2 ? 2 : 0;
-				List< Dictionary< string, object > > locations = _master.Rows( "location" );
+				// 居場所は地図に建物(点)のある拠点(location_type 1)だけから。
+				List< Dictionary< string, object > > locations = _master.Rows( "location" ).Where( r => Json.Long( r, "location_type" ) == 1 ).ToList();
 				other.LocationNo = locations.Count > 0 ? ( int )Json.Long( locations[ i % locations.Count ], "location_no" ) : 0;
 				// 今月と先月の対戦の記録(勝ち負けと与ダメージは人ごとに違う)。
 				for( int month = 0; month < 2; month++ )
@@ -380,7 +381,7 @@ namespace GameServer
 				{ "level", Level }, { "exp", Exp }, { "needExp", NeedExp }, { "expTotal", Exp }, { "zeni", Zeni },
 				{ "charaMax", CharaMax }, { "teamMax", TeamMax }, { "step", Step }, { "battlePnt", BattlePnt }, { "battleMax", BattleMax },
 				{ "totalGem", FreeGem + PaidGem }, { "paidGem", PaidGem }, { "freeGem", FreeGem }, { "starPt", StarPt }, { "gradeNo", GradeNo },
-				{ "charaSysLimit", 500 }, { "teamSysLimit", 10 }, { "leaderSerial", Json.Long( ( Dictionary< string, object > )( ( List< object > )Team[ "teams" ] )[ 0 ], "leaderSerial" ) },
+				{ "charaSysLimit", 500 }, { "teamSysLimit", 5 }, { "leaderSerial", Json.Long( ( Dictionary< string, object > )( ( List< object > )Team[ "teams" ] )[ 0 ], "leaderSerial" ) },
 				{ "titleNo", TitleNo }, { "registTime", Date( RegistTime ) },
 			};
 		}

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>Rules the server stand-in keeps: mission counting, fame points, quest challenges, merge styles, area abilities' unlock and bonus, take-over, album, PvP event standing.</summary>
+/// <summary>Rules the server stand-in keeps: mission counting, fame points, quest challenges and rewards, merge styles, area abilities' unlock and bonus, take-over, album, PvP event standing.</summary>
 public class ServerRuleTests
 {
 	[Fact]
@@ -51,6 +51,33 @@ public class ServerRuleTests
 
 		Dictionary<string, object> quest1 = (Dictionary<string, object>)player.QuestsJson()[0];
 		Assert.Equal(new object[] { 1, 1, 0, 0 }, new[] { quest1["challenge1ClearFlag"], quest1["challenge2ClearFlag"], quest1["challenge3ClearFlag"], quest1["challenge4ClearFlag"] });
+	}
+
+	[Fact]
+	public void AQuestsFirstClearAndEachChallengesFirstClearGiveTheirRewardsOnce()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.SignIn();
+			GameServer.Player player = session.Server.Player;
+			// quest 1 won with one card in the stats (card 2 of force 2, card 4 of force 1)
+			System.Action<long> win = cardNo =>
+			{
+				Assert.False(GameSession.Run(cb => GameRequest.AppRequest.Send("startQuest", new System.Collections.Hashtable { { "questNo", 1 }, { "teamNo", 1 } }, null, GameRequest.AppRequest.ToDelegate(cb), null, false)).IsFailed);
+				Assert.False(GameSession.Run(cb => GameRequest.AppRequest.Send("endQuest", new System.Collections.Hashtable { { "questNo", 1 }, { "battleNo", player.BattleNo }, { "result", 1 },
+					{ "stats", new System.Collections.Hashtable { { "cardNo", new System.Collections.ArrayList { cardNo } } } } }, null, GameRequest.AppRequest.ToDelegate(cb), null, false)).IsFailed);
+			};
+			System.Func<long[]> gemsAndStones = () => new[] { player.FreeGem, player.Items.GetValueOrDefault(2000005) };
+			long[] before = gemsAndStones();
+
+			// the first clear's 5 gems and the clear challenge's 5; then Force 1's challenge gives its Growth Stone; a third win gives nothing
+			win(2);
+			Assert.Equal(new[] { before[0] + 10, before[1] }, gemsAndStones());
+			win(4);
+			Assert.Equal(new[] { before[0] + 10, before[1] + 1 }, gemsAndStones());
+			win(4);
+			Assert.Equal(new[] { before[0] + 10, before[1] + 1 }, gemsAndStones());
+		}
 	}
 
 	[Fact]

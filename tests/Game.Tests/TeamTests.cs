@@ -106,16 +106,19 @@ public class TeamTests : IDisposable
 		GameSession.Hold(EngineHost.PathOf(scene) + "/" + Team + "/CharaImage(Clone)[1]/ParamImage/CharaImageBase/team10", 40);
 		GameSession.Until(() => GameSession.Child("Canvas", "CharaDetailFrame") != null);
 
-		// the battle preview shows past the first page: the arrows turn to the second page and back, then drags do
+		// it opens on the middle page, where the battle preview shows (hidden on the first page): the arrows turn to the first page
+		// and back, then drags do
 		GameObject preview = GameSession.Child("Canvas", "CharaDetailFrame").transform.Find("MainWindow/FooterParamBase/BattleCharaView").gameObject;
-		GameSession.Tap("CharaDetailFrame/HScrollViewTransform/NextParamButton");
-		EngineHost.Step(1);
+		EngineHost.Step(30);
+		Assert.True(preview.activeSelf);
 		GameSession.Tap("CharaDetailFrame/HScrollViewTransform/PrevParamButton");
 		GameSession.Until(() => !preview.activeSelf);
-		GameSession.Drag("CharaDetailFrame/HScrollViewTransform", -300, 0, 10);
+		GameSession.Tap("CharaDetailFrame/HScrollViewTransform/NextParamButton");
 		GameSession.Until(() => preview.activeSelf);
 		GameSession.Drag("CharaDetailFrame/HScrollViewTransform", 300, 0, 10);
 		GameSession.Until(() => !preview.activeSelf);
+		GameSession.Drag("CharaDetailFrame/HScrollViewTransform", -300, 0, 10);
+		GameSession.Until(() => preview.activeSelf);
 	}
 
 	[Fact]
