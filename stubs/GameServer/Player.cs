@@ -381,6 +381,7 @@ namespace GameServer
 				{ "level", Level }, { "exp", Exp }, { "needExp", NeedExp }, { "expTotal", Exp }, { "zeni", Zeni },
 				{ "charaMax", CharaMax }, { "teamMax", TeamMax }, { "step", Step }, { "battlePnt", BattlePnt }, { "battleMax", BattleMax },
 				{ "totalGem", FreeGem + PaidGem }, { "paidGem", PaidGem }, { "freeGem", FreeGem }, { "starPt", StarPt }, { "gradeNo", GradeNo },
+				// チーム枠の上限は5: m_shop_add_team の行はチーム数2～4の分(5でクライアントが断る)。
 				{ "charaSysLimit", 500 }, { "teamSysLimit", 5 }, { "leaderSerial", Json.Long( ( Dictionary< string, object > )( ( List< object > )Team[ "teams" ] )[ 0 ], "leaderSerial" ) },
 				{ "titleNo", TitleNo }, { "registTime", Date( RegistTime ) },
 			};
