@@ -615,17 +615,13 @@ namespace GameServer
 			{
 				if( challenges[ i ] == 2 )
 				{
-					rewardGroups.Add( Json.Long( p.Master.Rows( "quest_challenge" ).FirstOrDefault( r => Json.Long( r, "challenge_no" ) == Json.Long( questRow, "challenge" + ( i + 1 ) + "_no" ) ), "quest_reward_group_no" ) );
+					rewardGroups.Add( Json.Long( p.Challenge( questRow, i ), "quest_reward_group_no" ) );
 				}
 			}
 			foreach( long group in rewardGroups )
 			{
 				Dictionary< string, object > reward = p.Master.Rows( "quest_reward" ).FirstOrDefault( r => Json.Long( r, "quest_reward_group_no" ) == group );
-				Dictionary< string, object > emission = p.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == Json.Long( reward, "emission_item_no" ) );
-				if( reward != null && emission != null )
-				{
-					cards.AddRange( p.Give( ( int )Json.Long( emission, "item_no" ), Math.Max( 1, ( int )Json.Long( reward, "drop_cnt" ) ) ) );
-				}
+				cards.AddRange( p.GiveEmission( Json.Long( reward, "emission_item_no" ), Math.Max( 1, ( int )Json.Long( reward, "drop_cnt" ) ) ) );
 			}
 			p.BattleNo++;
 			p.QuestInPlay = 0;
@@ -753,11 +749,7 @@ namespace GameServer
 			foreach( ServerMission mission in targets )
 			{
 				Dictionary< string, object > row = c.Player.Master.Rows( "mission_" + mission.Kind ).FirstOrDefault( r => Json.Long( r, "mission_no" ) == mission.MissionNo ) ?? new Dictionary< string, object >();
-				Dictionary< string, object > emission = c.Player.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == mission.EmissionItemNo );
-				if( emission != null )
-				{
-					cards.AddRange( c.Player.Give( ( int )Json.Long( emission, "item_no" ), Math.Max( 1, ( int )Json.Long( row, "emission_item_cnt" ) ) ) );
-				}
+				cards.AddRange( c.Player.GiveEmission( mission.EmissionItemNo, Math.Max( 1, ( int )Json.Long( row, "emission_item_cnt" ) ) ) );
 				mission.State = 2;
 				mission.ReceivedDate = Player.Date( Player.Now() );
 			}

@@ -359,6 +359,13 @@ namespace GameServer
 			return cards;
 		}
 
+		/// <summary>Gives _count of what an m_emission_item row stands for (Give); nothing when there is no such row.</summary>
+		public List< object > GiveEmission( long _emissionItemNo, int _count )
+		{
+			Dictionary< string, object > emission = this.Master.Rows( "emission_item" ).FirstOrDefault( r => Json.Long( r, "emission_item_no" ) == _emissionItemNo );
+			return emission != null ? this.Give( ( int )Json.Long( emission, "item_no" ), _count ) : new List< object >();
+		}
+
 		/// <summary>Pays gems, free ones first.</summary>
 		public void PayGem( long _gem )
 		{
@@ -559,13 +566,19 @@ namespace GameServer
 			int[] states = new int[ 4 ];
 			for( int i = 0; i < 4; i++ )
 			{
-				Dictionary< string, object > challenge = this.Master.Rows( "quest_challenge" ).FirstOrDefault( r => Json.Long( r, "challenge_no" ) == Json.Long( quest, "challenge" + ( i + 1 ) + "_no" ) );
+				Dictionary< string, object > challenge = this.Challenge( quest, i );
 				long type = Json.Long( challenge, "condition_type" ), value = Json.Long( challenge, "condition_value" );
 				bool met = _won && challenge != null && ( type == 1 || ( type == 2 && cardNos.Any( n => Json.Long( this.Master.Rows( "card" ).FirstOrDefault( r => Json.Long( r, "item_no" ) == Convert.ToInt64( n ) ), "force_no" ) == value ) ) );
 				states[ i ] = cleared[ i ] > 0 ? 1 : met ? 2 : 0;
 				cleared[ i ] = states[ i ] > 0 ? 1 : 0;
 			}
 			return states;
+		}
+
+		/// <summary>The m_quest_challenge row of a quest row's challenge _index (0-3), null if none.</summary>
+		public Dictionary< string, object > Challenge( Dictionary< string, object > _quest, int _index )
+		{
+			return this.Master.Rows( "quest_challenge" ).FirstOrDefault( r => Json.Long( r, "challenge_no" ) == Json.Long( _quest, "challenge" + ( _index + 1 ) + "_no" ) );
 		}
 
 		public List< object > AreaAbilityJson()
