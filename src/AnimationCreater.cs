@@ -83,14 +83,14 @@ public class AnimationCreater : SingletonBehaviour<AnimationCreater>
 	/// ロード返却
     private IEnumerator updateEndRequest(FieldMapAnimationRequestInfo _info)
     {
-        // A callback bound to a static method has a null Target and is never called.
-        if (_info.Func != null && _info.Func.Target != null)
+        parallelCount--;
+
+        // A callback bound to a static method is called as well.
+        if (_info.Func != null)
         {
             _info.Func(_info);
         }
 		_info = null;
-
-        parallelCount--;
 
         yield return null;   
     }

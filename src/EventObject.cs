@@ -283,9 +283,8 @@ public class EventObject : FieldMapEventObjectBase
         //カーソル表示非表示
         SingletonBehaviour<MapTouchAgent>.Instance.Valid("EventObjectDemo");
 
-        // A callback with no Target (a static method) is not run; the object just goes back to
-        // waiting.
-        if (afterDemoFunc != null && afterDemoFunc.Target != null)
+        // With no callback the object just goes back to waiting.
+        if (afterDemoFunc != null)
         {
             afterDemoFunc();
         }
@@ -310,7 +309,7 @@ public class EventObject : FieldMapEventObjectBase
         // With no scene number, touching runs the after-scene callback at once.
         if (demoNo <= 0)
         {
-            if (afterDemoFunc != null && afterDemoFunc.Target != null)
+            if (afterDemoFunc != null)
             {
                 afterDemoFunc();
             }
