@@ -270,7 +270,7 @@ public class AreaAbilitySelect : MonoBehaviour
 					//解放の結果返す
 					if (AreaAbilityTop.BackBtnObj) {
 						AreaAbilityTop.BackBtnObj.onClick.RemoveAllListeners ();
-						AreaAbilityTop.BackBtnObj.onClick.AddListener (() => PressedBackBtnOpenUnlockWindow ());
+						AreaAbilityTop.BackBtnObj.onClick.AddListener (() => PressedBackBtn ());
 					}
 					if (AAUnlockWindowScript.IsUnlock) {
 						if (aaIcons.ContainsKey ((uint)AAUnlockWindowScript.AreaAbilityNo)) {
@@ -1083,13 +1083,12 @@ public class AreaAbilitySelect : MonoBehaviour
 				int preNo = aaList [i].PrerequisiteAaNo;
 				if (preNo > 0) {
 					AreaAbilityDetail preDetail = myMaster.FindEntity<AreaAbilityEntity> ().Find (aaList [i].PrerequisiteAaNo);
-					if (preDetail == null) {
-						break;
-					}
-					//あった場合処理
+					if (preDetail != null) {
+						//あった場合処理
 
-					beforePos.x = preDetail.PosX;
-					beforePos.y = preDetail.PosY;
+						beforePos.x = preDetail.PosX;
+						beforePos.y = preDetail.PosY;
+					}
 				}
 
 				afterPos.x = aaList [i].PosX;
