@@ -355,7 +355,7 @@ public class Banner : MonoBehaviour {
 			}
 			m_bannerObjList.Add(bannerObj);
 		}
-		if(m_bannerObjList.Count <= 1)
+		if(m_bannerDataList.Count <= 1)
 		{
 			GameObject img = gameObject.transform.FindChild("MaskImage/BannerImage2").gameObject;
 			img.SetActive(false);
