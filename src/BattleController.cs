@@ -36,6 +36,7 @@ public class BattleController : PFScene {
 
 	private int envSe;
 	private int pvpSe;
+	private int rainSe;
 
 	private bool stayOnResume;
 
@@ -242,7 +243,7 @@ public class BattleController : PFScene {
 		}
 
 		if (effectNo == 1 || effectNo == 2)
-			envSe = SoundManager.Play(effectNo==1 ? "ENV_RAIN_MINI" : "ENV_RAIN");
+			rainSe = SoundManager.Play(effectNo==1 ? "ENV_RAIN_MINI" : "ENV_RAIN");
 	}
 
 	public void StopEnvironmentSe() {
@@ -253,6 +254,10 @@ public class BattleController : PFScene {
 		if (pvpSe != 0) {
 			SoundManager.Stop(pvpSe);
 			pvpSe = 0;
+		}
+		if (rainSe != 0) {
+			SoundManager.Stop(rainSe);
+			rainSe = 0;
 		}
 	}
 
