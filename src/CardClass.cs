@@ -299,8 +299,8 @@ public class CardClass : IEquatable<CardClass> {
 		this.Style2Exp                = source.Style2Exp;
 		this.Style2ExpBonus           = source.Style2ExpBonus;
 		this.Potential                = source.Potential;
-		this.MaxPotential             = source.MaxPotential;
-		this.Img                      = source.Img;
+		this.MaxPotential             = source.Detail != null ? source.MaxPotential : 0;
+		this.Img                      = source.Detail != null ? source.Img : null;
 		// Detail is shared by reference with the source, not duplicated.
 		this.Detail = source.Detail;
 	}
