@@ -150,6 +150,7 @@ public class CharaDetailFrame : PFScene
 		PRIROVEL.CharaDetail.CharaDetail.OnClose();
 
 		this.enableOutsideFrameTap = false;
+		this.enableBackButton = false;
 		playSe();
 		GameObject.Destroy( ButtonBackPrefab );
 
