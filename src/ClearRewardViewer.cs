@@ -58,7 +58,7 @@ public class ClearRewardViewer : MonoBehaviour
 
                 transform.FindChild("Zeni").gameObject.SetActive(true);
                 transform.FindChild("ZeniText").gameObject.SetActive(true);
-                isDisplayZeni = true;
+                isDisplayZeni = FullScreenButton.gameObject.activeSelf;
             }); 
         });
 
@@ -315,15 +315,18 @@ public class ClearRewardViewer : MonoBehaviour
             }
         }
 
-        NextButton.onClick.AddListener(() =>
-        {
-            SoundManager.Play("SE_SYS_TOUCH");
-            if (EventEnd != null)
-            {
-                EventEnd.Invoke();
-            }
-        });
+        NextButton.onClick.RemoveListener(OnNextButton);
+        NextButton.onClick.AddListener(OnNextButton);
 
         NextButton.gameObject.GetComponent<PrirovelButton>().SetEnable(true);
+    }
+
+    private void OnNextButton()
+    {
+        SoundManager.Play("SE_SYS_TOUCH");
+        if (EventEnd != null)
+        {
+            EventEnd.Invoke();
+        }
     }
 }
