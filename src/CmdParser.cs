@@ -47,6 +47,7 @@ public static class CmdParser {
 					isSp2 = true;
 				}
 				var ss2 = parseScreen(ss, ops);
+				if (ss2 == null) return;
 				// Pauses the actor for the whole length of the cut-in. parseScreen returns null
 				// when the effect is missing.
 				ss.SetSpeed(0, ss2.GetTotalTime());
@@ -251,7 +252,8 @@ public static class CmdParser {
 				}
 			}
 			ssnew = createEffect(ss, ops, "foot_p");
-			// createEffect may return null, yet it is used here before the null check below.
+			// createEffect may return null, in which case nothing is placed.
+			if (ssnew == null) return null;
 			ssnew.transform.localPosition = new Vector3(ss.transform.parent.transform.localPosition.x + ssnew.xofs - baofs, ss.transform.parent.transform.localPosition.y - ssnew.yofs, ss.transform.parent.transform.localPosition.z);
 			ssnew.xofs = 0;
 			ssnew.yofs = 0;
@@ -266,6 +268,7 @@ public static class CmdParser {
 			var baofs = (1 - ss.GetXScale()) * basex; // プレイヤの位置による反転をキャンセル
 
 			ssnew = createEffect(ss, ops, "effect_p");
+			if (ssnew == null) return null;
 			if (ops[1] == "sp_charge") {
 				// 特殊
 				ssnew.ReplaceTextureNoUV("eff_charge_fukidashi", ss.GetTexInfo(0));
