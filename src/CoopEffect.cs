@@ -272,7 +272,7 @@ public class CoopEffect : MonoBehaviour {
 	public bool IsFinished(){
 		// When another cooperation is queued, the effect finishes as soon as the out-animation
 		// starts, without waiting for it. endCoop moves step to 4 so the cleanup runs once.
-		if(bc.CooperationQueue.Count > 0 && step >= 3){
+		if(bc.CooperationQueue.Count > 0 && step == 3){
 			endCoop();
 			return true;
 		}
