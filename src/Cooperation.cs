@@ -437,6 +437,8 @@ public static class Cooperation
     /// </summary>
     static Result passed(BattleController bc,int coopNo,int[] arr){
 
+        if(usedCoopList.Contains(coopNo)) return null;
+
         dumpArray("debug: passed:",arr);
 
         int i;
