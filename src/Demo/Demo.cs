@@ -1506,12 +1506,11 @@ namespace Demo
                             }
                             else if (command.m_commandKind == COMMAND_KIND.COMMAND_KIND_FADEIN || command.m_commandKind == COMMAND_KIND.COMMAND_KIND_FADEOUT)
                             {
-                                // The fade time defaults to 500 ms and is written again for every
-                                // field. A time given in field 1 is set after this line, but any
-                                // field after it resets the time to 500.
-                                command.m_time = 500.0f;
+                                // The fade time defaults to 500 ms, set with field 0. A time given
+                                // in field 1 replaces it, and later fields keep it.
                                 if (bundle_count == 0)
                                 {
+                                    command.m_time = 500.0f;
                                     int turnNo = 0;
                                     int.TryParse(temp_text, out turnNo);
                                     command.m_turnNo = turnNo;
@@ -2330,6 +2329,7 @@ namespace Demo
                         m_stageTextAsset = UnityEngine.Object.Instantiate(task) as TextAsset;
                         m_stageData = m_stageTextAsset.text;
                         // 改行変換
+                        m_stageData = m_stageData.Replace("\r\n", "\n").Replace("\n", "\r\n");
                         m_stageData = m_stageData.Replace("\\n", "\n");
                         // タブを空にする
                         m_stageData = m_stageData.Replace("\t",string.Empty);
@@ -2349,9 +2349,10 @@ namespace Demo
                     {
                         string work = string.Empty;
                         work += m_stageData[i];
-                        // Lines are split only on the CR LF pair. A lone LF is kept inside the
-                        // current line, and a lone CR is dropped. A final line with no CR LF after
-                        // it is never added.
+                        // Lines are split only on the CR LF pair. LF-only line ends were turned
+                        // into CR LF above, so a lone LF here comes from an escaped "\n" and is
+                        // kept inside the current line, and a lone CR is dropped. A final line
+                        // with no CR LF after it is added after the loop.
                         if (isThis == false && work == "\r")
                         {
                             isThis = true;
@@ -2372,6 +2373,11 @@ namespace Demo
                         }
                     }
 
+
+                    if (temp_text != string.Empty)
+                    {
+                        m_data.Add(temp_text);
+                    }
 
                     // デモデータ挿入
                     bool isFind = false;
