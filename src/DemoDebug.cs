@@ -466,7 +466,8 @@ public class DemoDebug : MonoBehaviour
 			
 
 			// The file name doubles as the resource path inside the "Demo" bundle.
-			TextAsset textasset = GameObject.Instantiate(ResourceManager.Instance.Load(path , typeof(TextAsset),"Demo")) as TextAsset; 
+			var loadedAsset = ResourceManager.Instance.Load(path , typeof(TextAsset),"Demo");
+			TextAsset textasset = loadedAsset != null ? GameObject.Instantiate(loadedAsset) as TextAsset : null; 
 			
 			string text = string.Empty;
 			
@@ -475,6 +476,7 @@ public class DemoDebug : MonoBehaviour
 				text = textasset.text;
 				// Turns literal backslash-n pairs into newlines and removes tabs before the lines
 				// are split.
+				text = text.Replace ("\r\n" , "\n").Replace ("\n" , "\r\n");
 				text = text.Replace ("\\n" , "\n");
 				text = text.Replace ("\t" , string.Empty );//タブスペースの削除
 			}
@@ -492,8 +494,9 @@ public class DemoDebug : MonoBehaviour
 			
 			bool receve = false;
 			
-			// Only a CR followed by LF ends a line. A lone LF is kept inside the line, the
-			// character after a lone CR is dropped, and a last line with no CRLF is discarded.
+			// Only a CR followed by LF ends a line. LF-only line ends were turned into CR LF above,
+			// so a lone LF comes from an escaped "\n" and is kept inside the line, the character
+			// after a lone CR is dropped, and a last line with no CRLF is added after the loop.
 			for (int n = 0; n < read_len; n++)
 			{
 				string message = string.Empty;
@@ -518,6 +521,11 @@ public class DemoDebug : MonoBehaviour
 						line_message += text[n];
 					}
 				}
+			}
+
+			if( line_message != string.Empty )
+			{
+				lineList.Add( line_message );
 			}
 			
 			foreach( string demo_text in lineList )
@@ -633,7 +641,7 @@ public class DemoDebug : MonoBehaviour
 				Demo.Demo.OnClose ();
 
 				//リストの先頭に戻る
-				m_step = DEMO_DEBUG_STEP.FILE_SELECT_INIT;
+				m_step = ( m_selectDemoTitle != null ) ? DEMO_DEBUG_STEP.FILE_SELECT_INIT : DEMO_DEBUG_STEP.TITLE_SELECT_INIT;
 			}
 		}
 		break;
