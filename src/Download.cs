@@ -72,15 +72,21 @@ public class Download : PFScene
 			// Only the text before the first dot is used as the assembly name, so a longer
 			// namespace still maps to its first part.
 			string assemblyName = _typeName.Substring(0, _typeName.IndexOf('.'));
-			Assembly assembly = Assembly.Load(assemblyName);
-			if(assembly == null)
+			Assembly assembly = null;
+			try
 			{
-				return null;
+				assembly = Assembly.Load(assemblyName);
 			}
-			type = assembly.GetType(_typeName);
-			if(type != null)
+			catch(Exception)
 			{
-				return type;
+			}
+			if(assembly != null)
+			{
+				type = assembly.GetType(_typeName);
+				if(type != null)
+				{
+					return type;
+				}
 			}
 		}
 		
@@ -309,6 +315,11 @@ public class Download : PFScene
 		// completion starts the next one in downloadEndDelegate.
 		if( downloadQueue.Count == 0 )
 		{
+			if( downloadRawFileQueue.Count == 0 )
+			{
+				this.LoadCommon();
+				return;
+			}
 			RawFileInfo info = downloadRawFileQueue.Dequeue();
 			// A raw entry without a name means nothing real to fetch, so the screen goes straight
 			// to loading the shared assets.
@@ -858,7 +869,7 @@ public class Download : PFScene
 			return;
 		}
 		// A saved battle from a started quest is resumed. If resuming fails, the tutorial battle
-		// starts instead. Either way, the step checks below still run.
+		// starts instead. Either way, the step checks below are skipped.
 		if( BattleWork.IsSaveDataExists() == true && QuestCache.IsStartQuest() )
 		{
 			GameObject objBattleUpdater = base.GetPFSceneManager().LoadSceneAdditive("BattleController");
@@ -879,6 +890,7 @@ public class Download : PFScene
 			{
 				this.GetPFSceneManager().LoadSceneAdditive("Tips");
 			}
+			return;
 		}
 		
 		// Steps up to 100 restart at the tutorial battle.
