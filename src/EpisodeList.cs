@@ -2689,6 +2689,7 @@ public partial class EpisodeList : PFScene
                 case EPISODE_STEP.EPISODE_ERROR_UPDATE:
 				{
 					if (m_IsNext) {
+						m_IsNext = false;
 						//もう一回引くを設定するため
 						m_isRetry = true;
 						if (!PFSceneManager.Instance.GetScene("Tips")) {
@@ -4044,6 +4045,7 @@ public partial class EpisodeList : PFScene
 			// shortcut.
 			m_QuestNo = 0;
 			m_startTeamSelect = false;
+			m_QuestSelectTeam = 0;
 
 			Menu.SetInvalidTouch(false);
 
