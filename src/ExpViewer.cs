@@ -166,7 +166,11 @@ public class ExpViewer : MonoBehaviour
 	public void OnDisable()
 	{
 		// Rank UPの時、増えたサイズを戻す
-		transform.parent.GetComponent<RectTransform>().sizeDelta -= Vector2.up * 130f;
+		if(isRankUp)
+		{
+			transform.GetComponent<RectTransform>().sizeDelta -= new Vector2(0f, 100f);
+			transform.parent.GetComponent<RectTransform>().sizeDelta -= new Vector2(0f, 100f);
+		}
 
 	}
 	
@@ -178,6 +182,8 @@ public class ExpViewer : MonoBehaviour
 		// This stops both the player and character coroutines, so the values set below are the
 		// final ones.
 		StopAllCoroutines();
+		current_player_exp = playerGrowInfo.AfterExp;
+		current_player_level = playerGrowInfo.AfterLevel;
 		FullScreenButton.onClick.RemoveListener(DisplayAll);
 		FullScreenButton.gameObject.SetActive(false);
 
@@ -225,6 +231,9 @@ public class ExpViewer : MonoBehaviour
 		//キャラの経験値ゲージ割合計算
 		foreach(CharaGrowInfo charaInfo in charaGrowInfoList)
 		{
+			charaInfo.CurrentExp = charaInfo.AfterExp;
+			charaInfo.CurrentLevel = charaInfo.AfterLevel;
+			charaInfo.CurrentLevelText.text = "Lv." + charaInfo.CurrentLevel;
 			int current_level = charaInfo.CurrentLevel;							//現在のレベルを代入
 			int max_level = CardCache.GetMaxLevel(CardCache.GetNum(charaInfo.CardSerial));			//レアリティに対するマックスレベルを取る
 
@@ -374,7 +383,7 @@ public class ExpViewer : MonoBehaviour
 			
 			// At most one level is gained per frame. A large gain that crosses several thresholds
 			// catches up over the following frames.
-			if(current_player_exp >= nextLevelDetail.LevelExp)
+			if(current_player_exp >= nextLevelDetail.LevelExp && nextLevelDetail != currentLevelDetail)
 			{
 				current_player_level++;			//プレイヤーランクを上げる
 				
