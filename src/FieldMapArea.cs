@@ -584,7 +584,7 @@ public class FieldMapArea : FieldMapBase
         // the child's world position.
         foreach (Transform no in value)
         {
-          string numStr2 = value.name;
+          string numStr2 = no.name;
 
           // 前の何かの文字は飛ばす
           numStr2 = numStr2.Substring(1, numStr2.Length - 1);
@@ -956,7 +956,7 @@ public class FieldMapArea : FieldMapBase
     param["func"] = func;
 
     // 既に目的地にいるなら移動せずに到着処理
-    if (lastLocationNo == _locationNo && func != null && func.Target != null)
+    if (lastLocationNo == _locationNo && func != null)
     {
       FieldMapCharaBase.Request request = new FieldMapCharaBase.Request();
       request.Val = param;
