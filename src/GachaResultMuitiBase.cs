@@ -254,6 +254,9 @@ public class GachaResultMuitiBase : MonoBehaviour
 				this.m_updateIconNo++;
 				if ( this.m_updateIconNo >= this.m_gachaResultIconList.Count ) {
 					this.m_plateBase.SetActive( true );
+					foreach ( GameObject obj in this.m_gachaResultIconList ) {
+						obj.GetComponent<GachaResultIconImage>().SetDetailButton();
+					}
 					this.m_step = GACHA_STEP.GACHA_END;
 				}
 				else {
