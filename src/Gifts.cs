@@ -99,6 +99,7 @@ public class Gifts : MonoBehaviour
 
         RoomButton.gameObject.GetComponent<Button>().onClick.AddListener(() =>
         {
+            if (IsUpdateNow) return;
             ChangeMode(Mode.Room);
 
             // Room is loaded additively, so this screen stays loaded underneath it. OnClose in
@@ -622,7 +623,7 @@ public class Gifts : MonoBehaviour
             // The server's gift list sets the alert: more than one gift shows a count, exactly one
             // names the item from UserData[0], and zero shows no alert. In every case the list is
             // reloaded only after the user closes the alert.
-            if (gifts.Count > 1)
+            if (gifts != null && gifts.Count > 1)
             {
                 CommonAlert.Show(string.Format("プレゼントを" + gifts.Count + "件受け取りました。")
                     , CommonAlert.CA_YES
@@ -631,7 +632,7 @@ public class Gifts : MonoBehaviour
                     }
                 );
             }
-            else if(gifts.Count == 1)
+            else if(gifts != null && gifts.Count == 1)
             {
                 // For a single claim the first row in UserData is taken as the claimed gift.
                 IList<GiftBase> setGiftList = _parameter.UserData as IList<GiftBase>;
@@ -641,9 +642,9 @@ public class Gifts : MonoBehaviour
                 if (giftbase.ItemNo < 2000000)
                 {
                     CardDetail card = master.FindEntity<CardEntity>().Find(giftbase.ItemNo);
-                    itemName = card.NickName + " " + card.Name;
+                    if (card != null) itemName = card.NickName + " " + card.Name;
                     // A rarity name is added only when RareNo is positive.
-                    if(card.RareNo > 0)
+                    if(card != null && card.RareNo > 0)
                     {
                         itemName += " " + rareEntity.Find(card.RareNo).Name;
                     }
@@ -657,8 +658,8 @@ public class Gifts : MonoBehaviour
                 else
                 {
                     ItemDetail item = master.FindEntity<ItemEntity>().Find(giftbase.ItemNo);
-                    itemName = item.Name;
-                    if(item.RareNo > 0)
+                    if (item != null) itemName = item.Name;
+                    if(item != null && item.RareNo > 0)
                     {
                         itemName += " " + rareEntity.Find(item.RareNo).Name;
                     }
