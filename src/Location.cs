@@ -125,7 +125,7 @@ public class Location : FieldMapObjectBase
 			int playerLocationNo = player.GetLastLocationNo();
 			FieldMapCharaBase.MoveEndDelegate onEndDelegate = null;
 			// Type 1 opens the episode list only when unlocked; type 2 never opens it. For any
-			// other type the callback stays null, and the direct call below would throw.
+			// other type the callback stays null and no arrival logic runs.
 			if( locationType == 1 )
 			{
 				if ( unlockState.Equals(LocationUnlockState.Lock) )
@@ -146,7 +146,10 @@ public class Location : FieldMapObjectBase
 			// movement.
 			if (playerLocationNo == locationNo)
 			{
-				onEndDelegate(player, null);
+				if (onEndDelegate != null)
+				{
+					onEndDelegate(player, null);
+				}
 				return;
 			}
 
@@ -171,7 +174,10 @@ public class Location : FieldMapObjectBase
 				player.MoveRequest( info.LocationNo, info.position, false, d );
 			}
 			// Touch stays off until the arrival callback turns it on again.
-			SingletonBehaviour< MapTouchAgent >.Instance.Invalid("Location");
+			if (onEndDelegate != null)
+			{
+				SingletonBehaviour< MapTouchAgent >.Instance.Invalid("Location");
+			}
 
 		}
 	}
