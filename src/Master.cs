@@ -84,6 +84,7 @@ public class Master : SingletonBehaviour<Master>
 		// Stopping by name works only because the coroutine is started by name. A second call
 		// cancels a parse in progress and replaces the callback and data.
 		StopCoroutine("parse");
+		parseEnd = false;
 		func = _func;
 		data = _data;
 		StartCoroutine("parse", _json);
@@ -136,8 +137,8 @@ public class Master : SingletonBehaviour<Master>
 		parseEnd = true;
 
 		// Equals(null) also catches a target that is a destroyed Unity object, which compares
-		// equal to null while the reference itself is not null.
-		if( func != null && func.Target != null && !func.Target.Equals(null) ) 
+		// equal to null while the reference itself is not null. A static method has no target.
+		if( func != null && ( func.Target == null || !func.Target.Equals(null) ) ) 
 		{
 			func(data);
 		}
