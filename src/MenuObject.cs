@@ -74,9 +74,9 @@ public class MenuObject : MonoBehaviour
 
         RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
 
-        // The x offset is negated and the y offset is not, so the box starts left of the position
-        // by the pivot's share of the width, and above it by the pivot's share of the height.
-        Vector2 pivot = new Vector2(-rectTransform.pivot.x * rectTransform.rect.width, rectTransform.pivot.y * rectTransform.rect.height);
+        // Both offsets are negated, so the box starts left of the position
+        // by the pivot's share of the width, and below it by the pivot's share of the height.
+        Vector2 pivot = new Vector2(-rectTransform.pivot.x * rectTransform.rect.width, -rectTransform.pivot.y * rectTransform.rect.height);
         Vector2 size = new Vector2(rectTransform.rect.width, rectTransform.rect.height);
 
         Vector2 startPos = new Vector2(objPosX + pivot.x , objPosY + pivot.y );
