@@ -168,7 +168,8 @@ public class Mission : PFScene
         Menu.SetBackVisilbe(true);
 
 		// Input stays blocked until missionOpenDelegate succeeds; a failed fetch leaves it false
-		// until a retry succeeds, so only the back path can close the screen.
+		// until a retry succeeds; declining the retry, or a failure that cannot be retried, closes
+		// the screen through its alert.
 		isButtonActive = false;	//ミッション一覧取得完了まではタップしないようにする.
 	}
 
@@ -201,7 +202,10 @@ public class Mission : PFScene
 			else
 			{
 				CommonAlert.Show( _parameter.UserError, 
-								  CommonAlert.CA_YES);
+								  CommonAlert.CA_YES, () =>
+								{
+									OnClose();
+								});
 			}
 			return;
 		}
