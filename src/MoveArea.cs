@@ -532,6 +532,9 @@ public class MoveArea : PFScene
     }
     m_selectCityObjectIndex = 0;
 
+    //現在のアイコン表示
+    setIconCity();
+
     m_ctyObjectList = new List<cityObject>();
 
     // A second city object is made only when there are at least two towns. With one town, both
@@ -1097,6 +1100,11 @@ public class MoveArea : PFScene
           }
 
           nowCity.SetPosX(m_oldPosX + posX);
+        }
+        else
+        {
+          //指を離したら自動移動に任せる
+          m_isTouch = false;
         }
       }
     }
