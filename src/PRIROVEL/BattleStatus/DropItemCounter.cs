@@ -523,6 +523,13 @@ namespace PRIROVEL.BattleStatus
 		public void DropHeal(Vector3 start_pos, Vector3 target_pos, int cnt, UnityAction<int> finish_action = null)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, DropItemType.Heal);
+			if(finish_action == null)
+			{
+				finish_action = (int a) => {
+					GameObject canvas = GameObject.Find("BattleStatusUICanvas(Clone)");
+					if(canvas != null){ canvas.GetComponent<BattleStatusController>().AddCurrentHp(drop_item.Cnt); }
+				};
+			}
 			drop(drop_item, cnt, start_pos, target_pos, finish_action);
 		}
 
@@ -563,6 +570,7 @@ namespace PRIROVEL.BattleStatus
 		private DropItem drop(Vector3 pos, DropItemType type, int cnt, float scale = 1.0f)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, type);			// 現在表示中のタイプを取得
+			if (drop_item == null) { drop_item = dropItemList.Find(d => d.Type == type); }
 			// A reused item may still be in flight. Its pickup is completed first, firing the
 			// finish event and adding its count, so the earlier drop's value reaches the tally
 			// before Cnt is overwritten.
@@ -591,6 +599,7 @@ namespace PRIROVEL.BattleStatus
 		private DropItem getDropItem(DropItemType type)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, type);			// 現在表示中のタイプを取得
+			if (drop_item == null) { drop_item = dropItemList.Find(d => d.Type == type); }
 			// Same rule as in drop(): finish and credit an item still in flight before it is
 			// handed out again.
 			if (drop_item.Phase == Phase.Drop || drop_item.Phase == Phase.Vacuum)
