@@ -303,13 +303,16 @@ namespace PRIROVEL.BattleStatus
 
         public void Add(int add_value)
         {
-            // Only the upper end is capped; a large negative value can push CurrentHp below zero,
-            // and Update clamps only the displayed value at 0.
+            // CurrentHp is kept within [0, MaxHp].
             CurrentHp += add_value;
 
             if (CurrentHp > MaxHp)
             {
                 CurrentHp = MaxHp;
+            }
+            if (CurrentHp < 0)
+            {
+                CurrentHp = 0;
             }
         }
     }
