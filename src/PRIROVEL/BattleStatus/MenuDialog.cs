@@ -682,13 +682,13 @@ namespace PRIROVEL.BattleStatus
 			//詳細メニューに記載する情報クエスト名、ラウンド数
 			parent.FindChild("Head/TitleText").GetComponent<Text>().text = qd.Name;
 			//エピソードno
-			if( ed.EpisodeKind == 1 )
+			if( ed != null && ed.EpisodeKind == 1 )
 			{
 				parent.FindChild("Head/EpisodeNoText").GetComponent<Text>().text = "エピソード" + qd.EpisodeNo;
 			}
 			else
 			{
-				var tmpF = string.Format("startEpisodeNo == {0}", ed.EpisodeNo);
+				var tmpF = string.Format("startEpisodeNo == {0}", qd.EpisodeNo);
 				var special = SingletonBehaviour<Master>.Instance.FindEntity<SpecialEntity>().FindCollection(tmpF);
 				string typeName = string.Empty;
 				if( special.Count == 0 )
