@@ -863,11 +863,19 @@ namespace PRIROVEL.BattleStatus
 		{
 			foreach (TeamStyle ts in this.tsList) {
 				if (ts.StyleNo == style_no) {
-					// Finds the entry whose StyleNo matches, then reads currentTeamStyle through
-					// the slot-to-member mapping of that list position. If nothing matches,
-					// nothing changes.
-					this.currentTeamStyleIndex = this.tsList.IndexOf (ts);
-					this.currentTeamStyle = this.tsList [convertPos2Idx (currentTeamStyleIndex)];
+					// Finds the entry whose StyleNo matches and stores the slot that maps to its
+					// list position. If nothing matches, nothing changes.
+					int pos = this.tsList.IndexOf (ts);
+					this.currentTeamStyleIndex = pos;
+					if (!this.IsSetTeam) {
+						for (int slot = 0; slot < this.tsList.Count; slot++) {
+							if (convertPos2Idx (slot) == pos) {
+								this.currentTeamStyleIndex = slot;
+								break;
+							}
+						}
+					}
+					this.currentTeamStyle = ts;
 					this.Rot ();
 					break;
 				}
