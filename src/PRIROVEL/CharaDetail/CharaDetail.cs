@@ -43,6 +43,8 @@ namespace PRIROVEL.CharaDetail
 		private Transform favoriteLockButtonTransform;
 		private Transform areaAbilityButtonTransform;
 		private Transform charaViewTransform;
+		private Vector3 favoriteLockBasePosition;
+		private Vector3 areaAbilityBasePosition;
 		private bool isCharaImageLoadDone = false;
 		private bool isOpenDone = false;
 		[SerializeField]
@@ -545,6 +547,8 @@ namespace PRIROVEL.CharaDetail
 			favoriteLockButtonTransform = FavoriteLockButton.Create( HScrollViewTransform.FindChild("Containts/Param1"), false ).transform;
 			
 			areaAbilityButtonTransform = AreaAbilityButton.Create( HScrollViewTransform.FindChild("Containts/Param1"), false ).transform;
+			favoriteLockBasePosition = favoriteLockButtonTransform.localPosition;
+			areaAbilityBasePosition = areaAbilityButtonTransform.localPosition;
 			
 			AreaAbilityButton.CreateSubWindow( CachedTransform.FindChild("SubWindow"), false, "AreaAbilityFrame" );
 			
@@ -766,8 +770,8 @@ namespace PRIROVEL.CharaDetail
 
 			Debug.Log( card.IsLock );
 			Transform lockButtonTransform = HScrollViewTransform.FindChild("Containts/Param1/FavoriteLockButton");
-			// Each SetParam call adds another pair of lock listeners, so reopening the panel
-			// stacks them.
+			// Earlier lock listeners are removed so that only the current card's serial is sent.
+			lockButtonTransform.FindChild("UnLockImage").GetComponent<Button>().onClick.RemoveAllListeners();
 			lockButtonTransform.FindChild("UnLockImage").GetComponent<Button>().onClick.AddListener(
 				delegate
 				{
@@ -775,6 +779,7 @@ namespace PRIROVEL.CharaDetail
 				}
 				);
 			
+			lockButtonTransform.FindChild("LockImage").GetComponent<Button>().onClick.RemoveAllListeners();
 			lockButtonTransform.FindChild("LockImage").GetComponent<Button>().onClick.AddListener(
 				delegate
 				{
@@ -1048,8 +1053,8 @@ namespace PRIROVEL.CharaDetail
 				HScrollViewTransform.FindChild("Containts/Param1/StyleParam/Style2").gameObject.SetActive(false);
 				
 				styleParamTransform.GetComponent<StyleParam>().SwapStylePosition(true);
-				favoriteLockButtonTransform.localPosition -= Vector3.up * 60;
-				areaAbilityButtonTransform.localPosition -= Vector3.up * 60;
+				favoriteLockButtonTransform.localPosition = favoriteLockBasePosition - Vector3.up * 60;
+				areaAbilityButtonTransform.localPosition = areaAbilityBasePosition - Vector3.up * 60;
 			}
 
 			
@@ -1241,9 +1246,8 @@ namespace PRIROVEL.CharaDetail
 
 			SpecialAttackDetail specialAttack = master.FindEntity<SpecialAttackEntity>().Find( cardDetail.SpecialAttackNo );
 
-			// The special move is read without a null check, and its whole section is filled only
-			// when it has a buff record.
-			attackBuffDetail = master.FindEntity<AttackBuffEntity>().Find( specialAttack.AttackBuffGroupNo );
+			// The special move section is filled only when the move and its buff record exist.
+			attackBuffDetail = specialAttack != null ? master.FindEntity<AttackBuffEntity>().Find( specialAttack.AttackBuffGroupNo ) : null;
 			if( attackBuffDetail != null )
 			{
 				HScrollViewTransform.FindChild("Containts/Param1/SpecialAttackParam/ActionName").GetComponent<Text>().text = specialAttack.Name;
@@ -1340,8 +1344,8 @@ namespace PRIROVEL.CharaDetail
 				HScrollViewTransform.FindChild("Containts/Param1/StyleParam/Style2").gameObject.SetActive(false);
 				
 				styleParamTransform.GetComponent<StyleParam>().SwapStylePosition(true);
-				favoriteLockButtonTransform.localPosition -= Vector3.up * 60;
-				areaAbilityButtonTransform.localPosition -= Vector3.up * 60;
+				favoriteLockButtonTransform.localPosition = favoriteLockBasePosition - Vector3.up * 60;
+				areaAbilityButtonTransform.localPosition = areaAbilityBasePosition - Vector3.up * 60;
 			}
 				
 			// Style experience bars are hidden because there is no owned card to read experience
