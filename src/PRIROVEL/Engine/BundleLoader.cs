@@ -269,14 +269,13 @@ namespace PRIROVEL.Engine
 					return result;
 				}
 				tmpBundle.name = _bundleInfo.Name;
-				// The bundle is cached or unloaded before the group prefab is read from it; when
-				// caching is off, the load runs after Unload(false).
+				Object tmpObject = tmpBundle.Load(getMultiplePrefabName(_fileName), typeof(GameObject));
+				// The bundle is cached or unloaded after the group prefab is read from it.
 				if (_bundleCache) {
 					addBundle(tmpBundle);
 				} else {
 					tmpBundle.Unload(false);
 				}
-				Object tmpObject = tmpBundle.Load(getMultiplePrefabName(_fileName), typeof(GameObject));
 				if (tmpObject == null) {
 					DebugViewer.LogWarning("bundleLoader.LoadAllDownloaded: Not get assetbundle. " + _fileName);
 					return result;
@@ -1039,6 +1038,8 @@ namespace PRIROVEL.Engine
 							tmpBundle = bundle.Instance;
 						}
 						_bundleLoadParameter.tmpBundle = tmpBundle;
+						// A bundle found in the list is shared, so it is kept loaded after the load.
+						_bundleLoadParameter.bundleCache = tmpBundle != null;
 					}
 				} else if (importor.AssetBundle == null) {
 
@@ -1076,6 +1077,8 @@ namespace PRIROVEL.Engine
 						tmpBundle = bundle.Instance;
 					}
 					_bundleLoadParameter.tmpBundle = tmpBundle;
+					// A bundle found in the list is shared, so it is kept loaded after the load.
+					_bundleLoadParameter.bundleCache = tmpBundle != null;
 				}
 			}
 
