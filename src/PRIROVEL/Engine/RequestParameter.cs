@@ -55,9 +55,9 @@ namespace PRIROVEL.Engine
             UserError = _userError;
             StatusCode = _statusCode;
             IsDone = true;
-            // Target is null for a static method, and then Target.Equals would throw; the
-            // Equals(null) test also skips a callback whose target is a destroyed Unity object.
-            if (UserDelegate != null && !UserDelegate.Target.Equals(null))
+            // Target is null for a static method, so Target.Equals is only called on a non-null
+            // target; the Equals(null) test also skips a callback whose target is a destroyed Unity object.
+            if (UserDelegate != null && (UserDelegate.Target == null || !UserDelegate.Target.Equals(null)))
             {
 	            UserDelegate( this );
 			}
