@@ -292,7 +292,7 @@ namespace PRIROVEL.Engine
 				work.Parameter = request.Parameter;
 				work.TagList = new List<string>();
 				work.referenceBundleName = _loadParameter.AssetBundleName;
-				if (request.Tag != null) { addSrcWork(work, srcList); }
+				if (request.Tag != null && !_loadParameter.IsFailed) { addSrcWork(work, srcList); }
 			}
 			else
 			{
@@ -1239,10 +1239,9 @@ namespace PRIROVEL.Engine
 					{
 						child.Skip = true;
 					}
-					else
+					else if (request.Parameter == _param)
 					{
-						// Every other child is re-queued on its own even if its parent is not
-						// skipped, while the parent's Childs list still holds it.
+						// Other children of the cancelled parent are re-queued on their own.
 						this.AddRequest(child, queue);
 					}
 				}
