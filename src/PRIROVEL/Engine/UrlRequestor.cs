@@ -681,6 +681,11 @@ namespace PRIROVEL.Engine
 	                getStream.Close();
 	                getStream = null;
 	            }
+	            WebException webException = _e as WebException;
+	            if( webException != null && webException.Response != null )
+	            {
+	                webException.Response.Close();
+	            }
                 ConnectionErrorMessage.Label label = ConnectionErrorMessage.Label.ResponseFailedException;
                 string message = ConnectionErrorMessage.Get( label );
 	            done("ResponseCallback: exception. " + _e.ToString(), message, ((int)label) + string.Empty );
