@@ -147,6 +147,7 @@ public class PrirovelButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 	public void OnPointerDown(PointerEventData eventData) {
 		if(cwButton.interactable) {
 			cwButton.transform.localScale = selectedScale;
+			addMaterial = SingletonBehaviour<ResourceManager>.Instance.Load("Add", typeof(Material), "PrirovelButton") as Material;
 			cwImage.material = addMaterial;
 			// Stores the press point so OnDrag can measure how far the pointer has moved since the
 			// press.

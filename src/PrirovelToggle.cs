@@ -97,6 +97,7 @@ public class PrirovelToggle : MonoBehaviour , IPointerDownHandler, IPointerUpHan
 	public void OnPointerDown(PointerEventData eventData) {
 		if(cwToggle.interactable) {
 			cwToggle.transform.localScale = selectedScale;
+			addMaterial = SingletonBehaviour<ResourceManager>.Instance.Load("Add", typeof(Material), "PrirovelToggle") as Material;
 			cwImage.material = addMaterial;
 		}
 	}
