@@ -348,12 +348,13 @@ public class PvpRanking : MonoBehaviour
         // moved while year/month stay put.
         if (month == 1)
         {
-            api_call_year--;
+            api_call_year = year - 1;
             api_call_month = 12;
         }
         else
         {
-            api_call_month--;
+            api_call_year = year;
+            api_call_month = month - 1;
         }
 
         isChangeMonth = true;
@@ -376,12 +377,13 @@ public class PvpRanking : MonoBehaviour
 
         if (month == 12)
         {
-            api_call_year++;
+            api_call_year = year + 1;
             api_call_month = 1;
         }
         else
         {
-            api_call_month++;
+            api_call_year = year;
+            api_call_month = month + 1;
         }
 
         isChangeMonth = true;
@@ -412,6 +414,7 @@ public class PvpRanking : MonoBehaviour
         if (_parameter != null && _parameter.IsFailed)
         {
             Debug.Log(_parameter.Error);
+            isChangeMonth = false;
             if (_parameter.EnableRetry)
             {
                 string msg = LocalizedString.Get("errorMessageRetry");
@@ -563,6 +566,7 @@ public class PvpRanking : MonoBehaviour
     void retryGetRanking()
     {
         // Retries with the pending api_call month so a failed month change can still complete.
+        isChangeMonth = (api_call_year != year || api_call_month != month);
         GameRequest.Pvp.GetPvpRankingMonth(pageNo, ((int)rankType + 1), api_call_year, api_call_month, isFriendRanking, getPvpRankingMonth, null, true);
         Menu.SetInvalidTouch(true);
         isCallingApi = true;
