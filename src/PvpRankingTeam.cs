@@ -49,6 +49,7 @@ public class PvpRankingTeam : MonoBehaviour
 				if (item_no == string.Empty)
 				{
 					charaNos[n++] = 0;
+					if (n == 5) break;
 					continue;
 				}
 
