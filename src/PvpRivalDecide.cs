@@ -95,7 +95,9 @@ public class PvpRivalDecide : MonoBehaviour {
 			}
 		}
 		int chars_count = TeamCache.GetCount();
-		this.ComViewBannerPos.SetMaxCnt(chars_count);
+		if (this.ComViewBannerPos) {
+			this.ComViewBannerPos.SetMaxCnt(chars_count);
+		}
 		if (this.Title) {
 			this.Title.text = LocalizedString.Get("pvpTitleRivalDecide");
 		}
@@ -132,7 +134,7 @@ public class PvpRivalDecide : MonoBehaviour {
 				rivalIconScript.SetParam(rivalParams, index: 0, isDecide: false);
 			}
 		}
-		PvpAsyncTypeDetail asyncTypeDetail = PRIROVEL.Engine.SingletonBehaviour<Master>.Instance.FindEntity<PvpAsyncTypeEntity>().Find(PvpSelect.SelectEventNo);
+		PvpAsyncTypeDetail asyncTypeDetail = (PvpSelect != null) ? PRIROVEL.Engine.SingletonBehaviour<Master>.Instance.FindEntity<PvpAsyncTypeEntity>().Find(PvpSelect.SelectEventNo) : null;
 		if (BattleName && PvpSelect && asyncTypeDetail != null) {
 			if (PvpSelect.SelectEventNo == 1) {
 				BattleName.text = "<color=#ff0000ff>" + asyncTypeDetail.Name + "</color>";
@@ -398,7 +400,9 @@ public class PvpRivalDecide : MonoBehaviour {
 	/// 選択エリアの表示を変更する
 	/// </summary>
 	private void setSelectInfo() {
-		this.ComViewBannerPos.SetIconPos((mainDrawIndex + 1));
+		if (this.ComViewBannerPos) {
+			this.ComViewBannerPos.SetIconPos((mainDrawIndex + 1));
+		}
 		if (DecideBtn) {
 			// The decide button is enabled only when the selected team satisfies the battle
 			// restriction.
