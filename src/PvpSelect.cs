@@ -498,7 +498,9 @@ public class PvpSelect : MonoBehaviour {
 		}
         
         // Runs even when the index is out of range. The position passed is 1-based.
-        this.ComViewBannerPos.SetIconPos( mainDrawIndex + 1 );
+        if( this.ComViewBannerPos ) {
+            this.ComViewBannerPos.SetIconPos( mainDrawIndex + 1 );
+        }
     }
 
 }
