@@ -36,8 +36,8 @@ public class QuestIcon : MonoBehaviour {
         float top = Screen.height * rect.anchorMax.y;
         float width = rect.sizeDelta.x;
         float heigth = rect.sizeDelta.y;
-        float left2 = (rect.pivot.x - 1f) * width;
-        float top2 = (rect.pivot.y - 1f) * heigth;
+        float left2 = -rect.pivot.x * width;
+        float top2 = -rect.pivot.y * heigth;
         float right2 = (1f - rect.pivot.x) * width;
         float bottom2 = (1f - rect.pivot.y) * heigth;
         Vector3 pos = this.gameObject.transform.position;
