@@ -24,9 +24,10 @@ public class RecoverItem : MonoBehaviour {
 	
 	/// <summary>
 	/// Counts live items so that IsEmpty can report when every recovery has landed. It is
-	/// decremented only when an item finishes in step 4.
+	/// decremented when an item finishes in step 4 or is destroyed before finishing.
 	/// </summary>
 	private static int num = 0;
+	bool counted;
 	public static bool IsEmpty()
 	{
 		return (num==0);
@@ -35,11 +36,14 @@ public class RecoverItem : MonoBehaviour {
 	public static RecoverItem Create(BattleActor actor, float val)
 	{
 		GameObject obj = new GameObject("RecoverItem");
+		// A child of the battle, so it is destroyed with it and OnDestroy gives its count back.
+		obj.transform.SetParent(actor.GetBattleController().transform, false);
  		RecoverItem r = obj.AddComponent<RecoverItem>();
 		// init fails when the opposite side of the actor has no living actors. The object is then
 		// destroyed and not counted.
 		if(r.init(actor, val)){
 			num ++;
+			r.counted = true;
 
 			// 音
 			SoundManager.Play("SE_BA_UI_RECOVER_DERU");
@@ -163,10 +167,19 @@ public class RecoverItem : MonoBehaviour {
 				EffectFactory.Instance.Recycle(ss);
 				Destroy(gameObject);
 				num--;
+				step++;
 			}
 			break;
         }
     }
+
+	void OnDestroy()
+	{
+		if (counted && step < 5) {
+			num--;
+			if (ss != null) EffectFactory.Instance.Recycle(ss);
+		}
+	}
 
 	void DoHeal() {
 		BattleController bc = targetActor.GetBattleController();
