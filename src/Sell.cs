@@ -306,6 +306,10 @@ public class Sell : PFScene
 				continue;
 			}
 			GameObject gameObject = GameObject.Find(text + cardNum);
+			if (gameObject == null)
+			{
+				continue;
+			}
 			gameObject.GetComponent<CharaFrame>().setChildColor(gameObject, Color.white);
 			foreach (Transform item in gameObject.transform)
 			{
