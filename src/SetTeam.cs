@@ -1243,14 +1243,14 @@ public class SetTeam : PFScene
             }
             else if(memberCard.Style2No > 0 && memberCard.Style2No == style1.CharaStyleNo)
             {
-              style2Lv += currentCard.Style1Lv;
+              style1Lv += currentCard.Style1Lv;
             }
           }
           if(style2 != null)
           {
             if(memberCard.Style1No > 0 && memberCard.Style1No == style2.CharaStyleNo)
             {
-              style1Lv += currentCard.Style2Lv;
+              style2Lv += currentCard.Style2Lv;
             }
             else if(memberCard.Style2No > 0 && memberCard.Style2No == style2.CharaStyleNo)
             {
@@ -1439,7 +1439,7 @@ public class SetTeam : PFScene
 
     /// <summary>
     /// Returns the first clicked slot and clears only that flag. A click on the helper slot
-    /// (negative serial) gives -1 and its flag is not cleared here.
+    /// (negative serial) gives -1 and its flag is cleared as well.
     /// </summary>
     public int GetFrameClick()
     {
@@ -1450,6 +1450,7 @@ public class SetTeam : PFScene
         {
           if(memeberObj.Serial < 0)
           {
+            memeberObj.IsFrameClick = false;
             return -1;
           }
 
@@ -3913,6 +3914,7 @@ public class SetTeam : PFScene
       m_QuestSelectTeam = m_selectTeamNo;
       Menu.SetMenuIcon(Menu.SET_MENU_ICON.ICON_SET_CLOSE);
       EpisodeList.StartQuestSelect(m_LocationNo,m_QuestNo,m_HelperFriendCode, m_EpisodeMode, m_QuestSelectTeam);
+      m_QuestSelectTeam = 0;
     }
 
     if(CommonSort.CheckEnable())
