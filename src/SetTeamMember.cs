@@ -631,7 +631,7 @@ public class SetTeamMember : MonoBehaviour
 			// The counter skips the remove button, so card numbering starts at 0 whether or not it
 			// is present.
 			string objectName = "CharaListData." + cnt;
-			addInformation (objectName, cnt, obj.GetCharaFrame (), serial);
+			addInformation (objectName, CardCache.GetNum(serial), obj.GetCharaFrame (), serial);
 			cnt++;
 		}
 	}
