@@ -105,7 +105,7 @@ public class SnapScrollRect : ScrollRect
                 }
             }
             
-			this.targetVerticalNormalizedPosition = ( 1.0f / ( this.VerticalElementCount - 1 ) * this.CurrentVerticalElementIndex );
+			this.targetVerticalNormalizedPosition = ( this.VerticalElementCount > 1 ? 1.0f / ( this.VerticalElementCount - 1 ) * this.CurrentVerticalElementIndex : 0.0f );
 
             this.MoveVertical( this.targetVerticalNormalizedPosition );
         }
@@ -161,7 +161,7 @@ public class SnapScrollRect : ScrollRect
 
 	public void MoveVertical(float normalized_pos)
     {
-        this.StopAllCoroutines();
+        this.StopCoroutine( "moveVertical" );
 
         this.startVerticalNormalizedPosition = this.verticalNormalizedPosition;
         this.targetVerticalNormalizedPosition = normalized_pos;
