@@ -369,12 +369,13 @@ public class SoundManager : DNSound
 		bool randomPitch = IsRandomPitchLabel(labelId);
 		bool randomVolume = IsRandomVolumeLabel(labelId);
 
-		// Labels listed in the random enums ignore the caller's volume; a random-volume label gets
-		// a value in 0..99, since the integer Random.Range excludes its maximum.
+		// Labels listed in the random volume enum ignore the caller's volume and get a value in
+		// 0..99, since the integer Random.Range excludes its maximum.
 		if (randomPitch || randomVolume)
 		{
 			SoundLabelInfo labelInfo = new SoundLabelInfo();
 			labelInfo.fadeTime = fadeTime;
+			labelInfo.volume = volume;
 
 			if (randomPitch)
 			{
@@ -778,15 +779,7 @@ public class SoundManager : DNSound
 	/// <returns> Successの場合は 0</returns>
 	public static int StopCategory(int categoryId,int fadeTime)
 	{
-		// Stopping a category marked paused does nothing and reports 0. IDs outside the list go
-		// straight to the engine.
-		if (categoryId < CategoryStatusList.Count)
-		{
-			if(CategoryStatusList[categoryId] == 1)
-			{
-				return 0;
-			}
-		}
+		// A category marked paused is stopped too; it stays paused (only OffPauseCategory resumes it).
 		int ret = DNSound.StopCategory(categoryId,fadeTime);
 		return ret;
 	}
