@@ -626,6 +626,7 @@ public class SpriteStudio : MonoBehaviour
         public Texture2D old_tex;
         public Material old_mat;
         public bool old_showEdge;
+        public bool drawn;
 
         public string name;
         DSSParts parent = null;
@@ -1260,7 +1261,7 @@ public class SpriteStudio : MonoBehaviour
                             if (nextCol.colType != SSIO_COLORTYPE.NONE)
                             {
                                 // 指定無し -> 指定有り
-                                Color32[] pcol = prevCol.color;
+                                Color32[] pcol = nextCol.color;
                                 Color32[] tran = new Color32[4] {
                                 new Color32(pcol[0].r, pcol[0].g, pcol[0].b, 0),
                                 new Color32(pcol[1].r, pcol[1].g, pcol[1].b, 0),
@@ -3797,6 +3798,13 @@ public class SpriteStudio : MonoBehaviour
         {
             result.parts.Add(subParts.DeepCopy(result));
         }
+        foreach (DSSParts subParts in result.parts)
+        {
+            if (subParts.parts.parent >= 0)
+            {
+                result.parts[subParts.parts.parent].addChild(subParts);
+            }
+        }
         foreach (TexInfo texInfo in texture)
         {
             result.texture.Add(texInfo);
@@ -3808,7 +3816,12 @@ public class SpriteStudio : MonoBehaviour
         for (int i = 0; i < eventList.Count; i++)
         {
             DSSEvent ev = eventList[eventList.Keys[i]];
-            result.AddEvent(eventList.Keys[i], ev.handler, ev.param, ev.afterUpdate);
+            DSSEventHandler handler = ev.handler;
+            if (object.ReferenceEquals(handler.Target, this))
+            {
+                handler = (DSSEventHandler)Delegate.CreateDelegate(typeof(DSSEventHandler), result, handler.Method);
+            }
+            result.AddEvent(eventList.Keys[i], handler, ev.param, ev.afterUpdate);
         }
         foreach (KeyValuePair<string, float> kv in labels)
         {
@@ -4306,6 +4319,16 @@ public class SpriteStudio : MonoBehaviour
                 if (parts.work.hide == 0 && parts.invisible == 0)
                 {
                     drawParts.Add(parts);
+                    if (!parts.drawn)
+                    {
+                        parts.drawn = true;
+                        dirty = true;
+                    }
+                }
+                else if (parts.drawn)
+                {
+                    parts.drawn = false;
+                    dirty = true;
                 }
             }
             else if (parts.parts.type == SSIO_PARTTYPE.NULL)
