@@ -590,19 +590,19 @@ public class TeamCache:MonoBehaviour
                     {
                         // A matching member adds the leader's own style level again, not the
                         // member's. A member whose second style equals the leader's first style
-                        // raises LsLv2 instead of LsLv1.
+                        // also raises LsLv1.
                         LsLv1 += lCard.Style1Lv;
                     }
                     else if (card.Style2No > 0 && card.Style2No == ls1.CharaStyleNo)
                     {
-                        LsLv2 += lCard.Style1Lv;
+                        LsLv1 += lCard.Style1Lv;
                     }
                 }
                 if (ls2 != null)
                 {
                     if (card.Style1No > 0 && card.Style1No == ls2.CharaStyleNo)
                     {
-                        LsLv1 += lCard.Style2Lv;
+                        LsLv2 += lCard.Style2Lv;
                     }
                     else if (card.Style2No > 0 && card.Style2No == ls2.CharaStyleNo)
                     {
