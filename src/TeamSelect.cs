@@ -327,6 +327,11 @@ public class TeamSelect : MonoBehaviour
                 }
             }
 
+            for (; index < 5; ++index)
+            {
+                m_MemberObjectList[index].SetParam(teamNo, index, 0);
+            }
+
             // ヘルパーの挿入.
             int helperIndex = 5;
             MemberObject charaHelper = m_MemberObjectList[helperIndex];
