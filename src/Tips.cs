@@ -241,13 +241,17 @@ public class Tips : PFScene
     //------------------------------------------------
     private string getTips()
     {
+        if (tipsList.Count == 0)
+        {
+            return string.Empty;
+        }
         int idx;
         do
         {
-            // Rerolls until the index differs from the previous tip; with exactly one tip this
-            // never ends, and with none Range returns 0 and the indexing below throws.
+            // Rerolls until the index differs from the previous tip; with exactly one tip that
+            // tip is used again.
             idx = (int)(UnityEngine.Random.Range(0, tipsList.Count));
-        }while (idx == oldIdx);
+        }while (idx == oldIdx && tipsList.Count > 1);
         oldIdx = idx;
 
         //adhocアジャスト
@@ -303,9 +307,9 @@ public class Tips : PFScene
         int forceAttributeNo = forceDetail.ForceAttributeNo;
         string groupName = master.FindEntity<GroupEntity>().Find(carrdDetail.GroupNo).Name;
 
-        // Takes the first style row for this emission item; an empty result throws here before the
-        // null check.
-        StyleWeightDetail styleWeightDetail = master.FindEntity<StyleWeightEntity>().FindCollection("styleSelectNo==" + emissionItemNo)[0];
+        // Takes the first style row for this emission item; an empty result gives null.
+        List<StyleWeightDetail> styleWeights = master.FindEntity<StyleWeightEntity>().FindCollection("styleSelectNo==" + emissionItemNo);
+        StyleWeightDetail styleWeightDetail = styleWeights.Count > 0 ? styleWeights[0] : null;
         if (styleWeightDetail == null)
         {
             return false;
@@ -554,8 +558,9 @@ public class Tips : PFScene
                 }
                 line += chr;
             }
-            result += line;
+            result += line + "\n";
         }
+        result = result.Remove(result.Length - 1);
         // Logged when kinsoku moved a character, so such line breaks can be checked.
         if (isError)
         {
