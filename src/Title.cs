@@ -1280,6 +1280,7 @@ public class Title : PFScene {
 	/// チュートリアルステップ送信 応答
 	/// </summary>
 	private void setStepEndCallBack(RequestParameter _parameter) {
+		tapGard = false;
 		if (AppRequestHandling.IsForceMoving (_parameter)) {
 			#if UNITY_EDITOR
 			#else
