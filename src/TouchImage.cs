@@ -50,9 +50,9 @@ public class TouchImage : MonoBehaviour
         float w = r.sizeDelta.x;
         float h = r.sizeDelta.y;
 
-        // pl and pt use (pivot - 1), so a centred pivot gives -w/2 and -h/2.
-        float pl = (r.pivot.x - 1) * w;
-        float pt = (r.pivot.y - 1) * h;
+        // pl and pt use -pivot, so a centred pivot gives -w/2 and -h/2.
+        float pl = -r.pivot.x * w;
+        float pt = -r.pivot.y * h;
         float pr = (1 - r.pivot.x) * w;
         float pb = (1 - r.pivot.y) * h;
         Vector3 corners = gameObject.transform.position;
