@@ -748,6 +748,10 @@ public class Tutorial : SingletonBehaviour<Tutorial>
 		
 		// Stored only once fully set up; any earlier return leaves the field null while the shown
 		// flag stays true.
+		if(m_fingerAnime != null)
+		{
+			Destroy(m_fingerAnime.gameObject);
+		}
 		m_fingerAnime = sp_finger;
 	}
 	
@@ -796,6 +800,10 @@ public class Tutorial : SingletonBehaviour<Tutorial>
 		float rotation = (float)ht["rotation"];
 		prefab.GetComponent<RectTransform>().Rotate(new Vector3(0,0,rotation));
 		
+		if(m_fingerImage != null)
+		{
+			Destroy(m_fingerImage);
+		}
 		m_fingerImage = prefab;
 	}
 
@@ -841,6 +849,10 @@ public class Tutorial : SingletonBehaviour<Tutorial>
 		float scale = (float)ht["scale"];
 		sp_effAttention.gameObject.transform.localScale = new Vector3(scale, scale, 1.0f);
 		
+		if(m_effAttention != null)
+		{
+			Destroy(m_effAttention.gameObject);
+		}
 		m_effAttention = sp_effAttention;
 	}
 	
