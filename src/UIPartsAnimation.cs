@@ -55,10 +55,13 @@ public class UIPartsAnimation : WindowAnimation {
     /// </summary>
     public void FadeStartAnimation(UnityEngine.Events.UnityAction action)
     {
-        // Without a CanvasGroup the method returns at once and the callback is never called, so a
-        // caller waiting on it stalls.
+        // Without a CanvasGroup there is nothing to fade, so the callback is called at once.
         if (FadeCanvasGroup == null)
         {
+            if (action != null)
+            {
+                action();
+            }
             return;
         }
 
@@ -78,6 +81,10 @@ public class UIPartsAnimation : WindowAnimation {
     {
         if (FadeCanvasGroup == null)
         {
+            if (action != null)
+            {
+                action();
+            }
             return;
         }
 
@@ -97,9 +104,8 @@ public class UIPartsAnimation : WindowAnimation {
     {
         float startTime = Time.time;
 
-        // The base is the world position, but the frames write localPosition. The two agree only
-        // when the parent does not shift or scale local space.
-        Vector3 initPosition = transform.position;
+        // The base is the local position, the same space the frames write.
+        Vector3 initPosition = this.transform.GetComponent<RectTransform>().localPosition;
 
         // The curve input runs from 0 toward 1 across Duration. A Duration of zero or less skips
         // the loop and jumps straight to the final position.
