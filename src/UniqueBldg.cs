@@ -574,13 +574,18 @@ public class UniqueBldg : FieldMapTouchObject
         if( specialNo   != location.SpecialNo )
         {
             specialNo   = location.SpecialNo;
-            // specialNo 0 or less keeps the old specialDetail, which ChangeEvent and the countdown
-            // then still use.
+            // specialNo 0 or less clears specialDetail, so ChangeEvent shows the blank badge, the
+            // countdown is empty and the Deniro location gets its own badge back.
             if( specialNo > 0 )
             {
                 specialDetail = SingletonBehaviour<Master>.Instance.FindEntity<SpecialEntity>().Find( specialNo );
             }
+            else
+            {
+                specialDetail = null;
+            }
             ChangeEvent( specialDetail );
+            if( specialNo <= 0 && locationNo == DeniroNo ) ChangeDeniro();
         }
 
         eventPlate.transform.position  = _screenPosition + namePosition + new Vector3( -40f , 40f , 0f );
