@@ -539,8 +539,11 @@ public class WebViewController : PFScene
 		case RuntimePlatform.Android:
 		case RuntimePlatform.OSXEditor:
 		case RuntimePlatform.OSXPlayer:
-			webViewObject.StopLoading();
-			webViewObject.Visible = false;
+			if (webViewObject != null)
+			{
+				webViewObject.StopLoading();
+				webViewObject.Visible = false;
+			}
 			break;
 		default:
 			break;
