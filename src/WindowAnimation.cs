@@ -114,21 +114,25 @@ public class WindowAnimation : MonoBehaviour
 	public void PosAndScaleEndAnimation(UnityAction action)
 	{
 		setup();
-		// This stores posEndCallBack and runs PosCoroutine, so only position animates and scale
-		// jumps straight to ShowScale.
-		posEndCallBack = action;
+		// This stores posAndScaleEndCallBack and runs PosAndScaleCoroutine, so position and scale
+		// animate together.
+		posAndScaleEndCallBack = action;
 		transform.position = ShowPosition;
 		transform.localScale = ShowScale;
 		subPosition = EndPosition - ShowPosition;
 		subScale = EndScale - ShowScale;
-		StartCoroutine(PosCoroutine((int)Anim.PosAndScaleEnd));
+		StartCoroutine(PosAndScaleCoroutine((int)Anim.PosAndScaleEnd));
 	}
 	
 	// フェードアウト
 	public void FadeStartAnimation(UnityAction action)
 	{
 		if (FadeImage == null)
+		{
+			if (action != null)
+				action();
 			return;
+		}
 		fadeStartCallBack = action;
 		// The image is shown again when the coroutine starts, beginning transparent.
 		FadeImage.gameObject.SetActive(false);
@@ -140,7 +144,11 @@ public class WindowAnimation : MonoBehaviour
 	public void FadeEndAnimation(UnityAction action)
 	{
 		if (FadeImage == null)
+		{
+			if (action != null)
+				action();
 			return;
+		}
 		fadeEndCallBack = action;
 		FadeImage.gameObject.SetActive(true);
 		FadeImage.color = new Color(1, 1, 1, 1);
