@@ -135,6 +135,8 @@ public class DemoTutorialTests
 			GameSession.Tap("Canvas/SetTeam(Clone)/Window/SetTeamBase/TeamObject(Clone)[1]/TeamBase/CharaImage(Clone)[2]/BrankImage");
 			GameSession.Until(() => Shown() == "Choose the character to set.");
 			EngineHost.Step(100);
+			// one finger points at the character to set
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<SpriteStudio>(), s => s.name == "navi_touch.dss");
 			CharaFrame chara = GameObject.Find("SetTeamMember(Clone)").GetComponentsInChildren<CharaFrame>().First(f => f.Serial == session.Server.Player.Cards[3].Serial);
 			GameSession.Tap(chara.gameObject, "");
 			GameSession.Until(() => Shown() == "The team is set.");
