@@ -104,6 +104,30 @@ public class MissionGiftTests
 	}
 
 	[Fact]
+	public void GiftsRoomTabTappedWhileAGiftIsBeingReceivedLeavesNoRoomOpenAfterClosing()
+	{
+		using (GameSession session = new GameSession())
+		{
+			FieldMapTests.OpenFieldMap(session);
+			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
+			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			Transform row = gifts.GiftsScrollView.Find("Content").Cast<Transform>().Last(item => item.gameObject.activeSelf);
+
+			GameSession.Tap(row.gameObject, "Receive");
+			GameSession.Tap(gifts.gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
+			GameSession.Until(() => GameSession.LastAlert() != null);
+			GameSession.TapAlert();
+			GameSession.Until(() => !gifts.IsUpdateNow);
+			GameSession.Tap(gifts.gameObject, "ButtonBack");
+			EngineHost.Step(100);
+
+			Assert.Null(GameSession.Scene("GiftsFrame"));
+			Assert.Null(GameSession.Scene("Room"));
+		}
+	}
+
+	[Fact]
 	public void RoomMovesCharactersIntoTheBoxUpToItsFreeSpace()
 	{
 		using (GameSession session = new GameSession())
