@@ -73,6 +73,27 @@ public class CharaTests : IDisposable
 	}
 
 	[Fact]
+	public void ReleasingTheSelectionClearsItWhileAForceToggleHidesTheCard()
+	{
+		List<GameServer.ServerCard> cards = spareCards(1);
+		Sell sell = openOverMap("Sell").GetComponent<Sell>();
+		GameSession.Until(() => frameOf(cards[0].Serial) != null);
+		Assert.True(GameSession.Tap(frameOf(cards[0].Serial)));
+		Assert.Equal("100", sell.SellTxt.text);
+
+		GameSession.Tap("Sell/SellSelectScript/Toggle0");
+		EngineHost.Step(1);
+		Assert.Null(frameOf(cards[0].Serial));
+		GameSession.Tap("Sell/ReleaseButton");
+		Assert.Equal("0", sell.SellTxt.text);
+		Assert.False(sell.SellExecuteBtn.interactable);
+
+		GameSession.Tap("Sell/SellSelectScript/Toggle0");
+		EngineHost.Step(1);
+		Assert.DoesNotContain(frameOf(cards[0].Serial).transform.Cast<Transform>(), t => t.name == "SelectPrefab");
+	}
+
+	[Fact]
 	public void LockingACardInItsDetailsKeepsItFromBeingSold()
 	{
 		List<GameServer.ServerCard> cards = spareCards(1);
