@@ -108,6 +108,31 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ATapOnTheRewardsPageAsItOpensLeavesItsNextGoingOnOnePage()
+	{
+		using (GameSession session = new GameSession())
+		{
+			BattleController bc = start(session);
+			fight(bc, () => session.Server.Commands.Contains("endQuest"));
+			GameSession.Until(() => GameSession.Scene("ResultCanvas4").transform.Find("Window/Pages/ExpViewer").gameObject.activeSelf);
+			ResultUIController results = GameSession.Scene("ResultCanvas4").GetComponent<ResultUIController>();
+			Button next = GameSession.Scene("ResultCanvas4").transform.Find("Window/NextButton").GetComponent<Button>();
+			GameSession.Until(() => next.interactable);
+
+			// the rewards page, a tap on it to see it all before its banner is in, then its Next once it is all there: the first-clear page, not past it
+			GameSession.Tap(next.gameObject);
+			EngineHost.Step(3);
+			GameSession.Tap(results.clearRewardViewer.FullScreenButton.gameObject);
+			GameSession.Until(() => next.interactable);
+			EngineHost.Step(30);
+			GameSession.Tap(next.gameObject);
+			EngineHost.Step(30);
+			Assert.True(results.firstClearRewardViewer.gameObject.activeSelf);
+			Assert.False(results.missionResultViewer.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void AutoBattleWinsTheQuestWithNoTapsOnTheMembers()
 	{
 		using (GameSession session = new GameSession())
@@ -227,6 +252,74 @@ public class BattleTests
 			// and plays on to its end
 			fight(bc, () => session.Server.Commands.Contains("endQuest"));
 			Assert.Equal(1, session.Server.Player.Quests[1]);
+		}
+	}
+
+	[Fact]
+	public void ATutorialBattleLeftInTheMiddleResumesAloneAfterARestart()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// a new player: the terms, a name, the tutorial's first battle as its guidance asks (the special attack flicked) and its results
+			GameSession.Open("Title", 30);
+			GameSession.Tap("Title/ButtonRoot/Next");
+			GameSession.Until(() => AgreementWindow.CheckEnable());
+			GameSession.Tap("Canvas/AgreementWindow(Clone)/ImageBg/ButtonYes");
+			GameSession.Until(() => SingletonBehaviour<NameWindow>.Instance.CheckEnable());
+			Assert.True(EngineHost.Type("Canvas/NameWindow(Clone)/Input/InputTitleParent", "Hero"));
+			EngineHost.Step(2);
+			GameSession.Tap("Canvas/NameWindow(Clone)/Input/ButtonYes");
+			GameSession.Until(() => EngineHost.FindPath("Canvas/NameWindow(Clone)/Result").activeInHierarchy);
+			EngineHost.Step(1);
+			GameSession.Tap("Canvas/NameWindow(Clone)/Result/ButtonYes");
+			GameSession.Until(() => GameSession.Scene("BattleStatusUICanvas") != null, 3000);
+			for (int i = 0; i < 60 && GameSession.Scene("ResultCanvas4") == null; i++)
+			{
+				EngineHost.Drag("Canvas/BattleController(Clone)/buttons/BattleButton[5]", 0, 200, 60);
+				EngineHost.Step(5);
+				EngineHost.Tap("Canvas/BattleController(Clone)/buttons/BattleButton[4]");
+				EngineHost.Step(5);
+				EngineHost.Tap("Canvas/BattleController(Clone)/buttons/BattleButton[1]");
+				EngineHost.Step(5);
+			}
+			throughResults();
+
+			// the second quest from the map's quest office: the episode, quest, helper and go, its story a line a tap, into the battle
+			EngineHost.Step(200);
+			GameSession.Tap("ModelRoot/Map/Location[3]");
+			GameSession.Until(() => GameSession.Scene("EpisodeList") != null);
+			EngineHost.Step(60);
+			GameSession.Tap("EpisodeList/ImageEpisode/EpisodeIconBase/EpisodeIconBase(Clone)[1]/EpisodeImage");
+			EngineHost.Step(60);
+			GameSession.Tap("EpisodeList/ImageEpisode/QuestInfoImage/DecideButtonBase/DecideButton");
+			GameSession.Until(() => EngineHost.FindPath("Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase/HelperIcon(Clone)[1]/Button") != null);
+			EngineHost.Step(60);
+			GameSession.Tap("Canvas/HelperList(Clone)/Window/ImageBgMask/BgBase2/BgBase1/HelperListBase/ImageScrollView/ScrollRect/PanelBase/HelperIcon(Clone)[1]/Button");
+			EngineHost.Step(60);
+			GameSession.Tap("Canvas/TeamSelect(Clone)/Window/ImageBgMask/BgBase2/BgBase1/PlateBase/ButtonBase/ImageBg/ButtonGo");
+			for (int i = 0; i < 1200 && GameSession.Scene("BattleStatusUICanvas") == null; i++)
+			{
+				if (i % 90 == 89) GameSession.Tap("DemoCanvas");
+				EngineHost.Step(1);
+				System.Threading.Thread.Sleep(1);
+			}
+			EngineHost.Step(60);
+
+			// the app closed mid-battle and started again (the device build, through Download): the start-up goes back into that battle,
+			// and the map is not loaded over it
+			session.Restart();
+			SingletonBehaviour<ApplicationInfomation>.Instance.Environment.UseAssetBundle = true;
+			GameSession.Tap("Title/ButtonRoot/Next");
+			for (int i = 0; i < 3000 && GameSession.Scene("BattleStatusUICanvas") == null; i++)
+			{
+				Assert.Null(GameSession.Scene("FieldMap"));
+				EngineHost.Step(1);
+				System.Threading.Thread.Sleep(1);
+			}
+			EngineHost.Step(100);
+			Assert.NotNull(GameSession.Scene("BattleStatusUICanvas"));
+			Assert.Null(GameSession.Scene("FieldMap"));
+			Assert.Equal(2, session.Server.Commands.Count(c => c == "startQuest"));
 		}
 	}
 }
