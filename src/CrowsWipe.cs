@@ -83,7 +83,7 @@ public class CrowsWipe : MonoBehaviour
 
 			// Later crows can fly faster; with 150 crows, i=75 gives 54+54*2*0.5=108 units per
 			// frame at most.
-			float bv = 54.0f + 54.0f * (battle ? 1 : 2) * ((float)i / (float)numParticle);   //　wipeSpeed
+			float bv = wipeSpeed + 54.0f * (battle ? 1 : 2) * ((float)i / (float)numParticle);
 
 			velocity[i] = new Vector3(Random.Range(-55.0f,-bv), Random.Range(-10.0f,10.0f), 0);
 
@@ -173,8 +173,8 @@ public class CrowsWipe : MonoBehaviour
 		vcolors[4] = vcolors[5] = vcolors[6] = vcolors[7] = Color.white;
 		vcolors[8] = vcolors[9] = vcolors[10] = vcolors[11] = Color.white;
 		// ２、３箱を左に移動させるベクトル
-		velocity[1] = new Vector3(-54.0f, 0.0f, 0.0f);      // wipeSpeed
-		velocity[2] = new Vector3(-54.0f, 0.0f, 0.0f);      // wipeSpeed
+		velocity[1] = new Vector3(-wipeSpeed, 0.0f, 0.0f);
+		velocity[2] = new Vector3(-wipeSpeed, 0.0f, 0.0f);
 
 		if ( wipein ) {
 			// The edge strip samples a 0.0078-wide column, so it stretches one narrow texture
@@ -269,7 +269,7 @@ public class CrowsWipe : MonoBehaviour
 		wipeX = 0.0f;   // 0.0f ワイプ開始
 		for ( int i = 3 ; i < numParticle ; i++ ) {
 			// Reveal crows fly slower than cover crows, between 27 and 54 units per frame.
-			float bv = 54.0f - 27.0f * ((float)i / (float)numParticle);   //　wipeSpeed
+			float bv = wipeSpeed - 27.0f * ((float)i / (float)numParticle);
 
 			velocity[i] = new Vector3(Random.Range(-55.0f,-bv), Random.Range(-5.0f,5.0f), 0);
 
@@ -294,7 +294,7 @@ public class CrowsWipe : MonoBehaviour
 		if ( step == 0 || step == 2 ) {
 			// Movement is per frame, not scaled by deltaTime, so the wipe speed follows the frame
 			// rate.
-			wipeX+= 54.0f;      //　wipeSpeed
+			wipeX+= wipeSpeed;
 			if ( step == 0 ) {
 				// １枚目の箱をワイプさせる
 				// 箱は決め打ちである・・
