@@ -364,11 +364,11 @@ public class NameWindow : SingletonBehaviour<NameWindow>
 		
 		// Starting preferences are written only after a successful signup: three keys set to 1,
 		// two to 0.
-		LocalCache.Instance.Add(AppSetting.SaveChacheKeySagawa, (int)1);
-		LocalCache.Instance.Add(AppSetting.SaveChacheKeyStamina, (int)1);
-		LocalCache.Instance.Add(AppSetting.SaveChacheKeyVibe, (int)1);
-		LocalCache.Instance.Add(AppSetting.SaveChacheKeyBattlePt, (int)0);
-		LocalCache.Instance.Add(AppSetting.SaveChacheKeyBurstQuest, (int)0);
+		LocalCache.Instance.Add(AppSetting.SaveChacheKeySagawa, 1);
+		LocalCache.Instance.Add(AppSetting.SaveChacheKeyStamina, 1);
+		LocalCache.Instance.Add(AppSetting.SaveChacheKeyVibe, 1);
+		LocalCache.Instance.Add(AppSetting.SaveChacheKeyBattlePt, 0);
+		LocalCache.Instance.Add(AppSetting.SaveChacheKeyBurstQuest, 0);
 
 		// Destroying the window ends the flow; CheckEnable returns false afterwards, so Show can
 		// build the window again.
