@@ -10,8 +10,8 @@ public class BattleEnemy : BattleActor
 	/// The HP bar is drawn 64 units wide at full health and 9 high; the green and red widths scale
 	/// from this, so half health draws 32 wide.
 	/// </summary>
-	private const short hpw = (short)64;
-	private const short hph = (short)9;
+	private const short hpw = 64;
+	private const short hph = 9;
 
 	private EnemyAI enemyAI;
 	public  EnemyAI.AiPattern[] aiPatterns;

@@ -385,7 +385,7 @@ public class FieldMapEventObjectAgent : PRIROVEL.Engine.SingletonBehaviour<Field
 			eventChara.DispCardDetail = cardDetailObj;
 			eventChara.Init( "CharaRoot", parent );
 			eventChara.Create( dssName, Vector3.zero,false );
-			objectList.Add( (EventObject)eventChara );
+			objectList.Add( eventChara );
 
 			SingletonBehaviour<MapTouchAgent>.Instance.AddTouchObject(eventChara);
 			SingletonBehaviour<MiniMap>.Instance.AddObject(
@@ -476,7 +476,7 @@ public class FieldMapEventObjectAgent : PRIROVEL.Engine.SingletonBehaviour<Field
 			eventChara.DispCardDetail = cardDetailObj;
 			eventChara.Init( "CharaRoot", parent );
 			eventChara.Create( dssName, Vector3.zero,false );
-			objectList.Add( (EventObject)eventChara );
+			objectList.Add( eventChara );
 			SingletonBehaviour<MapTouchAgent>.Instance.AddTouchObject(eventChara);
 			SingletonBehaviour<MiniMap>.Instance.AddObject(
 				eventChara.RootObject,
@@ -571,7 +571,7 @@ public class FieldMapEventObjectAgent : PRIROVEL.Engine.SingletonBehaviour<Field
 			eventChara.DispCardDetail = cardDetailObj;
 			eventChara.Init( "CharaRoot", parent );
 			eventChara.Create( dssName, Vector3.zero,false );
-			objectList.Add( (EventObject)eventChara );
+			objectList.Add( eventChara );
 			SingletonBehaviour<MapTouchAgent>.Instance.AddTouchObject(eventChara);
 			SingletonBehaviour<MiniMap>.Instance.AddObject(
 				eventChara.RootObject,
@@ -797,7 +797,7 @@ public class FieldMapEventObjectAgent : PRIROVEL.Engine.SingletonBehaviour<Field
 		eventChara.DispCardDetail = cardDetailObj;
 		eventChara.Init( "CharaRoot", parent );
 		eventChara.Create( dssName, Vector3.zero,false );
-		objectList.Add( (EventObject)eventChara );
+		objectList.Add( eventChara );
 		
 		SingletonBehaviour<MapTouchAgent>.Instance.AddTouchObject(eventChara);
 	}

@@ -2992,13 +2992,13 @@ public class Merge : PFScene
 
         if (expMagnify > 1)
         {
-            ((Text)styleParam.transform.FindChild("Style1/Label").GetComponent<Text>()).color = CampaignUtil.TextColor;
-            ((Text)styleParam.transform.FindChild("Style2/Label").GetComponent<Text>()).color = CampaignUtil.TextColor;
+            styleParam.transform.FindChild("Style1/Label").GetComponent<Text>().color = CampaignUtil.TextColor;
+            styleParam.transform.FindChild("Style2/Label").GetComponent<Text>().color = CampaignUtil.TextColor;
         }
 
         if (spFlag)
         {
-            ((Text)specialAttackParam.transform.FindChild("Label").GetComponent<Text>()).color = CampaignUtil.TextColor;
+            specialAttackParam.transform.FindChild("Label").GetComponent<Text>().color = CampaignUtil.TextColor;
         }
     }
 

@@ -146,22 +146,22 @@ public class MissionItem : MonoBehaviour
 			isShow = MissionCache.IsNewMission(missionClassBase);
 		}
 		ShowNewIcon(isShow);
-		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Open").GetComponent<Button>() as Button).onClick.RemoveAllListeners();
-		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Open").GetComponent<Button>() as Button).onClick.AddListener(delegate
+		transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Open").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Open").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			playSeTouchC();
 			isDetailOpen = true;
 			SetOpenColseState(isDetailOpen);
 		});
-		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Close").GetComponent<Button>() as Button).onClick.RemoveAllListeners();
-		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Close").GetComponent<Button>() as Button).onClick.AddListener(delegate
+		transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Close").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Close").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			playSeTouchC();
 			isDetailOpen = false;
 			SetOpenColseState(isDetailOpen);
 		});
-		(transform.FindChild("Body/Panel").GetComponent<Button>() as Button).onClick.RemoveAllListeners();
-		(transform.FindChild("Body/Panel").GetComponent<Button>() as Button).onClick.AddListener(delegate
+		transform.FindChild("Body/Panel").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.FindChild("Body/Panel").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			playSeTouchC();
 			isDetailOpen = !isDetailOpen;
@@ -170,8 +170,8 @@ public class MissionItem : MonoBehaviour
 		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Open") as RectTransform).gameObject.SetActive(true);
 		(transform.FindChild("Body/Panel/Detail/ProductBg/Footer/OpenClose/Close") as RectTransform).gameObject.SetActive(false);
 		(transform.FindChild("Body/Panel/Detail/ProductBg/space_DetailTop") as RectTransform).gameObject.SetActive(false);
-		(transform.FindChild("Body/Panel/Link/Button").GetComponent<Button>() as Button).onClick.RemoveAllListeners();
-		(transform.FindChild("Body/Panel/Link/Button").GetComponent<Button>() as Button).onClick.AddListener(delegate
+		transform.FindChild("Body/Panel/Link/Button").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.FindChild("Body/Panel/Link/Button").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			// The sound plays only when a handler is attached, so a tap on an unwired item makes
 			// no sound.
@@ -181,8 +181,8 @@ public class MissionItem : MonoBehaviour
 				mOnLinkButtonTap.Invoke(mMissionClassBase);
 			}
 		});
-		(transform.FindChild("Body/Panel/Receiver/Button").GetComponent<Button>() as Button).onClick.RemoveAllListeners();
-		(transform.FindChild("Body/Panel/Receiver/Button").GetComponent<Button>() as Button).onClick.AddListener(delegate
+		transform.FindChild("Body/Panel/Receiver/Button").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.FindChild("Body/Panel/Receiver/Button").GetComponent<Button>().onClick.AddListener(delegate
 		{
 			// While mTutorialOperation is set, claim taps are ignored, with no sound and no
 			// callback.

@@ -692,7 +692,7 @@ public class SoundManager : DNSound
 		}
 
 		//Enumをチェック
-		if (Enum.IsDefined(typeof (SoundDefine.RandomPitchLabel), (Int32)labelId))
+		if (Enum.IsDefined(typeof (SoundDefine.RandomPitchLabel), labelId))
 		{
 			return true;
 		}
@@ -724,7 +724,7 @@ public class SoundManager : DNSound
 		}
 
 		//Enumをチェック
-		if (Enum.IsDefined(typeof (SoundDefine.RandomVolumeLabel), (Int32)labelId))
+		if (Enum.IsDefined(typeof (SoundDefine.RandomVolumeLabel), labelId))
 		{
 			return true;
 		}

@@ -137,7 +137,7 @@ public class WeatherSnow : MonoBehaviour
 		vertices[idx * 3 + 2].x = pos.x + psz;
 		vertices[idx * 3 + 2].y = pos.y;
 		vertices[idx * 3 + 2].z = pos.z;
-		vcolors[idx*3] = (Color)(new Color(0.95f, 0.95f, 1f, 1f - zr*0.5f));
+		vcolors[idx*3] = new Color(0.95f, 0.95f, 1f, 1f - zr*0.5f);
 		vcolors[idx*3+1] = vcolors[idx*3+2] = vcolors[idx*3];
 	}
 
