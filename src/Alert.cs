@@ -37,16 +37,16 @@ public class Alert : PFScene
 		string alertNo = LocalizedString.Get("alertNo");
 		string alertOk = LocalizedString.Get("alertOk");
 		
-		GameObject tbyts = imageBg.transform.FindChild("ButtonParent/ImageYesBack/ButtonYes/Text").gameObject;
-		GameObject tbntn = imageBg.transform.FindChild("ButtonParent/ImageNoBack/ButtonNo/Text").gameObject;
-		tbyts.GetComponent<Text>().text = alertYes;
-		tbntn.GetComponent<Text>().text = alertNo;
+		GameObject yesButtonText = imageBg.transform.FindChild("ButtonParent/ImageYesBack/ButtonYes/Text").gameObject;
+		GameObject noButtonText = imageBg.transform.FindChild("ButtonParent/ImageNoBack/ButtonNo/Text").gameObject;
+		yesButtonText.GetComponent<Text>().text = alertYes;
+		noButtonText.GetComponent<Text>().text = alertNo;
 
 		if(yesText != null && !yesText.Equals(string.Empty)) {
-			tbyts.GetComponent<Text>().text = yesText;
+			yesButtonText.GetComponent<Text>().text = yesText;
 		}
 		if(noText != null && !noText.Equals(string.Empty)) {
-			tbntn.GetComponent<Text>().text = noText;
+			noButtonText.GetComponent<Text>().text = noText;
 		}
 
 		imageBg.GetComponent<WindowAnimation>().ScaleStartAnimation(null);
@@ -113,12 +113,12 @@ public class Alert : PFScene
 			position = yesback.transform.localPosition;
 			position.x = 0.0f;
 			yesback.transform.localPosition = position;
-			if(tbyts != null) {
+			if(yesButtonText != null) {
 				string retText = alertOk;
 				if(yesText != null && !yesText.Equals(string.Empty)) {
 					retText = yesText;
 				}
-				tbyts.GetComponent<Text>().text = retText;
+				yesButtonText.GetComponent<Text>().text = retText;
 			}
 		}
 
