@@ -33,7 +33,7 @@ public class StyleBuffIcon : MonoBehaviour {
 		
 		Vector3 pp = BattleController.PseudoPerspective(actor.currentPos.x, actor.currentPos.y);
 		float y = (300 + (actor.Param.IsEnemy ? 30:0)) * pp.x; // 敵なら若干上
-		int x = -45;
+		int x = -iconWidth;
 
 		foreach(BuffDebuff.BuffResult br in buffs)
 		{
@@ -89,7 +89,7 @@ public class StyleBuffIcon : MonoBehaviour {
 		
 		Vector3 pp = BattleController.PseudoPerspective(actor.currentPos.x, actor.currentPos.y);
 		float y = (300 + dist + (actor.Param.IsEnemy ? 30:0)) * pp.x; // 敵なら若干上
-		int x = -45;
+		int x = -iconWidth;
 		float tmp = - actor.currentPos.x * (1 - pp.y);
 		
 		foreach(SpriteStudio ss in ssList)
