@@ -203,34 +203,34 @@ public class HelperList : MonoBehaviour
 				this.IsSelect = true;
 			});
 			this.FriendCode = helperClass.FriendCode;
-			GameObject gameObject = this.m_obj.transform.FindChild("HeaderImage/NameText").gameObject;
-			(gameObject.GetComponent<Text>()).text = helperClass.Player_Name;
-			GameObject gameObject2 = this.m_obj.transform.FindChild("HeaderImage/LVText").gameObject;
-			(gameObject2.GetComponent<Text>()).text = "ランク " + helperClass.Level;
-			GameObject gameObject3 = this.m_obj.transform.FindChild("CharaStatus/CharaNameText").gameObject;
+			GameObject nameText = this.m_obj.transform.FindChild("HeaderImage/NameText").gameObject;
+			nameText.GetComponent<Text>().text = helperClass.Player_Name;
+			GameObject lvText = this.m_obj.transform.FindChild("HeaderImage/LVText").gameObject;
+			lvText.GetComponent<Text>().text = "ランク " + helperClass.Level;
+			GameObject charaNameText = this.m_obj.transform.FindChild("CharaStatus/CharaNameText").gameObject;
 			CardDetail cardDetail = SingletonBehaviour<Master>.Instance.FindEntity<CardEntity>().Find(helperClass.LeaderCard.ItemNo);
-			(gameObject3.GetComponent<Text>()).text = cardDetail.Name;
-			GameObject gameObject4 = this.m_obj.transform.FindChild("CharaStatus/CharaLevelText").gameObject;
-			(gameObject4.GetComponent<Text>()).text = "Lv " + helperClass.LeaderCard.CardLevel;
-			GameObject gameObject5 = this.m_obj.transform.FindChild("HeaderImage/FriendImage").gameObject;
+			charaNameText.GetComponent<Text>().text = cardDetail.Name;
+			GameObject charaLevelText = this.m_obj.transform.FindChild("CharaStatus/CharaLevelText").gameObject;
+			charaLevelText.GetComponent<Text>().text = "Lv " + helperClass.LeaderCard.CardLevel;
+			GameObject friendImage = this.m_obj.transform.FindChild("HeaderImage/FriendImage").gameObject;
 			if (isFriend)
 			{
-				gameObject5.SetActive(true);
+				friendImage.SetActive(true);
 			}else
             {
-                gameObject5.SetActive(false);
+                friendImage.SetActive(false);
             }
-            GameObject gameObject6 = this.m_obj.transform.FindChild("CharaStyle").gameObject;
-			GameObject gameObject7 = gameObject6.transform.FindChild("StyleTitle1").gameObject;
-			Color color = gameObject7.GetComponent<Text>().color;
-			GameObject gameObject8 = gameObject7.transform.FindChild("StyleIconImage").gameObject;
+            GameObject charaStyle = this.m_obj.transform.FindChild("CharaStyle").gameObject;
+			GameObject styleTitle1 = charaStyle.transform.FindChild("StyleTitle1").gameObject;
+			Color color = styleTitle1.GetComponent<Text>().color;
+			GameObject styleIcon1 = styleTitle1.transform.FindChild("StyleIconImage").gameObject;
 			Color white = new Color(1f, 1f, 1f, 1f);
-			GameObject gameObject9 = gameObject6.transform.FindChild("StyleLv1").gameObject;
-			GameObject gameObject10 = gameObject6.transform.FindChild("StyleName1").gameObject;
-			GameObject gameObject11 = gameObject6.transform.FindChild("StyleTitle2").gameObject;
-			GameObject gameObject12 = gameObject11.transform.FindChild("StyleIconImage").gameObject;
-			GameObject gameObject13 = gameObject6.transform.FindChild("StyleLv2").gameObject;
-			GameObject gameObject14 = gameObject6.transform.FindChild("StyleName2").gameObject;
+			GameObject styleLv1 = charaStyle.transform.FindChild("StyleLv1").gameObject;
+			GameObject styleName1 = charaStyle.transform.FindChild("StyleName1").gameObject;
+			GameObject styleTitle2 = charaStyle.transform.FindChild("StyleTitle2").gameObject;
+			GameObject styleIcon2 = styleTitle2.transform.FindChild("StyleIconImage").gameObject;
+			GameObject styleLv2 = charaStyle.transform.FindChild("StyleLv2").gameObject;
+			GameObject styleName2 = charaStyle.transform.FindChild("StyleName2").gameObject;
 			CharaStyleDetail charaStyleDetail = SingletonBehaviour<Master>.Instance.FindEntity<CharaStyleEntity>().Find(helperClass.LeaderCard.Style1No);
 			// When no style record exists, the title, level and name objects for that style are
 			// hidden. BuffImage1 then stays null, so the tint loop below skips it.
@@ -239,17 +239,17 @@ public class HelperList : MonoBehaviour
 				int styleBuffGroupNo = charaStyleDetail.StyleBuffGroupNo;
 				StyleBuffDetail styleBuff = SingletonBehaviour<Master>.Instance.FindEntity<StyleBuffEntity>().Find(styleBuffGroupNo);
 				this.BuffImage1 = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("BuffImages", typeof(GameObject), "Quest")) as GameObject);
-				this.BuffImage1.transform.SetParent(gameObject8.transform);
+				this.BuffImage1.transform.SetParent(styleIcon1.transform);
 				this.BuffImage1.GetComponent<BuffImages>().SetBuffIcons(styleBuff, "Quest");
 				(this.BuffImage1.GetComponent<RectTransform>()).anchoredPosition = new Vector2(10f, 0f);
-				(gameObject9.GetComponent<Text>()).text = "Lv" + helperClass.LeaderCard.Style1Lv;
-				(gameObject10.GetComponent<Text>()).text = charaStyleDetail.Name;
+				styleLv1.GetComponent<Text>().text = "Lv" + helperClass.LeaderCard.Style1Lv;
+				styleName1.GetComponent<Text>().text = charaStyleDetail.Name;
 			}
 			else
 			{
-				gameObject7.SetActive(false);
-				gameObject9.SetActive(false);
-				gameObject10.SetActive(false);
+				styleTitle1.SetActive(false);
+				styleLv1.SetActive(false);
+				styleName1.SetActive(false);
 			}
 			CharaStyleDetail charaStyleDetail2 = SingletonBehaviour<Master>.Instance.FindEntity<CharaStyleEntity>().Find(helperClass.LeaderCard.Style2No);
 			if (charaStyleDetail2 != null)
@@ -257,17 +257,17 @@ public class HelperList : MonoBehaviour
 				int styleBuffGroupNo2 = charaStyleDetail2.StyleBuffGroupNo;
 				StyleBuffDetail styleBuff2 = SingletonBehaviour<Master>.Instance.FindEntity<StyleBuffEntity>().Find(styleBuffGroupNo2);
 				this.BuffImage2 = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("BuffImages", typeof(GameObject), "Quest")) as GameObject);
-				this.BuffImage2.transform.SetParent(gameObject12.transform);
+				this.BuffImage2.transform.SetParent(styleIcon2.transform);
 				this.BuffImage2.GetComponent<BuffImages>().SetBuffIcons(styleBuff2, "Quest");
 				(this.BuffImage2.GetComponent<RectTransform>()).anchoredPosition = new Vector2(10f, 0f);
-				(gameObject13.GetComponent<Text>()).text = "Lv" + helperClass.LeaderCard.Style2Lv;
-				(gameObject14.GetComponent<Text>()).text = charaStyleDetail2.Name;
+				styleLv2.GetComponent<Text>().text = "Lv" + helperClass.LeaderCard.Style2Lv;
+				styleName2.GetComponent<Text>().text = charaStyleDetail2.Name;
 			}
 			else
 			{
-				gameObject11.SetActive(false);
-				gameObject13.SetActive(false);
-				gameObject14.SetActive(false);
+				styleTitle2.SetActive(false);
+				styleLv2.SetActive(false);
+				styleName2.SetActive(false);
 			}
 			// Non-friends get half alpha on the style texts and buff icons. Only the alpha channel
 			// changes, and each text keeps its own prefab color.
@@ -281,12 +281,12 @@ public class HelperList : MonoBehaviour
 				color.a = 0.5f;
 				white.a = 0.5f;
 			}
-			(gameObject7.GetComponent<Text>()).color = color;
-			(gameObject9.GetComponent<Text>()).color = color;
-			(gameObject10.GetComponent<Text>()).color = color;
-			(gameObject11.GetComponent<Text>()).color = color;
-			(gameObject13.GetComponent<Text>()).color = color;
-			(gameObject14.GetComponent<Text>()).color = color;
+			styleTitle1.GetComponent<Text>().color = color;
+			styleLv1.GetComponent<Text>().color = color;
+			styleName1.GetComponent<Text>().color = color;
+			styleTitle2.GetComponent<Text>().color = color;
+			styleLv2.GetComponent<Text>().color = color;
+			styleName2.GetComponent<Text>().color = color;
 			if (this.BuffImage1 != null)
 			{
 				// Only direct children that have an Image are tinted. Deeper descendants and
@@ -315,18 +315,18 @@ public class HelperList : MonoBehaviour
 			int attack = helperClass.LeaderCard.Attack;
 			int limitbreakAttack = helperClass.LeaderCard.LimitbreakAttack;
 			int totalAttack = attack + limitbreakAttack;
-			int num3 = 0;
+			int attackBonus = 0;
 			int hp = helperClass.LeaderCard.Hp;
 			int limitbreakHp = helperClass.LeaderCard.LimitbreakHp;
 			int totalHp = hp + limitbreakHp;
-			int num2 = 0;
+			int hpBonus = 0;
 			int recover = helperClass.LeaderCard.Recover;
 			int limitbreakRecover = helperClass.LeaderCard.LimitbreakRecover;
 			int totalRecover = recover + limitbreakRecover;
-			int num = 0;
+			int recoverBonus = 0;
 			int selectTeamNo = TeamCache.SelectTeamNo;
 			TeamClass teamClass = TeamCache.Find(selectTeamNo);
-			int num4 = 0;
+			int memberCount = 0;
 			// This counts the leading members that have a non-negative serial. Counting stops at
 			// the first empty slot, so any member after a gap is not counted.
 			foreach (TeamMemberClass current in teamClass.MemberList)
@@ -335,7 +335,7 @@ public class HelperList : MonoBehaviour
 				{
 					break;
 				}
-				num4++;
+				memberCount++;
 			}
 			// When the cached team has fewer than 6 member slots, the method returns here. None of
 			// the buff, gauge, stat text or frame setup below runs in that case.
@@ -347,9 +347,9 @@ public class HelperList : MonoBehaviour
 			BattleActor.ActorParam actorParam = new BattleActor.ActorParam();
 			// The helper is treated as the next slot after the filled team members, so that
 			// position-dependent team buffs are worked out for the place it would take.
-			actorParam.No = num4;
-			actorParam.Order = num4;
-			actorParam.Idx = num4;
+			actorParam.No = memberCount;
+			actorParam.Order = memberCount;
+			actorParam.Idx = memberCount;
 			actorParam.CardNo = 0;
 			actorParam.CharaNo = cardDetail.CharaNo;
 			actorParam.ForceNo = cardDetail.ForceNo;
@@ -377,142 +377,142 @@ public class HelperList : MonoBehaviour
 					// Buff power is used as a multiplier on the combined base and limit-break
 					// value. For example, 1000 total attack with a power of 0.2 adds 200. The cast
 					// truncates toward zero.
-					num3 += (int)(totalAttack * buffResult.Power);
+					attackBonus += (int)(totalAttack * buffResult.Power);
 				}
 				else if (buffResult.BuffId == BuffDebuff.BuffId.RecoveryPower)
 				{
-					num += (int)(totalRecover * buffResult.Power);
+					recoverBonus += (int)(totalRecover * buffResult.Power);
 				}
 			}
-			int num5 = cardDetail.HpMax + cardDetail.LimitbreakHpMax;
+			int hpMax = cardDetail.HpMax + cardDetail.LimitbreakHpMax;
 			// A missing or zero maximum falls back to the global cap. This keeps the divisions
 			// below from dividing by zero, and an oversized maximum can never stretch the frame
 			// past full width.
-			if (num5 > charaParamMaxValue || num5 <= 0)
+			if (hpMax > charaParamMaxValue || hpMax <= 0)
 			{
-				num5 = charaParamMaxValue;
+				hpMax = charaParamMaxValue;
 			}
-			GameObject gameObject15 = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage").gameObject;
-			Vector3 localScale = gameObject15.transform.localScale;
+			GameObject hpGauge = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage").gameObject;
+			Vector3 localScale = hpGauge.transform.localScale;
 			// The outer gauge width is the card's own maximum divided by the global cap, so
 			// stronger cards draw a longer frame. For example, a max of 3000 against a cap of 6000
 			// gives a scale of 0.5.
-			float num6 = (float)num5 / (float)charaParamMaxValue;
+			float hpGaugeScale = (float)hpMax / (float)charaParamMaxValue;
 			// The frame scale is clamped to 1 so that the gauge never grows wider than its layout
 			// slot.
-			if (num6 > 1f)
+			if (hpGaugeScale > 1f)
 			{
-				num6 = 1f;
+				hpGaugeScale = 1f;
 			}
-			localScale.x = num6;
-			gameObject15.transform.localScale = localScale;
-			GameObject gameObject16 = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/BarImage").gameObject;
+			localScale.x = hpGaugeScale;
+			hpGauge.transform.localScale = localScale;
+			GameObject hpBar = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/BarImage").gameObject;
 			// The base bar is scaled against the card's own maximum, not the global cap, because
 			// it sits inside the already shortened gauge frame.
-			float num7 = (float)hp / (float)num5;
-			Vector3 localScale2 = gameObject16.transform.localScale;
-			localScale2.x = num7;
-			gameObject16.transform.localScale = localScale2;
-			GameObject gameObject17 = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/LimitBreakBarImage").gameObject;
-			float num8 = (float)limitbreakHp / (float)num5;
-			Vector2 anchoredPosition = gameObject17.GetComponent<RectTransform>().anchoredPosition;
+			float hpBarScale = (float)hp / (float)hpMax;
+			Vector3 localScale2 = hpBar.transform.localScale;
+			localScale2.x = hpBarScale;
+			hpBar.transform.localScale = localScale2;
+			GameObject hpLimitBreakBar = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/LimitBreakBarImage").gameObject;
+			float hpLimitBreakScale = (float)limitbreakHp / (float)hpMax;
+			Vector2 anchoredPosition = hpLimitBreakBar.GetComponent<RectTransform>().anchoredPosition;
 			// The limit-break bar starts where the base bar ends. Its offset is the base bar's
 			// width times its scale, so the base bar must be scaled before this line reads it.
-			anchoredPosition.x += gameObject16.GetComponent<RectTransform>().sizeDelta.x * num7;
-			gameObject17.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
-			Vector3 localScale3 = gameObject17.transform.localScale;
-			localScale3.x = num8;
-			gameObject17.transform.localScale = localScale3;
-			GameObject gameObject18 = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/StyleBarImage").gameObject;
-			float num10 = (float)num2 / (float)num5;
-			Vector2 anchoredPosition2 = gameObject18.GetComponent<RectTransform>().anchoredPosition;
+			anchoredPosition.x += hpBar.GetComponent<RectTransform>().sizeDelta.x * hpBarScale;
+			hpLimitBreakBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
+			Vector3 localScale3 = hpLimitBreakBar.transform.localScale;
+			localScale3.x = hpLimitBreakScale;
+			hpLimitBreakBar.transform.localScale = localScale3;
+			GameObject hpStyleBar = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/GaugeImage/StyleBarImage").gameObject;
+			float hpStyleScale = (float)hpBonus / (float)hpMax;
+			Vector2 anchoredPosition2 = hpStyleBar.GetComponent<RectTransform>().anchoredPosition;
 			// The style bar is placed after both the base bar and the limit-break bar, so it
 			// depends on both of their scales being computed first.
-			anchoredPosition2.x += gameObject16.GetComponent<RectTransform>().sizeDelta.x * num7 + gameObject17.GetComponent<RectTransform>().sizeDelta.x * num8;
-			gameObject18.GetComponent<RectTransform>().anchoredPosition = anchoredPosition2;
-			Vector3 localScale4 = gameObject18.transform.localScale;
-			localScale4.x = num10;
-			gameObject18.transform.localScale = localScale4;
-			GameObject gameObject19 = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/NumText").gameObject;
-			this.Hp = totalHp + num2;
-			(gameObject19.GetComponent<Text>()).text = this.Hp.ToString();
-			int num11 = cardDetail.AttackMax + cardDetail.LimitbreakAttackMax;
-			if (num11 > charaParamMaxValue || num11 <= 0)
+			anchoredPosition2.x += hpBar.GetComponent<RectTransform>().sizeDelta.x * hpBarScale + hpLimitBreakBar.GetComponent<RectTransform>().sizeDelta.x * hpLimitBreakScale;
+			hpStyleBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition2;
+			Vector3 localScale4 = hpStyleBar.transform.localScale;
+			localScale4.x = hpStyleScale;
+			hpStyleBar.transform.localScale = localScale4;
+			GameObject hpNumText = this.m_obj.transform.FindChild("CharaStatus/HPTitleText/NumText").gameObject;
+			this.Hp = totalHp + hpBonus;
+			hpNumText.GetComponent<Text>().text = this.Hp.ToString();
+			int attackMax = cardDetail.AttackMax + cardDetail.LimitbreakAttackMax;
+			if (attackMax > charaParamMaxValue || attackMax <= 0)
 			{
-				num11 = charaParamMaxValue;
+				attackMax = charaParamMaxValue;
 			}
-			GameObject gameObject20 = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage").gameObject;
-			Vector3 localScale5 = gameObject20.transform.localScale;
-			float num12 = (float)num11 / (float)charaParamMaxValue;
-			if (num12 > 1f)
+			GameObject attackGauge = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage").gameObject;
+			Vector3 localScale5 = attackGauge.transform.localScale;
+			float attackGaugeScale = (float)attackMax / (float)charaParamMaxValue;
+			if (attackGaugeScale > 1f)
 			{
-				num12 = 1f;
+				attackGaugeScale = 1f;
 			}
-			localScale5.x = num12;
-			gameObject20.transform.localScale = localScale5;
-			GameObject gameObject21 = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/BarImage").gameObject;
-			float num13 = (float)attack / (float)num11;
-			Vector3 localScale6 = gameObject21.transform.localScale;
-			localScale6.x = num13;
-			gameObject21.transform.localScale = localScale6;
-			GameObject gameObject22 = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/LimitBreakBarImage").gameObject;
-			float num14 = (float)limitbreakAttack / (float)num11;
-			Vector2 anchoredPosition3 = gameObject22.GetComponent<RectTransform>().anchoredPosition;
-			anchoredPosition3.x += gameObject21.GetComponent<RectTransform>().sizeDelta.x * num13;
-			gameObject22.GetComponent<RectTransform>().anchoredPosition = anchoredPosition3;
-			Vector3 localScale7 = gameObject22.transform.localScale;
-			localScale7.x = num14;
-			gameObject22.transform.localScale = localScale7;
-			GameObject gameObject23 = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/StyleBarImage").gameObject;
-			float num15 = (float)num3 / (float)num11;
-			Vector2 anchoredPosition4 = gameObject23.GetComponent<RectTransform>().anchoredPosition;
-			anchoredPosition4.x += gameObject21.GetComponent<RectTransform>().sizeDelta.x * num13 + gameObject22.GetComponent<RectTransform>().sizeDelta.x * num14;
-			gameObject23.GetComponent<RectTransform>().anchoredPosition = anchoredPosition4;
-			Vector3 localScale8 = gameObject23.transform.localScale;
-			localScale8.x = num15;
-			gameObject23.transform.localScale = localScale8;
-			GameObject gameObject24 = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/NumText").gameObject;
-			this.Attack = totalAttack + num3;
-			(gameObject24.GetComponent<Text>()).text = this.Attack.ToString();
-			int num16 = cardDetail.RecoverMax + cardDetail.LimitbreakRecoverMax;
-			if (num16 > charaParamMaxValue || num16 <= 0)
+			localScale5.x = attackGaugeScale;
+			attackGauge.transform.localScale = localScale5;
+			GameObject attackBar = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/BarImage").gameObject;
+			float attackBarScale = (float)attack / (float)attackMax;
+			Vector3 localScale6 = attackBar.transform.localScale;
+			localScale6.x = attackBarScale;
+			attackBar.transform.localScale = localScale6;
+			GameObject attackLimitBreakBar = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/LimitBreakBarImage").gameObject;
+			float attackLimitBreakScale = (float)limitbreakAttack / (float)attackMax;
+			Vector2 anchoredPosition3 = attackLimitBreakBar.GetComponent<RectTransform>().anchoredPosition;
+			anchoredPosition3.x += attackBar.GetComponent<RectTransform>().sizeDelta.x * attackBarScale;
+			attackLimitBreakBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition3;
+			Vector3 localScale7 = attackLimitBreakBar.transform.localScale;
+			localScale7.x = attackLimitBreakScale;
+			attackLimitBreakBar.transform.localScale = localScale7;
+			GameObject attackStyleBar = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/GaugeImage/StyleBarImage").gameObject;
+			float attackStyleScale = (float)attackBonus / (float)attackMax;
+			Vector2 anchoredPosition4 = attackStyleBar.GetComponent<RectTransform>().anchoredPosition;
+			anchoredPosition4.x += attackBar.GetComponent<RectTransform>().sizeDelta.x * attackBarScale + attackLimitBreakBar.GetComponent<RectTransform>().sizeDelta.x * attackLimitBreakScale;
+			attackStyleBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition4;
+			Vector3 localScale8 = attackStyleBar.transform.localScale;
+			localScale8.x = attackStyleScale;
+			attackStyleBar.transform.localScale = localScale8;
+			GameObject attackNumText = this.m_obj.transform.FindChild("CharaStatus/AtkTitleText/NumText").gameObject;
+			this.Attack = totalAttack + attackBonus;
+			attackNumText.GetComponent<Text>().text = this.Attack.ToString();
+			int recoverMax = cardDetail.RecoverMax + cardDetail.LimitbreakRecoverMax;
+			if (recoverMax > charaParamMaxValue || recoverMax <= 0)
 			{
-				num16 = charaParamMaxValue;
+				recoverMax = charaParamMaxValue;
 			}
-			GameObject gameObject25 = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage").gameObject;
-			Vector3 localScale9 = gameObject25.transform.localScale;
-			float num17 = (float)num16 / (float)charaParamMaxValue;
-			if (num17 > 1f)
+			GameObject recoverGauge = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage").gameObject;
+			Vector3 localScale9 = recoverGauge.transform.localScale;
+			float recoverGaugeScale = (float)recoverMax / (float)charaParamMaxValue;
+			if (recoverGaugeScale > 1f)
 			{
-				num17 = 1f;
+				recoverGaugeScale = 1f;
 			}
-			localScale9.x = num17;
-			gameObject25.transform.localScale = localScale9;
-			GameObject gameObject26 = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/BarImage").gameObject;
-			float num18 = (float)recover / (float)num16;
-			Vector3 localScale10 = gameObject26.transform.localScale;
-			localScale10.x = num18;
-			gameObject26.transform.localScale = localScale10;
-			GameObject gameObject27 = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/LimitBreakBarImage").gameObject;
-			float num19 = (float)limitbreakRecover / (float)num16;
-			Vector2 anchoredPosition5 = gameObject27.GetComponent<RectTransform>().anchoredPosition;
-			anchoredPosition5.x += gameObject26.GetComponent<RectTransform>().sizeDelta.x * num18;
-			gameObject27.GetComponent<RectTransform>().anchoredPosition = anchoredPosition5;
-			Vector3 localScale11 = gameObject27.transform.localScale;
-			localScale11.x = num19;
-			gameObject27.transform.localScale = localScale11;
-			GameObject gameObject28 = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/StyleBarImage").gameObject;
-			float num20 = (float)num / (float)num16;
-			Vector2 anchoredPosition6 = gameObject28.GetComponent<RectTransform>().anchoredPosition;
-			anchoredPosition6.x += gameObject26.GetComponent<RectTransform>().sizeDelta.x * num18 + gameObject27.GetComponent<RectTransform>().sizeDelta.x * num19;
-			gameObject28.GetComponent<RectTransform>().anchoredPosition = anchoredPosition6;
-			Vector3 localScale12 = gameObject28.transform.localScale;
-			localScale12.x = num20;
-			gameObject28.transform.localScale = localScale12;
-			GameObject gameObject29 = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/NumText").gameObject;
-			this.Recover = totalRecover + num;
-			(gameObject29.GetComponent<Text>()).text = this.Recover.ToString();
-			GameObject gameObject30 = this.m_obj.transform.FindChild("FrameImage").gameObject;
+			localScale9.x = recoverGaugeScale;
+			recoverGauge.transform.localScale = localScale9;
+			GameObject recoverBar = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/BarImage").gameObject;
+			float recoverBarScale = (float)recover / (float)recoverMax;
+			Vector3 localScale10 = recoverBar.transform.localScale;
+			localScale10.x = recoverBarScale;
+			recoverBar.transform.localScale = localScale10;
+			GameObject recoverLimitBreakBar = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/LimitBreakBarImage").gameObject;
+			float recoverLimitBreakScale = (float)limitbreakRecover / (float)recoverMax;
+			Vector2 anchoredPosition5 = recoverLimitBreakBar.GetComponent<RectTransform>().anchoredPosition;
+			anchoredPosition5.x += recoverBar.GetComponent<RectTransform>().sizeDelta.x * recoverBarScale;
+			recoverLimitBreakBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition5;
+			Vector3 localScale11 = recoverLimitBreakBar.transform.localScale;
+			localScale11.x = recoverLimitBreakScale;
+			recoverLimitBreakBar.transform.localScale = localScale11;
+			GameObject recoverStyleBar = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/GaugeImage/StyleBarImage").gameObject;
+			float recoverStyleScale = (float)recoverBonus / (float)recoverMax;
+			Vector2 anchoredPosition6 = recoverStyleBar.GetComponent<RectTransform>().anchoredPosition;
+			anchoredPosition6.x += recoverBar.GetComponent<RectTransform>().sizeDelta.x * recoverBarScale + recoverLimitBreakBar.GetComponent<RectTransform>().sizeDelta.x * recoverLimitBreakScale;
+			recoverStyleBar.GetComponent<RectTransform>().anchoredPosition = anchoredPosition6;
+			Vector3 localScale12 = recoverStyleBar.transform.localScale;
+			localScale12.x = recoverStyleScale;
+			recoverStyleBar.transform.localScale = localScale12;
+			GameObject recoverNumText = this.m_obj.transform.FindChild("CharaStatus/RecoverTitleText/NumText").gameObject;
+			this.Recover = totalRecover + recoverBonus;
+			recoverNumText.GetComponent<Text>().text = this.Recover.ToString();
+			GameObject frameImage = this.m_obj.transform.FindChild("FrameImage").gameObject;
 			this.m_cFrame = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("CharaFrame", typeof(GameObject), "CharaFrame")) as GameObject);
 			this.m_cFrame.GetComponent<CharaFrame>().SetParam(index, cardDetail.ImageBaseName + "_th", cardDetail.ForceNo, cardDetail.RareNo, "imageData.", 0, "CharaFrame", 0);
 			// A long press is ignored once the entry is marked for selection, so one entry cannot
@@ -527,7 +527,7 @@ public class HelperList : MonoBehaviour
 			});
 			this.m_cFrame.GetComponent<CharaFrame>().EnableLongPress(true);
 			this.m_cFrame.SetActive(true);
-			this.m_cFrame.transform.SetParent(gameObject30.transform);
+			this.m_cFrame.transform.SetParent(frameImage.transform);
 			(this.m_cFrame.GetComponent<RectTransform>()).anchoredPosition = Vector2.zero;
 			(this.m_cFrame.GetComponent<Button>()).onClick.AddListener(delegate()
 			{
@@ -543,8 +543,8 @@ public class HelperList : MonoBehaviour
 				}
 				this.IsSelect = true;
 			});
-			GameObject gameObject31 = this.m_obj.transform.FindChild("Button").gameObject;
-			(gameObject31.GetComponent<Button>()).onClick.AddListener(delegate()
+			GameObject button = this.m_obj.transform.FindChild("Button").gameObject;
+			button.GetComponent<Button>().onClick.AddListener(delegate()
 			{
 				if (this.IsGoDetail)
 				{
