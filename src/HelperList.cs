@@ -687,62 +687,62 @@ public class HelperList : MonoBehaviour
 		if (SingletonBehaviour<Tutorial>.Instance.IsTutorialStep(TutorialStep.SECOND_BATTLE) || SingletonBehaviour<Tutorial>.Instance.IsTutorialStep(TutorialStep.THIRD_BATTLE))
 		{
 			(this.m_buttonClose.GetComponent<Button>()).interactable = false;
-			GameObject gameObject = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
-			(gameObject.GetComponentInParent<Toggle>()).interactable = false;
-			GameObject gameObject2 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
-			(gameObject2.GetComponentInParent<Toggle>()).interactable = false;
-			GameObject gameObject3 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
-			(gameObject3.GetComponentInParent<Toggle>()).interactable = false;
-			GameObject gameObject4 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
-			(gameObject4.GetComponentInParent<Toggle>()).interactable = false;
+			GameObject lockedToggle0 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
+			lockedToggle0.GetComponentInParent<Toggle>().interactable = false;
+			GameObject lockedToggle1 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
+			lockedToggle1.GetComponentInParent<Toggle>().interactable = false;
+			GameObject lockedToggle2 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
+			lockedToggle2.GetComponentInParent<Toggle>().interactable = false;
+			GameObject lockedToggle3 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
+			lockedToggle3.GetComponentInParent<Toggle>().interactable = false;
 		}
 		this.m_window.GetComponent<WindowAnimation>().PosStartAnimation(null, 0);
 		this.m_bgBase1.GetComponent<WindowAnimation>().PosStartAnimation(new UnityAction(this.subCallBack), 0);
 		this.m_panelBase = this.m_helperListBase.transform.FindChild("ImageScrollView/ScrollRect/PanelBase").gameObject;
 		this.m_helperList = new List<HelperList.helperObject>();
-		GameObject gameObject5 = this.m_bgBase1.transform.FindChild("PlateBase/InfoButtonBase/Button").gameObject;
-		(gameObject5.GetComponent<Button>()).onClick.AddListener(delegate()
+		GameObject infoButton = this.m_bgBase1.transform.FindChild("PlateBase/InfoButtonBase/Button").gameObject;
+		infoButton.GetComponent<Button>().onClick.AddListener(delegate()
 		{
 			SoundManager.Play(275, -1, 100, false, false);
 			this.m_subNum++;
 			this.onSubSort();
 		});
-		GameObject gameObject6 = gameObject5.transform.FindChild("Text").gameObject;
-		(gameObject6.GetComponent<Text>()).text = LocalizedString.Get("mensInfo");
-		GameObject gameObject7 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
-		(gameObject7.GetComponentInParent<Toggle>()).onValueChanged.AddListener(delegate(bool next)
+		GameObject infoButtonText = infoButton.transform.FindChild("Text").gameObject;
+		infoButtonText.GetComponent<Text>().text = LocalizedString.Get("mensInfo");
+		GameObject toggle0 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
+		toggle0.GetComponentInParent<Toggle>().onValueChanged.AddListener(delegate(bool next)
 		{
 			SoundManager.Play(275, -1, 100, false, false);
 			this.reset();
 		});
-		GameObject gameObject8 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
-		(gameObject8.GetComponentInParent<Toggle>()).onValueChanged.AddListener(delegate(bool next)
+		GameObject toggle1 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
+		toggle1.GetComponentInParent<Toggle>().onValueChanged.AddListener(delegate(bool next)
 		{
 			SoundManager.Play(275, -1, 100, false, false);
 			this.reset();
 		});
-		GameObject gameObject9 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
-		(gameObject9.GetComponentInParent<Toggle>()).onValueChanged.AddListener(delegate(bool next)
+		GameObject toggle2 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
+		toggle2.GetComponentInParent<Toggle>().onValueChanged.AddListener(delegate(bool next)
 		{
 			SoundManager.Play(275, -1, 100, false, false);
 			this.reset();
 		});
-		GameObject gameObject10 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
-		(gameObject10.GetComponentInParent<Toggle>()).onValueChanged.AddListener(delegate(bool next)
+		GameObject toggle3 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
+		toggle3.GetComponentInParent<Toggle>().onValueChanged.AddListener(delegate(bool next)
 		{
 			SoundManager.Play(275, -1, 100, false, false);
 			this.reset();
 		});
-		GameObject gameObject11 = this.m_helperListBase.transform.FindChild("ImageScrollView/ScrollRect").gameObject;
-		this.m_scrollObject = gameObject11.GetComponent<ScrollRect>();
+		GameObject scrollRect = this.m_helperListBase.transform.FindChild("ImageScrollView/ScrollRect").gameObject;
+		this.m_scrollObject = scrollRect.GetComponent<ScrollRect>();
 		this.m_scrollObject.onValueChanged.AddListener(delegate(Vector2 vector2)
 		{
 			this.controllScroll(vector2);
 		});
-		GameObject gameObject12 = this.m_window.transform.FindChild("HeaderBase/HeaderBase/TextHeader").gameObject;
-		(gameObject12.GetComponent<Text>()).text = LocalizedString.Get("titleHelperList");
-		GameObject gameObject13 = this.m_window.transform.FindChild("HeaderBase/HelperListMarqueeBase/HelperListMarquee").gameObject;
-		(gameObject13.GetComponent<Marquee>()).SetTexts(MarqueeUtil.GetMarqueeTextList(MarqeePageDefine.Quest_HelperSelect));
+		GameObject headerText = this.m_window.transform.FindChild("HeaderBase/HeaderBase/TextHeader").gameObject;
+		headerText.GetComponent<Text>().text = LocalizedString.Get("titleHelperList");
+		GameObject marquee = this.m_window.transform.FindChild("HeaderBase/HelperListMarqueeBase/HelperListMarquee").gameObject;
+		marquee.GetComponent<Marquee>().SetTexts(MarqueeUtil.GetMarqueeTextList(MarqeePageDefine.Quest_HelperSelect));
 		// The list is built only after the icon prefab finishes loading. Until then, Update skips
 		// selection and back handling.
 		SingletonBehaviour<ResourceManager>.Instance.LoadAsync("HelperIcon", typeof(GameObject), "Quest", new LoadEndDelegate(this.LoadEndDelegate), null);
@@ -772,14 +772,14 @@ public class HelperList : MonoBehaviour
 			}
 			this.m_helperList.Clear();
 		}
-		GameObject gameObject = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
-		GameObject gameObject2 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
-		GameObject gameObject3 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
-		GameObject gameObject4 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
-		bool isToggle0On = (gameObject.GetComponentInParent<Toggle>()).isOn;
-		bool isToggle1On = (gameObject2.GetComponentInParent<Toggle>()).isOn;
-		bool isToggle2On = (gameObject3.GetComponentInParent<Toggle>()).isOn;
-		bool isToggle3On = (gameObject4.GetComponentInParent<Toggle>()).isOn;
+		GameObject toggle0 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle0").gameObject;
+		GameObject toggle1 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle1").gameObject;
+		GameObject toggle2 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle2").gameObject;
+		GameObject toggle3 = this.m_bgBase1.transform.FindChild("PlateBase/Toggle3").gameObject;
+		bool isToggle0On = toggle0.GetComponentInParent<Toggle>().isOn;
+		bool isToggle1On = toggle1.GetComponentInParent<Toggle>().isOn;
+		bool isToggle2On = toggle2.GetComponentInParent<Toggle>().isOn;
+		bool isToggle3On = toggle3.GetComponentInParent<Toggle>().isOn;
 		List<HelperClass> all = HelperCache.GetAll();
 		int num = 0;
 		foreach (HelperClass current in all)
@@ -839,8 +839,8 @@ public class HelperList : MonoBehaviour
 		{
 			this.m_subNum = 0;
 		}
-		GameObject gameObject = this.m_bgBase1.transform.FindChild("PlateBase/InfoImage/InfoText").gameObject;
-		(gameObject.GetComponent<Text>()).text = LocalizedString.Get("mergeInfo" + this.m_subNum);
+		GameObject infoText = this.m_bgBase1.transform.FindChild("PlateBase/InfoImage/InfoText").gameObject;
+		infoText.GetComponent<Text>().text = LocalizedString.Get("mergeInfo" + this.m_subNum);
 		string text = string.Empty;
 		foreach (HelperList.helperObject current in this.m_helperList)
 		{
