@@ -82,18 +82,18 @@ public class News : MonoBehaviour
 	public void Awake()
 	{
 		// BackImage is looked up on the parent and may be missing; later uses check for null.
-		Transform val = ((Component)((Component)this).transform).transform.parent.FindChild("BackImage");
-		if ((UnityEngine.Object)val != (UnityEngine.Object)null)
+		Transform val = transform.transform.parent.FindChild("BackImage");
+		if (val != null)
 		{
-			BackImage = ((Component)val).GetComponent<Image>();
+			BackImage = val.GetComponent<Image>();
 		}
-		HeaderText = ((Component)((Component)this).transform.FindChild("HeaderBase/HeaderBase/TextHeader")).GetComponent<Text>();
-		NewsScrollView = ((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
-		ScrollViewCoverImage = ((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<Image>();
-		NextButton = ((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton")).GetComponent<PrirovelButton>();
-		((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton/Text")).GetComponent<Text>().text = LocalizedString.Get("close");
-		((UnityEvent)((Component)NextButton).gameObject.GetComponent<Button>().onClick).RemoveAllListeners();
-		((UnityEvent)((Component)NextButton).gameObject.GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+		HeaderText = transform.FindChild("HeaderBase/HeaderBase/TextHeader").GetComponent<Text>();
+		NewsScrollView = transform.FindChild("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
+		ScrollViewCoverImage = transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover").GetComponent<Image>();
+		NextButton = transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton").GetComponent<PrirovelButton>();
+		transform.FindChild("ImageBgMask/BgBase2/BgBase1/ButtonPlate/NextButton/Text").GetComponent<Text>().text = LocalizedString.Get("close");
+		NextButton.gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
+		NextButton.gameObject.GetComponent<Button>().onClick.AddListener(delegate
 		{
 			SoundManager.Play("SE_SYS_NO", -1, 100, false, false);
 			next();
@@ -102,12 +102,12 @@ public class News : MonoBehaviour
 		// carry over.
 		OnCloseEvent = new UnityEvent();
 		GameObject val2 = GameObject.Find("NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/NewsScrollView/Content");
-		if ((bool)(UnityEngine.Object)val2)
+		if (val2)
 		{
 			contentRt = val2.GetComponent<RectTransform>();
 		}
 		GameObject val3 = GameObject.Find("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
-		if ((bool)(UnityEngine.Object)val3)
+		if (val3)
 		{
 			scrollRect = val3.GetComponent<ScrollRect>();
 		}
@@ -144,7 +144,7 @@ public class News : MonoBehaviour
 		if (CurrentMode == Mode.NewsAfterLogin)
 		{
 			GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene("Tips");
-			if ((UnityEngine.Object)scene != (UnityEngine.Object)null)
+			if (scene != null)
 			{
 				Tips component = scene.GetComponent<Tips>();
 				component.Finish(false);
@@ -157,7 +157,7 @@ public class News : MonoBehaviour
 	{
 		// Back key only closes the plain news board once loading has finished; after login leaving
 		// goes through next() instead.
-		if (CurrentMode == Mode.News && !IsUpdateNow && !NeedUpdate && SingletonBehaviour<PFSceneManager>.Instance.IsBackPressed(((Component)this).gameObject))
+		if (CurrentMode == Mode.News && !IsUpdateNow && !NeedUpdate && SingletonBehaviour<PFSceneManager>.Instance.IsBackPressed(gameObject))
 		{
 			Debug.Log("Back key pressed in News");
 			if (IsUpdateNow)
@@ -174,42 +174,42 @@ public class News : MonoBehaviour
 			{
 			case Mode.News:
 				InitNewsList();
-				((Component)NewsScrollView).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				NewsScrollView.GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
 				break;
 			// After login the frame, masks and cover are grown by the same 100 so they stay in
 			// step with the scroll view.
 			case Mode.NewsAfterLogin:
 				InitNewsList();
-				((Component)NewsScrollView).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				if ((UnityEngine.Object)BackImage != (UnityEngine.Object)null)
+				NewsScrollView.GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				if (BackImage != null)
 				{
-					((Graphic)BackImage).color = Color.black;
+					BackImage.color = Color.black;
 				}
-				((Component)((Component)this.NextButton).transform.parent).gameObject.SetActive(true);
-				((Component)((Component)this).transform).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)this).transform.FindChild("ImageBgMask")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
-				((Component)((Component)this).transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover")).GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				this.NextButton.transform.parent.gameObject.SetActive(true);
+				transform.GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				transform.FindChild("ImageBgMask").GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				transform.FindChild("ImageBgMask/BgBase2").GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				transform.FindChild("ImageBgMask/BgBase2/BgBase1").GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
+				transform.FindChild("ImageBgMask/BgBase2/BgBase1/Cover").GetComponent<RectTransform>().sizeDelta += Vector2.up * 100f;
 				break;
 			}
 			NeedUpdate = false;
 		}
 		// Rows outside the mask rect are hidden each frame to cut drawing; rows back inside the
 		// rect are shown again.
-		if ((UnityEngine.Object)NewsScrollView != (UnityEngine.Object)null && IsHideOutsideMaskRect)
+		if (NewsScrollView != null && IsHideOutsideMaskRect)
 		{
-			contentRectT = ((Component)NewsScrollView).GetComponent<ScrollRect>().content;
-			maskRect = ((Component)NewsScrollView).GetComponent<RectTransform>().rect;
-			Vector3 localPosition = ((Transform)contentRectT).localPosition;
+			contentRectT = NewsScrollView.GetComponent<ScrollRect>().content;
+			maskRect = NewsScrollView.GetComponent<RectTransform>().rect;
+			Vector3 localPosition = contentRectT.localPosition;
 			float y = localPosition.y;
-			Vector3 localPosition2 = ((Component)NewsScrollView).GetComponent<RectTransform>().localPosition;
+			Vector3 localPosition2 = NewsScrollView.GetComponent<RectTransform>().localPosition;
 			// Offset of the content relative to the scroll view, added to each row's local y to
 			// place its rect in the mask's space.
 			float num = y - localPosition2.y;
-			string name = ((UnityEngine.Object)contentRectT).name;
+			string name = contentRectT.name;
 			string text = string.Empty;
-			foreach (Transform item in ((Component)contentRectT).gameObject.transform)
+			foreach (Transform item in contentRectT.gameObject.transform)
 			{
 				// Skips a child carrying the content's own name.
 				if (item.name == name)
@@ -232,17 +232,17 @@ public class News : MonoBehaviour
 						// children are deactivated whole.
 						if (text != "OpenDetail" && text != "CloseDetail" && text != "LinkButton" && text != "Label")
 						{
-							((Component)item2).gameObject.SetActive(false);
+							item2.gameObject.SetActive(false);
 						}
 						else
 						{
-							if ((UnityEngine.Object)((Component)item2).GetComponent<Image>() != (UnityEngine.Object)null)
+							if (item2.GetComponent<Image>() != null)
 							{
-								((Behaviour)((Component)item2).gameObject.GetComponent<Image>()).enabled = false;
+								item2.gameObject.GetComponent<Image>().enabled = false;
 							}
-							if ((UnityEngine.Object)((Component)item2).GetComponent<Text>() != (UnityEngine.Object)null)
+							if (item2.GetComponent<Text>() != null)
 							{
-								((Behaviour)((Component)item2).gameObject.GetComponent<Text>()).enabled = false;
+								item2.gameObject.GetComponent<Text>().enabled = false;
 							}
 						}
 					}
@@ -254,17 +254,17 @@ public class News : MonoBehaviour
 						text = item3.name;
 						if (text != "OpenDetail" && text != "CloseDetail" && text != "LinkButton" && text != "Label")
 						{
-							((Component)item3).gameObject.SetActive(true);
+							item3.gameObject.SetActive(true);
 						}
 						else
 						{
-							if ((UnityEngine.Object)((Component)item3).GetComponent<Image>() != (UnityEngine.Object)null)
+							if (item3.GetComponent<Image>() != null)
 							{
-								((Behaviour)((Component)item3).gameObject.GetComponent<Image>()).enabled = true;
+								item3.gameObject.GetComponent<Image>().enabled = true;
 							}
-							if ((UnityEngine.Object)((Component)item3).GetComponent<Text>() != (UnityEngine.Object)null)
+							if (item3.GetComponent<Text>() != null)
 							{
-								((Behaviour)((Component)item3).gameObject.GetComponent<Text>()).enabled = true;
+								item3.gameObject.GetComponent<Text>().enabled = true;
 							}
 						}
 					}
@@ -280,18 +280,18 @@ public class News : MonoBehaviour
 			{
 				isCorrection = false;
 			}
-			else if ((bool)(UnityEngine.Object)contentRt)
+			else if (contentRt)
 			{
 				// Target scroll puts the tapped title 30 units below the top edge; for example a
 				// title at local y -1200 gives 1170.
-				float num3 = -1f * ((Transform)goalRt).localPosition.y - 30f;
+				float num3 = -1f * goalRt.localPosition.y - 30f;
 				// Clamped so the view never scrolls past the end; 700 is taken as the visible
 				// height, so content 1500 tall stops at 800.
 				if (num3 > contentRt.sizeDelta.y - 700f)
 				{
 					num3 = contentRt.sizeDelta.y - 700f;
 				}
-				contentRt.anchoredPosition = new Vector2(((Transform)contentRt).localPosition.x, num3);
+				contentRt.anchoredPosition = new Vector2(contentRt.localPosition.x, num3);
 				// Correction ends early once the target has stayed within 1 unit over the last
 				// three frames, meaning the layout has stopped moving.
 				bool flag = true;
@@ -365,9 +365,9 @@ public class News : MonoBehaviour
 		NewsList.Clear();
 		HeaderText.text = LocalizedString.Get("newsTitle");
 		GameRequest.Info.GetInfoListCmd(getInfoListCmdDelegate, null, isRetry);
-		if ((UnityEngine.Object)NewsScrollView != (UnityEngine.Object)null)
+		if (NewsScrollView != null)
 		{
-			((Component)NewsScrollView).gameObject.SetActive(true);
+			NewsScrollView.gameObject.SetActive(true);
 		}
 	}
 
@@ -379,7 +379,7 @@ public class News : MonoBehaviour
 		val.transform.SetParent(NewsScrollView.FindChild("Content"), false);
 		GameObject val2 = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("NewsDetail", typeof(GameObject), "NewsFrame")) as GameObject;
 		val2.transform.SetParent(NewsScrollView.FindChild("Content"), false);
-		((UnityEvent)val.GetComponent<Button>().onClick).AddListener((UnityAction)val2.GetComponent<NewsDetailPanel>().ToggleDetail);
+		val.GetComponent<Button>().onClick.AddListener(val2.GetComponent<NewsDetailPanel>().ToggleDetail);
 		GameObject val3 = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
 		val3.transform.SetParent(NewsScrollView.FindChild("Content"), false);
 		val.GetComponent<NewsTitlePanel>().newsDetail = val2.GetComponent<NewsDetailPanel>();
@@ -410,7 +410,7 @@ public class News : MonoBehaviour
 		}
 		if (_parameter == null)
 		{
-			CommonAlert.Show(LocalizedString.Get("newsErrorGetNewsListFailed"), CommonAlert.CA_YES, (UnityAction)delegate
+			CommonAlert.Show(LocalizedString.Get("newsErrorGetNewsListFailed"), CommonAlert.CA_YES, delegate
 			{
 				EndUpdate(false);
 				switch (CurrentMode)
@@ -431,7 +431,7 @@ public class News : MonoBehaviour
 			DebugViewer.LogWarning(_parameter.ResponseText);
 			EndUpdate(false);
 			GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene("Tips");
-			if ((UnityEngine.Object)scene != (UnityEngine.Object)null)
+			if (scene != null)
 			{
 				scene.GetComponent<Tips>().Finish(false);
 			}
@@ -453,7 +453,7 @@ public class News : MonoBehaviour
 			}
 			else
 			{
-				CommonAlert.Show(_parameter.UserError, CommonAlert.CA_OK, (UnityAction)delegate
+				CommonAlert.Show(_parameter.UserError, CommonAlert.CA_OK, delegate
 				{
 					OnClose();
 					if (CurrentMode == Mode.NewsAfterLogin)
@@ -466,9 +466,9 @@ public class News : MonoBehaviour
 		}
 		// Old rows are destroyed and detached at once, because Destroy only takes effect at the
 		// end of the frame and the new rows would otherwise sit beside them.
-		foreach (Transform item in (Transform)NewsScrollView.FindChild("Content"))
+		foreach (Transform item in NewsScrollView.FindChild("Content"))
 		{
-			UnityEngine.Object.Destroy(((Component)item).gameObject);
+			UnityEngine.Object.Destroy(item.gameObject);
 		}
 		NewsScrollView.FindChild("Content").DetachChildren();
 		GameObject val = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
@@ -482,7 +482,7 @@ public class News : MonoBehaviour
 		Hashtable response = _parameter.Response;
 		if (response == null)
 		{
-			CommonAlert.Show(LocalizedString.Get("newsErrorGetNewsListFailed"), CommonAlert.CA_YES, (UnityAction)delegate
+			CommonAlert.Show(LocalizedString.Get("newsErrorGetNewsListFailed"), CommonAlert.CA_YES, delegate
 			{
 				EndUpdate();
 				Debug.Log(CurrentMode);
@@ -498,7 +498,7 @@ public class News : MonoBehaviour
 			});
 			return;
 		}
-		if (response.Contains((object)"result"))
+		if (response.Contains("result"))
 		{
 			// Every cached file is listed first; each name used by a notice is removed, and
 			// whatever is left over is deleted after the loop so the cache holds only current
@@ -552,7 +552,7 @@ public class News : MonoBehaviour
 						// 80 hours ago hides it.
 						if (timeSpan.TotalHours >= 78.0)
 						{
-							((Behaviour)newsTitlePanel.NewImage).enabled = false;
+							newsTitlePanel.NewImage.enabled = false;
 						}
 					}
 					else
@@ -561,7 +561,7 @@ public class News : MonoBehaviour
 					}
 					newsTitlePanel.newsDetail.BodyText1.text = JsonUtil.getStringValue(item2, "bodyTopTxt");
 					newsTitlePanel.newsDetail.BodyText2.text = JsonUtil.getStringValue(item2, "bodyBottomTxt");
-					((Component)newsTitlePanel.HeadImage).GetComponent<Image>().sprite = SpriteList[intValue];
+					newsTitlePanel.HeadImage.GetComponent<Image>().sprite = SpriteList[intValue];
 					if (stringValue != string.Empty)
 					{
 						RawFileInfo rawFileInfo = new RawFileInfo();
@@ -582,12 +582,12 @@ public class News : MonoBehaviour
 							Texture2D val2 = new Texture2D(0, 0, (TextureFormat)34, false);
 							val2.LoadImage(Media.LoadBinary(text3));
 							val2.Apply(true, true);
-							((Component)newsTitlePanel.TopImage).GetComponent<Image>().sprite = Sprite.Create(val2, new Rect(0f, 0f, (float)((Texture)val2).width, (float)((Texture)val2).height), new Vector2(0.5f, 0.5f), 1f);
-							((Component)newsTitlePanel.TopImage).gameObject.SetActive(true);
-							((Component)newsTitlePanel.TopImage).GetComponent<RectTransform>().sizeDelta = new Vector2((float)((Texture)val2).width, (float)((Texture)val2).height);
+							newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(val2, new Rect(0f, 0f, val2.width, val2.height), new Vector2(0.5f, 0.5f), 1f);
+							newsTitlePanel.TopImage.gameObject.SetActive(true);
+							newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(val2.width, val2.height);
 							// Row min height grows by the image's pixel height, because the sprite
 							// is made at 1 unit per pixel.
-							newsTitlePanel.layoutElement.minHeight += (float)((Texture)val2).height;
+							newsTitlePanel.layoutElement.minHeight += val2.height;
 						}
 						else
 						{
@@ -615,9 +615,9 @@ public class News : MonoBehaviour
 							val3.LoadImage(Media.LoadBinary(text4));
 							val3.Apply(true, true);
 							// Body images use 100 pixels per unit, unlike the top image at 1.
-							newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val3, new Rect(0f, 0f, (float)((Texture)val3).width, (float)((Texture)val3).height), new Vector2(0.5f, 0.5f), 100f);
-							((Component)newsTitlePanel.newsDetail.BodyImage1).gameObject.SetActive(true);
-							((Component)newsTitlePanel.newsDetail.BodyImage1).gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2((float)((Texture)val3).width, (float)((Texture)val3).height);
+							newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val3, new Rect(0f, 0f, val3.width, val3.height), new Vector2(0.5f, 0.5f), 100f);
+							newsTitlePanel.newsDetail.BodyImage1.gameObject.SetActive(true);
+							newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(val3.width, val3.height);
 						}
 						else
 						{
@@ -630,22 +630,22 @@ public class News : MonoBehaviour
 					// notice.
 					if (CurrentMode == Mode.NewsAfterLogin)
 					{
-						((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+						newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 						continue;
 					}
-					((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(true);
+					newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(true);
 					string link = JsonUtil.getStringValue(item2, "link");
 					int episodeNo = JsonUtil.getIntValue(item2, "episodeNo");
 					// The link can come as a number or a Japanese label; both forms go to the same
 					// case.
 					if (link != string.Empty)
 					{
-						((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = link + "へ";
+						newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = link + "へ";
 						switch (link)
 						{
 						case "0":
 						case "リンクなし":
-							((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+							newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 							break;
 						case "1":
 						case "クエスト":
@@ -656,10 +656,10 @@ public class News : MonoBehaviour
 								int questNo = list2[0].QuestNo;
 								if (!QuestCache.IsOpenQuest(questNo))
 								{
-									((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+									newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 								}
 							}
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "クエストへ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "クエストへ";
 							break;
 						}
 						case "2":
@@ -669,52 +669,52 @@ public class News : MonoBehaviour
 							List<SpecialDetail> specialList = SingletonBehaviour<Master>.Instance.FindEntity<SpecialEntity>().FindCollection("startEpisodeNo == " + episodeNo);
 							if (specialList != null && specialList.Count > 0)
 							{
-								((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+								newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 							}
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "イベントへ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "イベントへ";
 							break;
 						}
 						case "3":
 						case "メンツ強化":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "メンツ強化へ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "メンツ強化へ";
 							break;
 						case "4":
 						case "メンツ進化":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "メンツV進化へ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "メンツV進化へ";
 							break;
 						case "5":
 						case "メンツ脱退":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "メンツ脱退へ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "メンツ脱退へ";
 							break;
 						case "6":
 						case "メンツ集め":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "メンツ探しへ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "メンツ探しへ";
 							break;
 						case "7":
 						case "梅星一家":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "梅星一家へ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "梅星一家へ";
 							break;
 						case "8":
 						case "桂木の頼み":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "桂木の頼みへ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "桂木の頼みへ";
 							break;
 						case "9":
 						case "護國神社決戦":
 							if (!QuestCache.IsOpenPvPQuestNo())
 							{
-								((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+								newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 							}
 							else
 							{
-								((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "護國神社決戦へ";
+								newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "護國神社決戦へ";
 							}
 							break;
 						case "10":
 						case "地区ボーナス":
-							((Component)((Component)newsTitlePanel.newsDetail.LinkButton).transform.FindChild("Text")).GetComponent<Text>().text = "地区ボーナスへ";
+							newsTitlePanel.newsDetail.LinkButton.transform.FindChild("Text").GetComponent<Text>().text = "地区ボーナスへ";
 							break;
 						}
-						((UnityEvent)((Component)newsTitlePanel.newsDetail.LinkButton).GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+						newsTitlePanel.newsDetail.LinkButton.GetComponent<Button>().onClick.AddListener(delegate
 						{
 							SoundManager.Play("SE_SYS_TOUCH", -1, 100, false, false);
 							// The tap handler matches links again and knows a third PvP label,
@@ -734,7 +734,7 @@ public class News : MonoBehaviour
 								{
 									OnClose();
 									GameObject val5 = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
-									if ((UnityEngine.Object)val5 == (UnityEngine.Object)null)
+									if (val5 == null)
 									{
 										val5 = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
 									}
@@ -770,7 +770,7 @@ public class News : MonoBehaviour
 										{
 											OnClose();
 											GameObject val6 = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
-											if ((UnityEngine.Object)val6 == (UnityEngine.Object)null)
+											if (val6 == null)
 											{
 												val6 = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
 											}
@@ -827,7 +827,7 @@ public class News : MonoBehaviour
 					}
 					else
 					{
-						((Component)newsTitlePanel.newsDetail.LinkButton).gameObject.SetActive(false);
+						newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
 					}
 				}
 				foreach (string fileName in fileNameList)
@@ -838,19 +838,19 @@ public class News : MonoBehaviour
 						File.Delete(Platform.TemporaryPath + "/News/" + fileName);
 					}
 				}
-				((Component)NewsScrollView.FindChild("Message")).gameObject.SetActive(false);
-				((Component)NewsScrollView.FindChild("Scrollbar")).gameObject.SetActive(true);
+				NewsScrollView.FindChild("Message").gameObject.SetActive(false);
+				NewsScrollView.FindChild("Scrollbar").gameObject.SetActive(true);
 			}
 			else
 			{
-				((Component)NewsScrollView.FindChild("Message")).gameObject.SetActive(true);
-				((Component)NewsScrollView.FindChild("Scrollbar")).gameObject.SetActive(false);
+				NewsScrollView.FindChild("Message").gameObject.SetActive(true);
+				NewsScrollView.FindChild("Scrollbar").gameObject.SetActive(false);
 			}
 		}
 		else
 		{
-			((Component)NewsScrollView.FindChild("Message")).gameObject.SetActive(true);
-			((Component)NewsScrollView.FindChild("Scrollbar")).gameObject.SetActive(false);
+			NewsScrollView.FindChild("Message").gameObject.SetActive(true);
+			NewsScrollView.FindChild("Scrollbar").gameObject.SetActive(false);
 		}
 		EndUpdate();
 	}
@@ -874,10 +874,10 @@ public class News : MonoBehaviour
 			val.LoadImage(Media.LoadBinary(path));
 			val.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
-			((Component)newsTitlePanel.TopImage).GetComponent<Image>().sprite = Sprite.Create(val, new Rect(0f, 0f, (float)((Texture)val).width, (float)((Texture)val).height), new Vector2(0.5f, 0.5f), 1f);
-			((Component)newsTitlePanel.TopImage).gameObject.SetActive(true);
-			((Component)newsTitlePanel.TopImage).GetComponent<RectTransform>().sizeDelta = new Vector2((float)((Texture)val).width, (float)((Texture)val).height);
-			newsTitlePanel.layoutElement.minHeight += (float)((Texture)val).height;
+			newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(val, new Rect(0f, 0f, val.width, val.height), new Vector2(0.5f, 0.5f), 1f);
+			newsTitlePanel.TopImage.gameObject.SetActive(true);
+			newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(val.width, val.height);
+			newsTitlePanel.layoutElement.minHeight += val.height;
 		}
 	}
 
@@ -896,9 +896,9 @@ public class News : MonoBehaviour
 			val.LoadImage(Media.LoadBinary(path));
 			val.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
-			newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val, new Rect(0f, 0f, (float)((Texture)val).width, (float)((Texture)val).height), new Vector2(0.5f, 0.5f), 100f);
-			((Component)newsTitlePanel.newsDetail.BodyImage1).gameObject.SetActive(true);
-			((Component)newsTitlePanel.newsDetail.BodyImage1).gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2((float)((Texture)val).width, (float)((Texture)val).height);
+			newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val, new Rect(0f, 0f, val.width, val.height), new Vector2(0.5f, 0.5f), 100f);
+			newsTitlePanel.newsDetail.BodyImage1.gameObject.SetActive(true);
+			newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(val.width, val.height);
 			// A body image that arrives late changes the size of the detail, so its layout is
 			// marked for rebuild.
 			LayoutRebuilder.MarkLayoutForRebuild(newsTitlePanel.newsDetail.Body);
@@ -910,14 +910,14 @@ public class News : MonoBehaviour
 		GameObject val = GameObject.Find("Canvas");
 		ButtonBack = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("ButtonBack", typeof(GameObject), "NewsFrame")) as GameObject);
 		ButtonBack.transform.SetParent(val.transform, false);
-		Vector3 vector = (Vector3)ButtonBack.GetComponent<RectTransform>().anchoredPosition;
+		Vector3 vector = ButtonBack.GetComponent<RectTransform>().anchoredPosition;
 		ButtonBack.transform.localPosition -= vector;
 		ButtonBack.transform.localPosition += new Vector3(40f, 40f, 0f);
-		((UnityEngine.Object)ButtonBack).name = "ButtonBack";
-		ButtonBack.transform.SetParent(((Component)this).transform, true);
+		ButtonBack.name = "ButtonBack";
+		ButtonBack.transform.SetParent(transform, true);
 		if (CurrentMode == Mode.NewsAfterLogin)
 		{
-			((UnityEvent)ButtonBack.GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+			ButtonBack.GetComponent<Button>().onClick.AddListener(delegate
 			{
 				SoundManager.Play("SE_SYS_NO", -1, 100, false, false);
 				next();
@@ -925,7 +925,7 @@ public class News : MonoBehaviour
 		}
 		else
 		{
-			((UnityEvent)ButtonBack.GetComponentInParent<Button>().onClick).AddListener((UnityAction)delegate
+			ButtonBack.GetComponentInParent<Button>().onClick.AddListener(delegate
 			{
 				SoundManager.Play("SE_SYS_MODORU", -1, 100, false, false);
 				OnClose();
@@ -938,20 +938,20 @@ public class News : MonoBehaviour
 	/// </summary>
 	private void next()
 	{
-		if ((UnityEngine.Object)NextButton != (UnityEngine.Object)null)
+		if (NextButton != null)
 		{
-			((UnityEvent)((Component)NextButton).GetComponent<Button>().onClick).RemoveAllListeners();
+			NextButton.GetComponent<Button>().onClick.RemoveAllListeners();
 		}
-		if ((UnityEngine.Object)ButtonBack != (UnityEngine.Object)null)
+		if (ButtonBack != null)
 		{
-			((UnityEvent)ButtonBack.GetComponent<Button>().onClick).RemoveAllListeners();
+			ButtonBack.GetComponent<Button>().onClick.RemoveAllListeners();
 		}
 		// An interrupted quest battle offers a resume. A PvP battle past its tally date is
 		// dropped; event number 1 skips that date check.
 		if (BattleWork.IsSaveDataExists() && QuestCache.IsStartQuest())
 		{
 			string text = LocalizedString.Get("interruptionReturn");
-			CommonAlert.Show(text, CommonAlert.CA_YESNO, (UnityAction)onTapReturnYes, (UnityAction)onTapReturnNo);
+			CommonAlert.Show(text, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
 		}
 		else if (BattleWork.IsSaveDataExists() && PlayerParameterCache.pvpInfo.EventNo > 0 && PlayerParameterCache.pvpInfo.BattleNo > 0)
 		{
@@ -963,22 +963,22 @@ public class News : MonoBehaviour
 				if (pvpAsyncDetail != null && pvpAsyncDetail.AggregateDate <= ServerTime.GetDateTime)
 				{
 					string text2 = string.Format(LocalizedString.Get("interruptionExpiredPvp"), pvpAsyncDetail.Name);
-					CommonAlert.Show(text2, CommonAlert.CA_OK, (UnityAction)onTapReturnNo, (UnityAction)onTapReturnNo);
+					CommonAlert.Show(text2, CommonAlert.CA_OK, onTapReturnNo, onTapReturnNo);
 					return;
 				}
 			}
 			string text3 = LocalizedString.Get("interruptionReturn");
-			CommonAlert.Show(text3, CommonAlert.CA_YESNO, (UnityAction)onTapReturnYes, (UnityAction)onTapReturnNo);
+			CommonAlert.Show(text3, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
 		}
 		else if (BattleWork.IsSaveDataExists() && !QuestCache.IsStartQuest())
 		{
 			string text4 = LocalizedString.Get("interruptionExpired");
-			CommonAlert.Show(text4, CommonAlert.CA_YES, (UnityAction)onTapExpired);
+			CommonAlert.Show(text4, CommonAlert.CA_YES, onTapExpired);
 		}
 		else
 		{
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
-			((MonoBehaviour)this).StartCoroutine("WaitTipsClose");
+			StartCoroutine("WaitTipsClose");
 		}
 	}
 
@@ -986,7 +986,7 @@ public class News : MonoBehaviour
 	{
 		yield return null;
 		GameObject tipsObject = SingletonBehaviour<PFSceneManager>.Instance.GetScene("Tips");
-		if ((UnityEngine.Object)tipsObject == (UnityEngine.Object)null)
+		if (tipsObject == null)
 		{
 			tipsObject = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
 		}
@@ -1007,12 +1007,12 @@ public class News : MonoBehaviour
 	{
 		GameObject tipsObject = SingletonBehaviour<PFSceneManager>.Instance.GetScene("Tips");
 		GameObject crows = GameObject.Find("crows");
-		while ((UnityEngine.Object)crows != (UnityEngine.Object)null)
+		while (crows != null)
 		{
-			yield return (object)new WaitForEndOfFrame();
+			yield return new WaitForEndOfFrame();
 		}
 		yield return null;
-		if ((UnityEngine.Object)tipsObject == (UnityEngine.Object)null)
+		if (tipsObject == null)
 		{
 			tipsObject = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
 		}
@@ -1020,7 +1020,7 @@ public class News : MonoBehaviour
 		Tips tips = tipsObject.GetComponent<Tips>();
 		while (!tips.IsClosed())
 		{
-			yield return (object)new WaitForEndOfFrame();
+			yield return new WaitForEndOfFrame();
 		}
 		LoadIndicator.Instance.Show(false, false);
 		// The start area is loaded only after tips report closed.
@@ -1046,7 +1046,7 @@ public class News : MonoBehaviour
 		if (!flag)
 		{
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
-			((MonoBehaviour)this).StartCoroutine("WaitTipsClose");
+			StartCoroutine("WaitTipsClose");
 			return;
 		}
 		GameObject val3 = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
@@ -1061,27 +1061,27 @@ public class News : MonoBehaviour
 	{
 		BattleWork.RemoveSaveData();
 		SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
-		((MonoBehaviour)this).StartCoroutine("WaitTipsClose");
+		StartCoroutine("WaitTipsClose");
 	}
 
 	private void onTapExpired()
 	{
 		BattleWork.RemoveSaveData();
 		SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
-		((MonoBehaviour)this).StartCoroutine("WaitTipsClose");
+		StartCoroutine("WaitTipsClose");
 	}
 
 	public void ChangeColor()
 	{
 		changeColorToggle = !changeColorToggle;
-		((Component)NewsScrollView).GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
-		Transform[] componentsInChildren = ((Component)NewsScrollView.FindChild("Content")).GetComponentsInChildren<Transform>();
+		NewsScrollView.GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
+		Transform[] componentsInChildren = NewsScrollView.FindChild("Content").GetComponentsInChildren<Transform>();
 		Transform[] array = componentsInChildren;
 		foreach (Transform val in array)
 		{
 			if (val.name == "Space(Clone)" || val.name == "Space")
 			{
-				((Graphic)((Component)val).GetComponent<Image>()).color = ((!changeColorToggle) ? Color.clear : new Color(0f, 1f, 1f));
+				val.GetComponent<Image>().color = ((!changeColorToggle) ? Color.clear : new Color(0f, 1f, 1f));
 			}
 			else
 			{
@@ -1091,7 +1091,7 @@ public class News : MonoBehaviour
 				}
 				if (val.name == "NewsDetail(Clone)")
 				{
-					((Component)val.FindChild("BodyMask")).GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
+					val.FindChild("BodyMask").GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
 				}
 			}
 		}
@@ -1107,7 +1107,7 @@ public class News : MonoBehaviour
 			arrayposY[i] = 0f;
 		}
 		correctionTime = 0f;
-		if ((bool)(UnityEngine.Object)scrollRect)
+		if (scrollRect)
 		{
 			// Fling velocity is cleared so the ScrollRect's inertia does not fight the position
 			// forced in Update.
@@ -1119,9 +1119,9 @@ public class News : MonoBehaviour
 			// title becomes the scroll goal.
 			foreach (NewsTitlePanel news in NewsList)
 			{
-				if ((UnityEngine.Object)news.newsDetail == (UnityEngine.Object)callObject)
+				if (news.newsDetail == callObject)
 				{
-					goalRt = ((Component)news).GetComponent<RectTransform>();
+					goalRt = news.GetComponent<RectTransform>();
 					continue;
 				}
 				news.newsDetail.CloseDetailSub();
@@ -1140,7 +1140,7 @@ public class News : MonoBehaviour
 			arrayposY[i] = 0f;
 		}
 		correctionTime = 0f;
-		if ((bool)(UnityEngine.Object)scrollRect)
+		if (scrollRect)
 		{
 			scrollRect.velocity = new Vector2(0f, 0f);
 		}
@@ -1151,9 +1151,9 @@ public class News : MonoBehaviour
 		// Closing leaves the other panels as they are and only sets the scroll goal.
 		foreach (NewsTitlePanel news in NewsList)
 		{
-			if ((UnityEngine.Object)news.newsDetail == (UnityEngine.Object)callObject)
+			if (news.newsDetail == callObject)
 			{
-				goalRt = ((Component)news).GetComponent<RectTransform>();
+				goalRt = news.GetComponent<RectTransform>();
 				break;
 			}
 		}
