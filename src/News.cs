@@ -577,9 +577,9 @@ public class News : MonoBehaviour
 						bool flag = File.Exists(text3);
 						if (flag)
 						{
-							// Texture format is taken as a raw number and the size is 0 by 0;
+							// Texture format is ETC_RGB4 and the size is 0 by 0;
 							// LoadImage resizes it to the image.
-							Texture2D val2 = new Texture2D(0, 0, (TextureFormat)34, false);
+							Texture2D val2 = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 							val2.LoadImage(Media.LoadBinary(text3));
 							val2.Apply(true, true);
 							newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(val2, new Rect(0f, 0f, val2.width, val2.height), new Vector2(0.5f, 0.5f), 1f);
@@ -611,7 +611,7 @@ public class News : MonoBehaviour
 						bool flag2 = File.Exists(text4);
 						if (flag2)
 						{
-							Texture2D val3 = new Texture2D(0, 0, (TextureFormat)34, false);
+							Texture2D val3 = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 							val3.LoadImage(Media.LoadBinary(text4));
 							val3.Apply(true, true);
 							// Body images use 100 pixels per unit, unlike the top image at 1.
@@ -870,7 +870,7 @@ public class News : MonoBehaviour
 		bool flag = File.Exists(path);
 		if (flag)
 		{
-			Texture2D val = new Texture2D(0, 0, (TextureFormat)34, false);
+			Texture2D val = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 			val.LoadImage(Media.LoadBinary(path));
 			val.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
@@ -892,7 +892,7 @@ public class News : MonoBehaviour
 		bool flag = File.Exists(path);
 		if (flag)
 		{
-			Texture2D val = new Texture2D(0, 0, (TextureFormat)34, false);
+			Texture2D val = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 			val.LoadImage(Media.LoadBinary(path));
 			val.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
