@@ -82,10 +82,10 @@ public class News : MonoBehaviour
 	public void Awake()
 	{
 		// BackImage is looked up on the parent and may be missing; later uses check for null.
-		Transform val = transform.transform.parent.FindChild("BackImage");
-		if (val != null)
+		Transform backImageTransform = transform.transform.parent.FindChild("BackImage");
+		if (backImageTransform != null)
 		{
-			BackImage = val.GetComponent<Image>();
+			BackImage = backImageTransform.GetComponent<Image>();
 		}
 		HeaderText = transform.FindChild("HeaderBase/HeaderBase/TextHeader").GetComponent<Text>();
 		NewsScrollView = transform.FindChild("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
@@ -101,15 +101,15 @@ public class News : MonoBehaviour
 		// A new event is made on every Awake, so listeners from a board opened earlier do not
 		// carry over.
 		OnCloseEvent = new UnityEvent();
-		GameObject val2 = GameObject.Find("NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/NewsScrollView/Content");
-		if (val2)
+		GameObject contentObject = GameObject.Find("NewsFrame(Clone)/News/ImageBgMask/BgBase2/BgBase1/NewsScrollView/Content");
+		if (contentObject)
 		{
-			contentRt = val2.GetComponent<RectTransform>();
+			contentRt = contentObject.GetComponent<RectTransform>();
 		}
-		GameObject val3 = GameObject.Find("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
-		if (val3)
+		GameObject scrollViewObject = GameObject.Find("ImageBgMask/BgBase2/BgBase1/NewsScrollView");
+		if (scrollViewObject)
 		{
-			scrollRect = val3.GetComponent<ScrollRect>();
+			scrollRect = scrollViewObject.GetComponent<ScrollRect>();
 		}
 	}
 
@@ -146,8 +146,8 @@ public class News : MonoBehaviour
 			GameObject scene = SingletonBehaviour<PFSceneManager>.Instance.GetScene("Tips");
 			if (scene != null)
 			{
-				Tips component = scene.GetComponent<Tips>();
-				component.Finish(false);
+				Tips tips = scene.GetComponent<Tips>();
+				tips.Finish(false);
 			}
 		}
 		LoadIndicator.Instance.Hide(false);
@@ -201,70 +201,70 @@ public class News : MonoBehaviour
 		{
 			contentRectT = NewsScrollView.GetComponent<ScrollRect>().content;
 			maskRect = NewsScrollView.GetComponent<RectTransform>().rect;
-			Vector3 localPosition = contentRectT.localPosition;
-			float y = localPosition.y;
-			Vector3 localPosition2 = NewsScrollView.GetComponent<RectTransform>().localPosition;
+			Vector3 contentLocalPosition = contentRectT.localPosition;
+			float contentY = contentLocalPosition.y;
+			Vector3 scrollViewLocalPosition = NewsScrollView.GetComponent<RectTransform>().localPosition;
 			// Offset of the content relative to the scroll view, added to each row's local y to
 			// place its rect in the mask's space.
-			float num = y - localPosition2.y;
-			string name = contentRectT.name;
-			string text = string.Empty;
-			foreach (Transform item in contentRectT.gameObject.transform)
+			float contentOffsetY = contentY - scrollViewLocalPosition.y;
+			string contentName = contentRectT.name;
+			string childName = string.Empty;
+			foreach (Transform row in contentRectT.gameObject.transform)
 			{
 				// Skips a child carrying the content's own name.
-				if (item.name == name)
+				if (row.name == contentName)
 				{
 					continue;
 				}
-				Rect rect = item.GetComponent<RectTransform>().rect;
+				Rect rect = row.GetComponent<RectTransform>().rect;
 				Vector2 position = rect.position;
 				Vector2 up = Vector2.up;
-				float num2 = num;
-				Vector3 localPosition3 = item.GetComponent<RectTransform>().localPosition;
-				rect.position = position + up * (num2 + localPosition3.y);
+				float num2 = contentOffsetY;
+				Vector3 rowLocalPosition = row.GetComponent<RectTransform>().localPosition;
+				rect.position = position + up * (num2 + rowLocalPosition.y);
 				if (!maskRect.Overlaps(rect, true))
 				{
-					foreach (Transform item2 in item)
+					foreach (Transform child in row)
 					{
-						text = item2.name;
+						childName = child.name;
 						// Named controls keep their GameObject active and only have their Image
 						// and Text turned off, so their objects and listeners stay in place; other
 						// children are deactivated whole.
-						if (text != "OpenDetail" && text != "CloseDetail" && text != "LinkButton" && text != "Label")
+						if (childName != "OpenDetail" && childName != "CloseDetail" && childName != "LinkButton" && childName != "Label")
 						{
-							item2.gameObject.SetActive(false);
+							child.gameObject.SetActive(false);
 						}
 						else
 						{
-							if (item2.GetComponent<Image>() != null)
+							if (child.GetComponent<Image>() != null)
 							{
-								item2.gameObject.GetComponent<Image>().enabled = false;
+								child.gameObject.GetComponent<Image>().enabled = false;
 							}
-							if (item2.GetComponent<Text>() != null)
+							if (child.GetComponent<Text>() != null)
 							{
-								item2.gameObject.GetComponent<Text>().enabled = false;
+								child.gameObject.GetComponent<Text>().enabled = false;
 							}
 						}
 					}
 				}
 				else
 				{
-					foreach (Transform item3 in item)
+					foreach (Transform child in row)
 					{
-						text = item3.name;
-						if (text != "OpenDetail" && text != "CloseDetail" && text != "LinkButton" && text != "Label")
+						childName = child.name;
+						if (childName != "OpenDetail" && childName != "CloseDetail" && childName != "LinkButton" && childName != "Label")
 						{
-							item3.gameObject.SetActive(true);
+							child.gameObject.SetActive(true);
 						}
 						else
 						{
-							if (item3.GetComponent<Image>() != null)
+							if (child.GetComponent<Image>() != null)
 							{
-								item3.gameObject.GetComponent<Image>().enabled = true;
+								child.gameObject.GetComponent<Image>().enabled = true;
 							}
-							if (item3.GetComponent<Text>() != null)
+							if (child.GetComponent<Text>() != null)
 							{
-								item3.gameObject.GetComponent<Text>().enabled = true;
+								child.gameObject.GetComponent<Text>().enabled = true;
 							}
 						}
 					}
@@ -284,37 +284,37 @@ public class News : MonoBehaviour
 			{
 				// Target scroll puts the tapped title 30 units below the top edge; for example a
 				// title at local y -1200 gives 1170.
-				float num3 = -1f * goalRt.localPosition.y - 30f;
+				float targetY = -1f * goalRt.localPosition.y - 30f;
 				// Clamped so the view never scrolls past the end; 700 is taken as the visible
 				// height, so content 1500 tall stops at 800.
-				if (num3 > contentRt.sizeDelta.y - 700f)
+				if (targetY > contentRt.sizeDelta.y - 700f)
 				{
-					num3 = contentRt.sizeDelta.y - 700f;
+					targetY = contentRt.sizeDelta.y - 700f;
 				}
-				contentRt.anchoredPosition = new Vector2(contentRt.localPosition.x, num3);
+				contentRt.anchoredPosition = new Vector2(contentRt.localPosition.x, targetY);
 				// Correction ends early once the target has stayed within 1 unit over the last
 				// three frames, meaning the layout has stopped moving.
-				bool flag = true;
+				bool settled = true;
 				for (int i = 0; i < arrayposY.Length; i++)
 				{
-					if (Mathf.Abs(num3 - arrayposY[i]) > 1f)
+					if (Mathf.Abs(targetY - arrayposY[i]) > 1f)
 					{
-						flag = false;
+						settled = false;
 						break;
 					}
 				}
-				if (flag)
+				if (settled)
 				{
 					isCorrection = false;
 					return;
 				}
 				// Shifts the history so index 0 always holds the newest target and the oldest
 				// drops off.
-				for (int num4 = arrayposY.Length - 1; num4 > 0; num4--)
+				for (int i = arrayposY.Length - 1; i > 0; i--)
 				{
-					arrayposY[num4] = arrayposY[num4 - 1];
+					arrayposY[i] = arrayposY[i - 1];
 				}
-				arrayposY[0] = num3;
+				arrayposY[0] = targetY;
 			}
 		}
 	}
@@ -375,16 +375,16 @@ public class News : MonoBehaviour
 	{
 		// Each notice adds three children in order: a title, its detail and a spacer. The title's
 		// click toggles the detail.
-		GameObject val = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("NewsTitle", typeof(GameObject), "NewsFrame")) as GameObject;
-		val.transform.SetParent(NewsScrollView.FindChild("Content"), false);
-		GameObject val2 = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("NewsDetail", typeof(GameObject), "NewsFrame")) as GameObject;
-		val2.transform.SetParent(NewsScrollView.FindChild("Content"), false);
-		val.GetComponent<Button>().onClick.AddListener(val2.GetComponent<NewsDetailPanel>().ToggleDetail);
-		GameObject val3 = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
-		val3.transform.SetParent(NewsScrollView.FindChild("Content"), false);
-		val.GetComponent<NewsTitlePanel>().newsDetail = val2.GetComponent<NewsDetailPanel>();
-		NewsList.Add(val.GetComponent<NewsTitlePanel>());
-		return val.GetComponent<NewsTitlePanel>();
+		GameObject titleObject = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("NewsTitle", typeof(GameObject), "NewsFrame")) as GameObject;
+		titleObject.transform.SetParent(NewsScrollView.FindChild("Content"), false);
+		GameObject detailObject = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("NewsDetail", typeof(GameObject), "NewsFrame")) as GameObject;
+		detailObject.transform.SetParent(NewsScrollView.FindChild("Content"), false);
+		titleObject.GetComponent<Button>().onClick.AddListener(detailObject.GetComponent<NewsDetailPanel>().ToggleDetail);
+		GameObject spaceObject = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
+		spaceObject.transform.SetParent(NewsScrollView.FindChild("Content"), false);
+		titleObject.GetComponent<NewsTitlePanel>().newsDetail = detailObject.GetComponent<NewsDetailPanel>();
+		NewsList.Add(titleObject.GetComponent<NewsTitlePanel>());
+		return titleObject.GetComponent<NewsTitlePanel>();
 	}
 
 	private void forceMovingDelegate()
@@ -466,18 +466,18 @@ public class News : MonoBehaviour
 		}
 		// Old rows are destroyed and detached at once, because Destroy only takes effect at the
 		// end of the frame and the new rows would otherwise sit beside them.
-		foreach (Transform item in NewsScrollView.FindChild("Content"))
+		foreach (Transform row in NewsScrollView.FindChild("Content"))
 		{
-			UnityEngine.Object.Destroy(item.gameObject);
+			UnityEngine.Object.Destroy(row.gameObject);
 		}
 		NewsScrollView.FindChild("Content").DetachChildren();
-		GameObject val = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
-		val.transform.SetParent(NewsScrollView.FindChild("Content"), false);
+		GameObject spaceObject = UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject;
+		spaceObject.transform.SetParent(NewsScrollView.FindChild("Content"), false);
 		// The plain board gets a second leading spacer, to keep the first notice clear of the top.
 		if (CurrentMode == Mode.News)
 		{
-			val = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject);
-			val.transform.SetParent(NewsScrollView.FindChild("Content"), false);
+			spaceObject = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("Space", typeof(GameObject), "NewsFrame")) as GameObject);
+			spaceObject.transform.SetParent(NewsScrollView.FindChild("Content"), false);
 		}
 		Hashtable response = _parameter.Response;
 		if (response == null)
@@ -503,54 +503,54 @@ public class News : MonoBehaviour
 			// Every cached file is listed first; each name used by a notice is removed, and
 			// whatever is left over is deleted after the loop so the cache holds only current
 			// images.
-			string text = Platform.TemporaryPath + "/News";
-			if (!Directory.Exists(text))
+			string newsFolder = Platform.TemporaryPath + "/News";
+			if (!Directory.Exists(newsFolder))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(newsFolder);
 			}
-			string[] files = Directory.GetFiles(text, "*", SearchOption.AllDirectories);
-			foreach (string text2 in files)
+			string[] files = Directory.GetFiles(newsFolder, "*", SearchOption.AllDirectories);
+			foreach (string filePath in files)
 			{
-				Debug.Log(text2);
-				fileNameList.Add(Path.GetFileName(text2));
+				Debug.Log(filePath);
+				fileNameList.Add(Path.GetFileName(filePath));
 			}
-			IList list = response["result"] as IList;
-			if (list != null)
+			IList results = response["result"] as IList;
+			if (results != null)
 			{
-				foreach (Dictionary<string, object> item2 in list)
+				foreach (Dictionary<string, object> notice in results)
 				{
-					int intValue = JsonUtil.getIntValue(item2, "groupNo");
-					string stringValue = JsonUtil.getStringValue(item2, "topImage");
-					string stringValue2 = JsonUtil.getStringValue(item2, "bodyImage");
+					int groupNo = JsonUtil.getIntValue(notice, "groupNo");
+					string topImageUrl = JsonUtil.getStringValue(notice, "topImage");
+					string bodyImageUrl = JsonUtil.getStringValue(notice, "bodyImage");
 					// groupNo picks the header sprite; values above 4 fall to the last entry
 					// (Other). Negative values are not clamped.
-					if (intValue > 4)
+					if (groupNo > 4)
 					{
-						intValue = 4;
+						groupNo = 4;
 					}
 					NewsTitlePanel newsTitlePanel = AddNews();
-					newsTitlePanel.NoticeText.text = JsonUtil.getStringValue(item2, "title");
-					string stringValue3 = JsonUtil.getStringValue(item2, "limitDate");
-					if (stringValue3 != string.Empty)
+					newsTitlePanel.NoticeText.text = JsonUtil.getStringValue(notice, "title");
+					string limitDateText = JsonUtil.getStringValue(notice, "limitDate");
+					if (limitDateText != string.Empty)
 					{
 						// DateTime.Parse uses the current culture, so the server string has to
 						// match it.
-						DateTime dateTime = DateTime.Parse(stringValue3);
-						newsTitlePanel.LimitText.text = PRIROVEL.Utility.Text.GetTimeText(dateTime);
+						DateTime limitDate = DateTime.Parse(limitDateText);
+						newsTitlePanel.LimitText.text = PRIROVEL.Utility.Text.GetTimeText(limitDate);
 					}
 					else
 					{
 						newsTitlePanel.LimitText.text = string.Empty;
 					}
-					string stringValue4 = JsonUtil.getStringValue(item2, "lastUpdate");
-					if (stringValue4 != string.Empty)
+					string lastUpdateText = JsonUtil.getStringValue(notice, "lastUpdate");
+					if (lastUpdateText != string.Empty)
 					{
-						DateTime dateTime2 = DateTime.Parse(stringValue4);
-						newsTitlePanel.UpdateDate.text = dateTime2.ToString("更新日: MM月dd日 HH:mm", DateTimeFormatInfo.InvariantInfo);
-						TimeSpan timeSpan = ServerTime.GetDateTime - dateTime2;
+						DateTime lastUpdate = DateTime.Parse(lastUpdateText);
+						newsTitlePanel.UpdateDate.text = lastUpdate.ToString("更新日: MM月dd日 HH:mm", DateTimeFormatInfo.InvariantInfo);
+						TimeSpan sinceUpdate = ServerTime.GetDateTime - lastUpdate;
 						// The New mark stays for under 78 hours since the last update; for example
 						// 80 hours ago hides it.
-						if (timeSpan.TotalHours >= 78.0)
+						if (sinceUpdate.TotalHours >= 78.0)
 						{
 							newsTitlePanel.NewImage.enabled = false;
 						}
@@ -559,72 +559,72 @@ public class News : MonoBehaviour
 					{
 						newsTitlePanel.UpdateDate.text = string.Empty;
 					}
-					newsTitlePanel.newsDetail.BodyText1.text = JsonUtil.getStringValue(item2, "bodyTopTxt");
-					newsTitlePanel.newsDetail.BodyText2.text = JsonUtil.getStringValue(item2, "bodyBottomTxt");
-					newsTitlePanel.HeadImage.GetComponent<Image>().sprite = SpriteList[intValue];
-					if (stringValue != string.Empty)
+					newsTitlePanel.newsDetail.BodyText1.text = JsonUtil.getStringValue(notice, "bodyTopTxt");
+					newsTitlePanel.newsDetail.BodyText2.text = JsonUtil.getStringValue(notice, "bodyBottomTxt");
+					newsTitlePanel.HeadImage.GetComponent<Image>().sprite = SpriteList[groupNo];
+					if (topImageUrl != string.Empty)
 					{
-						RawFileInfo rawFileInfo = new RawFileInfo();
-						rawFileInfo.FileType = typeof(UnityEngine.Object).ToString();
-						rawFileInfo.DownloadPath = string.Empty;
-						rawFileInfo.SavePath = "News";
-						rawFileInfo.Name = Path.GetFileNameWithoutExtension(stringValue);
-						rawFileInfo.Extension = Path.GetExtension(stringValue);
+						RawFileInfo topImageInfo = new RawFileInfo();
+						topImageInfo.FileType = typeof(UnityEngine.Object).ToString();
+						topImageInfo.DownloadPath = string.Empty;
+						topImageInfo.SavePath = "News";
+						topImageInfo.Name = Path.GetFileNameWithoutExtension(topImageUrl);
+						topImageInfo.Extension = Path.GetExtension(topImageUrl);
 						// Cache path built the same way as the loader's save path ("News" under
 						// the temporary path), so a second open finds the file and skips the
 						// download.
-						string text3 = Platform.TemporaryPath + "/" + rawFileInfo.SavePath + "/" + rawFileInfo.Name + rawFileInfo.Extension;
-						bool flag = File.Exists(text3);
+						string topImageCachePath = Platform.TemporaryPath + "/" + topImageInfo.SavePath + "/" + topImageInfo.Name + topImageInfo.Extension;
+						bool flag = File.Exists(topImageCachePath);
 						if (flag)
 						{
 							// Texture format is ETC_RGB4 and the size is 0 by 0;
 							// LoadImage resizes it to the image.
-							Texture2D val2 = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
-							val2.LoadImage(Media.LoadBinary(text3));
-							val2.Apply(true, true);
-							newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(val2, new Rect(0f, 0f, val2.width, val2.height), new Vector2(0.5f, 0.5f), 1f);
+							Texture2D topTexture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
+							topTexture.LoadImage(Media.LoadBinary(topImageCachePath));
+							topTexture.Apply(true, true);
+							newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(topTexture, new Rect(0f, 0f, topTexture.width, topTexture.height), new Vector2(0.5f, 0.5f), 1f);
 							newsTitlePanel.TopImage.gameObject.SetActive(true);
-							newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(val2.width, val2.height);
+							newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(topTexture.width, topTexture.height);
 							// Row min height grows by the image's pixel height, because the sprite
 							// is made at 1 unit per pixel.
-							newsTitlePanel.layoutElement.minHeight += val2.height;
+							newsTitlePanel.layoutElement.minHeight += topTexture.height;
 						}
 						else
 						{
 							// Folder part of the URL: the name and the slash before it are cut
 							// off, so "a/b/c.png" gives "a/b". A value with no slash throws here.
-							string path = stringValue.Substring(0, stringValue.Length - Path.GetFileName(stringValue).Length - 1);
-							SingletonBehaviour<RawFileLoader>.Instance.LoadAsync(path, Path.GetFileName(stringValue), typeof(UnityEngine.Object), LoadType.DownloadOnly, rawFileInfo, downloadTopImageEndDelegate, newsTitlePanel);
+							string topImageFolder = topImageUrl.Substring(0, topImageUrl.Length - Path.GetFileName(topImageUrl).Length - 1);
+							SingletonBehaviour<RawFileLoader>.Instance.LoadAsync(topImageFolder, Path.GetFileName(topImageUrl), typeof(UnityEngine.Object), LoadType.DownloadOnly, topImageInfo, downloadTopImageEndDelegate, newsTitlePanel);
 						}
-						fileNameList.Remove(rawFileInfo.Name + rawFileInfo.Extension);
+						fileNameList.Remove(topImageInfo.Name + topImageInfo.Extension);
 					}
-					if (stringValue2 != string.Empty)
+					if (bodyImageUrl != string.Empty)
 					{
-						RawFileInfo rawFileInfo2 = new RawFileInfo();
-						rawFileInfo2.FileType = typeof(UnityEngine.Object).ToString();
-						rawFileInfo2.DownloadPath = string.Empty;
-						rawFileInfo2.SavePath = "News";
-						rawFileInfo2.Name = Path.GetFileNameWithoutExtension(stringValue2);
-						rawFileInfo2.Extension = Path.GetExtension(stringValue2);
-						string text4 = Platform.TemporaryPath + "/" + rawFileInfo2.SavePath + "/" + rawFileInfo2.Name + rawFileInfo2.Extension;
-						Debug.Log(text4);
-						bool flag2 = File.Exists(text4);
+						RawFileInfo bodyImageInfo = new RawFileInfo();
+						bodyImageInfo.FileType = typeof(UnityEngine.Object).ToString();
+						bodyImageInfo.DownloadPath = string.Empty;
+						bodyImageInfo.SavePath = "News";
+						bodyImageInfo.Name = Path.GetFileNameWithoutExtension(bodyImageUrl);
+						bodyImageInfo.Extension = Path.GetExtension(bodyImageUrl);
+						string bodyImageCachePath = Platform.TemporaryPath + "/" + bodyImageInfo.SavePath + "/" + bodyImageInfo.Name + bodyImageInfo.Extension;
+						Debug.Log(bodyImageCachePath);
+						bool flag2 = File.Exists(bodyImageCachePath);
 						if (flag2)
 						{
-							Texture2D val3 = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
-							val3.LoadImage(Media.LoadBinary(text4));
-							val3.Apply(true, true);
+							Texture2D bodyTexture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
+							bodyTexture.LoadImage(Media.LoadBinary(bodyImageCachePath));
+							bodyTexture.Apply(true, true);
 							// Body images use 100 pixels per unit, unlike the top image at 1.
-							newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val3, new Rect(0f, 0f, val3.width, val3.height), new Vector2(0.5f, 0.5f), 100f);
+							newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(bodyTexture, new Rect(0f, 0f, bodyTexture.width, bodyTexture.height), new Vector2(0.5f, 0.5f), 100f);
 							newsTitlePanel.newsDetail.BodyImage1.gameObject.SetActive(true);
-							newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(val3.width, val3.height);
+							newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(bodyTexture.width, bodyTexture.height);
 						}
 						else
 						{
-							string path2 = stringValue2.Substring(0, stringValue2.Length - Path.GetFileName(stringValue2).Length - 1);
-							SingletonBehaviour<RawFileLoader>.Instance.LoadAsync(path2, Path.GetFileName(stringValue2), typeof(UnityEngine.Object), LoadType.DownloadOnly, rawFileInfo2, downloadBodyImageEndDelegate, newsTitlePanel);
+							string bodyImageFolder = bodyImageUrl.Substring(0, bodyImageUrl.Length - Path.GetFileName(bodyImageUrl).Length - 1);
+							SingletonBehaviour<RawFileLoader>.Instance.LoadAsync(bodyImageFolder, Path.GetFileName(bodyImageUrl), typeof(UnityEngine.Object), LoadType.DownloadOnly, bodyImageInfo, downloadBodyImageEndDelegate, newsTitlePanel);
 						}
-						fileNameList.Remove(rawFileInfo2.Name + rawFileInfo2.Extension);
+						fileNameList.Remove(bodyImageInfo.Name + bodyImageInfo.Extension);
 					}
 					// After login no links are offered; continue skips all link setup for that
 					// notice.
@@ -634,8 +634,8 @@ public class News : MonoBehaviour
 						continue;
 					}
 					newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(true);
-					string link = JsonUtil.getStringValue(item2, "link");
-					int episodeNo = JsonUtil.getIntValue(item2, "episodeNo");
+					string link = JsonUtil.getStringValue(notice, "link");
+					int episodeNo = JsonUtil.getIntValue(notice, "episodeNo");
 					// The link can come as a number or a Japanese label; both forms go to the same
 					// case.
 					if (link != string.Empty)
@@ -650,10 +650,10 @@ public class News : MonoBehaviour
 						case "1":
 						case "クエスト":
 						{
-							List<QuestDetail> list2 = SingletonBehaviour<Master>.Instance.FindEntity<QuestEntity>().FindCollection("episodeNo == " + episodeNo);
-							if (list2 != null && list2.Count > 0)
+							List<QuestDetail> quests = SingletonBehaviour<Master>.Instance.FindEntity<QuestEntity>().FindCollection("episodeNo == " + episodeNo);
+							if (quests != null && quests.Count > 0)
 							{
-								int questNo = list2[0].QuestNo;
+								int questNo = quests[0].QuestNo;
 								if (!QuestCache.IsOpenQuest(questNo))
 								{
 									newsTitlePanel.newsDetail.LinkButton.gameObject.SetActive(false);
@@ -726,25 +726,25 @@ public class News : MonoBehaviour
 							case "イベント":
 							case "クエスト":
 							{
-								List<SpecialDetail> list3 = SingletonBehaviour<Master>.Instance.FindEntity<SpecialEntity>().FindCollection("startEpisodeNo == " + episodeNo);
-								List<QuestDetail> list4 = SingletonBehaviour<Master>.Instance.FindEntity<QuestEntity>().FindCollection("episodeNo == " + episodeNo);
+								List<SpecialDetail> specials = SingletonBehaviour<Master>.Instance.FindEntity<SpecialEntity>().FindCollection("startEpisodeNo == " + episodeNo);
+								List<QuestDetail> quests = SingletonBehaviour<Master>.Instance.FindEntity<QuestEntity>().FindCollection("episodeNo == " + episodeNo);
 								// Event links go to the event's area and start building, along
 								// with its quest when one exists at that episode.
-								if (list3 != null && list3.Count > 0)
+								if (specials != null && specials.Count > 0)
 								{
 									OnClose();
-									GameObject val5 = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
-									if (val5 == null)
+									GameObject fieldMap = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
+									if (fieldMap == null)
 									{
-										val5 = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
+										fieldMap = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
 									}
-									if (list4 != null && list4.Count > 0)
+									if (quests != null && quests.Count > 0)
 									{
-										val5.GetComponent<FieldMap>().MoveRequest(list3[0].AppearAreaNo, list3[0].StartLocationBldgNo, list4[0].QuestNo);
+										fieldMap.GetComponent<FieldMap>().MoveRequest(specials[0].AppearAreaNo, specials[0].StartLocationBldgNo, quests[0].QuestNo);
 									}
 									else
 									{
-										val5.GetComponent<FieldMap>().MoveRequest(list3[0].AppearAreaNo, list3[0].StartLocationBldgNo, 0);
+										fieldMap.GetComponent<FieldMap>().MoveRequest(specials[0].AppearAreaNo, specials[0].StartLocationBldgNo, 0);
 									}
 								}
 								else
@@ -752,29 +752,29 @@ public class News : MonoBehaviour
 									// Quest links go to the quest's first location, and only when
 									// the quest is open; otherwise the tap does nothing after the
 									// sound.
-									if (list4 == null || list4.Count <= 0)
+									if (quests == null || quests.Count <= 0)
 									{
 										break;
 									}
-									int num = list4[0].QuestNo;
-									DebugViewer.Log(num);
-									if (!QuestCache.IsOpenQuest(num))
+									int questNo = quests[0].QuestNo;
+									DebugViewer.Log(questNo);
+									if (!QuestCache.IsOpenQuest(questNo))
 									{
 										break;
 									}
-									List<QuestLocationDetail> list5 = SingletonBehaviour<Master>.Instance.FindEntity<QuestLocationEntity>().FindCollection("questNo == " + num);
-									if (list5 != null && list5.Count > 0)
+									List<QuestLocationDetail> questLocations = SingletonBehaviour<Master>.Instance.FindEntity<QuestLocationEntity>().FindCollection("questNo == " + questNo);
+									if (questLocations != null && questLocations.Count > 0)
 									{
-										LocationDetail locationDetail = SingletonBehaviour<Master>.Instance.FindEntity<LocationEntity>().Find(list5[0].LocationNo);
+										LocationDetail locationDetail = SingletonBehaviour<Master>.Instance.FindEntity<LocationEntity>().Find(questLocations[0].LocationNo);
 										if (locationDetail != null)
 										{
 											OnClose();
-											GameObject val6 = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
-											if (val6 == null)
+											GameObject fieldMap = SingletonBehaviour<PFSceneManager>.Instance.GetScene("FieldMap");
+											if (fieldMap == null)
 											{
-												val6 = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
+												fieldMap = SingletonBehaviour<PFSceneManager>.Instance.LoadScene("FieldMap");
 											}
-											val6.GetComponent<FieldMap>().MoveRequest(locationDetail.AreaNo, locationDetail.LocationNo, num);
+											fieldMap.GetComponent<FieldMap>().MoveRequest(locationDetail.AreaNo, locationDetail.LocationNo, questNo);
 										}
 									}
 								}
@@ -870,14 +870,14 @@ public class News : MonoBehaviour
 		bool flag = File.Exists(path);
 		if (flag)
 		{
-			Texture2D val = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
-			val.LoadImage(Media.LoadBinary(path));
-			val.Apply(true, true);
+			Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
+			texture.LoadImage(Media.LoadBinary(path));
+			texture.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
-			newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(val, new Rect(0f, 0f, val.width, val.height), new Vector2(0.5f, 0.5f), 1f);
+			newsTitlePanel.TopImage.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 1f);
 			newsTitlePanel.TopImage.gameObject.SetActive(true);
-			newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(val.width, val.height);
-			newsTitlePanel.layoutElement.minHeight += val.height;
+			newsTitlePanel.TopImage.GetComponent<RectTransform>().sizeDelta = new Vector2(texture.width, texture.height);
+			newsTitlePanel.layoutElement.minHeight += texture.height;
 		}
 	}
 
@@ -892,13 +892,13 @@ public class News : MonoBehaviour
 		bool flag = File.Exists(path);
 		if (flag)
 		{
-			Texture2D val = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
-			val.LoadImage(Media.LoadBinary(path));
-			val.Apply(true, true);
+			Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
+			texture.LoadImage(Media.LoadBinary(path));
+			texture.Apply(true, true);
 			NewsTitlePanel newsTitlePanel = _parameter.Data as NewsTitlePanel;
-			newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(val, new Rect(0f, 0f, val.width, val.height), new Vector2(0.5f, 0.5f), 100f);
+			newsTitlePanel.newsDetail.BodyImage1.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
 			newsTitlePanel.newsDetail.BodyImage1.gameObject.SetActive(true);
-			newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(val.width, val.height);
+			newsTitlePanel.newsDetail.BodyImage1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(texture.width, texture.height);
 			// A body image that arrives late changes the size of the detail, so its layout is
 			// marked for rebuild.
 			LayoutRebuilder.MarkLayoutForRebuild(newsTitlePanel.newsDetail.Body);
@@ -907,11 +907,11 @@ public class News : MonoBehaviour
 
 	private void setBackButton()
 	{
-		GameObject val = GameObject.Find("Canvas");
+		GameObject canvas = GameObject.Find("Canvas");
 		ButtonBack = (UnityEngine.Object.Instantiate(SingletonBehaviour<ResourceManager>.Instance.Load("ButtonBack", typeof(GameObject), "NewsFrame")) as GameObject);
-		ButtonBack.transform.SetParent(val.transform, false);
-		Vector3 vector = ButtonBack.GetComponent<RectTransform>().anchoredPosition;
-		ButtonBack.transform.localPosition -= vector;
+		ButtonBack.transform.SetParent(canvas.transform, false);
+		Vector3 anchoredPosition = ButtonBack.GetComponent<RectTransform>().anchoredPosition;
+		ButtonBack.transform.localPosition -= anchoredPosition;
 		ButtonBack.transform.localPosition += new Vector3(40f, 40f, 0f);
 		ButtonBack.name = "ButtonBack";
 		ButtonBack.transform.SetParent(transform, true);
@@ -950,8 +950,8 @@ public class News : MonoBehaviour
 		// dropped; event number 1 skips that date check.
 		if (BattleWork.IsSaveDataExists() && QuestCache.IsStartQuest())
 		{
-			string text = LocalizedString.Get("interruptionReturn");
-			CommonAlert.Show(text, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
+			string message = LocalizedString.Get("interruptionReturn");
+			CommonAlert.Show(message, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
 		}
 		else if (BattleWork.IsSaveDataExists() && PlayerParameterCache.pvpInfo.EventNo > 0 && PlayerParameterCache.pvpInfo.BattleNo > 0)
 		{
@@ -962,18 +962,18 @@ public class News : MonoBehaviour
 				PvpAsyncDetail pvpAsyncDetail = SingletonBehaviour<Master>.Instance.FindEntity<PvpAsyncEntity>().Find(PlayerParameterCache.pvpInfo.EventNo);
 				if (pvpAsyncDetail != null && pvpAsyncDetail.AggregateDate <= ServerTime.GetDateTime)
 				{
-					string text2 = string.Format(LocalizedString.Get("interruptionExpiredPvp"), pvpAsyncDetail.Name);
-					CommonAlert.Show(text2, CommonAlert.CA_OK, onTapReturnNo, onTapReturnNo);
+					string expiredMessage = string.Format(LocalizedString.Get("interruptionExpiredPvp"), pvpAsyncDetail.Name);
+					CommonAlert.Show(expiredMessage, CommonAlert.CA_OK, onTapReturnNo, onTapReturnNo);
 					return;
 				}
 			}
-			string text3 = LocalizedString.Get("interruptionReturn");
-			CommonAlert.Show(text3, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
+			string message = LocalizedString.Get("interruptionReturn");
+			CommonAlert.Show(message, CommonAlert.CA_YESNO, onTapReturnYes, onTapReturnNo);
 		}
 		else if (BattleWork.IsSaveDataExists() && !QuestCache.IsStartQuest())
 		{
-			string text4 = LocalizedString.Get("interruptionExpired");
-			CommonAlert.Show(text4, CommonAlert.CA_YES, onTapExpired);
+			string message = LocalizedString.Get("interruptionExpired");
+			CommonAlert.Show(message, CommonAlert.CA_YES, onTapExpired);
 		}
 		else
 		{
@@ -1033,27 +1033,27 @@ public class News : MonoBehaviour
 	/// </summary>
 	private void onTapReturnYes()
 	{
-		bool flag = false;
-		GameObject val = null;
-		val = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("BattleController");
-		BattleController component = val.GetComponent<BattleController>();
-		flag = true;
-		if (!component.ResumeBattle())
+		bool resumed = false;
+		GameObject battleControllerObject = null;
+		battleControllerObject = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("BattleController");
+		BattleController battleController = battleControllerObject.GetComponent<BattleController>();
+		resumed = true;
+		if (!battleController.ResumeBattle())
 		{
 			SingletonBehaviour<PFSceneManager>.Instance.UnloadScene("BattleController");
-			flag = false;
+			resumed = false;
 		}
-		if (!flag)
+		if (!resumed)
 		{
 			SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
 			StartCoroutine("WaitTipsClose");
 			return;
 		}
-		GameObject val3 = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
+		GameObject tipsObject = SingletonBehaviour<PFSceneManager>.Instance.LoadSceneAdditive("Tips");
 		// A quest character is shown on tips only for quest battles, not PvP.
-		if (!component.IsPVP())
+		if (!battleController.IsPVP())
 		{
-			val3.GetComponent<Tips>().SetQuestCharacter(component.Work.GetQuestNo());
+			tipsObject.GetComponent<Tips>().SetQuestCharacter(battleController.Work.GetQuestNo());
 		}
 	}
 
@@ -1077,21 +1077,21 @@ public class News : MonoBehaviour
 		NewsScrollView.GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
 		Transform[] componentsInChildren = NewsScrollView.FindChild("Content").GetComponentsInChildren<Transform>();
 		Transform[] array = componentsInChildren;
-		foreach (Transform val in array)
+		foreach (Transform child in array)
 		{
-			if (val.name == "Space(Clone)" || val.name == "Space")
+			if (child.name == "Space(Clone)" || child.name == "Space")
 			{
-				val.GetComponent<Image>().color = ((!changeColorToggle) ? Color.clear : new Color(0f, 1f, 1f));
+				child.GetComponent<Image>().color = ((!changeColorToggle) ? Color.clear : new Color(0f, 1f, 1f));
 			}
 			else
 			{
-				if (val.name == "NewsTitle(Clone)")
+				if (child.name == "NewsTitle(Clone)")
 				{
 					continue;
 				}
-				if (val.name == "NewsDetail(Clone)")
+				if (child.name == "NewsDetail(Clone)")
 				{
-					val.FindChild("BodyMask").GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
+					child.FindChild("BodyMask").GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
 				}
 			}
 		}
