@@ -219,9 +219,8 @@ public class News : MonoBehaviour
 				Rect rect = row.GetComponent<RectTransform>().rect;
 				Vector2 position = rect.position;
 				Vector2 up = Vector2.up;
-				float num2 = contentOffsetY;
 				Vector3 rowLocalPosition = row.GetComponent<RectTransform>().localPosition;
-				rect.position = position + up * (num2 + rowLocalPosition.y);
+				rect.position = position + up * (contentOffsetY + rowLocalPosition.y);
 				if (!maskRect.Overlaps(rect, true))
 				{
 					foreach (Transform child in row)
@@ -574,8 +573,7 @@ public class News : MonoBehaviour
 						// the temporary path), so a second open finds the file and skips the
 						// download.
 						string topImageCachePath = Platform.TemporaryPath + "/" + topImageInfo.SavePath + "/" + topImageInfo.Name + topImageInfo.Extension;
-						bool flag = File.Exists(topImageCachePath);
-						if (flag)
+						if (File.Exists(topImageCachePath))
 						{
 							// Texture format is ETC_RGB4 and the size is 0 by 0;
 							// LoadImage resizes it to the image.
@@ -608,8 +606,7 @@ public class News : MonoBehaviour
 						bodyImageInfo.Extension = Path.GetExtension(bodyImageUrl);
 						string bodyImageCachePath = Platform.TemporaryPath + "/" + bodyImageInfo.SavePath + "/" + bodyImageInfo.Name + bodyImageInfo.Extension;
 						Debug.Log(bodyImageCachePath);
-						bool flag2 = File.Exists(bodyImageCachePath);
-						if (flag2)
+						if (File.Exists(bodyImageCachePath))
 						{
 							Texture2D bodyTexture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 							bodyTexture.LoadImage(Media.LoadBinary(bodyImageCachePath));
@@ -867,8 +864,7 @@ public class News : MonoBehaviour
 			return;
 		}
 		string path = Platform.TemporaryPath + "/News/" + _parameter.FileName;
-		bool flag = File.Exists(path);
-		if (flag)
+		if (File.Exists(path))
 		{
 			Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 			texture.LoadImage(Media.LoadBinary(path));
@@ -889,8 +885,7 @@ public class News : MonoBehaviour
 			return;
 		}
 		string path = Platform.TemporaryPath + "/News/" + _parameter.FileName;
-		bool flag = File.Exists(path);
-		if (flag)
+		if (File.Exists(path))
 		{
 			Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC_RGB4, false);
 			texture.LoadImage(Media.LoadBinary(path));
@@ -1076,8 +1071,7 @@ public class News : MonoBehaviour
 		changeColorToggle = !changeColorToggle;
 		NewsScrollView.GetComponent<Mask>().showMaskGraphic = ((!changeColorToggle) ? false : true);
 		Transform[] componentsInChildren = NewsScrollView.FindChild("Content").GetComponentsInChildren<Transform>();
-		Transform[] array = componentsInChildren;
-		foreach (Transform child in array)
+		foreach (Transform child in componentsInChildren)
 		{
 			if (child.name == "Space(Clone)" || child.name == "Space")
 			{
