@@ -510,27 +510,24 @@ namespace PRIROVEL.BattleStatus
 				drop(drop_item, cnt, start_pos, target_transform, finish_action);
 			}else
 			{
-				drop(drop_item, cnt, start_pos, target_transform,
-				(int a) => {
-					// The default listener adds HP only if a canvas with this exact name exists in
-					// the scene. Otherwise the heal animates and nothing is restored.
-					GameObject canvas = GameObject.Find("BattleStatusUICanvas(Clone)");
-					if(canvas != null){ canvas.GetComponent<BattleStatusController>().AddCurrentHp(drop_item.Cnt); }
-				});
+				drop(drop_item, cnt, start_pos, target_transform, healListener(drop_item));
 			}
 		}
 
 		public void DropHeal(Vector3 start_pos, Vector3 target_pos, int cnt, UnityAction<int> finish_action = null)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, DropItemType.Heal);
-			if(finish_action == null)
-			{
-				finish_action = (int a) => {
-					GameObject canvas = GameObject.Find("BattleStatusUICanvas(Clone)");
-					if(canvas != null){ canvas.GetComponent<BattleStatusController>().AddCurrentHp(drop_item.Cnt); }
-				};
-			}
-			drop(drop_item, cnt, start_pos, target_pos, finish_action);
+			drop(drop_item, cnt, start_pos, target_pos, finish_action ?? healListener(drop_item));
+		}
+
+		private UnityAction<int> healListener(DropItem drop_item)
+		{
+			return (int a) => {
+				// The default listener adds HP only if a canvas with this exact name exists in
+				// the scene. Otherwise the heal animates and nothing is restored.
+				GameObject canvas = GameObject.Find("BattleStatusUICanvas(Clone)");
+				if(canvas != null){ canvas.GetComponent<BattleStatusController>().AddCurrentHp(drop_item.Cnt); }
+			};
 		}
 
 		public void DropStar(Vector3 pos, int cnt)
@@ -570,7 +567,6 @@ namespace PRIROVEL.BattleStatus
 		private DropItem drop(Vector3 pos, DropItemType type, int cnt, float scale = 1.0f)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, type);			// 現在表示中のタイプを取得
-			if (drop_item == null) { drop_item = dropItemList.Find(d => d.Type == type); }
 			// A reused item may still be in flight. Its pickup is completed first, firing the
 			// finish event and adding its count, so the earlier drop's value reaches the tally
 			// before Cnt is overwritten.
@@ -599,7 +595,6 @@ namespace PRIROVEL.BattleStatus
 		private DropItem getDropItem(DropItemType type)
 		{
 			DropItem drop_item = getSpriteStudio(dropItemList, type);			// 現在表示中のタイプを取得
-			if (drop_item == null) { drop_item = dropItemList.Find(d => d.Type == type); }
 			// Same rule as in drop(): finish and credit an item still in flight before it is
 			// handed out again.
 			if (drop_item.Phase == Phase.Drop || drop_item.Phase == Phase.Vacuum)
@@ -733,8 +728,8 @@ namespace PRIROVEL.BattleStatus
 
 		/// <summary>
 		/// Returns the first item of the given type whose effect is inactive. If none is free, it
-		/// falls back to list[default_index]. With index 0 that is the first Zeni item, so a busy
-		/// Zeni pool hands back an item that may still be in flight, and any other type gets null.
+		/// falls back to list[default_index], or to the first item of the type when that one is of
+		/// another type, so a busy pool hands back an item that may still be in flight.
 		/// </summary>
 		private DropItem getSpriteStudio(List<DropItem> list, DropItemType type, int default_index = 0)
 		{
@@ -749,7 +744,7 @@ namespace PRIROVEL.BattleStatus
 				}
 			}
 			
-			if(drop_item.Type != type){ drop_item = null; }
+			if(drop_item.Type != type){ drop_item = list.Find(d => d.Type == type); }
 			return drop_item;
 		}
 	}
