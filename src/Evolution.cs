@@ -571,9 +571,8 @@ public class Evolution : PFScene
             m_stylSortKind = (StyleSort.STYLESORT_KIND)kindV;
 
             m_styleFilterImage.GetComponent<StyleFilter>().SetKind( (StyleSort.STYLESORT_KIND)kindV );
-            // This runs while the filter still holds the new kind. It re-enters changeStyleSort
-            // only when GetKind returns 0 or more, and ResetKind afterwards prevents a second pass
-            // on the next frame.
+            // SetKind leaves no kind pending, so this re-enters changeStyleSort only for a kind
+            // tapped before, and ResetKind afterwards prevents a second pass on the next frame.
             updateStyleSort();
             m_styleFilterImage.GetComponent<StyleFilter>().ResetKind();
 

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// スタイルソートの種別フィルター
-/// One button per sort kind (Kind0, Kind1, ...). A tap or SetKind selects a kind and leaves it
-/// pending: GetKind returns it (-1 when none) until ResetKind.
+/// One button per sort kind (Kind0, Kind1, ...). A tap selects a kind and leaves it pending:
+/// GetKind returns it (-1 when none) until ResetKind. SetKind only shows a kind as selected.
 /// </summary>
 public class StyleFilter : MonoBehaviour
 {
@@ -25,7 +25,8 @@ public class StyleFilter : MonoBehaviour
 
 	public void SetKind(StyleSort.STYLESORT_KIND _kind)
 	{
-		this.select((int)_kind);
+		this.selectedKind = (int)_kind;
+		this.updateView();
 	}
 
 	/// <summary>

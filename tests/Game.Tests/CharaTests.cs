@@ -167,6 +167,23 @@ public class CharaTests : IDisposable
 	}
 
 	[Fact]
+	public void EvolutionsStyleSortShowsTheStylesAndKeepsTheKindTapped()
+	{
+		GameObject evolution = openOverMap("Evolution");
+		GameSession.Tap("DemoCanvas");
+		EngineHost.Step(60);
+		GameSession.Tap(evolution, Footer + "Footer1/ImageBoard/ButtonSort");
+		EngineHost.Step(30);
+		GameSession.Tap("Canvas/CommonSort(Clone)/ImageSortBg/ImageButtonBack12/Button");
+		EngineHost.Step(5);
+		GameSession.Tap(evolution, Footer + "ImageScrollView/StyleFilterImage(Clone)/Kind2");
+		EngineHost.Step(5);
+
+		Assert.True(evolution.GetComponentInChildren<StyleSort>().gameObject.activeInHierarchy);
+		Assert.Equal("2", SingletonBehaviour<LocalCache>.Instance.Get(CommonSort.EvolutionStyleSortKey).ToString());
+	}
+
+	[Fact]
 	public void EvolvingACardWithItsItemsMovesItOn()
 	{
 		List<GameServer.ServerCard> cards = spareCards(37);
