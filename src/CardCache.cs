@@ -621,6 +621,7 @@ public class CardCache : MonoBehaviour {
             card.LimitBreakRecover = getIntValue( cardAdd , "limitbreakRecover" );
             card.SpecialAttackLevel = getIntValue( cardAdd , "specialAttackLevel" );
             card.CreateDate = getStringValue( cardAdd , "createDate" );
+            card.CreateNum = changeCreateDate( card.CreateDate );
             card.Potential = ( card.Atk + card.Hp );
             // MaxPotential here sums only attack and hp maxima, while Add also includes the
             // limit-break maxima.

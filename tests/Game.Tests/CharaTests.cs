@@ -167,6 +167,19 @@ public class CharaTests : IDisposable
 	}
 
 	[Fact]
+	public void ACardNewToTheCacheFromAnUpdateGetsItsCreationNumber()
+	{
+		session.ToFieldMap();
+		GameServer.ServerCard card = session.Server.Player.NewCard(1, 0, 0);
+		card.CreateDate = "2030-01-02 03:04:05";
+		// as Merge sends it: the card it came from is the target
+		CardCache.SetTargetSerial(session.Server.Player.Cards[0].Serial);
+		CardCache.UpdateCard(new Dictionary<string, object> { { "cardAdd", card.ToJson() }, { "cardDel", null }, { "zeni", null } });
+
+		Assert.Equal(20300102030405, CardCache.Find(card.Serial).CreateNum);
+	}
+
+	[Fact]
 	public void EvolutionsStyleSortShowsTheStylesAndKeepsTheKindTapped()
 	{
 		GameObject evolution = openOverMap("Evolution");
