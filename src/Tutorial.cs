@@ -243,8 +243,14 @@ public class Tutorial : SingletonBehaviour<Tutorial>
 	public void StartDemoNavi( DEMO_NAVI_FILE_NO demoFile, Tutorial.DEMO_NAVI_NAME_NO demoNo )
 	{
 		// Clears the first-explain flag so Update does not save an explanation for a plain navi
-		// opened over it.
+		// opened over it. The explanation's tap-blocking wall is removed here, as Update no
+		// longer will.
 		m_firstExplain = false;
+		if(m_clearWall != null)
+		{
+			Destroy(m_clearWall);
+			m_clearWall = null;
+		}
 		// Out-of-range file or name numbers leave the current dialogue open and load nothing.
 		if(demoFile >= DEMO_NAVI_FILE_NO.FILE_MAX)
 		{

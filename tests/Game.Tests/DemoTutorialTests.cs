@@ -184,4 +184,22 @@ public class DemoTutorialTests
 		}
 	}
 
+
+	[Fact]
+	public void APlainNaviStartedOverAFirstExplanationLiftsItsTapWall()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// Evolution opened from the menu shows its first-time explanation behind a wall that blocks other taps
+			session.ToFieldMap();
+			GameSession.Tap("MOUI/MenuButton");
+			GameSession.Tap("MOUI/Icons/Evolution");
+			GameSession.Until(() => EngineHost.FindPath("AlertCanvas/ClearWall(Clone)") != null);
+
+			Tutorial.Instance.StartDemoNavi(Tutorial.DEMO_NAVI_FILE_NO.MISSION, Tutorial.DEMO_NAVI_NAME_NO.MISSION_01);
+			EngineHost.Step(5);
+
+			Assert.Null(EngineHost.FindPath("AlertCanvas/ClearWall(Clone)"));
+		}
+	}
 }
