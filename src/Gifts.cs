@@ -697,7 +697,7 @@ public class Gifts : MonoBehaviour
         {
             Debug.Log(_parameter.ResponseText);
             // History failures always offer retry, which resends only the history request.
-            // Choosing no does nothing more.
+            // Choosing no only lifts the covers, so the tabs can be used again.
             if (_parameter.IsFailed)
             {
                 //エラーの場合
@@ -708,6 +708,7 @@ public class Gifts : MonoBehaviour
                         GameRequest.Gift.GetLostListCmd(getLostListCmdDelegate);
                     }
                     , () => {
+                        EndUpdate();
                     }
                 );
                 return;

@@ -104,6 +104,26 @@ public class MissionGiftTests
 	}
 
 	[Fact]
+	public void GiftsHistoryThatFailsToLoadLeavesTheTabsUsableWhenTheRetryIsDeclined()
+	{
+		using (GameSession session = new GameSession())
+		{
+			FieldMapTests.OpenFieldMap(session);
+			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
+			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+
+			session.Server.Stop();
+			GameSession.Tap(gifts.gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonReceiveLogs");
+			GameSession.Until(() => GameSession.LastAlert() != null);
+			GameSession.TapAlert(false);
+			EngineHost.Step(5);
+
+			Assert.False(gifts.IsUpdateNow);
+		}
+	}
+
+	[Fact]
 	public void GiftsRoomTabTappedWhileAGiftIsBeingReceivedLeavesNoRoomOpenAfterClosing()
 	{
 		using (GameSession session = new GameSession())
