@@ -213,8 +213,8 @@ public class Alert : PFScene
 			if(obj != null) {
 				CardDetail detail = SingletonBehaviour<Master>.Instance.FindEntity<CardEntity>().Find(param);
 				obj.GetComponent<CharaFrame>().SetParam(col, detail.ImageBaseName + "_th", detail.ForceNo, detail.RareNo, sceneName, 0, "CharaFrame", 0);
-				obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 				obj.transform.SetParent(imageBg.transform);
+				obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 			}
 			col++;
 		}

@@ -64,6 +64,18 @@ public class GachaTests : IDisposable
 	}
 
 	[Fact]
+	public void ADrawIntoAFullBoxShowsTheCardKeptAsideAtTheAlertsSize()
+	{
+		session.Server.Player.CharaMax = session.Server.Player.Cards.Count;
+		tapSingleDraw(session);
+		GameSession.TapAlert();
+		GameSession.Until(() => GameSession.AlertText() == LocalizedString.Get("gachaResultTemp"), 1200);
+
+		Transform frame = GameSession.LastAlert().transform.Find("ImageBg/ImageFrame1").GetChild(0);
+		Assert.Equal(Vector3.one, frame.localScale);
+	}
+
+	[Fact]
 	public void TheCardListShowsTheCardsTheServerLists()
 	{
 		GameObject gacha = openGacha(session);
