@@ -33,9 +33,6 @@ public class SpEffect : MonoBehaviour {
 		string attack = "attackBuffGroupNo=="+buffNo;
 		List<AttackBuffDetail> list = mstr.FindEntity<AttackBuffEntity>().FindCollection(attack);
 		isArea = false;
-		// The second assignment makes isArea true whatever the buff list holds, so the loop below
-		// cannot change it.
-		isArea = true;
 		if (list != null)
 		{
 			foreach(AttackBuffDetail abd in list)
