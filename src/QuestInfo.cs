@@ -250,10 +250,13 @@ public class QuestInfo : MonoBehaviour {
             useItemImage.SetActive(true);
             useItemText.SetActive(true);
 
-            // Unlike the other reward slots, this icon is instantiated on every reset with no
-            // child count check, so it is not reused.
-            GameObject itemObject = GameObject.Instantiate(ResourceManager.Instance.Load("RewardItemObject", typeof(GameObject), "Quest")) as GameObject;
-            itemObject.transform.SetParent(useItemImage.transform);
+            // Like the reward slots, the icon is made once and reused on later resets.
+            if (useItemImage.transform.childCount == 0)
+            {
+                GameObject newItemObject = GameObject.Instantiate(ResourceManager.Instance.Load("RewardItemObject", typeof(GameObject), "Quest")) as GameObject;
+                newItemObject.transform.SetParent(useItemImage.transform);
+            }
+            GameObject itemObject = useItemImage.transform.FindChild("RewardItemObject(Clone)").gameObject;
             itemObject.GetComponent<RewardItemObject>().SetIcon(itemNo, "Quest", true);
             itemObject.GetComponent<RewardItemObject>().SetScale(0.5f);
             ItemDetail itemDetail = Master.Instance.FindEntity<ItemEntity>().Find(itemNo);
