@@ -31,6 +31,15 @@ public class MissionGiftTests
 		return GameSession.Scene("Mission");
 	}
 
+	// Gifts from the field map's button, once its list is filled
+	static Gifts openGifts(GameSession _session)
+	{
+		FieldMapTests.OpenFieldMap(_session);
+		GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
+		GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
+		return GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+	}
+
 	[Fact]
 	public void MissionShowsTheClearedMissionAndReceivingAllAddsItsReward()
 	{
@@ -77,10 +86,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			FieldMapTests.OpenFieldMap(session);
-			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
-			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			Gifts gifts = openGifts(session);
 			Transform content = gifts.GiftsScrollView.Find("Content");
 			Assert.Equal(new List<string> { "ログインボーナス", "キャラプレゼント" }, shown(content, "Title/Text"));
 			long gem = session.Server.Player.FreeGem;
@@ -108,10 +114,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			FieldMapTests.OpenFieldMap(session);
-			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
-			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			Gifts gifts = openGifts(session);
 
 			session.Server.Stop();
 			GameSession.Tap(gifts.gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonReceiveLogs");
@@ -128,10 +131,7 @@ public class MissionGiftTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			FieldMapTests.OpenFieldMap(session);
-			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
-			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			Gifts gifts = GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>();
+			Gifts gifts = openGifts(session);
 			Transform row = gifts.GiftsScrollView.Find("Content").Cast<Transform>().Last(item => item.gameObject.activeSelf);
 
 			GameSession.Tap(row.gameObject, "Receive");
@@ -157,10 +157,7 @@ public class MissionGiftTests
 			player.CharaMax = player.Cards.Count;
 			player.Give(player.Cards[0].ItemNo, 3);
 			player.CharaMax += 2;
-			FieldMapTests.OpenFieldMap(session);
-			GameSession.Tap("FieldMapArea/moveButtonLeft/PresentButton");
-			GameSession.Until(() => GameSession.Scene("GiftsFrame") != null && GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().GiftList.Count > 0);
-			GameSession.Tap(GameSession.Scene("GiftsFrame").GetComponentInChildren<Gifts>().gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
+			GameSession.Tap(openGifts(session).gameObject, "ImageBgMask/BgBase2/BgBase1/ModeChangePlate/ButtonRoom");
 			GameSession.Until(() => GameSession.Scene("Room") != null && GameObject.Find("imageData.2") != null);
 			GameObject room = GameSession.Scene("Room");
 
